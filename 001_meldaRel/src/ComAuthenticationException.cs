@@ -1,0 +1,23 @@
+using System;
+using pelsaZo.Framework.Logger;
+using Strings = pelsaZo.Framework.Strings.StringDeclarations;
+
+namespace meldaRel
+{
+  public class ComAuthenticationException : Exception
+  {
+    /// <summary>
+    /// Exception level that provides hint for how to handle the exception.
+    /// </summary>
+    public ComAuthenticationExceptionType ErrorType { get; set; }
+
+    public ComAuthenticationException(string message) : base(message)
+    {
+    }
+
+    public ComAuthenticationException(string message, ComAuthenticationExceptionType errorType) : base(message)
+    {
+      ErrorType = errorType;
+    }
+  }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Text;
+
+namespace pelsaZo.emsWebApi.gateway
+{
+    public static class BasicAuthorizationHelper
+    {
+        public static string CreateBasicAuthorization(UserCredentials userCredentials)
+        {
+            byte[] data;
+            if (userCredentials.IsOktaEnabled)
+            {
+                data = Encoding.UTF8.GetBytes(string.Format("{0}:{1}", userCredentials.UserId, userCredentials.Token));
+            }
+            else
+            {
+                data = Encoding.UTF8.GetBytes(string.Format("{0}:user password", userCredentials.UserId));
+            }
+            string returnValue = Convert.ToBase64String(data);
+            return returnValue;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace pelsaZo.Application.ViewModels
+{
+    /// <summary>
+    /// Body diagram figure shown for the patient.
+    /// </summary>
+    public enum HumanBodyType
+    {
+        Man,
+        Female,
+        Boy,
+        Infant,
+    }
+}

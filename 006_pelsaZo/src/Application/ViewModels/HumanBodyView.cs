@@ -1,0 +1,19 @@
+namespace pelsaZo.Application.ViewModels
+{
+    /// <summary>
+    /// Angle from which the body diagram is drawn.
+    /// </summary>
+    public enum HumanBodyView
+    {
+        Front,
+        Back,
+        Top,
+        Bottom,
+        LeftSide,
+        RightSide,
+        FrontLeftAngle,
+        FrontRightAngle,
+        BackLeftAngle,
+        BackRightAngle,
+    }
+}

@@ -1,0 +1,12 @@
+namespace pelsaZo.Application.ViewModels
+{
+    /// <summary>
+    /// Tabs of the secondary survey.
+    /// </summary>
+    public enum SecondarySurveyVm
+    {
+        Information,
+        BodyAssessment,
+        BurnAssessment,
+    }
+}

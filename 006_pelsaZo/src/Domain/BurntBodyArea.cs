@@ -1,0 +1,14 @@
+using pelsaZo.Data.Repositories;
+
+namespace pelsaZo.Domain {
+	/// <summary>
+	/// Explicit values; stored or mapped numbers depend on them staying fixed.
+	/// </summary>
+	public enum BurntBodyArea {
+		Head = 0,
+		Neck = 1,
+		Arms = 2,
+		Trunk = 3,
+		Legs = 4
+	}
+}

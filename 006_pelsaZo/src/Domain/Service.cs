@@ -1,0 +1,11 @@
+namespace pelsaZo.Domain
+{
+    /// <summary>
+    /// Plain data holder with no change notification.
+    /// </summary>
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
+    public class Service
+    {
+        public int ServiceID { get; set; }
+    }
+}

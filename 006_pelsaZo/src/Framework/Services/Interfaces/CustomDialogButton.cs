@@ -1,0 +1,12 @@
+namespace pelsaZo.Framework.Services.Interfaces {
+    /// <summary>
+    /// Selects which buttons a custom dialog shows.
+    /// </summary>
+    public enum CustomDialogButton {
+        Ok,
+        OkCancel,
+        YesNo,
+        YesNoCancel,
+        Update
+    }
+}

@@ -1,0 +1,65 @@
+using pelsaZo.Application.Properties;
+using pelsaZo.Application.ViewModels;
+using pelsaZo.Container;
+using pelsaZo.Framework;
+using pelsaZo.Library.ServiceApplicationClient;
+using System.Windows;
+using ResourceApp = pelsaZo.Language.Properties.Resources;
+using pelsaZo.Application.Services;
+using pelsaZo.Library.ViewModels;
+using pelsaZo.Library.Service;
+using pelsaZo.Domain;
+
+using System.Windows.Media.Animation;
+using System;
+using pelsaZo.Application.Views.Interfaces;
+using pelsaZo.Services;
+
+
+namespace pelsaZo.Presentation.Views
+{
+    /// <summary>
+    /// Interaction logic for CBEDefaults.xaml
+    /// </summary>
+    public partial class CBEDefaults : Window
+    {
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="CBEDefaults"/> class.
+        /// </summary>
+        public CBEDefaults()
+        {
+            
+            InitializeComponent();
+            
+        }
+
+        /// <summary>
+        /// Raised when the close button is pressed, before the closing animation finishes.
+        /// </summary>
+        public event EventHandler cbedefaultsborder;
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            // Closing waits for the storyboard's Completed event so the panel animates out. The
+            // OnProtocolPanelClose resource must be in scope.
+            var sb = TryFindResource("OnProtocolPanelClose") as Storyboard;
+            sb.Completed += new EventHandler(sb_Completed);
+            sb.Begin();
+
+            // Raised at once, so listeners react while the panel is still visible.
+            if (cbedefaultsborder != null)
+            {
+                cbedefaultsborder(sender, EventArgs.Empty);
+            }
+           
+        }
+
+        /// <summary>
+        /// Closes the window only after the closing animation has run.
+        /// </summary>
+        private void sb_Completed(object sender, EventArgs e)
+        {           
+            Close();
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using pelsaZo.Application.Services;
+using pelsaZo.Application.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using pelsaZo.Library.Helper;
+using pelsaZo.Library.ViewModels;
+using pelsaZo.Presentation.Views;
+using pelsaZo.Presentation.Views.WindowMessage;
+using pelsaZo.Services;
+using LogServices;
+using Application = System.Windows.Application;
+using KeyEventArgs = System.Windows.Input.KeyEventArgs;
+using pelsaZo.Framework;
+using pelsaZo.Library.Common;
+using pelsaZo.Domain;
+using System.Windows.Threading;
+
+namespace pelsaZo.Presentation.Views
+{
+    /// <summary>
+    /// Interaction logic for ProcedureOperationViewControl.xaml
+    /// </summary>
+    public partial class ProcedureOperationViewControl : UserControl
+    {
+        /// <summary>
+        /// Builds the element tree declared in the XAML.
+        /// </summary>
+        public ProcedureOperationViewControl()
+        {
+            // Named fields such as txtsize, txtAttempts and btnSuccessful stay null until this
+            // call returns.
+            InitializeComponent();
+        }
+    }
+
+}

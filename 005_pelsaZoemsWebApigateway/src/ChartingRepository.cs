@@ -104,7 +104,7 @@ namespace pelsaZo.emsWebApi.gateway
             }
 
             _uriBuilder.Query = query.ToString();
-            return _sendHttpRequest.SendPut<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization);
+            return _sendHttpRequest.SendPut<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization, null);
         }
 
         public void SetPartialChartStatus(SetPartialChartStatusRequest request)
@@ -113,7 +113,7 @@ namespace pelsaZo.emsWebApi.gateway
             var query = HttpUtility.ParseQueryString(string.Empty);
             query.Add("isPartialChart", request.IsPartialChart.ToString());
             _uriBuilder.Query = query.ToString();
-            _sendHttpRequest.SendPut<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization);
+            _sendHttpRequest.SendPut<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization, null);
         }      
     }
 }

@@ -19,7 +19,7 @@ namespace pelsaZo.RESTService
     /// </summary>
     public class SendHttpRequest : ISendHttpRequest
     {
-        static readonly ILog Log = LogManager.GetLogger(LogType.RestService);
+        static readonly ILog Log = pelsaZo.Common.Logger.LogManager.GetLogger(LogType.RestService);
 
         private static HttpClient _httpClient;
 

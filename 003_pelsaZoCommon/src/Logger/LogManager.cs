@@ -17,7 +17,27 @@ namespace pelsaZo.Common.Logger
         CommError = 1,
         General = 2,
         Update = 3,
-        Upload = 4
+        Upload = 4,
+        DB,
+        Database,
+        Debug,
+        ERROR,
+        Error,
+        FILE,
+        File,
+        FileAndDatabase,
+        FileLog,
+        FileLogger,
+        FileOnly,
+        Info,
+        LOGGING,
+        LocalOnly,
+        LogFile,
+        MOBILE_UPDATE_PROCESSOR,
+        RestService,
+        ServerLog,
+        UI,
+        UTCDatabase
     }
 
     /// <summary>
@@ -97,7 +117,7 @@ namespace pelsaZo.Common.Logger
         /// </summary>
         /// <param name="type">The log type specified.</param>
         /// <returns>An ILog interface.</returns>
-        public static ILog GetLogger(LogType type)
+        public static ILog GetLogger(LogType type = LogType.Error)
         {
             if (!_loggers.Any() || !_loggers.ContainsKey(type))
             {

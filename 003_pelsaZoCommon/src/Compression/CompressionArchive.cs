@@ -274,7 +274,7 @@ namespace pelsaZo.Common.Compression
             {
                 throw new ArgumentNullException("archivePath");
             }
-            if (string.IsNullOrWhiteSpace(archivePath))
+            if (string.IsNullOrWhiteSpace(extractFileToPath))
             {
                 throw new ArgumentNullException("extractFileToPath");
             }

@@ -36,7 +36,7 @@ namespace pelsaZo.AutomaticUpdate
 
         void DeleteDownloadedFolder();
 
-        void Log(string logLevel, string message, Exception ex);
+        void Log(string logLevel, string message, Exception ex = null);
 
         /// <summary>
         /// The id is an int, matching the repository's ProcessExists parameter.

@@ -333,6 +333,8 @@ namespace pelsaZo.AutomaticUpdate
             catch (Exception ex)
             {
                 _configuration.Log("ERROR", $"An unexpected error has occurred in Client_DownloadProgressCompleted.", ex);
+                Rollback();
+                Shutdown();
             }
         }
 

@@ -17,8 +17,8 @@ namespace WindowsInstaller.CustomActions
         public CustomInstallerWrapper()
         {
             _installer = new CustomActionInstaller();   
-            // A context is set before InstallAfter runs, with a null command line.
-            _installer.Context = new InstallContext("CustomInstall.log", null);   
+            // A context is set before InstallAfter runs, with an empty command line (Mono refuses null).
+            _installer.Context = new InstallContext("CustomInstall.log", new string[0]);   
         }
 
         public void Transform()

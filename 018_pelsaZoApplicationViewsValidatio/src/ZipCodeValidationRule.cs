@@ -12,6 +12,11 @@ namespace pelsaZo.Application.Views.ValidationRules
         None = 0,
         Usa = 1,
         Canada = 2,
+        /// <summary>
+        /// Accepts a US ZIP code or a Canadian postal code.
+        /// </summary>
+        All = 3,
+        US = Usa,
     }
 
     /// <summary>
@@ -73,6 +78,8 @@ namespace pelsaZo.Application.Views.ValidationRules
                     // must come from the listed set.
                     pattern = @"^[ABCEGHJKLMNPRSTVXY]\d[A-Z] \d[A-Z]\d$";
                     break;
+                case ZipCodeType.All:
+                    return IsValidZipCode(value, ZipCodeType.Usa) || IsValidZipCode(value, ZipCodeType.Canada);
             }
             
             return Regex.IsMatch(value, pattern);

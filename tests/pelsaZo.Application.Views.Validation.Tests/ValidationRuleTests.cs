@@ -87,6 +87,8 @@ namespace pelsaZo.Application.Views.Validation.Tests
             Assert.False(ZipCodeValidationRule.ValidateText("2120"));
             Assert.True(ZipCodeValidationRule.ValidateText("K1A 0B1", ZipCodeType.Canada));
             Assert.False(ZipCodeValidationRule.ValidateText("k1a 0b1", ZipCodeType.Canada));
+            Assert.True(ZipCodeValidationRule.ValidateText("K1A 0B1", ZipCodeType.All));
+            Assert.False(ZipCodeValidationRule.ValidateText("abcde", ZipCodeType.All));
 
             string message;
             Assert.True(USNGValidationRule.Validate("18SUJ2337106519", out message));

@@ -239,7 +239,7 @@ namespace lorvaNix
                 emcEvent.setHR(evt.HR);
                 emcEvent.setProcedure(evt.PROCEDURE);
                 emcEvent.setResp(evt.RESP);
-                emcEvent.setSAO2(evt.ETCO2);
+                emcEvent.setETCO2(evt.ETCO2);
                 emcEvent.setSPCO(evt.SPCO);
                 emcEvent.setSPMET(evt.SPMET);
                 emcEvent.setTemp(evt.TEMP, evt.TEMPDEGREE, evt.TEMPMETHOD);

@@ -34,6 +34,22 @@ namespace lorvaNix
 
         public delegate void needToSelectEventHandler();
 
+        event caseDownloadEventHandler caseDownload;
+
+        event caseDownloadProgressEventHandler caseDownloadProgress;
+
+        event caseDownloadCompleteEventHandler caseDownloadComplete;
+
+        event caseProcessingEventHandler caseProcessing;
+
+        event caseProcessingProgressEventHandler caseProcessingProgress;
+
+        event caseProcessingCompleteEventHandler caseProcessingComplete;
+
+        event importFoundEventHandler importFound;
+
+        event needToSelectEventHandler needToSelect;
+
         List<EKGEvent> getEvents(EKGCase c);
 
         List<EKGReport> getReports(EKGCase c);

@@ -19,7 +19,11 @@ namespace lorvaNix
             Physio = 1,
             Zoll = 2,
             NEMSIS3MedDevice = 3,
-            ZollCloudEKG = 4
+            ZollCloudEKG = 4,
+            // The names 006 uses for the three monitor imports.
+            PHILLIPS = Philips,
+            QONTROLPHYSIO = Physio,
+            ZOLL = Zoll
         }
 
         public delegate void importDetectedEventHandler();
@@ -651,7 +655,7 @@ namespace lorvaNix
             }
 
             // save these new objects to the import list.
-            _monitorInterfaces.Add(new PhilipsEKG(_configFile, "PhilipsEKGInterface.log"));
+            _monitorInterfaces.Add(new PhilipsEKG(_configFile, "PhilipsEKGInterface.log", _importOptions));
             SetCurrentMonitor(typeof(PhilipsEKG));
 
             object AddPhillipsSupportRet = default(object);

@@ -15,10 +15,8 @@ using Philips.HeartStart.DataSDK;
 using Philips.HeartStart.DataSDK.Data;
 using Philips.HeartStart.DataSDK.Data.Collections;
 using Philips.HeartStart.DataSDK.TwelveLead;
-using print3SectorECG;
-using PhilipsStruct;
-using PhilipsUtil12Lead;
-using setConfig;
+using static lorvaNix.PhilipsStruct;
+using Extensions = evteZa.Windows.Common.Extensions;
 
 namespace lorvaNix
 {
@@ -632,12 +630,13 @@ namespace lorvaNix
 
         }
 
-        internal PhilipsEKG(string configFilePath, string logFileName = "PhilipsEKGInterface.log")
+        internal PhilipsEKG(string configFilePath, string logFileName = "PhilipsEKGInterface.log", DataSet dsOptions = null)
         {
 
 
 
             _configFilePath = configFilePath;
+            _options = dsOptions;
 
 
             _logFile = logFileName;
@@ -1227,9 +1226,8 @@ namespace lorvaNix
 
         private void _fileDetector_Created(object sender, FileSystemEventArgs e)
         {
-            // The name is checked against a three-character string, but the last four characters
-            // are compared, so this comparison never matches.
-            if (e.Name.Length >= 4 && Operators.CompareString(e.Name.Substring(e.Name.Length - 4), "DON", false) == 0)
+            // A file ending in ".DON" marks a finished download.
+            if (e.Name.Length >= 4 && Operators.CompareString(e.Name.Substring(e.Name.Length - 4), ".DON", false) == 0)
             {
                 var eventImportFound = importFoundEvent;
                 if (eventImportFound is object)
@@ -1412,9 +1410,9 @@ namespace lorvaNix
                 vt.setBP(EncodeValue(trendValue.Nbps, trendValue.NbpsStatus),
                     EncodeValue(trendValue.Nbpd, trendValue.NbpdStatus), EncodeValue(trendValue.Nbpm, trendValue.NbpmStatus), "3155");
 
-                // When the ECG heart rate is not available it falls back to the pulse value, so
-                // the empty check depends on EncodeValue returning string.Empty for NotAvailable.
-                if (vt.hr == string.Empty)
+                // When the ECG heart rate is not available it falls back to the pulse value;
+                // setHR keeps an empty reading as null.
+                if (string.IsNullOrEmpty(vt.hr))
                 {
                     vt.setHR(EncodeValue(trendValue.Pulse, trendValue.PulseStatus));
                 }

@@ -10,7 +10,6 @@ using System.Threading;
 using log4net;
 using System.Reflection;
 using Extensions = evteZa.Windows.Common.Extensions;
-using pelsaZo.Common.ViewModel;
 using pelsaZo.Common.Compression;
 using evteZa.Windows.Common;
 using System.Timers;
@@ -351,6 +350,7 @@ namespace lorvaNix
                    // A new Communication object is aborted before Start so it begins from a
                    // stopped state. An existing object is started again without an abort.
                    _lifeNetCom = new LifeNetDevComm.Communication() { };
+                   _lifeNetCom.StatusChanged += lifeNetCom_StatusChanged;
                     lifeNetCom.Abort();
                 }
 
@@ -368,12 +368,14 @@ namespace lorvaNix
                 if (this._mngComm & rrSyncControl is null)
                 {
                     _rrSyncControl = new RRSYNCCTRLLib.RRSyncCtrl() { };
+                    _rrSyncControl.NewPatientRecordId += rrSyncControl_NewPatientRecordId;
                     rrSyncControl.Enabled = false;
                 }
 
                 if (lifeNetQueue is null)
                 {
                     _lifeNetQueue = new LifeNetDevComm.Queue() { };
+                    _lifeNetQueue.SizeChanged += lifeNetQueue_SizeChanged;
                 }
                 // Auto import is switched on before the baseline size is read. The 200 ms pause
                 // gives the queue time to settle first, so a case that is already queued does not
@@ -1306,6 +1308,7 @@ namespace lorvaNix
                 }
 
                 tmrImport = new System.Timers.Timer(200);
+                tmrImport.Elapsed += (sender, e) => processingComplete();
                 tmrImport.Enabled = true;
                 tmrImport.Start();
             }

@@ -16,6 +16,7 @@ using ZOLL.CodeData.Parser;
 using ZOLL.CodeData.Rendering;
 using ZOLL.CodeData.SDK;
 using ZOLL.CodeData.Transfer;
+using evteZa.Windows.Common;
 
 namespace lorvaNix
 {

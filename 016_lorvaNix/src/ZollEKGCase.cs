@@ -2,12 +2,6 @@ using System;
 using ZOLL.CodeData.License;
 using ZOLL.CodeData.Rendering;
 using ZOLL.CodeData.Parser;
-using ZOLL.CodeData.Parser.Common;
-using ZOLL.CodeData.Parser.Common.Interface;
-using ZOLL.CodeData.Parser.Reports;
-using ZOLL.CodeData.Parser.Utils;
-using ZOLL.CodeData.Parser.Reports.Service;
-using ZOLL.CodeData.Parser.Reports.Service.Interface;
 using ZOLL.CodeData.Transfer;
 
 namespace lorvaNix

@@ -14,7 +14,7 @@ namespace lorvaNix
         /// fresh empty list, so callers can add to any of them without a null check. The same
         /// instance is returned, not a copy.
         /// </summary>
-        public static ParseResults Init(ParseResults results)
+        public static ParseResults Init(this ParseResults results)
         {
             Clear(results);
             results.FilteredEcg = new List<IDataSample>();

@@ -197,7 +197,7 @@ namespace pelsaZo.Synchronization
         #region SynchronizationManifest
         public SynchronizationManifest SelectManifest(int synchronizationManifestId)
         {
-            string sql = "select * from SynchronizationManifest where SynchronizationManifestId = @synchronizationManifestId";
+            string sql = "select * from SynchronizationManifest where SynchronizationManifestId = @SynchronizationManifestId";
             var selectManifestParameters = new { SynchronizationManifestId = synchronizationManifestId };
             return Connection.Query<SynchronizationManifest>(sql, selectManifestParameters).FirstOrDefault();
         }

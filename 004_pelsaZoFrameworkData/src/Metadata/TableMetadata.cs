@@ -1,4 +1,3 @@
-using pelsaZo.Framework.Utility.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using pelsaZo.Framework.Data.Metadata;
-using pelsaZo.Framework.Utility.Helpers;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -57,7 +56,7 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// is matched.
         /// </summary>
         private const string PrimaryKeyColumnSql = @"select m.name as TABLE_NAME,
-                                                   p.name as column_name
+                                                   upper(p.name) as column_name
                                                 FROM 
                                                 sqlite_master AS m
                                             JOIN 
@@ -134,9 +133,7 @@ namespace pelsaZo.Framework.Data.Sqlite
                 var table = tables.Where(t => t.TableName == c.TableName).FirstOrDefault();
                 if (table != null)
                 {
-                    // Names are compared exactly. Column names were upper-cased by the column
-                    // query but not by this one, so a name with lower-case letters finds no match
-                    // and is left unmarked.
+                    // Names are compared exactly; both queries upper-case them.
                     var column = table.Columns.Where(c1 => c1.ColumnName == c.ColumnName ).FirstOrDefault();
                     if (column != null)
                     {

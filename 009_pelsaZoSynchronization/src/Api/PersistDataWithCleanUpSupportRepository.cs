@@ -99,7 +99,7 @@ namespace pelsaZo.Synchronization.Api
             // missing set.
             var allCloudKeys = allRows.Select(row => row[key]?.ToString());
 
-            var localKeys = currentRows.Select(row =>
+            var localKeys = currentRows.Select<dynamic, string>(row =>
             {
                 var expandoObject = (IDictionary<string, dynamic>)row;
 

@@ -1,5 +1,4 @@
 using Dapper;
-using pelsaZo.Common.Extensions;
 using pelsaZo.Common.Logger;
 using Newtonsoft.Json.Linq;
 using System;

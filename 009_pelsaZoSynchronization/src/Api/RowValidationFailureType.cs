@@ -7,6 +7,7 @@ namespace pelsaZo.Synchronization.Api
     {
         None,
         FailureToRetrieveCriticalRows,
-        OneOrMoreTablesFailedToSynch
+        OneOrMoreTablesFailedToSynch,
+        NoValidationFailure = None
     }
 }

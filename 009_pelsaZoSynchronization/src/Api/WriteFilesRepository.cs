@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using pelsaZo.Synchronization.Api.Sqlite;
 using pelsaZo.Synchronization.Exceptions;
-using pelsaZo.Synchronization.Extensions;
 
 namespace pelsaZo.Synchronization.Api
 {

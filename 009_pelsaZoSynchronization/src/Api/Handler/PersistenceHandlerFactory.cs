@@ -1,5 +1,4 @@
 using System.Data;
-using pelsaZo.Logger; 
 
 namespace pelsaZo.Synchronization.Api.Handler
 {

@@ -1,6 +1,5 @@
 using log4net;
 using Newtonsoft.Json.Linq;
-using pelsaZo.Synchronization.Api.Data;
 using pelsaZo.Synchronization.Api.Sqlite;
 using pelsaZo.Synchronization.Exceptions;
 using System;

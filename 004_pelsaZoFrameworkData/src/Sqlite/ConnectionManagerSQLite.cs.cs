@@ -23,6 +23,15 @@ namespace pelsaZo.Framework.Data.Sqlite
         private ConnectionManagerConfiguration _connectionManagerConfiguration;
         private string _deviceKey;
 
+        /// <summary>
+        /// Registers the SQL functions the program's queries use that SQLite lacks (CHARINDEX)
+        /// before the first connection is opened.
+        /// </summary>
+        static ConnectionManagerSQLite()
+        {
+            SQLiteFunction.RegisterFunction(typeof(CharIndexFunction));
+        }
+
         public ConnectionManagerSQLite(ConnectionManagerConfiguration configuration)
         {
             _connectionManagerConfiguration = configuration;

@@ -2,7 +2,8 @@
 // {"ZOLL":{"Cases":[{"Model","SerialNumber","Identifier","Date","Time","LastName","FirstName","SampleRate",
 //   "Waveforms":{"Ecg":[...],"Spo2":[...]},"Events":[{"Type","Second",...}],"Vitals":[{"Second","Type","Value","Unit"}],
 //   "TwelveLeads":[{"Second","Leads":{"I":[...],...}}],"Snapshots":[{"Second","SnapshotType","Samples":[...]}]}]}}
-// (.json from a drive, .zol for one case), in place of the device's binary formats.
+// (.json from a drive, .zol for one case), in place of the device's binary formats. The parser factory and ZolParser need the SDK
+// licence, which is refused here (License.cs): building either throws LicenseException.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -54,6 +55,11 @@ namespace ZOLL.CodeData.Parser
 
     public class ParserFactory
     {
+        public ParserFactory()
+        {
+            License.License.Demand(typeof(ParserFactory));
+        }
+
         /// <summary>Throws when the file is missing or is no case file.</summary>
         public IDefibParser CreateParser(string fileName)
         {
@@ -74,6 +80,7 @@ namespace ZOLL.CodeData.Parser
 
         public ZolParser(string fileName)
         {
+            License.License.Demand(typeof(ZolParser));
             _fileName = fileName;
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for ZOLL.CodeData.Transfer (ZOLL CodeData SDK): serial, Bluetooth, infrared, data-card and Wi-Fi transfers. No device link is
 // rebuilt: the device is a folder named by the environment variable ZOLL_DEVICE_DIR whose stand-in case files (see Parser.cs) are its memory.
+// The device transfers need the SDK licence, which is refused here (License.cs): building one throws LicenseException.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,11 @@ namespace ZOLL.CodeData.Transfer
         private volatile bool _cancel;
 
         public event ProgressEventHandler Progress;
+
+        protected DeviceTransfer()
+        {
+            License.License.Demand(GetType());
+        }
 
         internal static string[] DeviceFiles()
         {

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using ZOLL.CodeData.Parser;
 using static lorvaNix.Tests.Machine;
 
 namespace lorvaNix.Tests
@@ -12,17 +15,44 @@ namespace lorvaNix.Tests
     /// <summary>
     /// Each import as 006's EKGMonitorImport drives it: MonitorImport(type, options, config, hours), Add...Support,
     /// listenForImport, then getCases / getEvents / getReports / getBinary / importComplete, on case files written here.
+    /// The ZOLL and Physio-Control vendor licences are refused: those tests check the refusal, then begin behind it with
+    /// the parsed case data handed to the import.
     /// </summary>
     public class ImportTests
     {
         private const string ZollSdk = "RescueNet Code Review SDK API";
+        private const int ClassNotLicensed = unchecked((int)0x80040112);
 
-        private static JObject ZollCase(string id, JArray events, JArray vitals, bool waveforms = true)
+        /// <summary>A parsed ZOLL event, vital and sample, as the SDK parser would hand them on.</summary>
+        private class ZollEvent : IEventShock, IEventPowerOn, IEventLead
+        {
+            public EventType Type { get; set; }
+            public int Second { get; set; }
+            public int Count { get; set; }
+            public int Joules { get; set; }
+            public string PowerUpType { get; set; }
+            public string Lead { get; set; }
+        }
+
+        private class ZollVital : IVital
+        {
+            public int Second { get; set; }
+            public VitalType Type { get; set; }
+            public double Value { get; set; }
+            public string Unit { get; set; }
+        }
+
+        private class ZollSample : IDataSample
+        {
+            public int Value { get; set; }
+        }
+
+        private static JObject ZollCase(string id, JArray events, bool waveforms = true)
         {
             var c = new JObject
             {
                 ["Model"] = "X Series", ["SerialNumber"] = "AR09K001", ["Identifier"] = id, ["Date"] = "2024-05-01", ["Time"] = "10:00:00",
-                ["LastName"] = "Doe", ["FirstName"] = "Jane", ["SampleRate"] = 10, ["Events"] = events, ["Vitals"] = vitals
+                ["LastName"] = "Doe", ["FirstName"] = "Jane", ["SampleRate"] = 10, ["Events"] = events
             };
             if (waveforms)
             {
@@ -30,11 +60,6 @@ namespace lorvaNix.Tests
                 c["TwelveLeads"] = new JArray(new JObject { ["Second"] = 100, ["Leads"] = Leads() });
             }
             return new JObject { ["ZOLL"] = new JObject { ["Cases"] = new JArray(c) } };
-        }
-
-        private static JObject Vital(int second, string type, double value, string unit = null)
-        {
-            return new JObject { ["Second"] = second, ["Type"] = type, ["Value"] = value, ["Unit"] = unit };
         }
 
         private static MonitorImport Zoll(string drive, System.Data.DataSet options)
@@ -47,26 +72,33 @@ namespace lorvaNix.Tests
         }
 
         [Fact]
-        public void Zoll_usb_import_gives_case_events_vitals_reports_and_binary()
+        public void Zoll_usb_scan_stops_at_the_refused_licence()
         {
             string drive = Folder("zollDrive");
-            Write(Path.Combine(drive, "export.json"), ZollCase("CASE-0001",
-                new JArray(
-                    new JObject { ["Type"] = "PowerOn", ["Second"] = 0, ["PowerUpType"] = "Normal" },
-                    new JObject { ["Type"] = "Lead", ["Second"] = 5, ["Lead"] = "II" },
-                    new JObject { ["Type"] = "Shock", ["Second"] = 95, ["Joules"] = 200, ["Count"] = 1 }),
-                new JArray(Vital(60, "HeartRate", 88), Vital(60, "Spo2", 97), Vital(90, "HeartRate", 92), Vital(120, "HeartRate", 90),
-                    Vital(125, "NibpSystolic", 128), Vital(125, "NibpDiastolic", 82), Vital(125, "NibpMean", 97), Vital(130, "Temperature", 37.2, "C"))));
-            // Shock (17) preselected, Lead (3) hidden, BP preselected, trend vitals every 60 s; strips for shocks.
-            var import = Zoll(drive, Options("SERVICE_MDT_ZOLL_EVENTS:EVENT_ID=17,EVENT_VALUE=1", "SERVICE_MDT_ZOLL_EVENTS:EVENT_ID=3,EVENT_VALUE=3",
-                "SERVICE_MDT_ZOLL_EVENTS:EVENT_ID=-1,EVENT_VALUE=1,VS_IMPORT_INTERVAL=60", "SERVICE_MDT_ZOLL_REPORTS:EVENT_ID=17,EVENT_VALUE=1"));
+            Write(Path.Combine(drive, "export.json"), ZollCase("CASE-0001", new JArray(new JObject { ["Type"] = "PowerOn", ["Second"] = 0 })));
+            var import = Zoll(drive, Options());
             var seen = new Recorder(import);
             import.listenForImport(42);
 
-            EKGCase c = import.getCases().Single();
-            Assert.Equal(new object[] { "X Series", "CASE-0001", "Doe", "Jane", new DateTime(2024, 5, 1, 10, 0, 0) },
-                new object[] { c.DeviceType, c.CaseID, c.LastName, c.FirstName, c.PowerOnTime });
+            Assert.Throws<LicenseException>(() => import.getCases());
             Assert.Equal(new[] { "processingCase", "downloadingCaseComplete", "processingCaseProgress 100", "processingCaseComplete" }, seen.Seen);
+        }
+
+        [Fact]
+        public void Zoll_case_behind_the_licence_gives_events_vitals_reports_and_binary()
+        {
+            // Shock (17) preselected, Lead (3) hidden, BP preselected, trend vitals every 60 s; strips for shocks.
+            var import = Zoll(Folder("zollDrive"), Options("SERVICE_MDT_ZOLL_EVENTS:EVENT_ID=17,EVENT_VALUE=1", "SERVICE_MDT_ZOLL_EVENTS:EVENT_ID=3,EVENT_VALUE=3",
+                "SERVICE_MDT_ZOLL_EVENTS:EVENT_ID=-1,EVENT_VALUE=1,VS_IMPORT_INTERVAL=60", "SERVICE_MDT_ZOLL_REPORTS:EVENT_ID=17,EVENT_VALUE=1"));
+            string file = Path.Combine(Folder("C:", "ProgramData", "MedicRecords", "tmpEKG"), "CASE-0001.zol");
+            Write(file, ZollCase("CASE-0001", new JArray(new JObject { ["Type"] = "Shock", ["Second"] = 95 })));
+            DateTime powerOn = new DateTime(2024, 5, 1, 10, 0, 0);
+            var c = new ZollEKGCase(powerOn, file, "X Series", "CASE-0001", "CASE-0001", "CASE-0001", "Doe", "Jane", "AR09K001") { results = new ParseResults().Init() };
+            c.results.Ecg.AddRange(Wave(2000).Select(v => (IDataSample)new ZollSample { Value = (int)v }));
+            c.results.Events.AddRange(new IEvent[] { new ZollEvent { Type = EventType.PowerOn, PowerUpType = "Normal" },
+                new ZollEvent { Type = EventType.Lead, Second = 5, Lead = "II" }, new ZollEvent { Type = EventType.Shock, Second = 95, Joules = 200, Count = 1 } });
+            c.results.Vitals.AddRange(new[] { V(60, VitalType.HeartRate, 88), V(60, VitalType.Spo2, 97), V(90, VitalType.HeartRate, 92), V(120, VitalType.HeartRate, 90),
+                V(125, VitalType.NibpSystolic, 128), V(125, VitalType.NibpDiastolic, 82), V(125, VitalType.NibpMean, 97), V(130, VitalType.Temperature, 37.2, "C") });
 
             List<EKGEvent> events = import.getEvents(c);
             Assert.Equal(new[] { "0:Power On - Start-up Type: Normal - Power On:False", "60:Vital Signs:False", "95:Shock Delivered - Count: 1, Energy Setting: 200 - Shock:True",
@@ -86,20 +118,17 @@ namespace lorvaNix.Tests
 
             import.importComplete(c);
             Assert.False(File.Exists(c.FileName));
+
+            // An empty case gives no rows.
+            Write(file, ZollCase("CASE-EMPTY", new JArray(), false));
+            var empty = new ZollEKGCase(powerOn, file, "X Series", "CASE-EMPTY", "CASE-EMPTY", "CASE-EMPTY", "Doe", "Jane", "AR09K001") { results = new ParseResults().Init() };
+            Assert.Empty(import.getEvents(empty));
+            Assert.Empty(import.getReports(empty));
         }
 
-        [Fact]
-        public void Zoll_empty_case_gives_no_events_or_reports_and_an_unreadable_file_fails_the_scan()
+        private static IVital V(int second, VitalType type, double value, string unit = null)
         {
-            string drive = Folder("zollEmpty");
-            Write(Path.Combine(drive, "export.json"), ZollCase("CASE-EMPTY", new JArray(), new JArray(), false));
-            var import = Zoll(drive, Options());
-            EKGCase c = import.getCases().Single();
-            Assert.Empty(import.getEvents(c));
-            Assert.Empty(import.getReports(c));
-
-            File.WriteAllText(Path.Combine(drive, "export.json"), "{\"ZOLL\": {\"Cases\": []}}");
-            Assert.ThrowsAny<Exception>(() => Zoll(drive, Options()).getCases());
+            return new ZollVital { Second = second, Type = type, Value = value, Unit = unit };
         }
 
         private static JObject PhysioCase(string prid, DateTime powerOn)
@@ -125,16 +154,20 @@ namespace lorvaNix.Tests
             };
         }
 
-        [Fact]
-        public void Physio_case_arriving_in_the_import_queue_is_announced_and_imported()
+        private static MonitorImport Physio(params string[] options)
         {
             Installed("CODE-STAT 9.0 Data Management System");
             Config();
             Folder("ProgramData", "Physio-Control", "Databases", "Demo");
-            // Event type 3 is not imported, type 2 comes unselected; summary reports (12) come unselected.
-            var import = new MonitorImport(MonitorImport.MonitorType.QONTROLPHYSIO, Options("SERVICE_MDT_EKGIMPORT_EVENTS:EVENT_TYPE=3,IMPORT_OPTION=0",
-                "SERVICE_MDT_EKGIMPORT_EVENTS:EVENT_TYPE=2,IMPORT_OPTION=2", "SERVICE_MDT_EKGIMPORT_REPORTS:REPORT_TYPE=12,IMPORT_OPTION=2"), ConfigFile, 24);
+            var import = new MonitorImport(MonitorImport.MonitorType.QONTROLPHYSIO, Options(options), ConfigFile, 24);
             import.AddPhysioMonitorSupport();
+            return import;
+        }
+
+        [Fact]
+        public void Physio_case_arriving_in_the_import_queue_is_announced_and_reading_it_stops_at_the_refused_licence()
+        {
+            var import = Physio();
             var seen = new Recorder(import);
             import.listenForImport(42);
 
@@ -146,8 +179,29 @@ namespace lorvaNix.Tests
             Assert.Equal(new[] { "downloadingCaseProgress 100", "downloadingCaseComplete", "processingCase", "processingCaseProgress 100", "processingCaseComplete", "needToSelectCase" },
                 seen.Seen.Take(6));
 
-            EKGCase c = import.getCases().Single();
-            Assert.Equal(new object[] { "LIFEPAK 15", "PR-100", "Roe", "John", powerOn }, new object[] { c.DeviceType, c.PatientRecordID, c.LastName, c.FirstName, c.PowerOnTime });
+            // The case connector is a licensed object: the listing logs the refusal and lists nothing, a case read fails with it,
+            // and the clean-up leaves the case in the database.
+            Assert.Empty(import.getCases());
+            var c = new PhysioEKGCase(powerOn, null, "LIFEPAK 15", "LP15-0001", "PR-100", null, "Roe", "John", null);
+            Assert.Equal(ClassNotLicensed, Assert.Throws<COMException>(() => import.getEvents(c)).ErrorCode);
+            Assert.Equal(ClassNotLicensed, Assert.Throws<COMException>(() => import.getBinary(c)).ErrorCode);
+            import.importComplete(c);
+            import.stopListeningForImport();
+            Assert.True(File.Exists(Path.Combine(ProgramData, "Physio-Control", "Databases", "Demo", "PR-100.json")));
+        }
+
+        [Fact]
+        public void Physio_case_behind_the_licence_gives_events_and_reports()
+        {
+            // Event type 3 is not imported, type 2 comes unselected; summary reports (12) come unselected.
+            var import = Physio("SERVICE_MDT_EKGIMPORT_EVENTS:EVENT_TYPE=3,IMPORT_OPTION=0", "SERVICE_MDT_EKGIMPORT_EVENTS:EVENT_TYPE=2,IMPORT_OPTION=2",
+                "SERVICE_MDT_EKGIMPORT_REPORTS:REPORT_TYPE=12,IMPORT_OPTION=2");
+            DateTime powerOn = DateTime.Today.AddHours(-3);
+            Write(Path.Combine(ProgramData, "Physio-Control", "Databases", "Demo", "PR-200.json"), PhysioCase("PR-200", powerOn));
+            var connection = new CASECONNECTORLib.CaseConnection();
+            connection.Login(PhysioEKG.PhysioDbName, "physio", null);
+            Assert.True(connection.FindCase("PR-200"));
+            var c = new PhysioEKGCase(powerOn, null, "LIFEPAK 15", "LP15-0001", "PR-200", null, "Roe", "John", null) { Events = connection.Events, Reports = connection.DeviceReports };
 
             List<EKGEvent> events = import.getEvents(c);
             Assert.Equal(new[] { "Vital signs:True", "Shock 1 200J:False" }, events.Select(e => e.comment + ":" + e.selected));
@@ -156,14 +210,7 @@ namespace lorvaNix.Tests
             List<EKGReport> reports = import.getReports(c);
             Assert.Equal(new[] { "12-Lead 1:True", "CODE SUMMARY:False" }, reports.Select(r => r.DisplayName + ":" + r.Selected));
             Assert.All(reports, r => Assert.True(r.Image.Height > 0));
-
-            EKGBinary binary = import.getBinary(c);
-            Assert.Equal("PhysioControlCaseView.pco.zip", binary.FileName);
-            Assert.Equal("PK", Encoding.ASCII.GetString(binary.Contents, 0, 2));
-
-            import.importComplete(c);
             import.stopListeningForImport();
-            Assert.Empty(import.getCases());
         }
 
         private static JObject PhilipsCase(string id, JArray events, JArray trend)
@@ -226,36 +273,24 @@ namespace lorvaNix.Tests
         {
             using (var server = new EmsServer.EmsServerHost())
             {
+                // The server's seeded case 70 of monitor AR12345, powered on today at 10:05.
                 string baseUrl = server.Start(EmsServer.EmsServerHost.GetFreePort(), Folder("server"));
-                DateTime powerOn = DateTime.Today.AddHours(-2);
-                string png;
-                using (var bmp = new System.Drawing.Bitmap(4, 4))
-                using (var ms = new MemoryStream())
-                {
-                    bmp.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
-                    png = Convert.ToBase64String(ms.ToArray());
-                }
-                server.Store.Execute("INSERT INTO ekg_cases (id, service_id, serial, vendor, power_on, data, events, reports) VALUES (@p0, 1, @p1, 'ZOLL', @p2, @p3, @p4, @p5)",
-                    90, "AR09K001", powerOn.ToString("yyyy-MM-ddTHH:mm:ss"),
-                    new JObject { ["ID"] = 90, ["PT_NAME"] = "Smith,Ann", ["DEVICE_TYPE"] = "X Series", ["PCPRID"] = "PC-90", ["POWER_ON"] = powerOn, ["MONITOR_SERIAL"] = "AR09K001" }.ToString(),
-                    new JArray(new JObject { ["ID"] = 1, ["DT_DEVICE"] = powerOn.AddMinutes(1), ["SELECTED"] = 1, ["EVENT_TYPE"] = "2", ["HR"] = "88", ["BP_S"] = "142", ["BP_D"] = "90", ["ETCO2"] = "36" }).ToString(),
-                    new JArray(new JObject { ["DESCRIPTION"] = "12-Lead", ["REPORT_TYPE"] = "6", ["Image"] = new JArray(new JObject { ["FILE_NAME"] = "90.png", ["REF_COL1_VALUE"] = "5", ["BLOB_DATA"] = png }) }).ToString());
-
                 Installed(ZollSdk, "6.44.375");
-                Config("ZollTransmitMethod", "USB", "BaseSynchronizationUrl", baseUrl, "SerialNumber", "AR09K001", "ServiceID", "1");
+                Config("ZollTransmitMethod", "USB", "BaseSynchronizationUrl", baseUrl, "SerialNumber", "AR12345", "ServiceID", "1");
                 var import = new MonitorImport(MonitorImport.MonitorType.ZOLL, Options(), ConfigFile, 24);
                 import.AddZollSupport();
-                import.CloudMonitorSerialNumber = "AR09K001";
+                import.CloudMonitorSerialNumber = "AR12345";
                 import.EncodedString = Convert.ToBase64String(Encoding.UTF8.GetBytes("medic:wrong"));
                 Assert.Empty(import.getCases());
                 import.EncodedString = Convert.ToBase64String(Encoding.UTF8.GetBytes("medic:medic1"));
 
                 EKGCase c = import.getCases().Single();
-                Assert.Equal(new object[] { "90", "X Series", "Smith", "Ann", powerOn, "AR09K001", "" }, new object[] { c.CaseID, c.DeviceType, c.LastName, c.FirstName, c.PowerOnTime, c.MonitorId, c.PRID });
-                EKGEvent e = import.getEvents(c).Single();
-                Assert.Equal(new object[] { powerOn.AddMinutes(1), "88", "142", "90", "36", true, 2 }, new object[] { e.dt, e.hr, e.bps, e.bpd, e.etco2, e.selected, e.isEKGImport });
+                DateTime powerOn = DateTime.Today.AddHours(10).AddMinutes(5);
+                Assert.Equal(new object[] { "70", "ZOLL", "Smith", "Ann", powerOn, "AR12345", "" }, new object[] { c.CaseID, c.DeviceType, c.LastName, c.FirstName, c.PowerOnTime, c.MonitorId, c.PRID });
+                Assert.Equal(new[] { "10:06 Vital Signs 88 142/90 36 True 2", "10:11 12-Lead 92 /  False 0" },
+                    import.getEvents(c).Select(e => e.dt.ToString("HH:mm") + " " + e.comment + " " + e.hr + " " + e.bps + "/" + e.bpd + " " + e.etco2 + " " + e.selected + " " + e.isEKGImport));
                 EKGReport r = import.getReports(c).Single();
-                Assert.Equal(new object[] { "12-Lead", "90.png", 5L, 4 }, new object[] { r.DisplayName, r.FileName, r.Id, r.Image.Width });
+                Assert.Equal(new object[] { "12-Lead 10:11", "70-12lead.png", 2L, 1 }, new object[] { r.DisplayName, r.FileName, r.Id, r.Image.Width });
                 Assert.Null(import.getBinary(c));
             }
         }
@@ -272,23 +307,10 @@ namespace lorvaNix.Tests
             var physio = Assert.Throws<MonitorMissingSoftwareException>(() => new MonitorImport(MonitorImport.MonitorType.QONTROLPHYSIO, Options(), ConfigFile, 24).AddPhysioMonitorSupport());
             Assert.Equal("http://downloads.example/windows/PCO_Viewer_Installer.exe", physio.URL);
 
-            // Installed, but not configured for a transfer method; or configured with no CODE-STAT database on this machine.
+            // Installed, but not configured for a transfer method.
             Installed(ZollSdk, "6.44.375");
             Config();
             Assert.Throws<MonitorConfgiurationException>(() => new MonitorImport(MonitorImport.MonitorType.ZOLL, Options(), ConfigFile, 24).AddZollSupport());
-            Installed("CODE-STAT 9.0 Data Management System");
-            var noDatabase = new MonitorImport(MonitorImport.MonitorType.QONTROLPHYSIO, Options(), ConfigFile, 24);
-            Environment.SetEnvironmentVariable("AllUsersProfile", Folder("emptyProfile"));
-            try
-            {
-                noDatabase.AddPhysioMonitorSupport();
-                Assert.Empty(noDatabase.getCases());
-            }
-            finally
-            {
-                noDatabase.stopListeningForImport();
-                Environment.SetEnvironmentVariable("AllUsersProfile", ProgramData);
-            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Application.Utilities;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Data.Repositories;
@@ -11,20 +10,12 @@ using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.Framework.Dynamic.Views;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Sqlitedb.Creation.Interfaces;
 using pelsaZo.Wrappers;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using pelsaZo.Application;
-using pelsaZo.Data.BillingCMSLevel;
-using pelsaZo.Display.Dialogs;
-using pelsaZo.Display.Dialogs.Enums;
-using pelsaZo.Utility;
-using pelsaZo.Utility.Utilities;
-using emsControlLibrary.AutomatedCollision;
-using emsCommunication.Data;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -407,10 +398,9 @@ namespace pelsaZo.Application.Controllers
                 Tables[TableStringDeclarations.PT_MAIN][p] = ptMainDataRow[p];
             });
 
-            // The patient page is found by its display name, ignoring case. If no page has that
-            // name, page is null and UpdateCurrentView gets null.
+            // The patient page is found by its display name, ignoring case, as ChartController.8 opens it.
             var page = ViewModel.PageGroups.SelectMany(pg => pg.Pages).FirstOrDefault(
-                p => p.DisplayName.Equals("PATIENT/RELATIVES", StringComparison.InvariantCultureIgnoreCase));
+                p => p.DisplayName.Equals("Patient Info", StringComparison.InvariantCultureIgnoreCase));
 
             UpdateCurrentView(page);
             // A null message is sent so PatientRecordController is told that the chart's patient

@@ -24,5 +24,11 @@ namespace meldaRel
         /// If that fails or you suspect it is a format change that has caused the problem then you need log the user off and exit out of the application
         /// </summary>
         MissingCriticalConfigurationInformation,
+
+        /// <summary>
+        /// The server holds the service's configuration baseline locked, so no configuration update
+        /// can be taken now; the caller treats it as "no update".
+        /// </summary>
+        BaseLineVersionLocked,
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using pelsaZo.Framework.Logger;
-using Strings = pelsaZo.Framework.Strings.StringDeclarations;
 
 namespace meldaRel
 {

@@ -12,7 +12,6 @@ using System.Xml.Linq;
 using pelsaZo.Database;
 using System.Xml.XPath;
 using System.Windows;
-using CEM.Base;
 using System.Text.RegularExpressions;
 using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.Framework.Data;
@@ -205,7 +204,8 @@ namespace meldaRel
                 case "V_PT_RELATIVES":
                     // This view is filtered by patient. Its clause includes the "where" keyword
                     // that the SQL builder below does not add.
-                    whereClause = string.Format("where z.PTID = {0}", ds.Tables["PR_MAIN"].Rows[0]["PTID"]);
+                    // A chart without a patient matches no relatives.
+                    whereClause = string.Format("where z.PTID = {0}", Convert.IsDBNull(ds.Tables["PR_MAIN"].Rows[0]["PTID"]) ? "NULL" : ds.Tables["PR_MAIN"].Rows[0]["PTID"]);
                     break;
 
                 case "1":

@@ -12,7 +12,6 @@ using pelsaZo.Common.Logger;
 using pelsaZo.Database;
 using pelsaZo.Framework.Data;
 using pelsaZo.Framework.Data.Sqlite;
-using Strings = pelsaZo.Framework.Strings.StringDeclarations;
 
 namespace meldaRel
 {
@@ -44,6 +43,11 @@ namespace meldaRel
         /// </summary>
         private void setPermissions()
         {
+            // Windows ACLs only; elsewhere (Mono on Linux) the file keeps its own permissions.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
             SecurityIdentifier world = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
             FileSecurity securitySettings = File.GetAccessControl(_connectionManager.DatabaseFilePath);
 
@@ -60,6 +64,10 @@ namespace meldaRel
         /// </summary>
         public void Delete()
         {
+            // The open and pooled connections to the file are let go first, so the file can be
+            // deleted and the next connection opens the new one.
+            _connectionManager.CloseConnection();
+            SQLiteConnection.ClearAllPools();
             File.Delete(_connectionManager.DatabaseFilePath);
         }
 

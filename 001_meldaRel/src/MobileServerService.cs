@@ -7,10 +7,8 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using obsaNix;
 using pelsaZo.Common.Logger;
-using pelsaZo.Common.Logger.Implementations.LogFile;
 using pelsaZo.emsWebApi.gateway;
 using pelsaZo.emsWebApi.gateway.DTO;
-using pelsaZo.emsWebApi.gateway.DTO.Authentication;
 using pelsaZo.emsWebApi.gateway.Requests;
 
 namespace meldaRel
@@ -85,8 +83,8 @@ namespace meldaRel
             }
         }
 
-        internal GenericReturnType GetPatientDetails2(string lname, string fname, DateTime dob, int serviceId,
-            string deviceId)
+        internal GenericReturnType GetPatientDetails2(string lname, string fname, DateTime? dob, int serviceId,
+            string deviceId, string ssn = null)
         {
             try
             {
@@ -99,6 +97,7 @@ namespace meldaRel
                         LastName = lname,
                         FirstName = fname,
                         DOB = dob,
+                        SSN = ssn,
                         ServiceId = serviceId,
                         DeviceId = deviceId
                     };
@@ -217,7 +216,11 @@ namespace meldaRel
                 //sometimes token gets expired we need to generate new one.
                 if (result.StatusCode == 401)
                 {
-                    GenerateNewToken();
+                    // The new token is cached and sent by a new client, whose header carries it.
+                    TokenData = GenerateNewToken();
+                    ((ICommunicationObject)client).Close();
+                    client = CreateMobileServiceClientWithHeaders();
+                    ((ICommunicationObject)client).Open();
 
                     result = client.FillLocalSqliteSchemaByVersion(deviceID, sourceVersion);
                 }
@@ -627,7 +630,7 @@ namespace meldaRel
         /// <summary>
         /// Creates a SOAP client for the configured endpoint and attaches the auth header behavior.
         /// </summary>
-        private IMobileServiceClient CreateMobileServiceClientWithHeaders()
+        internal IMobileServiceClient CreateMobileServiceClientWithHeaders()
         {
             var client = mobileServiceClientFactory.CreateMobileServiceClient(_endpointConfigurationName);
 

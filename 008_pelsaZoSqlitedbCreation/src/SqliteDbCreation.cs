@@ -15,7 +15,7 @@ namespace pelsaZo.Sqlitedb.Creation
         /// Static fields are reassigned by every constructor call, so all instances share the most
         /// recently built logger and gateway.
         /// </summary>
-        private static ILog _log;
+        private static ILog _log = LogManager.GetLogger(typeof(SqliteDbCreation));
         /// <summary>
         /// Splitting on a newline followed by GO only matches GO at the start of a line, so script
         /// text that merely contains "GO" inside a line stays in one statement.

@@ -303,5 +303,10 @@ namespace pelsaZo
         public const string V_PR_VITALS_LAST = "V_PR_VITALS_LAST";
         public const string V_PRMODES_SERVICES_REC = "V_PRMODES_SERVICES_REC";
         public const string V_PRMODES_SERVICES_REF = "V_PRMODES_SERVICES_REF";
+        public const string PR_ACN_PHONE = "PR_ACN_PHONE";
+        public const string PR_ACN_DELTAV = "PR_ACN_DELTAV";
+        public const string PR_ACN_SEAT_GROUP = "PR_ACN_SEAT_GROUP";
+        public const string TB_TB = "TB_TB";
+        public const string PT_IMMUNE = "PT_IMMUNE";
     }
 }

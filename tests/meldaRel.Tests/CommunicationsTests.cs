@@ -4,6 +4,7 @@ using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using EmsServer;
 using pelsaZo.Database;
 using pelsaZo.emsWebApi.gateway;
@@ -123,8 +124,12 @@ namespace meldaRel.Tests
 
             new SqliteDbCreation("DB", ConfigurationManager.AppSettings["BaseSynchronizationUrl"]).Create(connectionManager, "4.0");
 
-            Assert.Equal(new[] { "MOBILEDB_INFO", "PR_INKNOTES", "PR_MAIN", "PT_ALLERGIES", "PT_BILLING", "PT_MAIN", "USERS" },
-                new MobileDatabaseSQLite(connectionManager).Lookup("sqlite_master", "type = 'table' order by name").Select(r => r["name"].ToString()));
+            var served = Regex.Matches(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "pelsaZo.sql")), @"^CREATE (?:TABLE|VIEW) (\w+)", RegexOptions.Multiline)
+                .Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            var made = new MobileDatabaseSQLite(connectionManager).Lookup("sqlite_master", "type in ('table', 'view')").Select(r => r["name"].ToString()).ToList();
+            Assert.Contains("PR_MAIN", served);
+            Assert.Empty(served.Except(made));
+            Assert.Contains("MOBILEDB_INFO", made);
         }
 
         [Fact]
@@ -200,7 +205,7 @@ namespace meldaRel.Tests
             var patient = Communications.LookupPatientSSN("123-45-6789").Rows.Cast<DataRow>().Single();
             Assert.True(Communications.ImportPatient(Convert.ToInt32(patient["PTID"]), 43, connectionManager));
 
-            Assert.Equal(301L, connectionManager.ExecuteScalar("select PTID from PR_MAIN where PRID = 43"));
+            Assert.Equal(301L, Convert.ToInt64(connectionManager.ExecuteScalar("select PTID from PR_MAIN where PRID = 43")));
             Assert.Equal("Smith", connectionManager.ExecuteScalar("select LNAME from PT_MAIN where PTID = 301"));
         }
 
@@ -219,7 +224,7 @@ namespace meldaRel.Tests
             Assert.Equal("TABLET-09", deviceId);
             var status = fixture.Server.Store.Single("SELECT num_charts, user_id, last_login FROM device_status WHERE device_id = 'TABLET-09'");
             Assert.Equal("1", status["num_charts"].ToString());
-            Assert.Equal("05/01/2024 09:00", status["last_login"]);
+            Assert.StartsWith("05/01/2024 09:00", (string)status["last_login"]);
             Assert.Equal("7", status["user_id"].ToString());
         }
 

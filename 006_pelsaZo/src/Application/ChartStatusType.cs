@@ -11,6 +11,7 @@ namespace pelsaZo.Application
         Opening = 0,
         Opened = 1,
         Closed = 2,
-        PartialUpload = 3
+        PartialUpload = 3,
+        LOADED = Opened
     }
 }

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Domain;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Framework.Extensions;
 using pelsaZo.Framework;
 using pelsaZo.Common;
 using pelsaZo.Common.Logger;

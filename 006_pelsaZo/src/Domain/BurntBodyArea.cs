@@ -9,6 +9,10 @@ namespace pelsaZo.Domain {
 		Neck = 1,
 		Arms = 2,
 		Trunk = 3,
-		Legs = 4
+		Legs = 4,
+		Face = Head,
+		Torso = Trunk,
+		UpperExtremities = Arms,
+		UpperLeg = Legs
 	}
 }

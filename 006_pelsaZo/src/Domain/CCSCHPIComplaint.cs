@@ -1,7 +1,5 @@
 using pelsaZo.Framework;
 using pelsaZo.Application;
-using pelsaZo.Business.Factories.Interfaces;
-using pelsaZo.Business.CriticalCare.DataWrappers;
 using pelsaZo.Common.Logger;
 
 namespace pelsaZo.Domain

@@ -1,3 +1,4 @@
+using System;
 using pelsaZo.Framework;
 
 namespace pelsaZo.Domain

@@ -1,6 +1,8 @@
 using Funq;
 using System.Collections.Generic;
 using pelsaZo.Application.Controllers;
+using pelsaZo.Data.Repositories;
+using pelsaZo.Framework.Data;
 
 
 
@@ -43,6 +45,8 @@ namespace pelsaZo.Framework
             // Registrars run in the order they were added, and all of them finish before the
             // controller is resolved, so its dependencies are registered by then.
             registrars.ForEach(r => r.RegisterDependencies(container));
+            // The services and gateways reach the local database through DataContext.Current.
+            DataContext.Current = new DataContext(container.Resolve<IDatabase>());
             ApplicationController controller = container.Resolve<ApplicationController>();
             controller.Run();
         }

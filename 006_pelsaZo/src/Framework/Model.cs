@@ -35,6 +35,14 @@ namespace pelsaZo.Framework
             this, new PropertyChangedEventArgs(propertyName));
         }
 
+        /// <summary>
+        /// Raises PropertyChanged for the property the expression names, e.g. () => IsVisible.
+        /// </summary>
+        protected void RaisePropertyChanged<T>(System.Linq.Expressions.Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(((System.Linq.Expressions.MemberExpression)property.Body).Member.Name);
+        }
+
         [Conditional("Debug")]
         private void ValidatePropertyName(string propertyName)
         {

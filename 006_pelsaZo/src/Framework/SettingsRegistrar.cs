@@ -1,3 +1,4 @@
+using pelsaZo.Application;
 using pelsaZo.Database;
 using pelsaZo.emsWebApi.gateway;
 using pelsaZo.Framework.Data;

@@ -10,17 +10,13 @@ using System.Xml.XPath;
 using meldaRel;
 using lorvaNix;
 using pelsaZo.Application;
-using pelsaZo.Common.Exceptions;
 using pelsaZo.Common.Logger;
 using pelsaZo.Domain;
-using pelsaZo.ePcrValidation;
-using pelsaZo.Framework.Controls;
 using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.UserControlModel;
 using pelsaZo.emsWebApi.gateway;
 using pelsaZo.emsWebApi.gateway.DTO;
 using pelsaZo.emsWebApi.gateway.Requests;
-using EMSClasses;
 
 namespace pelsaZo.Wrappers
 {

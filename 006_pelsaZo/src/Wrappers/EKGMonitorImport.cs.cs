@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using lorvaNix;
 using pelsaZo.Application;
 using pelsaZo.Application.Controllers;
-using EMSClasses;
 
 namespace pelsaZo.Wrappers
 {

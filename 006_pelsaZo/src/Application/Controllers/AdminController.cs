@@ -14,17 +14,12 @@ namespace pelsaZo.Application.Controllers
 
     using lorvaNix;
 
-    using pelsaZo.Application.Fallback;
     using pelsaZo.Application.ViewModels;
     using pelsaZo.Common.Logger;
     using pelsaZo.Domain;
     using pelsaZo.Framework;
-    using pelsaZo.Framework.ActivityMonitoring;
-    using pelsaZo.Framework.Fallback;
     using pelsaZo.Framework.Messaging;
     using pelsaZo.Framework.Services.Interfaces;
-    using pelsaZo.Services;
-    using pelsaZo.Services.Interface;
     using pelsaZo.Wrappers;
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace pelsaZo.Application.Controllers
 {
     public class AlternateLoginController : Controller
     {
-        private readonly ILog _commLogger = LogManager.GetLogger(LogType.LOGGING);
+        private readonly ILog _commLogger = pelsaZo.Common.Logger.LogManager.GetLogger(LogType.LOGGING);
         AlternateLoginViewModel _model;
         Func<AlternateLoginViewModel> _lazyLoadModel;
         IMessageBoxService _messageBoxService;

@@ -100,7 +100,7 @@ namespace pelsaZo.Application.Controllers
                     patientRelationshipModel.View.AttachRadioButton(lookupService.GetLookupFor(LookupStringDeclarations.RELATIONSHIP));
                     // Uses the open window of the current chart as dialog owner; if the chart is
                     // not open this is null.
-                    ChartViewModel chartViewModel = (FenveVoContext.Current.ChartViewModels.Where(c => c.Value.Compare(chartDetails.PRID)).FirstOrDefault()).Key as ChartViewModel;
+                    ChartViewModel chartViewModel = (OptiMobileContext.Current.ChartViewModels.Where(c => c.Value.Compare(chartDetails.PRID)).FirstOrDefault()).Key as ChartViewModel;
                     if (patientRelationshipModel.ShowDialog(chartViewModel.View).Value)
                     {
                         // The chosen relationship name is looked up in the relatives table to
@@ -183,7 +183,7 @@ namespace pelsaZo.Application.Controllers
                 if (messageBoxService.ShowYesNo(StringDeclarations.Information, MessageDeclarations.DeletePatientDetails, CustomDialogIcon.Question) == CustomDialogResult.Yes)
                 {
                     Cursor.Current = Cursors.WaitCursor;
-                    var chViewModel = (FenveVoContext.Current.ChartViewModels.Where(c => c.Value.Compare(model.SelectedPatient.Value)).FirstOrDefault()).Key as ChartViewModel;
+                    var chViewModel = (OptiMobileContext.Current.ChartViewModels.Where(c => c.Value.Compare(model.SelectedPatient.Value)).FirstOrDefault()).Key as ChartViewModel;
                     if (chViewModel != null)
                     {
                         // The open window of the deleted chart is closed first so it cannot save
@@ -205,7 +205,7 @@ namespace pelsaZo.Application.Controllers
 
                     // Every table with a PRID column loses this report's rows; tables keyed only
                     // by PTID are handled by the list below.
-                    FenveVoContext.Current.MetadataTables.Where(tab => tab.IsTable).ForEach(t =>
+                    OptiMobileContext.Current.MetadataTables.Where(tab => tab.IsTable).ForEach(t =>
                     {
                         if (t.Columns.Exists(c => c.ColumnName.Equals(ColumnStringDeclarations.PRID, StringComparison.InvariantCultureIgnoreCase)))
                         {
@@ -213,7 +213,7 @@ namespace pelsaZo.Application.Controllers
                         }
                         else if (t.Columns.Exists(c => c.ColumnName.Equals(ColumnStringDeclarations.PTID, StringComparison.InvariantCultureIgnoreCase)))
                         {
-                            if (FenveVoContext.Current.TablesToDeleteRelatedToPtid.Select(s => s.ToUpper()).Contains(t.TableName.ToUpper()))
+                            if (OptiMobileContext.Current.TablesToDeleteRelatedToPtid.Select(s => s.ToUpper()).Contains(t.TableName.ToUpper()))
                             {
                                 // Listed patient tables keep their rows while another chart still
                                 // refers to the patient.
@@ -233,7 +233,7 @@ namespace pelsaZo.Application.Controllers
                     });
                     // The cached PR_MAIN table is reloaded so other screens drop the deleted
                     // report.
-                    FenveVoContext.Current.PrMainDataTable = chartService.GetDataTable(TableStringDeclarations.PR_MAIN, new Dictionary<string, object>());
+                    OptiMobileContext.Current.PrMainDataTable = chartService.GetDataTable(TableStringDeclarations.PR_MAIN, new Dictionary<string, object>());
                     messenger.Send<Object, PatientRecordController>(null);
                     messenger.Send<Object, AssociatedPatientsController>(null);
                     messenger.Send<Object, PatientInformationController>(null);
@@ -259,7 +259,7 @@ namespace pelsaZo.Application.Controllers
                 if (model != null && model.SelectedPatient != null)
                 {
                     ChartViewModel chartViewModel;
-                    var currentChartWindow = FenveVoContext.Current.ChartViewModels.Where(c => c.Value.Compare(model.SelectedPatient.Value)).FirstOrDefault();
+                    var currentChartWindow = OptiMobileContext.Current.ChartViewModels.Where(c => c.Value.Compare(model.SelectedPatient.Value)).FirstOrDefault();
                     chartViewModel = currentChartWindow.Key as ChartViewModel;
                     if (chartViewModel != null)
                     {

@@ -28,13 +28,13 @@ namespace pelsaZo.Application.Controllers
         public void AddChartAuditLog(String templateName)
         {
             // No audit is written while a chart is being uploaded.
-            if (FenveVoContext.Current.IsChartUploading)
+            if (OptiMobileContext.Current.IsChartUploading)
             {
                 return;
             }
             var model = new AuditModel
             {
-                UserId = Convert.ToInt32(FenveVoContext.Current.CurrentUser.UserId),
+                UserId = Convert.ToInt32(OptiMobileContext.Current.CurrentUser.UserId),
                 DT = DateTime.Now,
                 Template = templateName,
                 PRID = ChartDetails.ChartId,
@@ -51,13 +51,13 @@ namespace pelsaZo.Application.Controllers
 
         public void AddChartDeleteAuditLog(String templateName)
         {
-            if (FenveVoContext.Current.IsChartUploading)
+            if (OptiMobileContext.Current.IsChartUploading)
             {
                 return;
             }
             var model = new AuditModel
             {
-                UserId = Convert.ToInt32(FenveVoContext.Current.CurrentUser.UserId),
+                UserId = Convert.ToInt32(OptiMobileContext.Current.CurrentUser.UserId),
                 DT = DateTime.Now,
                 Template = templateName,
                 PRID = 0,

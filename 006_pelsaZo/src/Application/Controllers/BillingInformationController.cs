@@ -14,7 +14,6 @@ using pelsaZo.Domain;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Framework;
-using pelsaZo.Framework.WeakReferences;
 using pelsaZo.Framework.Dynamic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

@@ -5,6 +5,7 @@ using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
+using System;
 
 namespace pelsaZo.Application.Controllers
 {

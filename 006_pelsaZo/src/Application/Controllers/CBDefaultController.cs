@@ -1,4 +1,3 @@
-using pelsaZo.Application.Events.Messages;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Domain;

@@ -14,14 +14,12 @@ using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views;
 using pelsaZo.Common.Logger;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Database.Mapping;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Library;
-using pelsaZo.Library.Dialog.Service;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -12,7 +12,6 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Database;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Extension;
 
 namespace pelsaZo.Application.Controllers
 {

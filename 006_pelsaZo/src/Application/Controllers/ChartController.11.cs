@@ -5,33 +5,23 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Windows.Documents;
-using evteZaDBSQLite;
+using TableRow = pelsaZo.Data.Repositories.TableRow;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.App.Helpers.Patient;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views;
-using pelsaZo.Application.Views.Interfaces.EkgView.EkgViewListener;
-using pelsaZo.Application.Views.MapView;
-using pelsaZo.CommonFile;
 using pelsaZo.Data;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Database.Service.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Collections;
 using pelsaZo.Framework.Data;
 using pelsaZo.Framework.Data.Metadata;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Framework.Library;
-using pelsaZo.Framework.Library.Entities;
 
 namespace pelsaZo.Application.Controllers
 {
-    using SignaturePad;
     using System.Windows;
-    using pelsaZo.EMS.Domain;
 
     /// <summary>
     /// The chart controller.

@@ -13,11 +13,8 @@ using pelsaZo.Common;
 using pelsaZo.Common.Logger;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Framework.Controllers;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Service.Enums;   
-using pelsaZo.Service.Response;
-using pelsaZo.Service.Service;
+using pelsaZo.Framework.Dynamic.Models;
 
 namespace pelsaZo.Application.Controllers
 {
@@ -352,7 +349,7 @@ namespace pelsaZo.Application.Controllers
                 // The negative-exam selection becomes the ids marked not present, joined with ";".
                 idsSelected = currentTableValues.Where(o => o.NotPresent != 0).Select(o => o.Id.ToSafeString()).Join(";");
                 Tables[TableStringDeclarations.PR_EXAM_NEGATIVE].IsStopRaiseChange = true;
-                ViewModel.Tables.GetValue(TableStringDeclarations.PR_EXAM_NEGATIVE).SetValue(PropertyStringDeclarations.SELECTED_EXAM_NEGATIVE_VALUE, idsSelected);
+                ViewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_EXAM_NEGATIVE).SetValue(PropertyStringDeclarations.SELECTED_EXAM_NEGATIVE_VALUE, idsSelected);
                 FillSelectedText(notPresentTable, true);
                 Tables[TableStringDeclarations.PR_EXAM_NEGATIVE].IsStopRaiseChange = false;
             }
@@ -409,7 +406,7 @@ namespace pelsaZo.Application.Controllers
             Tables[table.AliasName][table.TextProperty] = text;
             if (raiseProperty)
             {
-                ViewModel.Tables.GetValue(table.AliasName).SetValue(table.TextProperty, text);
+                ViewModel.Tables.GetValue<DynamicModel>(table.AliasName).SetValue(table.TextProperty, text);
             }
         }
 

@@ -15,21 +15,19 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Database;
 using pelsaZo.Domain;
 using pelsaZo.emsWebApi.gateway;
-using pelsaZo.emsWebApi.gateway.Contracts;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Data;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Dynamic.ViewModels;
 using pelsaZo.Framework.Dynamic.Views;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Framework.Views.Interfaces;
 using pelsaZo.RESTService;
 
 using pelsaZo.Sqlitedb.Creation;
-using pelsaZo.Synchronization;
 using pelsaZo.Wrappers;
+using Communications = pelsaZo.Wrappers.Communications;
+using Logger = pelsaZo.Common.Logger;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -1,58 +1,20 @@
 using System.Linq;
 using System.Data;
 using System.Data.SQLite;
-using NemsisDetermination.Contracts;
-using NemsisDetermination.SQLite;
 using pelsaZo;
 using pelsaZo.Common;
-using pelsaZo.Common.Helpers;
-using pelsaZo.Common.Security;
-using meldaRelon;
-using meldaRelon.ChartValidation;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Data.Metadata;
-using pelsaZo.Framework.Diagnotics;
-using pelsaZo.Framework.EventAggr;
-using pelsaZo.Framework.Formatter;
-using pelsaZo.Framework.Util;
-using pelsaZo.Data.Services;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Database;
-using pelsaZo.Database.Services;
-using pelsaZo.Database.Services.Model;
 using pelsaZo.Data;
 using pelsaZo.Application;
-using pelsaZo.Application.Controls.History;
-using pelsaZo.Application.Models;
-using pelsaZo.Application.Models.Events;
-using pelsaZo.Application.Models.EMSRecord34;
 using pelsaZo.Application.Services;
-using pelsaZo.Application.Services.ValueBasedDay;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.ViewModels.Helpers;
-using pelsaZo.Application.ViewModels.Dialogs;
-using pelsaZo.Application.ViewModels.History;
-using pelsaZo.Application.Collections;
 using pelsaZo.Application.Views;
 using pelsaZo.Application.Views.Interfaces;
-using lorvaNix.ServerApp;
-using Extensions;
 using Newtonsoft.Json;
-using nemsis3WS;
-using nemsis3WS.NEMSIS3;
-using nemsis3WS.NEMSIS3v2;
-using nemsis34;
-using nemsis35;
-using nemsis34.Helpers;
-using nemsis35.Services;
-using nemsisbase;
-using nemsisbase.Chart.Models;
-using nemsisbase.Framework.CodeGen;
-using nemsisbase.Services;
-using MDTComm;
-using StringDeclarations;
 using ValidationRules;
-using ValidationRules.Metadata;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -62,8 +24,6 @@ using static pelsaZo.Framework.Diagnotics.ErrorHandler;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxResult = System.Windows.MessageBoxResult;
-using ControlFunctions;
-using ControlFunctions.Helpers.EventLogging;
 
 namespace pelsaZo.Application.Controllers
 {
@@ -100,7 +60,7 @@ namespace pelsaZo.Application.Controllers
                 //Reset
                 string[] avoidColumns;
                 //Delete child data
-				ChartService.GetTableMetadata().Columns.ForEach(t =>
+				OptiMobileContext.Current.MetadataTables.ForEach(t =>
 				{
 					// A table is reset if it has a PRID column, or if it has a PTID column and is
 					// listed in noPatientRequest. Tables keyed only by PTID and not listed are

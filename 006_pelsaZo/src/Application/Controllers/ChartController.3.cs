@@ -10,23 +10,16 @@ using System.Reflection;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using pelsaZo.Application.Domain;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.BillingCmsLevel;
 using pelsaZo.Common.Logger;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Argument;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Controllers;
-using pelsaZo.Framework.Utilities;
 using pelsaZo.Wrappers;
-using nemStringDeclarations;
-using nemStringDeclarationsmasterdata;
 using Newtonsoft.Json;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Sqlitedb.creation;
 using pelsaZo.RESTService;
 
 namespace pelsaZo.Application.Controllers

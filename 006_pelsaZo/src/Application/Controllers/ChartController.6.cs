@@ -19,15 +19,8 @@ using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Wrappers;
-using pelsaZo.Framework.Utilities;
-using StringDeclarations = pelsaZo.Application.StringDeclarations;
-using TableStringDeclarations = pelsaZo.Application.TableStringDeclarations;
-using ColumnStringDeclarations = pelsaZo.Application.ColumnStringDeclarations;
 using static pelsaZo.Application.Controllers.ChartControllerHelper;
 using pelsaZo.emsWebApi.gateway;
-using CommonConstants = pelsaZo.Common.CommonConstants;
-using pelsaZo.emsWebApi.gateway.Response;
-using pelsaZo.Domain.Helpers;
 
 namespace pelsaZo.Application.Controllers
 {

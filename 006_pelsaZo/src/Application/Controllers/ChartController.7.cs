@@ -1,43 +1,13 @@
 #region Using Directives
 
-using AddLookup;
-using pelsaZo.Application.Controllers.BillingInformation.Models;
-using pelsaZo.Application.Controllers.BillingInformation.Views.Interfaces;
-using pelsaZo.Application.Controllers.Helper;
-using pelsaZo.Application.Models;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.Views.Messages;
-using pelsaZo.Application.Views.Pages;
+using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Common;
-using pelsaZo.Common.AttributeSerialization;
-using pelsaZo.Common.CustomConfiguration;
 using pelsaZo.Common.Logger;
 using pelsaZo.Data;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Framework.Validation;
-using pelsaZo.Library.Chart;
-using pelsaZo.Library.CustomException;
-using pelsaZo.Library.Enum;
-using pelsaZo.Library.Helpers;
-using pelsaZo.Library.HelperClasses;
-using pelsaZo.LookupService.Lookup.Models;
-using pelsaZo.Service;
-using pelsaZo.Service.ERDataUpload;
-using pelsaZo.Service.PrintingService;
-using pelsaZo.Service.SupplementalValues;
-using pelsaZo.Service.UnitSettings;
-using pelsaZo.UploadQueueService;
-using pelsaZo.UploadQueueService.Models.UploadQueue;
-using Nemsis3BaseInfrastructure;
-using OptiLogger.common;
-using FenveVo.pelsaZo.DataUpload.Schedular;
-using FenveVo.pelsaZo.ERDataUpload;
-using FenveVo.pelsaZo.PCRUpload.Models;
-using FenveVo.pelsaZo.PCRUpload.Services.PCRUpload;
-using FenveVo.pelsaZo.PCRUpload.WebService;
-using FenveVoModelsLibrary;
 using System;
 using System.ComponentModel;
 using System.Data.SQLite;
@@ -49,7 +19,7 @@ using System.Threading;
 using System.Timers;
 using System.Windows;
 using System.Windows.Forms;
-using Execute = pelsaZo.Framework.Execute;
+using Logger = pelsaZo.Common.Logger;
 
 #endregion Using Directives
 
@@ -525,7 +495,7 @@ namespace pelsaZo.Application.Controllers
         #region Initializations
         private void InitializeModel()
         {
-            HasChartDiagnosisPermission = ChartService.HasChartDiagnosisPermission(FenveVoContext.Current.CurrentUser.UserId);
+            HasChartDiagnosisPermission = ChartService.HasChartDiagnosisPermission(OptiMobileContext.Current.CurrentUser.UserId);
 
             /*Initialize header section commands*/
             InitializeModelHeaderCommands();
@@ -568,7 +538,7 @@ namespace pelsaZo.Application.Controllers
             lookupThread.Join();
             // The close button's enabled state follows the NEMSIS validation setting: when
             // validation is off, closing is never blocked by it.
-            ViewModel.IsCloseChartEnabled = FenveVoContext.Current.ValidateNEMSIS; /*Initializing the close chart button enable state. (convergence) - if validation is disabled, close button will not be disabled*/
+            ViewModel.IsCloseChartEnabled = OptiMobileContext.Current.ValidateNEMSIS; /*Initializing the close chart button enable state. (convergence) - if validation is disabled, close button will not be disabled*/
 
         }
 
@@ -589,7 +559,7 @@ namespace pelsaZo.Application.Controllers
                 return;
             }
         }
-        private void ShowNextPage(object sender)
+        private void ShowNextPage(object sender = null)
         {
             var selectedPage = ChartControllerHelper.GetNextPreviousPage("1", _currentPage, PageList, currentPageGroup, ViewModel);
 
@@ -740,7 +710,7 @@ namespace pelsaZo.Application.Controllers
             ViewModel.ShowERMessage = new RelayCommand<object>(o => ShowERMessage());
             // Runs the EKG action only when the monitor is ready. This matches CanEkgCommand for
             // callers that do not go through the command binding.
-            ViewModel.InvokeEkgCommand = () => { if (FenveVoContext.Current.IsEKGMonitorReadyToUse) EkgCommand(); };
+            ViewModel.InvokeEkgCommand = () => { if (OptiMobileContext.Current.IsEKGMonitorReadyToUse) EkgCommand(); };
         }
         #endregion Initializations
 
@@ -749,7 +719,7 @@ namespace pelsaZo.Application.Controllers
         {
             // Users who are not crew members on this unit cannot start a chart. A message is sent
             // to the home controller instead, and the new-chart worker is not started.
-            if (!_unitSettingController.GetAllCrewMembers().Contains(FenveVoContext.Current.CurrentUser.UserId))
+            if (!_unitSettingController.GetAllCrewMembers().Contains(OptiMobileContext.Current.CurrentUser.UserId))
             {
                 _messenger.Send<object, HomeController>("ClosedNotCrewUser");
             }
@@ -766,7 +736,7 @@ namespace pelsaZo.Application.Controllers
         #region FooterCommands
         private bool CanEkgCommand()
         {
-            return FenveVoContext.Current.IsEKGMonitorReadyToUse;
+            return OptiMobileContext.Current.IsEKGMonitorReadyToUse;
         }
         private void EkgCommand()
         {

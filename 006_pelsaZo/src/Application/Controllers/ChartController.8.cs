@@ -1,4 +1,3 @@
-using EmsWebApiGateway;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views;
@@ -13,11 +12,6 @@ using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.Framework.Dynamic.Views;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Framework.Validations.Interface;
-using pelsaZo.Framework.Validations.Service;
-using pelsaZo.Framework.Validations.Service.EvteZaValidationProvider;
-using pelsaZo.Framework.Validations.Service.ValidationRuleValue;
-using pelsaZo.Synchronization;
 using pelsaZo.Wrappers;
 using System;
 using System.Collections.Generic;
@@ -440,12 +434,12 @@ namespace pelsaZo.Application.Controllers
                     {tableRow.IdentityColumn, tableRow[tableRow.IdentityColumn]}
                 });
 
-                foreach (var column in copyRow.Columns
-                    .Where(x => !avoidColumns.Contains(x.ColumnName)
-                        && !x.ColumnName.Equals("REC_ID", StringComparison.InvariantCultureIgnoreCase)
-                        && !Convert.ToBoolean(x.IsPrimaryKey)))
+                foreach (var column in copyRow.PropertyNames
+                    .Where(x => !avoidColumns.Contains(x)
+                        && !x.Equals("REC_ID", StringComparison.InvariantCultureIgnoreCase)
+                        && x != copyRow.IdentityColumn))
                 {
-                    tableRow[column.ColumnName] = copyRow[column.ColumnName];
+                    tableRow[column] = copyRow[column];
                 }
             };
 
@@ -518,7 +512,7 @@ namespace pelsaZo.Application.Controllers
                                     // the PR_MAIN surrogate id.
                                     Tables[t.TableName][ColumnStringDeclarations.SQL_PR_MAIN_ID] = Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SQL_PR_MAIN_ID];
                                     Tables[t.TableName].IsStopRaiseChange = false;
-                                    ChartService.SaveTableRow(Tables[t.TableName], t.TableName, t.IdentityColumn, string.Empty);
+                                    ChartService.SaveTableRow(Tables[t.TableName], t.TableName, t.IdentityColumn.ColumnName, string.Empty);
                                 }
                             });
                     }

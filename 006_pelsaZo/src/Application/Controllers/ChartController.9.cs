@@ -11,24 +11,15 @@ namespace pelsaZo.Application.Controllers
     using System.Windows.Forms;
     using System.Windows.Xps.Packaging;
 
-    using pelsaZo.Application.Exceptions;
     using pelsaZo.Application.Services.Interfaces;
-    using pelsaZo.Application.ValidationFormulaGeneration;
     using pelsaZo.Application.ViewModels;
-    using pelsaZo.Application.Views.ControlProviders;
     using pelsaZo.Application.Views.Interfaces;
-    using pelsaZo.Data.Dapper;
     using pelsaZo.Domain;
     using pelsaZo.Framework;
-    using pelsaZo.Framework.Commands;
     using pelsaZo.Framework.Dynamic.Views;
     using pelsaZo.Framework.Services.Interfaces;
-    using pelsaZo.StringResources;
   
-    using NemsisDetermination.Core;
-    using NemsisDetermination.Domain;
   
-    using ToolBox;
 
     using MenuItem = System.Windows.Controls.MenuItem;
     using Timer = System.Threading.Timer;
@@ -170,7 +161,7 @@ namespace pelsaZo.Application.Controllers
                             new System.Action(
                                 () =>
                                     {
-                                        (this.ViewModel.View as IView).RaiseSizeChangeEvent();
+                                        this.ViewModel.View.RaiseSizeChangeEvent();
 
                                         // Need to update the - indicator,
                                         // 1. Initially App/ViewModels/ProtocolViewModel/ProtocolsSelectionMade has no value.

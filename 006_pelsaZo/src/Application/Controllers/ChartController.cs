@@ -4,48 +4,30 @@ using System.Collections.ObjectModel;
 using System.Data;
 using System.Threading;
 using System.Windows;
-using meldaRel.Messaging;
-using pelsaZo.Application.Classes;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Controllers;
-using pelsaZo.Framework.Data.Model.DataType;
 using pelsaZo.Framework.Data.Sqlite;
-using pelsaZo.Framework.Dynamic.ValidationRules;
 using pelsaZo.Framework.Dynamic.Views;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Library;
-using pelsaZo.Rest.Client.Library;
 using pelsaZo.Wrappers;
-using emsSync;
 using pelsaZo.Sqlitedb.Creation;
-using StringDeclarations;
 using System.Windows.Xps;
 using System.Windows.Documents;
 using System.Windows.Xps.Packaging;
 using pelsaZo.emsWebApi.gateway;
-using pelsaZo.Application.Classes.KeyboardShortcut;
 using System.Windows.Controls;
-using emsSync.Gen.Types;
-using pelsaZo.CommonDialog;
-using NemsisDetermination.Models;
-using NemsisCodeDefinitions.Models;
-using NemsisDetermination.ViewModels;
-using pelsaZo.Framework.Dynamic.Controllers.Interfaces;
-using pelsaZo.BillingCmsLevel.Extensions;
 using System.Collections.Concurrent;
 
-using mBOATControls.DataGridVirtualization;
 using System.Windows.Controls.Primitives;
 
 
 using System.Windows.Automation.Peers;
-using NemsisDetermination;
 using Page = pelsaZo.Framework.Dynamic.Views.Page;
 
 namespace pelsaZo.Application.Controllers

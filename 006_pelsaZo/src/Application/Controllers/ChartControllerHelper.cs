@@ -19,11 +19,11 @@ using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Dynamic.Views;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Wrappers;
+using Communications = pelsaZo.Wrappers.Communications;
 using System.Windows.Forms;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.emsWebApi.Gateway.Data;
 using pelsaZo.Common.Logger;
 using Newtonsoft.Json;
 
@@ -148,8 +148,9 @@ namespace pelsaZo.Application.Controllers
         /// <param name="copyFrom">copy from table row obj</param>
         /// <param name="copyTo">copy to table row obj</param>
         /// <param name="avoidColumns">list of propertynames</param>
-        internal static void UpdateTableRow(TableRow copyFrom, TableRow copyTo, string[] avoidColumns, string[] columnsToCopy)
+        internal static void UpdateTableRow(TableRow copyFrom, TableRow copyTo, string[] avoidColumns = null, string[] columnsToCopy = null)
         {
+            avoidColumns = avoidColumns ?? new string[0];
             if (columnsToCopy != null && columnsToCopy.Count() > 0)
             {
                 copyTo.PropertyNames.ForEach(p =>
@@ -1050,7 +1051,7 @@ namespace pelsaZo.Application.Controllers
                 {
                     criteria.CompValueDataType = criteria.CompValueDataType.ToSafeString();
                     dynamic value;
-                    DateTime tempDateTime;
+                    DateTime tempDateTime = default(DateTime);
 
                     value = criteria.CompValue;
 

@@ -81,7 +81,7 @@ namespace pelsaZo.Application.Controllers
                     model.View.UpdateLayout();
                 }));
             }
-           });
+           }, false);
         }
 
         public void UploadChart(int chartId, string databaseName, ref Exception ex, IView parentWindow, string chartTitle)

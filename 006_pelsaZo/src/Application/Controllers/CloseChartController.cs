@@ -11,7 +11,6 @@ using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.UploadChartEngine;
-using pelsaZo.Framework.EventManager;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -12,7 +12,6 @@ namespace pelsaZo.Application.Controllers
     using pelsaZo.Framework.Messaging;
     using pelsaZo.Framework.Services.Interfaces;
     using pelsaZo.UploadChartEngine;
-    using Services.Reports.ViewModels;
     using Services.Interfaces;
     using ViewModels;
     using Wrappers;
@@ -244,7 +243,7 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         /// <param name="chartDetails">The chart details.</param>
         /// <returns>The nemsis reports.</returns>
-        public (Dictionary<string, List<string>>, List<string>) GetNemsisReports(ChartDetails chartDetails) =>
+        public (Dictionary<string, List<string>> NemsisResultSets, List<string> NemsisReports) GetNemsisReports(ChartDetails chartDetails) =>
                 this._nemsisService.GetNemsisReports(chartDetails);
 
         /// <summary>
@@ -315,7 +314,7 @@ namespace pelsaZo.Application.Controllers
                                                             this._messageBoxService, communication);
 
             var uploadChartEngine =
-                                new UploadChartEngine.UploadChartEngine(
+                                new pelsaZo.UploadChartEngine.UploadChartEngine(
                                     new UploadChartConfiguration
                                     {
                                         Handlers = UploadChartConfiguration

@@ -1,9 +1,7 @@
-using pelsaZo.Application.Utilities;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Constants;
 using pelsaZo.Framework.Data.Metadata;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Dynamic.Views;
@@ -14,7 +12,6 @@ using System.Linq;
 using System.Threading;
 using System.Collections.ObjectModel;
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Domain.Constants;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -41,7 +41,7 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         public bool HasCustomElements()
         {
-            HashSet<string> availableDatasets = customElementsService.GetAvailableDatasets();
+            var availableDatasets = customElementsService.GetAvailableDatasets();
             foreach (var dataset in availableDatasets)
             {
                 int count = customElementsService.GetCustomConfigValues(0, dataset).Count();

@@ -10,8 +10,8 @@ using pelsaZo.Framework;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Wrappers;
-using Extensions;
-using StringDeclarations;
+using Communications = pelsaZo.Wrappers.Communications;
+using ConfigurationStrings = pelsaZo.StringDeclarations.ConfigurationStrings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -627,7 +627,7 @@ namespace pelsaZo.Application.Controllers
             // front. Either way, no second copy is opened.
             if (OptiMobileContext.Current.ChartViewModels.Values.Contains(chartId))
             {
-                if (messageBoxService.ShowOkCancel(StringDeclarations.ChartOpenConfirmation, StringDeclarations.MessageDeclarations.ChartReopen, CustomDialogIcon.Information) == CustomDialogResult.Ok)
+                if (messageBoxService.ShowOkCancel(StringDeclarations.ChartOpenConfirmation, MessageDeclarations.ChartReopen, CustomDialogIcon.Information) == CustomDialogResult.Ok)
                 {
                     (OptiMobileContext.Current.ChartViewModels.Where(c => c.Value.Compare(chartId)).FirstOrDefault().Key as ChartViewModel).ActivateWindow();
                 }

@@ -4,21 +4,16 @@ using System.Data;
 using System.Linq;
 using System.Windows;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.ViewModels.BillingCmsLevel;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Dynamic.Views;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Framework.PickList;
 
-using pelsaZo.Compliance;
 
 using pelsaZo.Common;
 using System.Text;
-using pelsaZo.EKGInterface.Application.Services;
-using pelsaZo.EKGInterface.Application.Services.Interfaces;
 
 namespace pelsaZo.Application.Controllers
 {

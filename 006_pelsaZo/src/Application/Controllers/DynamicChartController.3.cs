@@ -7,17 +7,12 @@ using System.Xml.Linq;
 using System.IO;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Common;
 using pelsaZo.Framework.Dynamic;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Dynamic.Rules;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Framework.MVVM;
 using pelsaZo.Application.ViewModels;
-using Validation;
 using Newtonsoft.Json;
 using System.Web;
-using pelsaZo.Application.Models;
 
 namespace pelsaZo.Application.Controllers
 {

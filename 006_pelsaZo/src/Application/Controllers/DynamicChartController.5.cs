@@ -1,13 +1,7 @@
-using meldaRelon.Dynamic;
-using meldaRelon.Utility;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.CommonComponent;
-using pelsaZo.Database.DAO;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Enumerations;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Service.Dynamic;
 using System;
 using System.Collections.Generic;
 using System.Linq;

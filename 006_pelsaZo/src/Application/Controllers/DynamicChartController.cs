@@ -8,7 +8,6 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Views;
-using StringDeclarations;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 

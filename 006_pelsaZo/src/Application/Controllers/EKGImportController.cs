@@ -6,7 +6,6 @@ using pelsaZo.Data;
 using pelsaZo.Domain;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Framework;
-using pelsaZo.Infrastructure;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Data.Repositories;
 using System.Windows.Media;

@@ -81,7 +81,7 @@ namespace pelsaZo.Application.Controllers
 
             // Preselects the logged-in user when that user is on the crew; otherwise nothing is
             // selected and saving stays disabled.
-            this.model.SelectedCrew = this.model.Crews.FirstOrDefault(c => c.Value.Equals(FenveVoContext.Current.CurrentUser.UserId));
+            this.model.SelectedCrew = this.model.Crews.FirstOrDefault(c => c.Value.Equals(OptiMobileContext.Current.CurrentUser.UserId));
 
         }
 

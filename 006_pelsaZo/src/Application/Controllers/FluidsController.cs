@@ -3,7 +3,6 @@ using pelsaZo.Domain;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.PropertyService;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -11,7 +10,6 @@ using System.ComponentModel;
 using System.Linq;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data;
-using pelsaZo.Data.Repositories.Interfaces;
 namespace pelsaZo.Application.Controllers
 {
     #pragma warning disable CA1822

@@ -1,10 +1,8 @@
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Application.Validation.Controller;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.ComponentModel;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Services.Interfaces;
 using System;

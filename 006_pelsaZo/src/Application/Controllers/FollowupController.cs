@@ -10,23 +10,16 @@ using System.Threading;
 using System.Windows;
 using System.Xml.Serialization;
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Application.Validators;
 using pelsaZo.Application.Views;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Common;
-using pelsaZo.Common.Factories;
 using pelsaZo.Common.Logger;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Dynamic.Extensibility;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Messaging;
-using pelsaZo.Framework.Prism;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Framework.Validation;
-using NemsisDetermination.Contracts.Objects;
-using Prism.Regions;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System;
 
 namespace pelsaZo.Application.Controllers
 {

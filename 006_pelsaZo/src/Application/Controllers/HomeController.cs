@@ -150,7 +150,7 @@ namespace pelsaZo.Application.Controllers
         // The configured interval is in seconds and Timer takes milliseconds; a setting of 30
         // gives 30000 ms between CAD refreshes. A setting of zero makes the timer fire immediately
         // with no period.
-        private int DispatchAutoRefreshInterval = FenveVoContext.Current.DispatchAutoRefreshInterval * 1000;
+        private int DispatchAutoRefreshInterval = OptiMobileContext.Current.DispatchAutoRefreshInterval * 1000;
 
         #endregion Private variables and constant
 
@@ -219,7 +219,7 @@ namespace pelsaZo.Application.Controllers
             this.communication.EmsConnectionOpened += new EventHandler(this.communication_EmsConnectionOpened);
             this.communication.EmsConnectionLost += new EventHandler(this.communication_EmsConnectionLost);
             this._messageBoxService = messageBoxService;
-            this._model.IsCADEnabled = communication.CADAccessAllowed(this._connectionManager, Convert.ToInt32(FenveVoContext.Current.CurrentUser.UserId));
+            this._model.IsCADEnabled = communication.CADAccessAllowed(this._connectionManager, Convert.ToInt32(OptiMobileContext.Current.CurrentUser.UserId));
             _worker.DoWork += new System.ComponentModel.DoWorkEventHandler(worker_DoWork);
             _worker.RunWorkerCompleted += new System.ComponentModel.RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
             // Setting up the commands.
@@ -370,7 +370,7 @@ namespace pelsaZo.Application.Controllers
 
                 // The new instance gets the current database name and the "cleardb" flag as its
                 // arguments.
-                startInfo.Arguments = FenveVoContext.Current.CurrentDatabaseName + " cleardb";
+                startInfo.Arguments = OptiMobileContext.Current.CurrentDatabaseName + " cleardb";
 
                 System.Diagnostics.Process.Start(startInfo);
             }
@@ -458,12 +458,12 @@ namespace pelsaZo.Application.Controllers
                 LogManager.GetLogger(LogType.Error).Info("Opening the main window.");
                 // Partial upload permission is looked up again for the current user at every main
                 // window opening and stored in the shared context.
-                FenveVoContext.Current.IsPartialUploadAllowed = this.communication.IsPartialUploadAllowed(this._connectionManager, Convert.ToInt32(FenveVoContext.Current.CurrentUser.UserId));
+                OptiMobileContext.Current.IsPartialUploadAllowed = this.communication.IsPartialUploadAllowed(this._connectionManager, Convert.ToInt32(OptiMobileContext.Current.CurrentUser.UserId));
 
                 // Unit settings is always the first screen shown after sign in.
                 this.SetUnitSettingsView(this._model);
 
-                this._model.CurrentUser = FenveVoContext.Current.CurrentUser;
+                this._model.CurrentUser = OptiMobileContext.Current.CurrentUser;
                 this._model.DisplayTitle = "evteZa Windows: " + this._model.CurrentUser.FullName;
                 this._model.Show();
 
@@ -500,7 +500,7 @@ namespace pelsaZo.Application.Controllers
 
             // The keys are copied into a list first so the loop does not iterate the shared
             // collection directly. Each key is assumed to be a ChartViewModel.
-            FenveVoContext.Current.ChartViewModels.Keys.ForEach(k => controllers.Add(k));
+            OptiMobileContext.Current.ChartViewModels.Keys.ForEach(k => controllers.Add(k));
 
             for (int i = 0; i < controllers.Count; i++)
             {
@@ -545,7 +545,7 @@ namespace pelsaZo.Application.Controllers
                 decimal userId = _model.CurrentUser.UserId;
                 this.userService.UpdateLoggedOutUser(userId);
 
-                FenveVoContext.Current.LogoutClicked = true;
+                OptiMobileContext.Current.LogoutClicked = true;
                 _model.IsClickLogout = true;
                 AutoCloseDocumentViewer();
                 UpdateDeviceStatus();
@@ -555,7 +555,7 @@ namespace pelsaZo.Application.Controllers
                 // The logout flags are true only while the Closed handlers run, letting them tell
                 // a logout apart from an ordinary close.
                 _model.IsClickLogout = false;
-                FenveVoContext.Current.LogoutClicked = false;
+                OptiMobileContext.Current.LogoutClicked = false;
             }
         }
 
@@ -676,7 +676,7 @@ namespace pelsaZo.Application.Controllers
         private bool CanShowAdminView(HomeViewModel homeModel)
         {
             // Only administrators can run the admin command.
-            if (FenveVoContext.Current.CurrentUser.IsAdmin)
+            if (OptiMobileContext.Current.CurrentUser.IsAdmin)
             {
                 return true;
             }
@@ -762,7 +762,7 @@ namespace pelsaZo.Application.Controllers
             int chartId = cc.GetChartId;
             // TryAdd fails when this chart id is already in the in-progress list, which stops the
             // same chart from being opened twice while it is still loading.
-            if (!FenveVoContext.Current.InProgressChartList.TryAdd(chartId, ChartStatusType.Opening))
+            if (!OptiMobileContext.Current.InProgressChartList.TryAdd(chartId, ChartStatusType.Opening))
             {
                 _messageBoxService.ShowOk(StringDeclarations.ChartOpenConfirmation, string.Format("Chart #{0} is still loading. Please wait...", chartId), CustomDialogIcon.Information);
                 return;
@@ -855,7 +855,7 @@ namespace pelsaZo.Application.Controllers
             ChangeToNiteMode(homeModel);
             // Open chart windows are told to refresh their current view on their own dispatchers
             // after the theme resources have been swapped.
-            FenveVoContext.Current.ChartViewModels.ForEach(c =>
+            OptiMobileContext.Current.ChartViewModels.ForEach(c =>
             {
                 var model = c.Key as ChartViewModel;
                 if (model != null)

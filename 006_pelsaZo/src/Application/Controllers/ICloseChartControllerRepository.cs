@@ -14,7 +14,7 @@ namespace pelsaZo.Application.Controllers
         void CloseChartPage(decimal prid);
         void DeleteChart(Chart chart);
         Chart GetCurrentChart(decimal prid);
-        (Dictionary<string, List<string>>, List<string>) GetNemsisReports(ChartDetails chartDetails);
+        (Dictionary<string, List<string>> NemsisResultSets, List<string> NemsisReports) GetNemsisReports(ChartDetails chartDetails);
         List<ValidationSummaryRecord> GetNemsisValidationResults(decimal prid, decimal userId, string dataset, string version);
         void LockChart(long prid);
         void UpdatePatientCareTab();

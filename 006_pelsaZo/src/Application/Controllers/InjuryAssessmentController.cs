@@ -12,7 +12,6 @@ namespace pelsaZo.Application.Controllers {
     using pelsaZo.Framework;
     using pelsaZo.Framework.Messaging;
     using pelsaZo.Framework.Services.Interfaces;
-    using Extensions;
 
     public class InjuryAssessmentController : Controller {
         private InjuryAssessmentViewModel _injuryAssessmentViewModel;

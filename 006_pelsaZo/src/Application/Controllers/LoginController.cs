@@ -13,7 +13,6 @@ using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.Framework.Services;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Wrappers;
-using StringDeclarations = pelsaZo.Common.StringDeclarations;
 
 namespace pelsaZo.Application.Controllers
 {
@@ -442,7 +441,7 @@ namespace pelsaZo.Application.Controllers
             //Check for evteZa.sqlite to make sure the database is there
             if (!System.IO.File.Exists(AppDomain.CurrentDomain.BaseDirectory + dbTocheck))
             {
-                _messageBoxService.ShowOk(StringDeclarations.Error, pelsaZo.Framework.MessageDeclarations.NoDatabaseFound,
+                _messageBoxService.ShowOk(StringDeclarations.Error, MessageDeclarations.NoDatabaseFound,
                      CustomDialogIcon.None);
             }
         }

@@ -5,11 +5,8 @@ using pelsaZo.Framework;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.Controllers;
-using pelsaZo.Application.Commands;
-using pelsaZo.Application.Forms;
 using pelsaZo.Domain;
 using pelsaZo.Common;
-using pelsaZo.Constants;
 using pelsaZo.Framework.Services.Interfaces;
 
 namespace pelsaZo.Application.Controllers

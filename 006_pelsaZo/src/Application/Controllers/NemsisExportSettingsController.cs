@@ -7,7 +7,6 @@ using pelsaZo.Application.ViewModels;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Data;
-using pelsaZo.Domain.Lookup.Builders;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Application.Services.Interfaces;
 using System.Collections.Generic;

@@ -14,23 +14,15 @@ using System.Windows.Markup;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Common.Controllers.Logger;
-using pelsaZo.Common.SearchContracts;
 using pelsaZo.Framework.Messaging;
-using pelsaZo.Framework.Common.Properties;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Application.Helpers;
 using System.Net.Sockets;
 using System.IO;
 using System.Windows.Xps.Packaging;
-using StringDeclarations = pelsaZo.Domain.StringDeclarations;
-using pelsaZo.Domain.Custom.Forms.Validations;
-using TableStringDeclarations = pelsaZo.Domain.TableStringDeclarations;
-using ColumnStringDeclarations = pelsaZo.Domain.ColumnStringDeclarations;
 using System.Windows.Ink;
 using System.Windows;
 using System.ComponentModel;
-using pelsaZo.Framework.Dynamic.Helpers;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Orchestration.Sproc;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Framework;
 using pelsaZo.Common;

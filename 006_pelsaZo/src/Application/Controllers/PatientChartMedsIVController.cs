@@ -2,21 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using pelsaZo.Application.Commands;
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Application.ValidationRules.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Data.SqlCreateTables;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Dynamic.Helpers;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Helper;
-using pelsaZo.Framework.Helper.Validation;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Lookup;
-using com.ti.evteza;
 
 
 namespace pelsaZo.Application.Controllers
@@ -246,7 +238,7 @@ namespace pelsaZo.Application.Controllers
             // GetTableRow returns a row in the New state when no record matches the criteria. Only
             // then are the key columns stamped, so an existing row found for the same sequence
             // keeps its stored values.
-            if ((tableRow.RowState == RowState.New))
+            if ((tableRow.RowState == TableRowState.New))
             {
                 tableRow[ColumnStringDeclarations.PRID] = this.chartDetails.PRID;
 
@@ -277,7 +269,7 @@ namespace pelsaZo.Application.Controllers
             // A New row means the selected IV no longer exists under this PRID and Seq, for
             // example after it was deleted elsewhere. Opening stops here rather than showing an
             // empty editor that could save a fresh record.
-            if ((tableRow.RowState == RowState.New))
+            if ((tableRow.RowState == TableRowState.New))
             {
                 return;
             }
@@ -348,7 +340,7 @@ namespace pelsaZo.Application.Controllers
             var criteria = this.CreateMedsCriteria(this.chartDetails.PRID, sequence);
             var tableRow = this.patientChartMedsIVService.GetTableRow(TableStringDeclarations.PR_PRIOR_MEDS, criteria);
 
-            if ((tableRow.RowState == RowState.New))
+            if ((tableRow.RowState == TableRowState.New))
             {
                 tableRow[ColumnStringDeclarations.PRID] = this.chartDetails.PRID;
 
@@ -376,7 +368,7 @@ namespace pelsaZo.Application.Controllers
 
             var tableRow = this.patientChartMedsIVService.GetTableRow(TableStringDeclarations.PR_PRIOR_MEDS, criteria);
 
-            if ((tableRow.RowState == RowState.New))
+            if ((tableRow.RowState == TableRowState.New))
             {
                 return;
             }

@@ -8,7 +8,6 @@ using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Domain;
-using static pelsaZo.Application.Controllers.PatientChartMedsIVBaseController;
 using pelsaZo.Data.Repositories;
 using System.Collections.ObjectModel;
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using pelsaZo.Application;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Common.Messaging;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;

@@ -1,9 +1,5 @@
-using pelsaZo.Application.Services.Implementations;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.Views.Logbook;
-using pelsaZo.Application.Views.PatientInformation;
-using pelsaZo.Application.Views.SignatureReject;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
@@ -13,11 +9,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using pelsaZo.Application.Views.PatientInformation;
 using System.ComponentModel;
 using System.Data;
-using SystemHelpers = pelsaZo.Utility.Helpers;
-using pelsaZo.Framework.Helpers;
 
 namespace pelsaZo.Application.Controllers
 {

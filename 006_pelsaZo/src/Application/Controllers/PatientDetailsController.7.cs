@@ -1,11 +1,9 @@
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.Services.Services;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Addressing;
 using pelsaZo.Application.Views;
 using pelsaZo.Application.Views.ValidationRules;
 using pelsaZo.RESTService;
@@ -14,15 +12,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows;
-using pelsaZo.Framework.Services.Services;
 using System.Net.Http;
-using pelsaZo.CommonOps;
 using pelsaZo.Library;
 using Funq;
-using Microsoft.AspNet.SignalR.Client.Http;
 using System.Net.Http.Headers;
-using pelsaZo.Framework.Services.Services.Interface;
-using pelsaZo.Framework.Services.Services.Interfaces;
 namespace pelsaZo.Application.Controllers
 {
     public partial class PatientDetailsController : Controller
@@ -336,7 +329,7 @@ namespace pelsaZo.Application.Controllers
         {
             // Canadian addresses are checked against Canadian postal code format; every other
             // address is checked as a US ZIP code.
-            if (!(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.ZIP].ToSafeString()).IsValidZipCode(model.IsCanadianAddress ? ZipCodeType.Canada : ZipCodeType.US))
+            if (!(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.ZIP].ToSafeString()).IsValidZipCode(model.IsCanadianAddress ? ZipCodeType.Canada : ZipCodeType.Usa))
             {
                 messageBoxService.ShowOk(StringDeclarations.Information, MessageDeclarations.ValidPostalCode, CustomDialogIcon.Information);
                 return false;

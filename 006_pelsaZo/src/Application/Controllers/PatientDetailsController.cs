@@ -13,10 +13,7 @@ namespace pelsaZo.Application.Controllers
     using pelsaZo.Framework.Messaging;
     using pelsaZo.Framework.Services.Interfaces;
     using pelsaZo.Data.Repositories;
-    using StringDeclarations;
     using pelsaZo.Domain;
-    using pelsaZo.UserControls;
-    using lorvaNix.Interfaces;
     #endregion USING DIRECTIVES
     public partial class PatientDetailsController : Controller
     {

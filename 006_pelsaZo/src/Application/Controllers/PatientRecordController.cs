@@ -13,34 +13,26 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Common.Logger;
 using pelsaZo.Framework.Dynamic;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Database.Tables.CommonMobileUploadLibrary;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Data.Metadata;
 using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.UploadChartEngine;
 using pelsaZo.Wrappers;
 using System.Windows.Forms;
-using pelsaZo.Framework.Data.Communication;
-using ColumnStringDeclarations = Common.ColumnStringDeclarations;
-using TableStringDeclarations = Common.TableStringDeclarations;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Configuration;
 using System.Net;
 using System.Security.Cryptography;
 using System.Xml;
-using Extensions;
 using System.IO;
 using System.Diagnostics;
 using System.Data;
 using System.Web;
-using Classes;
 using pelsaZo.emsWebApi.gateway;
 using System.Windows;
 using System.Windows.Threading;
-using meldaRel.Communications;
 using System.Text.RegularExpressions;
-using pelsaZo.Common.Authentication;
 
 namespace pelsaZo.Application.Controllers
 {
@@ -594,7 +586,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             chartService.InsertPaymentDetails(newPRID, destination[StringDeclarations.PRIMARY_PAYMETHOD]);
                         }
-                        else if (destination.HasPrimaryKey && destination.HasIdentityKey && destination.PrimaryColumns.Contains(destination.IdentityColumn)
+                        else if (!string.IsNullOrEmpty(destination.IdentityColumn)
                             && destination.IdentityColumn.Equals(pair.Value, StringComparison.InvariantCultureIgnoreCase))
                             chartService.SaveTableRow(destination, destination.TableName, pair.Value, pair.Value);
                         else
@@ -1324,7 +1316,7 @@ namespace pelsaZo.Application.Controllers
             String tokenUrl = string.Empty;
             try
             {
-                if (UserCredentials.IsOktaEnabled)
+                if (AuthenticationService.UserCredentials.IsOktaEnabled)
                 {
                     tokenUrl = this.OpenChartOkta(selectedChart);
                 }
@@ -1369,7 +1361,7 @@ namespace pelsaZo.Application.Controllers
             var uriBuilder = new UriBuilder(new Uri(new Uri(_fullDomainUrl), "account/login"));
             var queryParams = HttpUtility.ParseQueryString(uriBuilder.Query);
             queryParams.Add("ReturnURL", $"/pr/page9.cfm?prid={selectedChart.ChartId}");
-            queryParams.Add("token", UserCredentials.Token);
+            queryParams.Add("token", AuthenticationService.UserCredentials.Token);
             uriBuilder.Query = queryParams.ToString();
             return uriBuilder.Uri.ToString();
         }

@@ -2,13 +2,11 @@ using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Showme3.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Ink;
-using static pelsaZo.Framework.AppEnum;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -9,6 +9,7 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Services.Interfaces;
+using pelsaZo.Framework.Dynamic.Models;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -8,24 +8,9 @@ using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Common;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Database.Columns;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Repositories;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Filters;
-using pelsaZo.Framework.Filters.Base;
-using pelsaZo.Framework.Helpers;
-using pelsaZo.PageFramework;
-using pelsaZo.PageFramework.Helper.Forms.Contracts;
-using pelsaZo.PageFramework.Helper.Forms.Html;
-using pelsaZo.PageFramework.Helper.Forms.Language;
-using pelsaZo.Services.TableRowServices;
-using pelsaZo.ValidationFramework;
-using ColumnStringDeclarations = pelsaZo.PageFramework.Helper.Forms.ColumnStringDeclarations;
-using LookupStringDeclarations = pelsaZo.PageFramework.Helper.Forms.LookupStringDeclarations;
-using PropertyStringDeclarations = pelsaZo.PageFramework.Helper.Forms.PropertyStringDeclarations;
-using StringDeclarations = pelsaZo.PageFramework.Helper.Forms.StringDeclarations;
 
 namespace pelsaZo.Application.Controllers
 {
@@ -234,7 +219,7 @@ namespace pelsaZo.Application.Controllers
         /// Does nothing when there is no model; otherwise it copies the row through the view model
         /// and refreshes the views so they show the copied values.
         /// </summary>
-        private void UpdateTableRow(TableRow copyFrom, TableRow copyTo, string[] avoidColumns, string[] columnsToCopy)
+        private void UpdateTableRow(TableRow copyFrom, TableRow copyTo, string[] avoidColumns, string[] columnsToCopy = null)
         {
             if (_model == null) return;
             ReferringReceivingViewModel.UpdateTableRow(copyFrom, copyTo, avoidColumns, columnsToCopy);

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.ViewModels.Interfaces;
 using pelsaZo.Data;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;

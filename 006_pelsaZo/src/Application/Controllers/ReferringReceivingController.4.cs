@@ -1,8 +1,6 @@
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Dynamic.ViewModels;
-using pelsaZo.Framework.Navigation;
 using System;
 using System.ComponentModel;
 using System.Data;

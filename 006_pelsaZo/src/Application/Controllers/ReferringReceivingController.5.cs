@@ -3,22 +3,15 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Windows;
 using System.Windows.Controls;
-using pelsaZo.Application.Resources.UserControls;
-using pelsaZo.Application.Services.Concretes.Services;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Entities;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Linq;
 using System.Linq;
 using System.Data;
 using System.ComponentModel;
-using pelsaZo.Data.Queries.TableQueries;
-using pelsaZo.SignalR.Service;
-using pelsaZo.Comm.Services;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -12,8 +12,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Data;
-using pelsaZo.BillingCmsLevelMainApp;
-using pelsaZo.Billing;
 using pelsaZo.Framework.Services;
 using System.Windows.Controls;
 

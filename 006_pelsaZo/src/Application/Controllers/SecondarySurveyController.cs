@@ -3,7 +3,6 @@ using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Adorners;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Common.Logger;
-using pelsaZo.Common.Utils;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;

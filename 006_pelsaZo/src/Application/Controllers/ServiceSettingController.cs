@@ -12,7 +12,6 @@ namespace pelsaZo.Application.Controllers
     using System.Data;
     using System.Linq;
     using pelsaZo.emsWebApi.gateway;
-    using pelsaZo.Wrappers.Services;
     using pelsaZo;
 
     /// <summary>

@@ -1,4 +1,3 @@
-using pelsaZo.Domain.DynamicForms;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.RESTService;
@@ -13,17 +12,14 @@ using System.Windows;
 using System.Windows.Ink;
 using System.Windows.Xps.Packaging;
 using pelsaZo.Application.Controllers;
-using Extensions;
 using pelsaZo.Application;
 using pelsaZo.Domain;
 using pelsaZo.Data.Repositories;
-using StringDeclarations;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.Services;
-using pelsaZo.Framework.Views;
 using pelsaZo.Application.Helpers;
 
 namespace pelsaZo.Application.Controllers

@@ -18,14 +18,14 @@ namespace pelsaZo.Application.Controllers
     public class SupportController : Controller
     {
         private SupportViewModel supportModel;
-        private readonly ISupportService supportService;
+        private readonly pelsaZo.Application.Services.Interfaces.ISupportService supportService;
         private readonly IMessageBoxService messageBoxService;
         private readonly Func<IConfigurationService> lazyConfigurationService;
         private readonly Communications communication;
         private readonly IGatewayController _gatewayController;
         private IConnectionManager _connectionManager;
 
-        public SupportController(ISupportService supportService,IMessageBoxService messageBoxService, Func<IConfigurationService> configurationService, IConnectionManager connectionManager, IGatewayController gatewayController)
+        public SupportController(pelsaZo.Application.Services.Interfaces.ISupportService supportService,IMessageBoxService messageBoxService, Func<IConfigurationService> configurationService, IConnectionManager connectionManager, IGatewayController gatewayController)
         {
             this.supportService = supportService;
             this.messageBoxService = messageBoxService;

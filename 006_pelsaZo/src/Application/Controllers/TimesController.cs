@@ -4,7 +4,6 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Extensions;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;
 using System;

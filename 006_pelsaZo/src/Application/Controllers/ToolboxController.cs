@@ -4,7 +4,6 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Data;
-using pelsaZo.Framework.Data.Constants;
 using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services.Interfaces;

@@ -1,8 +1,4 @@
-using pelsaZo.Common.Debug;
-using pelsaZo.Common.Settings;
 using pelsaZo.Library;
-using NemsisDetermination.Contracts.DAL;
-using NemsisDetermination.SQLite.DAL;
 using System.Collections.Generic;
 
 namespace pelsaZo.Application.Controllers

@@ -3,11 +3,7 @@ using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Framework.Constants;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Presentation.Services.Interfaces;
-using pelsaZo.Utility;
-using pelsaZo.Utility.BLL;
 using System;
 using System.ComponentModel;
 

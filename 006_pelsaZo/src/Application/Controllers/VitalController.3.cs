@@ -1,20 +1,15 @@
-using pelsaZo.Application.Enums;
 using pelsaZo.Application.Services;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Data.Models;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Domain.EventArgs;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Services.Interfaces;
-using StringDeclarations;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Windows.Media.Animation;
-using static pelsaZo.Domain.EventArgs.TableEventArgs;
 
 namespace pelsaZo.Application.Controllers
 {

@@ -2,19 +2,11 @@ using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Database;
 using pelsaZo.Common;
-using pelsaZo.Validation.ViewModels;
-using pelsaZo.Service;
-using pelsaZo.Framework.Messenger;
-using pelsaZo.Framework.Validation;
 using System;
 using ResourcesStrings = pelsaZo.Application.Resources.ApplicationResources;
-using ResourcesJurisdictionslData = pelsaZo.Application.Resources.evteZaJurisda;
-using DateTimeMessage = pelsaZo.Service.DateTimeMessage;
 using pelsaZo.Framework.Dynamic;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Application.Converters;
 using System.Windows.Controls;
-using pelsaZo.Application.Navigation;
 using System.Windows;
 
 namespace pelsaZo.Application.Controllers

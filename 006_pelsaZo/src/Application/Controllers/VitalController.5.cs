@@ -1,31 +1,18 @@
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views;
-using pelsaZo.Application.Views.Dialogs;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Application.Views.Procedure;
-using pelsaZo.Communication;
-using pelsaZo.Communication.Common.Dto;
-using pelsaZo.Controls.Behaviors;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Service;
-using pelsaZo.Service.Chart;
-using pelsaZo.Service.Dialog;
-using pelsaZo.Service.Retry;
-using pelsaZo.Service.Validation;
 using System.ComponentModel;
 using System.Windows.Controls;
 
-using pelsaZo.Model;
 using System.Windows;
-using pelsaZo.Infrastructure.Controllers;
 using System.Data;
-using pelsaZo.ChiefComplaint;
 using System.Linq.Expressions;
 using System.Windows.Shell;
 using pelsaZo.Domain;
 using System.Timers;
 using System.Windows.Threading;
-using pelsaZo.Services.Common;
+using System;
 
 namespace pelsaZo.Application.Controllers
 {

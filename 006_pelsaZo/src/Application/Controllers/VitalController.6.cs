@@ -1,4 +1,3 @@
-using pelsaZo.Application.Services.Implementations;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
@@ -10,6 +9,7 @@ using log4net;
 using System.Collections.Generic;
 using System.Data;
 using static pelsaZo.Application.ViewModels.ViewModelsResource;
+using System;
 
 namespace pelsaZo.Application.Controllers
 {

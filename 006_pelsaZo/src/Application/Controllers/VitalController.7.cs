@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using pelsaZo.Data.Repositories;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls.Primitives;
@@ -7,24 +8,11 @@ using System.Windows.Input;
 using pelsaZo.Common;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Infrastructure;
-using pelsaZo.Services;
-using pelsaZo.Validation;
-using pelsaZo.Validation.Rules;
 using pelsaZo.Framework.Services;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Framework.Input;
-using NemsisDeterminationContracts;
 using pelsaZo.Application.Views;
-using DataMapping.Record;
-using evteZaLibrary.DataMapping.Claims.Record;
-using pelsaZo.Database.Records;
-using evteZaLibrary.Enums.emsWebApi.record;
 using pelsaZo.Library;
-using emschartWindows.BillingCmslevel;
-using pelsaZo.Synchronization.GatewayComponents;
 using Funq;
-using FunqExtensions;
 
 namespace pelsaZo.Application.Controllers
 {
@@ -186,7 +174,7 @@ namespace pelsaZo.Application.Controllers
 
                 // Pain-quality and pain-scale rows are saved only when changed. Each takes the
                 // event id first so that it is linked to this entry.
-                if (Tables[TableStringDeclarations.PR_PAIN_QUALITY].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAIN_QUALITY].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAIN_QUALITY][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -194,7 +182,7 @@ namespace pelsaZo.Application.Controllers
                         TableStringDeclarations.PR_PAIN_QUALITY, "SQL_PR_PAIN_QUALITY_ID", "SQL_PR_PAIN_QUALITY_ID");
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_CRYING].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_CRYING].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_CRYING][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -222,7 +210,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_REQO2].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_REQO2].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_REQO2][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -245,7 +233,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_INCVITALS].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_INCVITALS].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_INCVITALS][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -270,7 +258,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_EXPRESSION].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_EXPRESSION].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_EXPRESSION][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -293,7 +281,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_SLEEPLESS].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_SLEEPLESS].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_SLEEPLESS][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -316,7 +304,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_PAINWONGBAKER].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_PAINWONGBAKER].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_PAINWONGBAKER][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -343,7 +331,7 @@ namespace pelsaZo.Application.Controllers
 
                 // PRID and EVENTID are set in the other order here. Both are set before the
                 // delete-or-save, so the result is the same.
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_FACEFLACC].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_FACEFLACC].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_FACEFLACC][ColumnStringDeclarations.PRID] =
                         _chartDetails.PRID;
@@ -366,7 +354,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_LEGS].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_LEGS].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_LEGS][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -389,7 +377,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_ACTIVITY].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_ACTIVITY].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_ACTIVITY][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -412,7 +400,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_CRYFLACC].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_CRYFLACC].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_CRYFLACC][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -435,7 +423,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_CONSOLABILITY].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_CONSOLABILITY].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_CONSOLABILITY][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -460,7 +448,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_PAINWONGBAKER2].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_PAINWONGBAKER2].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_PAINWONGBAKER2][
                         ColumnStringDeclarations.EVENTID] = _chartDetails.SelectedEventId;
@@ -485,7 +473,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_GESTAGE].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_GESTAGE].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_GESTAGE][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -508,7 +496,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_BEHVSTATE].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_BEHVSTATE].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_BEHVSTATE][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -531,7 +519,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_HEARTRATEM].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_HEARTRATEM].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_HEARTRATEM][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -554,7 +542,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_OXYGENSAT].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_OXYGENSAT].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_OXYGENSAT][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -577,7 +565,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_BROWBULGE].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_BROWBULGE].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_BROWBULGE][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -600,7 +588,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_EYESQUEEZE].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_EYESQUEEZE].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_EYESQUEEZE][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -623,7 +611,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_NASOLABIAL].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_NASOLABIAL].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_NASOLABIAL][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -646,7 +634,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_FACEADULT].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_FACEADULT].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_FACEADULT][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -669,7 +657,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_ACTMOVE].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_ACTMOVE].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_ACTMOVE][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -692,7 +680,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_GUARDING].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_GUARDING].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_GUARDING][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -715,7 +703,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_PHYSIOLOGY].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_PHYSIOLOGY].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_PHYSIOLOGY][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -738,7 +726,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_RESPIRATORY].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_RESPIRATORY].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_RESPIRATORY][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -761,7 +749,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_CRYINGIRRT].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_CRYINGIRRT].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_CRYINGIRRT][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -784,7 +772,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_BEHAVIORSTATE].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_BEHAVIORSTATE].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_BEHAVIORSTATE][
                         ColumnStringDeclarations.EVENTID] = _chartDetails.SelectedEventId;
@@ -809,7 +797,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_VITALSIGNS].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_VITALSIGNS].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_VITALSIGNS][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -834,7 +822,7 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                if (Tables[TableStringDeclarations.PR_PAINSCALE_FACIALEXPR].RowState != DataRowState.Unchanged)
+                if (Tables[TableStringDeclarations.PR_PAINSCALE_FACIALEXPR].RowState != TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_FACIALEXPR][ColumnStringDeclarations.EVENTID] =
                         _chartDetails.SelectedEventId;
@@ -858,7 +846,7 @@ namespace pelsaZo.Application.Controllers
                 }
 
                 if (Tables[TableStringDeclarations.PR_PAINSCALE_EXTREMITIESTONE].RowState !=
-                    DataRowState.Unchanged)
+                    TableRowState.Unchanged)
                 {
                     Tables[TableStringDeclarations.PR_PAINSCALE_EXTREMITIESTONE][
                         ColumnStringDeclarations.EVENTID] = _chartDetails.SelectedEventId;

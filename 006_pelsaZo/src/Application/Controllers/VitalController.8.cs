@@ -2,16 +2,12 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Linq;
-using pelsaZo.Application.Services.Implementation;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Common;
-using pelsaZo.Data.QueryBuilder;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Framework.Base;
-using pelsaZo.Framework.Base.EventAggregation.Event;
 using pelsaZo.Framework.Dynamic.Models;
 using Funq;
 

@@ -1,6 +1,5 @@
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.ViewModels.FilteredLookUps;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Common;
 using pelsaZo.Data;
@@ -8,7 +7,6 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Database;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,15 +1,11 @@
-using pelsaZo.Application.Controllers.Validation;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.ViewModels.Validation;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Common;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Validation;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.UserControls.NavigationControls.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -8,13 +8,9 @@ using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views;
 using pelsaZo.Application.Views.Adorners;
-using pelsaZo.Data.Components;
 using pelsaZo.Data.Gateways;
 using pelsaZo.Data.Gateways.Interfaces;
-using pelsaZo.Data.Providers;
-using pelsaZo.Data.Providers.Interfaces;
 using pelsaZo.Data.Repositories;
-using pelsaZo.Data.Services;
 using pelsaZo.Database;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
@@ -24,8 +20,6 @@ using pelsaZo.Framework.Messaging;
 using pelsaZo.Framework.Services;
 using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.RESTService;
-using pelsaZo.Services;
-using pelsaZo.Utilities;
 using pelsaZo.Wrappers;
 using pelsaZo.emsWebApi.gateway;
 using Funq;
@@ -1027,7 +1021,7 @@ namespace pelsaZo.Application.Services
       // IConfigurationService is passed as a lazy factory here, unlike every other consumer in
       // this file.
       container.Register(
-        c => new SupportController(c.Resolve<ISupportService>(), c.Resolve<IMessageBoxService>(),
+        c => new SupportController(c.Resolve<pelsaZo.Application.Services.Interfaces.ISupportService>(), c.Resolve<IMessageBoxService>(),
                                    c.LazyResolve
                                     <IConfigurationService>(), c.Resolve<ConnectionManagerSQLite>(), c.Resolve<GatewayController>()));
 

@@ -6,8 +6,6 @@ using pelsaZo.Common.Logger;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Models.DataSet;
-using pelsaZo.Models.Dataset;
 
 namespace pelsaZo.Application.Services
 {

@@ -454,6 +454,7 @@ namespace pelsaZo.Application.Services
             callDetails.Lpm_tot = this.GetColumnValue(CurrentCollections, "TOT_MILES", ExcludedFields).GetNullableDecimal();
             callDetails.Refmd_name = this.GetColumnValue(CurrentCollections, "REQUESTOR_NAME", ExcludedFields);
             callDetails.Local_id = this.GetColumnValue(CurrentCollections, "SECONDARY_RECORD_ID", ExcludedFields);
+            callDetails.Triage = this.GetColumnValue(CurrentCollections, "TRIAGE_COLOR", ExcludedFields).GetNullableDecimal();
             // Column names containing a dot are looked up as written, so the source table must use
             // exactly these names.
             callDetails.Ih = this.GetColumnValue(CurrentCollections, "IH.EVTEZA_ID", ExcludedFields).GetDecimal();

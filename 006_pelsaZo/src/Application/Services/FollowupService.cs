@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using pelsaZo.Data.Repositories.Interfaces;
 
 namespace pelsaZo.Application.Services
 {

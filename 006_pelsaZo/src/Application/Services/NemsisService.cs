@@ -7,7 +7,6 @@ using System.Linq;
 using pelsaZo.Common;
 using pelsaZo.Common.RegularExpressions;
 using pelsaZo.Domain;
-using StringDeclarations;
 using System.Data;
 using pelsaZo.BillingCmsLevel;
 using evteZa.BillingCmsLevel;
@@ -44,7 +43,7 @@ namespace pelsaZo.Application.Services
         /// "current, next" pair yields two entries; the second keeps the leading space left by
         /// Split.
         /// </summary>
-        public (Dictionary<string, List<string>>, List<string>) GetNemsisReports(ChartDetails chartDetails)
+        public (Dictionary<string, List<string>> NemsisResultSets, List<string> NemsisReports) GetNemsisReports(ChartDetails chartDetails)
         {
             var outputList = new List<string>();
             var versions = new Dictionary<string, List<string>>();

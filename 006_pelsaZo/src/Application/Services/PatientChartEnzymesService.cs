@@ -34,9 +34,7 @@ namespace pelsaZo.Application.Services
         public TableRow GetLabsData(decimal prid)
         {
             TableRow dataRow = null;
-            // The prid is passed straight to Where, unlike the dictionary criteria used elsewhere
-            // in these services.
-            dataRow = DataContext.Current.Query(TableStringDeclarations.PR_LABS).SelectAllColumns().Where(prid).AsRows().FirstOrDefault();
+            dataRow = DataContext.Current.Query(TableStringDeclarations.PR_LABS).SelectAllColumns().Where(new { PRID = prid }).AsRows().FirstOrDefault();
             if (dataRow != null) return dataRow;
             // Falls back to an empty PR_LABS row so a report with no labs still gets a row to
             // edit.

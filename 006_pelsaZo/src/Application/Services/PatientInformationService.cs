@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using pelsaZo.Framework.Validation;
 using pelsaZo.Domain;
-using pelsaZo.Data.Predicates;
-using pelsaZo.Framework.Logging;
 using pelsaZo.Framework.Data.Metadata;
 using pelsaZo.Data.Repositories;
 using System.Data;

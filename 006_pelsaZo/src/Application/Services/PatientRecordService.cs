@@ -4,8 +4,6 @@ using pelsaZo.Common.Logger;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.SqliteDB.Creation;
-using PrismAdapter;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -6,7 +6,6 @@ using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.Services.Validation;
 
 namespace pelsaZo.Application.Services
 {

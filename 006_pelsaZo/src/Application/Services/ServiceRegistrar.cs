@@ -65,7 +65,7 @@ namespace pelsaZo.Application.Services
             container.Register<IUserService>(c => new UserService(c.Resolve<IUserGateway>()));
             container.Register<IAuthorizationService>(c => new AuthorizationService(c.Resolve<IUserGateway>()));
             container.Register<IUnitSettingService>(c => new UnitSettingService(c.Resolve<IUserService>(), c.Resolve<IUnitSettingsGateway>()));
-            container.Register<ISupportService>(c => new SupportService(c.Resolve<ISupportGateway>()));
+            container.Register<pelsaZo.Application.Services.Interfaces.ISupportService>(c => new SupportService(c.Resolve<ISupportGateway>()));
             // This depends on services registered in RegisterChartViewServices and
             // RegisterLookupServices. It works only because registration is lazy.
             container.Register<IChartService>(c => new PatientRecordService(c.Resolve<IUserGateway>(), c.Resolve<IChartGateway>(), c.Resolve<IPatientInformationService>(), c.Resolve<ILookupService>()));

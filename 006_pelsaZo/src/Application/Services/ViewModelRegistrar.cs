@@ -3,7 +3,6 @@ using Funq;
 using pelsaZo.Framework;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Application.Views.Adorners;
-using pelsaZo.Application.Views.Controls;
 using pelsaZo.Application.Services.Interfaces;
 
 namespace pelsaZo.Application.Services

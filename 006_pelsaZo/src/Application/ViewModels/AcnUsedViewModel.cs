@@ -4,11 +4,9 @@ using System.Windows;
 using pelsaZo.Framework;
 using pelsaZo.Domain;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Service;
 using System.Windows.Input;
 using pelsaZo.Application.Views;
 using System.Windows.Threading;
-using pelsaZo.Utility;
 
 namespace pelsaZo.Application.ViewModels
 {

@@ -1,4 +1,3 @@
-using pelsaZo.Application.Managers;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Domain;

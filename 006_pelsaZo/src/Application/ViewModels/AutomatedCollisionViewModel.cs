@@ -4,7 +4,6 @@ using pelsaZo.Domain;
 using pelsaZo.Framework;
 using log4net;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Framework.Interface;
 using pelsaZo.Application.Services.Interfaces;
 
 namespace pelsaZo.Application.ViewModels

@@ -3,8 +3,6 @@ using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
 using System.Windows.Input;
 using pelsaZo.Application.Views.Interfaces;
-using static pelsaZo.Application.Views.BloodProductPtaAdminView;
-using StringDeclarations;
 
 namespace pelsaZo.Application.ViewModels
 {

@@ -9,9 +9,7 @@ using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Application.Views.Adorners;
 using pelsaZo.Application.Services;
-using pelsaZo.Framework.Interface;
 using log4net;
-using pelsaZo.Framework.EMSChartingSystem.Extension;
 
 namespace pelsaZo.Application.ViewModels
 {

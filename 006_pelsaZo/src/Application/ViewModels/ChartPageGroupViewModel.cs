@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Interface;
 
 namespace pelsaZo.Application.ViewModels
 {

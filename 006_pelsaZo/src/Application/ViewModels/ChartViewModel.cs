@@ -8,28 +8,19 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ABCpdf;
 using lorvaNix;
-using pelsaZo.API;
 using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Audit;
-using pelsaZo.Billing;
 using pelsaZo.Common;
 using pelsaZo.Common.Logger;
-using pelsaZo.Data.Exceptions;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Extensions;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Dynamic.Views;
-using pelsaZo.Framework.Events;
 using pelsaZo.Framework.Services.Interfaces;
-using pelsaZo.Synchronization.EvntArgs;
 using pelsaZo.Wrappers;
-using StringDeclarations;
 namespace pelsaZo.Application.ViewModels
 {
 	public class ChartViewModel : BaseViewModel<IChartView>

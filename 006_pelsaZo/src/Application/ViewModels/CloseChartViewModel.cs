@@ -1,4 +1,3 @@
-using pelsaZo.Common.Validation.NemsisValidation.ValidationEngine;
 using pelsaZo.Framework;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -65,6 +65,14 @@ namespace pelsaZo.Application.ViewModels
         }
 
         /// <summary>
+        /// Adds a signature tab (crew member or receiving facility).
+        /// </summary>
+        public void AddSignatureTab(SignatureTabItem signatureTabItem)
+        {
+            this.SignatureTab.Add(signatureTabItem);
+        }
+
+        /// <summary>
         /// Gets or sets the section text.
         /// </summary>
         public string SectionText { get; set; }

@@ -1,4 +1,3 @@
-using pelsaZo.Application.Commands;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Domain;
 using pelsaZo.Framework;

@@ -11,5 +11,7 @@ namespace pelsaZo.Application.ViewModels
         CommandRules,
         Service,
         Region,
+        Command = CommandRules,
+        NEMSIS = NemsisExport,
     }
 }

@@ -1,25 +1,11 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using pelsaZo.Domain;
-using pelsaZo.Application.Controller;
-using pelsaZo.Application.Controls;
-using pelsaZo.Constant;
-using pelsaZo.Domain.Billing;
-using pelsaZo.Infrastructure;
-using emsCommWindowsXpTest;
-using pelsaZoLogger;
 using pelsaZo.Database;
 using pelsaZo.Application.Views;
-using pelsaZo.Application.Views.HelperPopups;
-using CommonTasks = pelsaZo.Common.CommonTasks;
-using pelsaZo.Controls;
-using pelsaZo.Application.ViewModels.Collections;
 using pelsaZo.Common;
-using pelsaZo.EMSWebAPI.Gateway;
 using System.Collections.Generic;
 using meldaRel;
-using pelsaZo.Application.Views.HelperPopups.DataResources.Dispatch;
-using NemsisV5XSchema.eDisposition;
 
 namespace pelsaZo.Application.ViewModels
 {

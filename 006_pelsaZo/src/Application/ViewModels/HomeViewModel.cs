@@ -34,7 +34,7 @@ namespace pelsaZo.Application.ViewModels
         /// Starts true, so the screen is enabled until a value is set to false.
         /// </summary>
         private bool isEnable = true;
-        ObservableCollection<ChartView> charts;
+        ObservableCollection<Chart> charts;
         private NetworkStatus networkStatus;
         private bool isCADEnabled;
         private ICommand unitSettingsCommand;
@@ -209,7 +209,7 @@ namespace pelsaZo.Application.ViewModels
             }
         }
 
-        public ObservableCollection<ChartView> Charts
+        public ObservableCollection<Chart> Charts
         {
             get
             {

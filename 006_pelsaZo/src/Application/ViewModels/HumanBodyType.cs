@@ -9,5 +9,14 @@ namespace pelsaZo.Application.ViewModels
         Female,
         Boy,
         Infant,
+        OldAdult,
+        YoungerAdult,
+        OlderChild,
+        Toddler,
+        Girl,
+        Adult,
+        Adolescent,
+        Male = Man,
+        Child = Boy,
     }
 }

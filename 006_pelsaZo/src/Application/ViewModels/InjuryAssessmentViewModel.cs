@@ -1,4 +1,3 @@
-using pelsaZo.AppFramework.Common;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using System.Collections.ObjectModel;

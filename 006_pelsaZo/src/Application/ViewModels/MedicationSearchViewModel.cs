@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 namespace pelsaZo.Application.ViewModels
 {
     using System.Windows.Input;
-    using Commands;
     using Domain;
     using Framework;
     using Views.Interfaces;

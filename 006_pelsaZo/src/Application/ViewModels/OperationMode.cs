@@ -19,5 +19,11 @@ namespace pelsaZo.Application.ViewModels
         BurnEraser,
         FreeLine,
         FreeShape,
+        TypeText,
+        DrawingFill,
+        Stroke,
+        Shape,
+        Annotation = Annotate,
+        BurnAssessment = Burn,
     }
 }

@@ -1,5 +1,4 @@
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Helpers;
 using System.Windows.Input;
 
 namespace pelsaZo.Application.ViewModels

@@ -9,7 +9,6 @@ using System.Windows.Input;
 
 namespace pelsaZo.Application.ViewModels
 {
-    using Tools;
 
     /// <summary>
     /// View model for searching PMHX, medication and allergy lookups.

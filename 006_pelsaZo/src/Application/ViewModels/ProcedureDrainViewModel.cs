@@ -11,7 +11,6 @@ using pelsaZo.Data;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Extension;
 
 namespace pelsaZo.Application.ViewModels
 {

@@ -5,7 +5,6 @@ using System.Data;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
-using pelsaZo.Framework.Validation;
 using pelsaZo.Application.Helpers;
 using System.Collections.ObjectModel;
 using pelsaZo.Framework.Dynamic.Models;

@@ -1,12 +1,8 @@
 using pelsaZo.Application.Services;
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Application.Views.MPPTCCC;
-using pelsaZo.Application.Views.Procedure;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Infrastructure;
-using pelsaZo.Interface;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -239,10 +235,10 @@ namespace pelsaZo.Application.ViewModels
         protected void RegisterEvents()
         {
             //Remove if already added as sometime we are getting System.InvalidOperationException( The collection was modified after the enumerator was created.)
-            RemoveWeakEventListener(Tables[TableStringDeclarations.PR_PROCEDURES],
+            RemoveWeakEventListener((INotifyPropertyChanged)Tables[TableStringDeclarations.PR_PROCEDURES],
                      OnAlertTypeValueChanged, "ALERTTYPEVALUE");
 
-            AddWeakEventListener(Tables[TableStringDeclarations.PR_PROCEDURES],
+            AddWeakEventListener((INotifyPropertyChanged)Tables[TableStringDeclarations.PR_PROCEDURES],
                      OnAlertTypeValueChanged, "ALERTTYPEVALUE");
         }
 
@@ -252,7 +248,7 @@ namespace pelsaZo.Application.ViewModels
         /// </summary>
         private void OnAlertTypeValueChanged(object source, PropertyChangedEventArgs args)
         {
-            LookupValue alertValue = (LookupValue)Tables[TableStringDeclarations.PR_PROCEDURES]["ALERTTYPEVALUE"];
+            LookupValue alertValue = (LookupValue)((DynamicModelBase)Tables[TableStringDeclarations.PR_PROCEDURES])["ALERTTYPEVALUE"];
 
             // An empty alert choice, a non-numeric value, an alert with no linked registry, or an
             // unknown registry id each leave the current selection untouched.
@@ -269,7 +265,7 @@ namespace pelsaZo.Application.ViewModels
             var lookupList = _lookupService.GetLookupFromQuery($"select NAME as DISPLAY, potential_registry as VALUE" + $" from tb_hosp_alert where id=" + alertId.ToString(CultureInfo.InvariantCulture))
                 .FirstOrDefault();
 
-            var table = Tables[TableStringDeclarations.PR_REGISTRY_CANDIDATE];
+            var table = (DynamicModelBase)Tables[TableStringDeclarations.PR_REGISTRY_CANDIDATE];
             if (lookupList?.Value == null || lookupList.Value.Equals(DBNull.Value))
                 return;
 

@@ -6,7 +6,6 @@ using System.Linq;
 
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Domain;
-using pelsaZo.Framework.Dynamic.Builder;
 using pelsaZo.Framework.Dynamic.Models;
 
 namespace pelsaZo.Application.ViewModels

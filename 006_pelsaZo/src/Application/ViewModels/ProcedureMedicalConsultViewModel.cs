@@ -9,7 +9,6 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
-using pelsaZo.Framework.Dynamic.Models.NonDynamic;
 
 // ReSharper disable once CheckNamespace
 namespace pelsaZo.Application.ViewModels

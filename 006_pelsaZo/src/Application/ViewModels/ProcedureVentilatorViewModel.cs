@@ -1,6 +1,5 @@
 using pelsaZo.Application.Helpers;
 using pelsaZo.Application.Services.Interfaces;
-using pelsaZo.Application.Services.Services;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;

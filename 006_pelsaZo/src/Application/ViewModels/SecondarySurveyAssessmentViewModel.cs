@@ -1,9 +1,5 @@
 using pelsaZo.Application.Views.Adorners;
-using pelsaZo.Application.Views.Controls.Dynamic;
 using pelsaZo.Domain;
-using pelsaZo.Services.Interfaces;
-using ValueType = pelsaZo.Domain.ValueType;
-using pelsaZo.Util;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using pelsaZo.Application.Helpers;
-using pelsaZo.Application.ViewModels.Assessment;
 using pelsaZo.Application.Views.Adorners;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Domain;
-using pelsaZo.Extensions;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Presentation.Commands;
-using pelsaZo.Services.Interfaces;
 
 namespace pelsaZo.Application.ViewModels
 {

@@ -8,5 +8,7 @@ namespace pelsaZo.Application.ViewModels
         Information,
         BodyAssessment,
         BurnAssessment,
+        BSA = BurnAssessment,
+        BodyPartAssessment = BodyAssessment,
     }
 }

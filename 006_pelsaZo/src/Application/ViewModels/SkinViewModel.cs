@@ -2,7 +2,6 @@ using pelsaZo.Application.Helpers;
 using pelsaZo.Application.Views;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Modules.PatientCare.Landing;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 

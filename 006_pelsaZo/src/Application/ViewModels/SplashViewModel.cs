@@ -1,6 +1,5 @@
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Presentation.Commands;
 using System.Windows.Input;
 
 namespace pelsaZo.Application.ViewModels

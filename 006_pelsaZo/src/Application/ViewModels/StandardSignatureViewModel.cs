@@ -3,9 +3,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using ValueType = pelsaZo.Domain.ValueType;
-using pelsaZo.Application.Views.Controls;
-using pelsaZo.Util;
 using pelsaZo.Framework.Dynamic.Models;
 
 namespace pelsaZo.Application.ViewModels

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Presentation.Commands;
 using System.Windows.Input;
 
 namespace pelsaZo.Application.ViewModels

@@ -1,14 +1,9 @@
-using pelsaZo.Application.EnumClasses;
-using pelsaZo.Application.Helper;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Controller.BusinessEvents.eTimesEventRecord;
-using pelsaZo.Controller.Managers;
 
 namespace pelsaZo.Application.ViewModels
 {
     using System.Windows.Input;
     using pelsaZo.Common;
-    using pelsaZo.Data.Domain;
     using pelsaZo.Framework;
 
     /// <summary>

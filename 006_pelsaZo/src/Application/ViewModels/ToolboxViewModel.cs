@@ -2,7 +2,6 @@ namespace pelsaZo.Application.ViewModels
 {
     using System.Windows.Input;
     using pelsaZo.Application.Views.Interfaces;
-    using pelsaZo.Controller.Commands;
     using pelsaZo.Framework;
 
     /// <summary>

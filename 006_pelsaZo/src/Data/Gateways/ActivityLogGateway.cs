@@ -4,7 +4,6 @@ using System.Data;
 using System.Text;
 using pelsaZo.Application;
 using pelsaZo.Domain;
-using pelsaZo.Domain.Validations;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Data;
 using System.Linq;

@@ -1,3 +1,4 @@
+using System;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Data;

@@ -7,8 +7,6 @@ using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Framework.Data;
 using pelsaZo.Domain;
 using pelsaZo.Application;
-using pelsaZo.Application.Interfaces;
-using pelsaZo.Client.Framework.Configuration;
 using telviRo.Data.Gateways;
 
 namespace pelsaZo.Data.Gateways

@@ -9,7 +9,6 @@ using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Cache;
 using pelsaZo.Framework.Data;
-using pelsaZo.Framework.Extensions;
 using pelsaZo.Data.Repositories;
 
 

@@ -7,13 +7,11 @@ using Dapper;
 using pelsaZo.Application;
 using pelsaZo.Common;
 using pelsaZo.Common.Logger;
-using pelsaZo.Data.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Data;
 using pelsaZo.Framework.Data.Sqlite;
-using pelsaZo.Framework.iFace;
 
 namespace pelsaZo.Data.Gateways
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using telviRo.Data.Gateways;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Domain;
-using pelsaZo.Extensions;
 using pelsaZo.Framework;
 using pelsaZo.Framework.Data;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using System;
 using telviRo.Data.Gateways;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Domain;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Domain;
-using pelsaZo.Extensions;
 using pelsaZo.Framework.Data;
 using telviRo.Data.Gateways;
 using Newtonsoft.Json;

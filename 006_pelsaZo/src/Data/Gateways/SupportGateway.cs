@@ -3,7 +3,6 @@ namespace pelsaZo.Data.Gateways
     using pelsaZo.Application;
     using pelsaZo.Data.Gateways.Interfaces;
     using pelsaZo.Domain;
-    using pelsaZo.Extensions;
     using pelsaZo.Framework;
     using pelsaZo.Framework.Data;
     using System;

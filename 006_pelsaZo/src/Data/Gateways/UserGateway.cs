@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Data;
 using telviRo.Data.Gateways;
@@ -88,7 +89,7 @@ namespace pelsaZo.Data.Gateways
         /// </summary>
         public bool isOktaEnabledForService(int serviceId)
         {
-            DataTable dt =  _database.CreateCommand(GatewayQueriesResource.GetServiceRalberenTenantLinkByServiceID)
+            DataTable dt =  _database.CreateCommand(GatewayQueriesResource.GetServiceZollTenantLinkByServiceID)
                             .AddParameter("@ServiceID", DbType.Int64, serviceId).AsDataTable();
             if(dt.Rows.Count > 0)
             {
@@ -99,7 +100,7 @@ namespace pelsaZo.Data.Gateways
 
         public bool GetServiceRalberenTenantLinkByServiceId(int serviceId)
         {
-            DataTable dt = _database.CreateCommand(GatewayQueriesResource.GetServiceRalberenTenantLinkByServiceID)
+            DataTable dt = _database.CreateCommand(GatewayQueriesResource.GetServiceZollTenantLinkByServiceID)
                             .AddParameter("@ServiceID", DbType.Int64, serviceId).AsDataTable();
             if (dt.Rows.Count > 0)
             {
@@ -113,7 +114,7 @@ namespace pelsaZo.Data.Gateways
         /// </summary>
         public bool GetUserRalberenTenantLinkByUsername(string username)
         {
-            DataTable dt = _database.CreateCommand(GatewayQueriesResource.GetUserRalberenTenantLinkByUsername)
+            DataTable dt = _database.CreateCommand(GatewayQueriesResource.GetUserZollTenantLinkByUsername)
                             .AddParameter("@Username", DbType.String, username).AsDataTable();
             if(dt.Rows.Count > 0)
             {

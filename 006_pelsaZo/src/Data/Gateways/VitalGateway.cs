@@ -7,7 +7,6 @@ using telviRo.Data.Gateways;
 using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Data;
-using pelsaZo.Service;
 
 namespace pelsaZo.Data.Gateways
 {

@@ -8,6 +8,8 @@ namespace pelsaZo.Data.Repositories {
 		/// <summary> Original values are unchanged values from the database </summary>
 		Original,
 		/// <summary> Updated values are changed values not yet in the database </summary>
-		Updated
+		Updated,
+		/// <summary> Unchanged is the state after AcceptChanges, the same as Original </summary>
+		Unchanged = Original
 	}
 }

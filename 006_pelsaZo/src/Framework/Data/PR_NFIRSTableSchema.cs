@@ -1,4 +1,3 @@
-using pelsaZo.Framework.Session;
 
 namespace pelsaZo.Framework.Data {
 	/// <summary>

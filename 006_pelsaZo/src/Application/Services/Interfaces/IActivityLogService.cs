@@ -35,7 +35,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <summary>
 		/// To get editable row for forms
 		/// </summary>
-		TableRow GetEditableForms(decimal? patientId);
+		TableRow GetEditableForms(decimal? patientId = null);
 
 		/// <summary>
 		/// To get the pertinent procedure
@@ -50,7 +50,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <summary>
 		/// To get editable row of forms
 		/// </summary>
-		TableRow GetEditableCustomForm(decimal? id);
+		TableRow GetEditableCustomForm(decimal? id = null);
 
 		/// <summary>
 		/// To get form text
@@ -145,7 +145,7 @@ namespace pelsaZo.Application.Services.Interfaces
         /// </summary>
         /// <param name="prid">current chart prid.</param>
         /// <returns>Returns the editable signature. </returns>
-        TableRow GetEditableSignature(decimal? prid);
+        TableRow GetEditableSignature(decimal? prid = null);
 
         /// <summary>
         /// To get editable values for pdf forms.

@@ -111,7 +111,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <param name="criteriaColumn">criteria for update</param>
 		/// <param name="columnToBeUpdatedWithIdentity">columnToBeUpdatedWithIdentity in case of inser</param>
 		/// <returns>success / failure</returns>
-		bool SaveTableRow(TableRow tableRow, string tableName, string criteriaColumn, string columnToBeUpdatedWithIdentity);
+		bool SaveTableRow(TableRow tableRow, string tableName, string criteriaColumn, string columnToBeUpdatedWithIdentity = null);
 
 		/// <summary>
 		/// To save hospital
@@ -142,7 +142,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <param name="tableName">requested table name</param>
 		/// <param name="columns">requested columns</param>
 		/// <returns>Returns a TableRow</returns>
-		TableRow GetBlankTableRow(string tableName, string[] columns);
+		TableRow GetBlankTableRow(string tableName, string[] columns = null);
 
 		/// <summary>
 		/// gets the datatable of unittypes
@@ -157,7 +157,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <summary>
 		/// To get an editable record for EKG Attachment.
 		/// </summary>
-		TableRow GetEditableAttachmentDetails(decimal? patientId);
+		TableRow GetEditableAttachmentDetails(decimal? patientId = null);
 
 		/// <summary>
 		/// To get EKG Attachment Data.

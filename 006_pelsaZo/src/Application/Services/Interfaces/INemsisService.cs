@@ -18,7 +18,7 @@ namespace pelsaZo.Application.Services.Interfaces
         /// </summary>
         /// <param name="chartDetails"></param>
         /// <returns>Dictionary of string (code) and list of string (reports)</returns>
-        (Dictionary<string, List<string>> , List<string>) GetNemsisReports(ChartDetails chartDetails);
+        (Dictionary<string, List<string>> NemsisResultSets, List<string> NemsisReports) GetNemsisReports(ChartDetails chartDetails);
         /// <summary>
         /// Returns validation results for the chart, dataset and version.
         /// </summary>

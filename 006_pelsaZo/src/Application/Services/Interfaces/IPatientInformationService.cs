@@ -1,5 +1,4 @@
 using System;
-using pelsaZo.Application.Services.Implementations;
 using pelsaZo.Data.Repositories;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -64,14 +64,14 @@ namespace pelsaZo.Application.Services.Interfaces
 
 
         TableRow GetEditableInjuryAssessment(decimal? patientId);
-        TableRow GetEditableBodyAssessments(Nullable<Decimal> patientId);
-        TableRow GetEditableBodyPertinentAssessments(decimal? patientId);
-        TableRow GetEditableBodyFindings(Nullable<Decimal> patientId);
+        TableRow GetEditableBodyAssessments(Nullable<Decimal> patientId = null);
+        TableRow GetEditableBodyPertinentAssessments(decimal? patientId = null);
+        TableRow GetEditableBodyFindings(Nullable<Decimal> patientId = null);
 
         TableRow GetEditableBurnAssessment(Nullable<Decimal> patientId);
         TableRow GetEditableBodyAnnotations(Nullable<Decimal> patientId);
-        TableRow GetEditableBurnExaminationDetails(decimal? patientId);
-        TableRow GetEditableRuleOf9Annotations(decimal? patientId);
+        TableRow GetEditableBurnExaminationDetails(decimal? patientId = null);
+        TableRow GetEditableRuleOf9Annotations(decimal? patientId = null);
 
         /// <summary>
         /// criteriaColumn and columnToBeUpdatedWithIdentity act as in the generic SaveTableRow.

@@ -19,6 +19,6 @@ namespace pelsaZo.Application.Services.Interfaces
         /// Finds the serial number for a monitor by its id.
         /// </summary>
         string GetMonitorSerialNumber(string monitorId);
-        TableRow GetTableRow(string tableName, Dictionary<string, object> criteria);
+        TableRow GetTableRow(string tableName, Dictionary<string, object> criteria = null);
     }
 }

@@ -478,7 +478,7 @@ namespace pelsaZo.Application.Services.Interfaces
         /// <summary>
         /// Builds an empty row for the named table holding only the listed columns.
         /// </summary>
-        TableRow GetBlankTableRow(string tableName, string[] columns);
+        TableRow GetBlankTableRow(string tableName, string[] columns = null);
 
         /// <summary>
         /// Returns a single editable pain scale row without any scale filtering.

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Application.Views.Common;
 
 #endregion
 

@@ -10,5 +10,6 @@ namespace pelsaZo.Application.Views.Adorners
         Edit,
         Delete,
         Move,
+        Eraser,
     }
 }

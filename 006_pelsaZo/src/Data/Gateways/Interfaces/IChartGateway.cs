@@ -22,26 +22,6 @@ namespace pelsaZo.Data.Gateways.Interfaces
         ObservableCollection<Chart> GetCharts(bool isPrivilegeUser, bool hospitalDashboardSupport);
 
         /// <summary>
-        /// delete the charts for the prid given.
-        /// </summary>
-        /// <param name="charts">charts collection to be deleted.</param>
-        void DeleteCharts(Chart[] charts);
-
-        /// <summary>
-        /// Upload the charts to the mobile.
-        /// </summary>        
-        /// <param name="charts">collection of charts to be uploaded</param>        
-        /// <returns>true if all the charts are successfully uploaded otherwise false</returns>
-        bool UploadCharts(Chart[] charts);
-
-        /// <summary>
-        /// Retrieves the chart details for the details view.
-        /// </summary>
-        /// <param name="chartId">the chart id</param>
-        /// <returns>returns charts.</returns>
-        ChartDetails GetChartDetails(decimal chartId);
-
-        /// <summary>
         /// datatable of tblUnitType 
         /// </summary>
         DataTable DataTableUnitType { get; }

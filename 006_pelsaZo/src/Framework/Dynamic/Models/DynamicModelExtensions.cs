@@ -62,9 +62,9 @@ namespace pelsaZo.Framework.Dynamic.Models
             return property;
         }
 
-        public static IPropertyDefinition Property(this IDynamicModel model, string propertyName, Type propertyType, Func<object> getPropertyCallback, Action<object> setPropertyCallback)
+        public static IPropertyDefinition Property(this IDynamicModel model, string propertyName, Type propertyType, Func<object> getter, Action<object> setter)
         {
-            return model.Property(propertyName, propertyType, getPropertyCallback, setPropertyCallback, null);
+            return model.Property(propertyName, propertyType, getter, setter, null);
         }
         /// <summary>
         /// A null setter callback leaves Setter null, making the property read-only; the model
@@ -77,6 +77,14 @@ namespace pelsaZo.Framework.Dynamic.Models
             property.Setter = (setPropertyCallback != null) ? (x, y) => setPropertyCallback(y) : (Action<object, object>)null;
             property.Validate = validatePropertyCallback;
             return property;
+        }
+
+        /// <summary>
+        /// A read-only property: it has no setter.
+        /// </summary>
+        public static IPropertyDefinition Property<TProperty>(this IDynamicModel model, string propertyName, Func<TProperty> getPropertyCallback)
+        {
+            return model.Property(propertyName, getPropertyCallback, null, null);
         }
 
         public static IPropertyDefinition Property<TProperty>(this IDynamicModel model, string propertyName, Func<TProperty> getPropertyCallback, Action<TProperty> setPropertyCallback)

@@ -1,4 +1,3 @@
-using evteZaLib;
 using System.Collections.Generic;
 
 namespace pelsaZo.Framework.Dynamic.Views {

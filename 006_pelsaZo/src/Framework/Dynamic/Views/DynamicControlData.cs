@@ -1,4 +1,3 @@
-using lanvaRelLib;
 using log4net;
 using Newtonsoft.Json;
 using System;

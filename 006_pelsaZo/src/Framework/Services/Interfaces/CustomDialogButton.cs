@@ -7,6 +7,12 @@ namespace pelsaZo.Framework.Services.Interfaces {
         OkCancel,
         YesNo,
         YesNoCancel,
-        Update
+        Update,
+        OkOnly,
+        AbortOK,
+        AbortOption,
+        AbortRetryOption,
+        OK,
+        OKCancel
     }
 }

@@ -7,6 +7,9 @@ namespace pelsaZo.Framework.Services.Interfaces {
         Ok,
         Cancel,
         Yes,
-        No
+        No,
+        Abort,
+        Close,
+        OK = Ok
     }
 }

@@ -282,7 +282,9 @@ namespace pelsaZo.Application
     /// <summary>
     /// Used to store DynamicControls
     /// </summary>
-    private Collection<DynamicControlData> allDynamicControls;
+    /// (an object field, made on first use: DynamicControlData holds WPF types, and the context
+    /// must load where WPF is absent, as in the tests of the services beneath)
+    private object allDynamicControls;
 
     /// <summary>
     /// Only Current creates the instance. Field initializers, including the app.config reads, run
@@ -290,8 +292,6 @@ namespace pelsaZo.Application
     /// </summary>
     private OptiMobileContext()
     {
-      this.AllDynamicControls = new Collection<DynamicControlData>();
-
       this.ApplicationVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
       this.DateTimeStyles = DateTimeStyles.None;
       CultureInfo cultureInfo = new CultureInfo("en-US");
@@ -812,9 +812,16 @@ namespace pelsaZo.Application
     public ObservableCollection<object> PMHXSearchDetails { get; set; }
 
     /// <summary>
-    /// Gets or sets ActiveWindow object
+    /// Gets or sets ActiveWindow object. Kept in an object field so that the context (read by the
+    /// services and gateways) loads where WPF is absent (Mono, the tests).
     /// </summary>
-    public Window ActiveWindow { get; set; }
+    public Window ActiveWindow
+    {
+        get { return (Window)activeWindow; }
+        set { activeWindow = value; }
+    }
+
+    private object activeWindow;
 
     /// <summary>
     /// Gets or sets TbfipsDataTable object
@@ -961,7 +968,11 @@ namespace pelsaZo.Application
     {
       get
       {
-        return this.allDynamicControls;
+        if (this.allDynamicControls == null)
+        {
+          this.allDynamicControls = new Collection<DynamicControlData>();
+        }
+        return (Collection<DynamicControlData>)this.allDynamicControls;
       }
 
       set

@@ -1,13 +1,25 @@
 using System;
+using pelsaZo.Framework;
 
 namespace pelsaZo.Domain
 {
     /// <summary>
     /// The chart a screen works on (ids, title, location) and what the open screens share about it.
+    /// PRID notifies its change (PatientInformationController follows it).
     /// </summary>
-    public class ChartDetails
+    public class ChartDetails : Model
     {
-        public decimal PRID { get; set; }
+        private decimal prid;
+        public decimal PRID
+        {
+            get { return prid; }
+            set
+            {
+                if (prid == value) return;
+                prid = value;
+                RaisePropertyChanged("PRID");
+            }
+        }
         public decimal PTID { get; set; }
         public int ChartId { get; set; }
         public string ChartTitle { get; set; }

@@ -17,8 +17,8 @@ namespace pelsaZo.Domain
             }
         }
 
-        private decimal coded;
-        public decimal Coded
+        private decimal? coded;
+        public decimal? Coded
         {
             get { return this.coded; }
             set

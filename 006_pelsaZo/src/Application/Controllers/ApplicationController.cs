@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.Data;
+using pelsaZo.Data.Repositories;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -112,13 +113,15 @@ namespace pelsaZo.Application.Controllers
 
         /// <summary>
         /// The service the local database was made for (SERVICES.SERVICE_ID), or string.Empty when
-        /// there is none or the database cannot be read.
+        /// there is none or the database cannot be read. Before an ApplicationController is built
+        /// (the EKG import, tests) the current data context's database is read.
         /// </summary>
         public static string GetCurrentServiceID()
         {
             try
             {
-                return _currentDatabase.CreateCommand("SELECT SERVICE_ID FROM SERVICES").AsScalar<object>().ToSafeString();
+                var database = _currentDatabase ?? DataContext.Current.Database;
+                return database.CreateCommand("SELECT SERVICE_ID FROM SERVICES").AsScalar<object>().ToSafeString();
             }
             catch (Exception ex)
             {
@@ -307,9 +310,7 @@ namespace pelsaZo.Application.Controllers
 
                 SendSplashMessage("Loading the EKG import configuration...", 80);
                 context.EkgImportType = Convert.ToInt32(ConfigurationManager.AppSettings["EkgImportType"]);
-                var ekgImportDataSet = new DataSet();
-                EkgImportTables.ForEach(t => ekgImportDataSet.Tables.Add(ReadTable(t)));
-                context.EkgImportDataSet = ekgImportDataSet;
+                context.EkgImportDataSet = ReadEkgImportDataSet(_lookupGateway);
 
                 splashController.StartPMHXSearchDetailsForIcd9Layout();
                 SendSplashMessage("Ready", 100);
@@ -325,9 +326,25 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         private DataTable ReadTable(string tableName)
         {
-            var table = _lookupGateway.GetDataTable(tableName, new Dictionary<string, object>());
+            return ReadTable(_lookupGateway, tableName);
+        }
+
+        private static DataTable ReadTable(ILookupGateway lookupGateway, string tableName)
+        {
+            var table = lookupGateway.GetDataTable(tableName, new Dictionary<string, object>());
             table.TableName = tableName;
             return table;
+        }
+
+        /// <summary>
+        /// The service's EKG import configuration as the monitor import (016 MonitorImport) reads
+        /// it: one table a configuration table, named after it.
+        /// </summary>
+        internal static DataSet ReadEkgImportDataSet(ILookupGateway lookupGateway)
+        {
+            var ekgImportDataSet = new DataSet();
+            EkgImportTables.ForEach(t => ekgImportDataSet.Tables.Add(ReadTable(lookupGateway, t)));
+            return ekgImportDataSet;
         }
 
         /// <summary>

@@ -748,7 +748,7 @@ namespace pelsaZo.Application.Controllers
                 HashSet<int> addedUnitSet = new HashSet<int>();
                 object selectedUnitCollection = _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.UNIT_ID];
 
-                foreach (LookupValue item in _viewModel.Lookups["UNIT"])
+                foreach (LookupValue item in (System.Collections.ObjectModel.ObservableCollection<object>)_viewModel.Lookups["UNIT"])
                 {
                     if (item.Value != null)
                     {
@@ -775,7 +775,7 @@ namespace pelsaZo.Application.Controllers
 
                 foreach (LookupValue item in removeUnitCollection)
                 {
-                    _viewModel.Lookups["UNIT"].Remove(item);
+                    ((System.Collections.ObjectModel.ObservableCollection<object>)_viewModel.Lookups["UNIT"]).Remove(item);
                 }
 
                 DataRow[] filteredRows;
@@ -798,7 +798,7 @@ namespace pelsaZo.Application.Controllers
                         LookupValue newItem = new LookupValue();
                         newItem.Display = item[ColumnStringDeclarations.UNIT_LOCAL_ID].ToSafeString();
                         newItem.Value = item[ColumnStringDeclarations.UNIT_ID];
-                        _viewModel.Lookups["UNIT"].Add(newItem);
+                        ((System.Collections.ObjectModel.ObservableCollection<object>)_viewModel.Lookups["UNIT"]).Add(newItem);
                     }
                 }
             }

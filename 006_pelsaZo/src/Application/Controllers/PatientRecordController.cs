@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using pelsaZo.Framework;
 using pelsaZo.Application.ViewModels;
+using pelsaZo.Application.Services;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Data;

@@ -105,8 +105,8 @@ namespace pelsaZo.Application.Controllers
         }
 
         private void SetStateCountyZipBasedOnCityRefOther(string cityCollectionLookup,
-            LookupValue cityZipPopupValue,
-            bool isRaisedFromCity)
+            LookupValue cityZipPopupValue = null,
+            bool isRaisedFromCity = true)
         {
             _model.SetStateCountyZipBasedOnCityRefOther(cityCollectionLookup,
                 cityZipPopupValue,
@@ -132,8 +132,8 @@ namespace pelsaZo.Application.Controllers
         }
 
         private void SetStateCountyZipBasedOnCityRefEMS(string cityCollectionLookup,
-            LookupValue cityZipPopupValue,
-            bool isRaisedFromCity)
+            LookupValue cityZipPopupValue = null,
+            bool isRaisedFromCity = true)
         {
             _model.SetStateCountyZipBasedOnCityRefEMS(cityCollectionLookup,
                 cityZipPopupValue,

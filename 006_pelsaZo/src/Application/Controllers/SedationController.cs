@@ -11,11 +11,16 @@ namespace pelsaZo.Application.Controllers
     /// <summary>
     /// The sedation scale dialog of a vitals entry: one answer for each field of each sedation
     /// scale (the window sums them a scale). The answers of the chart's current vitals event are
-    /// kept in PR_SEDATION_SCALE; Save replaces them, Delete removes them.
+    /// kept in PR_SEDATION_SCALE. Save keeps the picks and closes: the vitals entry writes them
+    /// with its event id when it is saved (VitalController.SaveSedationCommand). Delete removes
+    /// the stored answers at once.
     /// </summary>
     public class SedationController : Controller
     {
-        private readonly ISedationService sedationService;
+        /// <summary>
+        /// Used by the vitals entry to write the picks when it is saved.
+        /// </summary>
+        internal readonly ISedationService sedationService;
         private readonly ILookupService lookupService;
         private readonly ChartDetails chartDetails;
 
@@ -44,15 +49,10 @@ namespace pelsaZo.Application.Controllers
         }
 
         /// <summary>
-        /// The stored answers of the event are replaced by the picked ones (empty picks are
-        /// skipped).
+        /// The picks stay in SelectedItems for the vitals save; the window closes.
         /// </summary>
         private void SaveCommand()
         {
-            sedationService.DeleteSedationDetails(chartDetails.PRID, chartDetails.SelectedEventId);
-            model.SelectedItems.Where(s => s != null && s.Value != null)
-                .ForEach(s => sedationService.InsertSedationDetails(chartDetails.PRID, s.Value, chartDetails.SelectedEventId));
-            model.PrSedationScaleCollection = sedationService.GetPrSedationScaleDetails(chartDetails.PRID, chartDetails.SelectedEventId);
             model.Close();
         }
 

@@ -41,7 +41,7 @@ namespace pelsaZo.Application.Controllers
                 {
                     // The pertinent is picked from the TOTGCSPERTINENT lookup by its fixed Value.
                     // If no entry matches, null is stored.
-                    var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value == 8867) as LookupValue;
+                    var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value.GetDecimal() == 8867) as LookupValue;
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_TOTALGCSSCORE).SetValue<LookupValue>("TOTGCSPRTINENTVALUE", totgcs);
 
                 }
@@ -73,7 +73,7 @@ namespace pelsaZo.Application.Controllers
 
                 if (visitalModel.IsTOTGCSEnable)
                 {
-                    var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value == 8867) as LookupValue;
+                    var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value.GetDecimal() == 8867) as LookupValue;
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_TOTALGCSSCORE).SetValue<LookupValue>("TOTGCSPRTINENTVALUE", totgcs);
 
                 }
@@ -102,7 +102,7 @@ namespace pelsaZo.Application.Controllers
 
                 if (visitalModel.IsTOTGCSEnable)
                 {
-                    var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value == 8867) as LookupValue;
+                    var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value.GetDecimal() == 8867) as LookupValue;
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_TOTALGCSSCORE).SetValue<LookupValue>("TOTGCSPRTINENTVALUE", totgcs);
 
                 }
@@ -280,7 +280,7 @@ namespace pelsaZo.Application.Controllers
             {
                 // The tripGas argument to GetVitals is 1 only for VS_RESP_EFFORT and 0 for every
                 // other column.
-                int? tripGas = 0;
+                int tripGas = 0;
                 if (colnameIterate== "VS_RESP_EFFORT")
                 {
                     tripGas = 1;

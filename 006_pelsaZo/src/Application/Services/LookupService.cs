@@ -26,7 +26,7 @@ namespace pelsaZo.Application.Services
             return gateway.GetFilteredLookupFor(lookupType).Where(l => l.Criteria.Compare(criteria)).ToArray();
         }
 
-        public IEnumerable<LookupValue> GetFilteredLookupFor(string lookupType)
+        public IEnumerable<FilteredLookupValue> GetFilteredLookupFor(string lookupType)
         {
             return gateway.GetFilteredLookupFor(lookupType);
         }

@@ -51,8 +51,8 @@ namespace pelsaZo.Application.Services
             var ws = new NEMSISService();
             // Both directories are set in process-wide app settings before validation so the
             // schematron and XSD loaders resolve their files relative to the working directory.
-            ConfigurationManager.AppSettings.Set("schematronFileDirectory", "./SCHEMATRON/");
-            ConfigurationManager.AppSettings.Set("xsdFileDirectory", "./XSD/");
+            SetAppSetting("schematronFileDirectory", "./SCHEMATRON/");
+            SetAppSetting("xsdFileDirectory", "./XSD/");
             int identifier = (int)schemaRequest;
 
             if (schemaVersion == "3.3.4")
@@ -107,6 +107,22 @@ namespace pelsaZo.Application.Services
                 var log = new nemsisbase.GenerationLogger();
                 log.Errors.Add(e.Message);
                 return ConvertToNemsisValidationResultList(log, "NEMSIS EXPORT");
+            }
+        }
+
+        /// <summary>
+        /// Sets a process-wide app setting in memory. Where the settings are read-only (Mono) the
+        /// value stays as the config file gives it; the validators default to the same folders.
+        /// </summary>
+        private static void SetAppSetting(string key, string value)
+        {
+            try
+            {
+                ConfigurationManager.AppSettings.Set(key, value);
+            }
+            catch (Exception e) when (e is NotSupportedException || e is ConfigurationErrorsException)
+            {
+                LogManager.GetLogger(LogType.FileOnly).Info($"The setting {key} is read-only here: {e.Message}");
             }
         }
 

@@ -24,7 +24,7 @@ namespace pelsaZo.Application.Services.Interfaces
         /// </summary>
         /// <param name="lookupType">the lookup type to search for in the database containing the lookup table of values</param>
         /// <returns>an IEnumerable of LookupValues for the specificed lookupType</returns>
-        IEnumerable<LookupValue> GetFilteredLookupFor(string lookupType);
+        IEnumerable<FilteredLookupValue> GetFilteredLookupFor(string lookupType);
 
         /// <summary>
         /// Add Description field as well in this method for retriving the president values for Patient Demographics

@@ -12,7 +12,7 @@ namespace pelsaZo.Application.Services.Interfaces
     /// </summary>
     public interface ISecondarySurveyService
     {
-        TableRow GetTableRow(string tableName, Dictionary<string, object> criteria);
+        TableRow GetTableRow(string tableName, Dictionary<string, object> parameters);
         /// <summary>
         /// seq picks which exam pass of the chart is read, so one chart can hold several body
         /// exams.
@@ -31,9 +31,9 @@ namespace pelsaZo.Application.Services.Interfaces
         bool DeleteSkinSecondarySurvey(TableRow row);
 
         bool DeleteRow(TableRow tableRow, string tableName);
-        DataTable GetDataTable(string tableName, Dictionary<string, object> criteria);
+        DataTable GetDataTable(string tableName, Dictionary<string, object> parameters);
         bool InsertRow(TableRow tableRow, string tableName);
-        bool SaveTableRow(TableRow tableRow, string tableName, string criteriaColumn, string columnToBeUpdatedWithIdentity);
+        bool SaveTableRow(TableRow row, string tableName, string pkColumnName, string id);
 
         /// <summary>
         /// Each normal list has a "Pertinent" twin holding the pertinent findings, and both take

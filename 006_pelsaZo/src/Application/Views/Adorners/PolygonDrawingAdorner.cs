@@ -22,13 +22,27 @@ namespace pelsaZo.Application.Views.Adorners {
             Size adornerSize) : base(adornedImage, bodyPart, adornerLocation, adornerSize) {
         }
 
+        /// <summary>
+        /// A region outlined by the closed polygon through points (image coordinates); location
+        /// and size are its bounding box.
+        /// </summary>
+        public PolygonDrawingAdorner(Image adornedImage, HumanBodyPart bodyPart, Point adornerLocation,
+            Size adornerSize, Point[] points) : this(adornedImage, bodyPart, adornerLocation, adornerSize) {
+            var figure = new PathFigure { StartPoint = points[0], IsClosed = true };
+            for (int i = 1; i < points.Length; i++) {
+                figure.Segments.Add(new LineSegment(points[i], true));
+            }
+
+            polygonGeometry = new PathGeometry();
+            polygonGeometry.Figures.Add(figure);
+        }
+
         #endregion
 
         #region Protected Methods
 
         /// <summary>
-        /// polygonGeometry is never assigned in this class, so DrawGeometry is called with a null
-        /// geometry.
+        /// Only an adorner made with points has a polygon; without one DrawGeometry draws nothing.
         /// </summary>
         protected override void OnRender(DrawingContext drawingContext) {
             if (renderBrush == null) {

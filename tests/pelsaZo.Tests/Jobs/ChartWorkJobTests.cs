@@ -1,0 +1,119 @@
+using pelsaZo.Application;
+using pelsaZo.Application.Services;
+using pelsaZo.Application.Services.Interfaces;
+using pelsaZo.Data.Repositories;
+using pelsaZo.Domain;
+using pelsaZo.Framework.Data.Sqlite;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace pelsaZo.Tests.Jobs
+{
+    /// <summary>
+    /// Work on an open chart: sections filled as their controllers save them, the checks before
+    /// closing and the lock, and the crew's electronic signature.
+    /// </summary>
+    [Collection("Jobs")]
+    public class ChartWorkJobTests
+    {
+        private readonly JobsFixture fixture;
+        private readonly IChartService charts;
+        private readonly decimal prid;
+
+        public ChartWorkJobTests(JobsFixture fixture)
+        {
+            this.fixture = fixture;
+            DataContext.Current = new DataContext(fixture.Database);
+            charts = fixture.Resolve<IChartService>();
+            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
+            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
+            prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "W-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+        }
+
+        private object Column(string table, string column)
+        {
+            return fixture.Manager.ExecuteScalar("SELECT " + column + " FROM " + table + " WHERE PRID = " + prid);
+        }
+
+        [Fact]
+        public void Sections_AreSavedAsTheirControllersSaveThem()
+        {
+            // Vitals (VitalController.SaveVitals): saved, then its id becomes the event id.
+            var vitals = fixture.Resolve<IVitalService>();
+            var row = vitals.GetEditableVitals(null, prid);
+            row["PRID"] = prid;
+            row["DT"] = new DateTime(2024, 5, 1, 10, 20, 0);
+            row["VS_HR"] = 88;
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            var eventId = row["SQL_PR_VITALS_ID"].GetDecimal();
+            row["EVENTID"] = eventId;
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
+            Assert.True(eventId > 0);
+            Assert.Equal(88m, vitals.GetEditableVitals(eventId, prid)["VS_HR"].GetDecimal());
+
+            // Motor vehicle crash (AutomatedCollisionController): the vehicle texts on PR_MVI.
+            var collision = fixture.Resolve<IAutomatedCollisionService>();
+            var mvi = collision.GetEditableMVIDetails(prid);
+            mvi["PRID"] = prid;
+            mvi["ACN_VEHICLE_MAKE"] = "Ford";
+            Assert.True(collision.SaveMVIDetails(mvi, "SQL_PR_MVI_ID", "PR_MVI", "SQL_PR_MVI_ID"));
+            Assert.Equal("Ford", collision.GetEditableMVIDetails(prid)["ACN_VEHICLE_MAKE"].ToSafeString());
+
+            // History of present illness (CCSCHPIController) and the billing payment method.
+            fixture.Resolve<ICCSCHPIService>().UpdateHpi(prid, "Fell from ladder");
+            Assert.Equal("Fell from ladder", Column("PR_MAIN", "HPI"));
+            var billing = fixture.Resolve<IBillingInformationService>();
+            billing.InsertPaymentDetails(prid, 2);
+            Assert.Equal(2m, billing.GetPrimaryPaymentDetails(prid)["PRIMARY_PAY_METHOD"].GetDecimal());
+
+            // The chart audit (AuditController) keeps who changed what.
+            Assert.True(fixture.Resolve<IAuditService>().InsertAudit(new AuditModel { UserId = 7, DT = DateTime.Now, Template = "Vitals saved", PRID = (int)prid, DeviceId = "TABLET-01" }));
+            Assert.Equal("Vitals saved", Column("AUDIT_ALL_MOBILE", "TEMPLATE"));
+        }
+
+        [Fact]
+        public void CloseChart_ReportsMissingUnitBaseAndTimesOutOfOrder_ThenLocksTheChart()
+        {
+            // The service's billing settings, as synchronization brings them (no billing generation).
+            fixture.Seed("INSERT OR REPLACE INTO SERVICES_BILLING (SERVICE_ID, GENERATE_METHOD) VALUES (1, 0)");
+            fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = NULL, BASE_ID = NULL, DT_DISP = '2024-05-01 10:01:00', DT_ENROUTE = '2024-05-01 09:00:00' WHERE PRID = " + prid);
+
+            var issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
+            Assert.Contains("Unit is missing", issues);
+            Assert.Contains("Base is missing", issues);
+            Assert.Contains(issues, m => m != null && m.Contains("cannot be less than"));
+
+            fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = 10, BASE_ID = 3, DT_ENROUTE = '2024-05-01 10:05:00' WHERE PRID = " + prid);
+            issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
+            Assert.DoesNotContain("Unit is missing", issues);
+            Assert.DoesNotContain(issues, m => m != null && m.Contains("cannot be less than"));
+
+            charts.LockChart(prid);
+            Assert.True(charts.GetCharts.Single(c => c.ChartId == prid).IsLocked);
+        }
+
+        [Fact]
+        public void Sign_TheCrewMemberSignsWithThePin_AndTheSignatureCanBeWithdrawn()
+        {
+            var signatures = fixture.Resolve<IElectronicSignatureService>();
+            var crew = fixture.Resolve<ICrewService>();
+            var medic = new User { UserId = 7, UserName = "medic", Pin = fixture.Server.EncryptPassword("4321") };
+
+            Assert.True(crew.IsCrewMember(prid, 7));
+            Assert.False(crew.IsCrewMember(prid, 8));
+            Assert.False(fixture.Resolve<IAuthenticationService>().ValidatePin(medic, "1111"));
+            Assert.True(fixture.Resolve<IAuthenticationService>().ValidatePin(medic, "4321"));
+
+            var signed = new DateTime(2024, 5, 1, 11, 0, 0);
+            signatures.InsertSignature(new ElectronicSignature(prid, 1, 7, signed, null).ToTableRow());
+            Assert.Equal(7m, signatures.GetSignatures(prid).Single().UserId);
+            Assert.Equal(signed, signatures.GetLatestSignature(prid));
+
+            signatures.DeleteSignature(prid);
+            Assert.Empty(signatures.GetSignatures(prid));
+            Assert.Null(signatures.GetLatestSignature(prid));
+        }
+    }
+}

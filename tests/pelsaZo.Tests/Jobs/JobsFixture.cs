@@ -1,0 +1,147 @@
+using EmsServer;
+using Funq;
+using pelsaZo.Application.Services;
+using pelsaZo.Data.Repositories;
+using pelsaZo.Database;
+using pelsaZo.emsWebApi.gateway;
+using pelsaZo.Framework.Data;
+using pelsaZo.Framework.Data.Sqlite;
+
+using pelsaZo.Framework.Services.Interfaces;
+using pelsaZo.RESTService;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using Xunit;
+
+namespace pelsaZo.Tests.Jobs
+{
+    /// <summary>
+    /// What the program has after its first start on a device: the server stand-in (stubs/EmsServer)
+    /// on the address App.config names, the medic (user 7, service 1) signed in, and the local
+    /// database made as SetupDevice makes it (meldaRel's CreateDatabase over 008 from the served
+    /// schema 006 src/Data/Schema/pelsaZo.sql). The services come from 006's ServiceRegistrar, as
+    /// the program builds them; only the message box (a WPF window) is replaced by a recorder.
+    /// </summary>
+    public sealed class JobsFixture : IDisposable
+    {
+        public readonly EmsServerHost Server = new EmsServerHost();
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "pz-jobs-" + Guid.NewGuid().ToString("N"));
+        public readonly ConnectionManagerSQLite Manager;
+        public readonly IDatabase Database;
+        public readonly Container Container = new Container();
+        public readonly RecordingMessageBox Messages = new RecordingMessageBox();
+        public readonly string Password;
+
+        public JobsFixture()
+        {
+            // Mono: naming the encoder keeps App.config in force once System.Web builds a query.
+            System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+            var data = Path.Combine(Folder, "server");
+            Directory.CreateDirectory(data);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "pelsaZo.sql"), Path.Combine(data, "pelsaZo.sql"));
+            Server.Start(new Uri(ConfigurationManager.AppSettings["BaseSynchronizationUrl"]).Port, data);
+            Password = Server.EncryptPassword("medic1");
+
+            // As ApplicationController.Run starts it (the program's Okta check always answers here).
+            meldaRel.Communications.OktaOnlineAuthenticationService = new NoOktaCheck();
+            meldaRel.Communications.CurrentServiceID = 1;
+            WarmUpSoapClient();
+            meldaRel.Communications.VerifyUserAccount("medic", Password);
+            Manager = new ConnectionManagerSQLite(new ConnectionManagerConfiguration(Path.Combine(Folder, "local.db"), string.Empty));
+            meldaRel.Communications.ConnectionManager = Manager;
+            Assert.True(meldaRel.Communications.CreateDatabase(Manager));
+            // SetupDevice then downloads the service's configuration (SERVICES, CMDFAC, code tables).
+            if (meldaRel.Communications.StartConfigurationUpdates(Manager))
+            {
+                while (meldaRel.Communications.ContinueConfigDownload(Manager))
+                {
+                }
+            }
+            Database = new SQLiteDatabase(Manager);
+            DataContext.Current = new DataContext(Database);
+
+            new ServiceRegistrar().RegisterDependencies(Container);
+            Container.Register(Manager);
+            Container.Register<IDatabase>(Database);
+            Container.Register<IMessageBoxService>(Messages);
+            Container.Register<IGatewayConfiguration>(c => new GatewayConfiguration());
+            Container.Register<ISendHttpRequest>(c => new SendHttpRequest());
+        }
+
+        /// <summary>
+        /// Mono's WCF finds the configured contract by scanning every loaded assembly's types;
+        /// pelsaZo.dll's WPF types do not load here, so the first scan throws. Mono remembers a
+        /// scanned assembly even then, so a repeated lookup skips it and finds meldaRel's contract.
+        /// </summary>
+        private static void WarmUpSoapClient()
+        {
+            for (int attempt = 0; attempt < 20; attempt++)
+            {
+                try
+                {
+                    new meldaRel.MobileServer.MobileServiceClient("XMLBasedMobileComm").Abort();
+                    return;
+                }
+                catch (System.Reflection.ReflectionTypeLoadException)
+                {
+                }
+            }
+        }
+
+        public T Resolve<T>()
+        {
+            return Container.Resolve<T>();
+        }
+
+        /// <summary>Runs SQL on the local database (reference rows as synchronization fills them).</summary>
+        public void Seed(string sql)
+        {
+            Manager.ExecuteNonQuery(sql);
+        }
+
+        public void Dispose()
+        {
+            DataContext.Current = null;
+            Server.Dispose();
+            Manager.Dispose();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+
+        private class NoOktaCheck : IOktaOnlineAuthenticationService
+        {
+            public bool CheckOktaAuthorizationEvent(UserCredentials userCredentials) { return true; }
+        }
+    }
+
+    [CollectionDefinition("Jobs")]
+    public class JobsCollection : ICollectionFixture<JobsFixture>
+    {
+    }
+
+    /// <summary>The message box the controllers use, answering as told and keeping what it showed.</summary>
+    public class RecordingMessageBox : IMessageBoxService
+    {
+        public readonly List<string> Shown = new List<string>();
+        public CustomDialogResult Answer = CustomDialogResult.Yes;
+
+        private CustomDialogResult Show(string message)
+        {
+            Shown.Add(message);
+            return Answer;
+        }
+
+        public CustomDialogResult ShowMessage(string message) { return Show(message); }
+        public CustomDialogResult ShowMessage(string windowTitleMessage, string message) { return Show(message); }
+        public CustomDialogResult ShowYesNo(string windowTitle, string message, CustomDialogIcon icon) { return Show(message); }
+        public CustomDialogResult ShowYesNo(string windowTitle, string message, CustomDialogIcon icon, string button1Label, string button2Label) { return Show(message); }
+        public CustomDialogResult ShowYesNoCancel(string windowTitle, string message, CustomDialogIcon icon) { return Show(message); }
+        public CustomDialogResult ShowOkCancel(string windowTitle, string message, CustomDialogIcon icon) { return Show(message); }
+        public CustomDialogResult ShowOk(string windowTitle, string message, CustomDialogIcon icon) { return Show(message); }
+        public CustomDialogResult ShowOkCancelWithText(string windowTitle, string message, CustomDialogIcon icon, ref string textValue) { return Show(message); }
+        public CustomDialogResult ShowOkCancelWithLabel(string windowTitle, string message, CustomDialogIcon icon, string RESPACTION, string RESPACTIONDESC, string msg, string msgs) { return Show(message); }
+        public CustomDialogResult ShowOkCancelWithLabel(string windowTitle, string message, CustomDialogIcon icon, string RESPACTION, string RESPACTIONDESC, int countDown, string msg, string msgs) { return Show(message); }
+        public CustomDialogResult ShowUpdateQuestion(string windowTitle, string message, CustomDialogIcon icon) { return Show(message); }
+    }
+}

@@ -29,5 +29,18 @@ namespace System
                 collection.Add(item);
             }
         }
+
+        /// <summary>
+        /// Adds the items to any Collection, e.g. the page list that several page groups fill.
+        /// </summary>
+        public static void AddRange<T>(this Collection<T> collection, IEnumerable<T> items)
+        {
+            if (items == null)
+                return;
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
     }
 }

@@ -15,6 +15,15 @@ namespace System
         /// <summary>
         /// True when the whole text is a number ("12", "-3.5"); empty text is not.
         /// </summary>
+        /// <summary>
+        /// The string as an int, or defaultValue when it is not one.
+        /// </summary>
+        public static int ToInt32(this string value, int defaultValue)
+        {
+            int result;
+            return int.TryParse(value, out result) ? result : defaultValue;
+        }
+
         public static bool IsNumeric(this string value)
         {
             return decimal.TryParse(value, out var number);

@@ -1,10 +1,7 @@
 namespace pelsaZo.Presentation.UserControls
 {
-    using pelsaZo.Application.Commands.ChartCommands;
     using pelsaZo.Application.ViewModels;
-    using pelsaZo.Database.Repository;
     using pelsaZo.Domain;
-    using pelsaZo.Domain.ObjectByTypes;
     using pelsaZo.Presentation.Services;
     using Funq;
     using System;

@@ -1,12 +1,6 @@
 using pelsaZo.Application;
 using pelsaZo.Application.Controllers;
-using pelsaZo.Data.MappingModels;
 using pelsaZo.Framework;
-using pelsaZo.Framework.Services.EventManager;
-using pelsaZo.Identity;
-using pelsaZo.MobileDatabase;
-using pelsaZo.Services;
-using pelsaZo.Validation.Rules;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,9 +101,9 @@ namespace pelsaZo.Presentation.UserControls
                 {
                     SetBindingInSelectorControl(frameworkSenderControl, control, RadioButton.IsCheckedProperty, FrameworkElement.TagProperty);
                 }
-                else if (control.GetType().Equals(typeof(UCDateTimeSelector)))
+                else if (control.GetType().Equals(typeof(UCDateTimePicker)))
                 {
-                    SetBindingInSelectorControl(frameworkSenderControl, control, UCDateTimeSelector.SelectedDateTimeProperty, FrameworkElement.TagProperty);
+                    SetBindingInSelectorControl(frameworkSenderControl, control, UCDateTimePicker.SelectedDateTimeProperty, FrameworkElement.TagProperty);
                 }
             }
         }

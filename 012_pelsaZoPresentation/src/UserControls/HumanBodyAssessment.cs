@@ -857,15 +857,34 @@ namespace pelsaZo.Presentation.UserControls
         /// </summary>
         private void DisplayImage()
         {
-            // The key joins the body type and view names, for example Male with Front. The image
-            // is loaded from the application's own resources.
-            string path = HumanBodyPartHelper.BodyImagePath[_viewModel.BodyType.ToString() + _viewModel.BodyView.ToString()];
+            // The image is one of the diagram paths that HumanBodyPartHelper.BodyImagePath lists,
+            // loaded from the resources of the assembly that path names.
+            string path = BodyImagePathFor(_viewModel.BodyType, _viewModel.BodyView, _viewModel.NemsisVersion >= 5);
             BitmapImage bi = new BitmapImage();
             bi.BeginInit();
-            bi.UriSource = new Uri("pack://application:,,,/pelsaZo;Component/" + path, UriKind.RelativeOrAbsolute);
+            bi.UriSource = new Uri("pack://application:,,," + path, UriKind.RelativeOrAbsolute);
             bi.EndInit();
             humanBody.Source = bi;
         }
+
+        /// <summary>
+        /// The diagram path of a body type and view: the type's folder (Girl is drawn as Infant),
+        /// then its front, back, anterior or posterior picture, the "ems_new" one of the last two
+        /// under NEMSIS 3.5. Names match without case and underscores ("MaleAnterior.png" and
+        /// "male_anterior_ems_new.png"); a view with no picture of its own throws.
+        /// </summary>
+        private static string BodyImagePathFor(HumanBodyType bodyType, HumanBodyView bodyView, bool isNemsis35)
+        {
+            string folder = bodyType == HumanBodyType.Male ? "Male" : bodyType == HumanBodyType.Female ? "Female" : bodyType == HumanBodyType.Boy ? "Boy" : "Infant";
+            string view = bodyView.ToString().ToLowerInvariant();
+            if (isNemsis35 && (bodyView == HumanBodyView.Anterior || bodyView == HumanBodyView.Posterior))
+            {
+                view += "emsnew";
+            }
+            return HumanBodyPartHelper.BodyImagePath.Keys.First(k => k.Contains("/" + folder + "/")
+                && System.IO.Path.GetFileNameWithoutExtension(k).Replace("_", string.Empty).ToLowerInvariant() == folder.ToLowerInvariant() + view);
+        }
+
         private void btnFrontBack_Click(object sender, RoutedEventArgs e)
         {
             // A checked toggle means Back. BodyFrontBackView keeps the last front/back choice,
@@ -2243,7 +2262,7 @@ namespace pelsaZo.Presentation.UserControls
             }
             // First-degree burns are left out of BodyBurned. With the figures above it is 9 + 1 =
             // 10.
-            burnVm.BodyBurned = burnVm.Assessment.SecondDegree + burnVm.Assessment.ThirdDegree;
+            burnVm.BodyBurned = (int)(burnVm.Assessment.SecondDegree + burnVm.Assessment.ThirdDegree);
         }
 
         private void ResetBurnAssessment(SecondarySurveyBurnAssessmentViewModel burnVm)

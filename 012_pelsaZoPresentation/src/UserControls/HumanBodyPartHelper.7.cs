@@ -116,7 +116,7 @@ namespace pelsaZo.Presentation.UserControls
                 // The decimal? column is compared with int 1 via lifted equality. A null data
                 // point compares false, so the three back quadrants are only added when the stored
                 // value is exactly 1.
-                if (Tables.GetValue<DynamicModel>(pelsaZo.Application.TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(pelsaZo.Application.ColumnStringDeclarations.DP_INTRATHORACIC) == xpos)
+                if (Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC) == xpos)
                 {
                     // Sits at x 198 to 218, across the narrow back column at 199.5 to 214.5.
                     rectAdorner = CreateSubBodyPart(humanBody, HumanBodyPart.MaleBackAbdomen, new List<HumanBodyView> { HumanBodyView.Back }, new Point(198, 141), new Size(20, 45));

@@ -6,7 +6,6 @@ namespace pelsaZo.Presentation.UserControls
 	using System.Collections.Generic;
 	using System.Linq;
 	using pelsaZo.Domain;
-	using pelsaZo.Domain.Security;
 	using pelsaZo.Presentation.Views;
 	using pelsaZo.UserControlModel;
 	using System;
@@ -14,7 +13,6 @@ namespace pelsaZo.Presentation.UserControls
 	using System.Windows.Controls;
 	using System.Windows.Input;
 	using System.Windows.Media;
-	using VirtualKeyboard;
 
 	#endregion
 

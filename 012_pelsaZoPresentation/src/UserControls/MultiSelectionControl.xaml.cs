@@ -1,14 +1,10 @@
 #region Namespace Declarations
 using pelsaZo.Application;
-using pelsaZo.Application.Factories;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Common;
-using pelsaZo.Data.MappingModels;
 using pelsaZo.Domain;
-using pelsaZo.Framework.Services.EventManager;
 using pelsaZo.Presentation.UserControls;
 using pelsaZo.Presentation.Views;
-using pelsaZo.Services;
 using pelsaZo.UserControlModel;
 using Funq;
 using System;

@@ -105,7 +105,7 @@ namespace pelsaZo.Presentation.UserControls
             else
             {
                 MultiSelectPopupWindow dialog = new MultiSelectPopupWindow();
-                var activeWindow = FenveVoContext.Current.ActiveWindow;
+                var activeWindow = OptiMobileContext.Current.ActiveWindow;
                 // The dialog is owned by the app's active window only while that window is active;
                 // otherwise it has no owner.
                 dialog.Owner = (activeWindow != null && activeWindow.IsActive ? activeWindow : null);
@@ -154,7 +154,7 @@ namespace pelsaZo.Presentation.UserControls
         /// </summary>
         private static void OpenPMHXWindow(Button button)
         {
-            var lookupForSearch = FenveVoContext.Current.PMHXSearchDetails;
+            var lookupForSearch = OptiMobileContext.Current.PMHXSearchDetails;
             var selectedLookups = GetModelProperty(button) as IEnumerable;
 
             var lookupToSave = new ObservableCollection<object>();
@@ -173,7 +173,7 @@ namespace pelsaZo.Presentation.UserControls
                 lookupToSave,
                 messageBoxServiceObj);
 
-            var activeWindow = FenveVoContext.Current.ActiveWindow;
+            var activeWindow = OptiMobileContext.Current.ActiveWindow;
             var owner = (activeWindow != null && activeWindow.IsActive) ?
                 activeWindow as IView :
                 null;

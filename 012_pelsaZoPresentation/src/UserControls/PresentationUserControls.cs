@@ -20,6 +20,7 @@ using System.Timers;
 
 namespace pelsaZo.Presentation.UserControls
 {
+#if OLD_HUMANBODYPARTHELPER // older copy of HumanBodyPartHelper (HumanBodyPartHelper.cs + .2-.10 is built)
     /// <summary>
     /// Lookup tables built once, on first use of the class. Both dictionaries are shared by all
     /// callers. The properties have no setter, but the dictionary contents can still be changed.
@@ -204,6 +205,7 @@ namespace pelsaZo.Presentation.UserControls
         #endregion
 
     }
+#endif
 
     /// <summary>
     /// Interaction logic for ImageSelectPopupWindow.xaml

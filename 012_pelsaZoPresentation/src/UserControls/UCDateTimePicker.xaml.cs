@@ -20,7 +20,7 @@ namespace pelsaZo.Presentation.UserControls
 		///     The selected date time property
 		/// </summary>
 		public static readonly DependencyProperty SelectedDateTimeProperty =
-			DependencyProperty.Register("SelectedDateTime", typeof(DateTime), typeof(UCDateTimePicker));
+			DependencyProperty.Register("SelectedDateTime", typeof(DateTime?), typeof(UCDateTimePicker));
 
 		#endregion
 
@@ -48,9 +48,9 @@ namespace pelsaZo.Presentation.UserControls
 		/// <value>
 		///     The selected date time.
 		/// </value>
-		public DateTime SelectedDateTime
+		public DateTime? SelectedDateTime
 		{
-			get { return (DateTime)GetValue(SelectedDateTimeProperty); }
+			get { return (DateTime?)GetValue(SelectedDateTimeProperty); }
 			set { SetValue(SelectedDateTimeProperty, value); }
 		}
 	}

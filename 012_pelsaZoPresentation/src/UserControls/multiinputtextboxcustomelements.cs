@@ -88,7 +88,7 @@ namespace pelsaZo.Presentation.UserControls
             window.IsNumeric = GetIsNumeric(control);
             // The popup gets an owner only when the context's active window exists and is
             // currently active; otherwise it is shown without one.
-            window.Owner = FenveVoContext.Current.ActiveWindow != null && (FenveVoContext.Current.ActiveWindow.IsActive) ? FenveVoContext.Current.ActiveWindow : null;
+            window.Owner = OptiMobileContext.Current.ActiveWindow != null && (OptiMobileContext.Current.ActiveWindow.IsActive) ? OptiMobileContext.Current.ActiveWindow : null;
             window.DataContext = new UserControlModel.MulitpleTextBoxPopupDataContext()
             {
                 List = GetItemsSource(control)

@@ -135,7 +135,7 @@ namespace pelsaZo.Presentation.UserControls
             control.Focusable = false;
             var window = new MultiSelectPopupWindow();
             // To fix a issue where kiosk window is loading after showing this modal popup
-            window.Owner = FenveVoContext.Current.ActiveWindow != null && (FenveVoContext.Current.ActiveWindow.IsActive) ? FenveVoContext.Current.ActiveWindow : null;
+            window.Owner = OptiMobileContext.Current.ActiveWindow != null && (OptiMobileContext.Current.ActiveWindow.IsActive) ? OptiMobileContext.Current.ActiveWindow : null;
             // The popup gets the full list, the member names that say which property is shown and
             // which is stored, the current selection for preselection, and the button's content as
             // its title.

@@ -3,8 +3,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using pelsaZo.Domain;
 using pelsaZo.Library;
-using pelsaZo.Presentation.Events;
-using pelsaZo.Services;
 
 namespace pelsaZo.Presentation.Views
 {

@@ -1,10 +1,7 @@
 using System.Windows.Controls;
 using System.Windows.Threading;
 using pelsaZo.Domain;
-using pelsaZo.Presentation.Configuration;
-using pelsaZo.Services;
 using pelsaZo.Synchronization;
-using MahApps.Metro.Controls;
 
 namespace pelsaZo.Presentation.Views
 {

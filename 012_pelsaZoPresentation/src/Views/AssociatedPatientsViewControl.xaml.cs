@@ -1,4 +1,3 @@
-using pelsaZo.Application.ViewModels.CMH;
 using System.Windows.Controls;
 
 namespace pelsaZo.Presentation.Views

@@ -1,19 +1,12 @@
-using pelsaZo.Application.Properties;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Container;
 using pelsaZo.Framework;
-using pelsaZo.Library.ServiceApplicationClient;
 using System.Windows;
-using ResourceApp = pelsaZo.Language.Properties.Resources;
 using pelsaZo.Application.Services;
-using pelsaZo.Library.ViewModels;
-using pelsaZo.Library.Service;
 using pelsaZo.Domain;
 
 using System.Windows.Media.Animation;
 using System;
 using pelsaZo.Application.Views.Interfaces;
-using pelsaZo.Services;
 
 
 namespace pelsaZo.Presentation.Views

@@ -9,17 +9,10 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using pelsaZo.Application.Services;
 using System.Data.SqlTypes;
-using pelsaZo.Framework.Helpers;
-using evteZaConfig;
 using System.Windows.Markup;
 using System.Windows.Automation.Peers;
-using Extensions;
-using emsProtocolLib;
-using evteZaDal;
-using pelsaZo.Presentation.Converters;
 using pelsaZo.Common.Logger;
 using pelsaZo.Application;
-using pelsaZo.Application.Repository.Models.Session;
 using System.Runtime.CompilerServices;
 
 namespace pelsaZo.Presentation.Views

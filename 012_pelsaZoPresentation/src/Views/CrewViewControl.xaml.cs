@@ -1,8 +1,5 @@
 using pelsaZo.Application.Services;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Library.Helper;
-using pelsaZo.Library.ViewModels;
-using pelsaZo.Services;
 using System.Windows;
 using System.Windows.Controls;
 

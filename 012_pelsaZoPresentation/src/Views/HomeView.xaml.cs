@@ -1,7 +1,6 @@
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Framework;
-using pelsaZo.Presentation.Converters;
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -9,8 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Newtonsoft.Json;
-using Extensions;
-using pelsaZo.Framework.Helpers;
 
 namespace pelsaZo.Presentation.Views
 {

@@ -1,7 +1,11 @@
+using pelsaZo.Application.ViewModels;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Framework;
 using System;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.ComponentModel;
 
 namespace pelsaZo.Presentation.Views
@@ -18,6 +22,28 @@ namespace pelsaZo.Presentation.Views
             // 1920x1080 screen the window is about 680 high and 787 wide.
             this.Height = SystemParameters.PrimaryScreenHeight * 0.63;
             this.Width = SystemParameters.PrimaryScreenWidth * 0.41;
+        }
+
+        /// <summary>
+        /// The qualities are columns that the service's label row names, so they are known only
+        /// at run time: one check box for each Properties entry, labelled from that row.
+        /// </summary>
+        private void WindowBase_Loaded(object sender, RoutedEventArgs e)
+        {
+            var model = DataContext as PainQualityViewModel;
+            if (model == null)
+            {
+                return;
+            }
+
+            qualityPanel.Children.Clear();
+            foreach (var property in model.Properties.Properties)
+            {
+                var checkBox = new CheckBox { Margin = new Thickness(4) };
+                checkBox.SetBinding(ContentControl.ContentProperty, new Binding("Tables.CMDFAC_PAIN_QUALITY_LABELS." + property.Name));
+                checkBox.SetBinding(ToggleButton.IsCheckedProperty, new Binding("Properties." + property.Name));
+                qualityPanel.Children.Add(checkBox);
+            }
         }
 
         #region IPainQualityView Members

@@ -3,16 +3,10 @@ using pelsaZo.Application.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using pelsaZo.Library.Helper;
-using pelsaZo.Library.ViewModels;
 using pelsaZo.Presentation.Views;
-using pelsaZo.Presentation.Views.WindowMessage;
-using pelsaZo.Services;
-using LogServices;
 using Application = System.Windows.Application;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using pelsaZo.Framework;
-using pelsaZo.Library.Common;
 using pelsaZo.Domain;
 using System.Windows.Threading;
 

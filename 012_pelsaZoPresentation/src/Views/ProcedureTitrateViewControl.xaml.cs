@@ -3,9 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using pelsaZo.Domain;
-using pelsaZo.Presentation.Configuration;
-using pelsaZo.Services;
-using MahApps.Metro.Controls;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 namespace pelsaZo.Presentation.Views
 {

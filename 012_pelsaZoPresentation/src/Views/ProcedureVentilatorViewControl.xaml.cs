@@ -4,9 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using pelsaZo.Domain;
-using pelsaZo.Services;
 using pelsaZo.Library;
-using MahApps.Metro.Controls;
 
 namespace pelsaZo.Presentation.Views
 {

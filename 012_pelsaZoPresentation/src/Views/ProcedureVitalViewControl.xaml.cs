@@ -2,8 +2,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using pelsaZo.Domain;
-using pelsaZo.Presentation.Configuration;
-using pelsaZo.Services;
 using pelsaZo.Library;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 

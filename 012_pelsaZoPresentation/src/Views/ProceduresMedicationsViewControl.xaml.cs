@@ -2,12 +2,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using pelsaZo.Domain;
-using pelsaZo.Services;
 using pelsaZo.Library;
-using MahApps.Metro.Controls;
-using pelsaZo.Presentation.Events;
 using System.Windows;
-using pelsaZo.Constants;
 using System.Windows.Controls.Primitives;
 
 namespace pelsaZo.Presentation.Views

@@ -1,13 +1,6 @@
-using pelsaZo.Diagnostics;
 using System.Windows;
-using pelsaZo.Container;
 using pelsaZo.Framework;
 using pelsaZo.Application.Views.Interfaces;
-using ResourceApp = pelsaZo.Language.Properties.Resources;
-using pelsaZo.Library.ViewModels;
-using pelsaZo.Library.Helper;
-using pelsaZo.Presentation.Views.WindowMessage;
-using pelsaZo.Services;
 using log4net;
 using System.Windows.Controls;
 using pelsaZo.Application.ViewModels;

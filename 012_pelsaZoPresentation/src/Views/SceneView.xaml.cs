@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Domain;
-using pelsaZo.Presentation.Popup;
-using pelsaZo.Presentation.Utilities;
 
 namespace pelsaZo.Presentation.Views
 {

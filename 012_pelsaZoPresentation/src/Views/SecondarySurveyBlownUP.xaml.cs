@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
-using pelsaZo.Library.Helper.Interface;
 using log4net;
 
 namespace pelsaZo.Presentation.Views

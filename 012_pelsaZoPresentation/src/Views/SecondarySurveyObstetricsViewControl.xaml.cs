@@ -1,6 +1,5 @@
 using pelsaZo.Application.Services;
 using pelsaZo.Application.ViewModels;
-using pelsaZo.Services;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -56,7 +56,7 @@ namespace pelsaZo.Presentation.Views
                 // NotPresent above zero replaces the stored negative value.
                 if (this.IsLoaded)
                 {
-                    var filteredData = ((DataContext as SkinViewModel).PERTINENTSKINSASSESSMENT).Where(l =>l.NotPresent > 0 ).ToArray();
+                    var filteredData = ((DataContext as SkinViewModel).PERTINENTSKINASSESSMENT).Where(l =>l.NotPresent > 0 ).ToArray();
 
 
                     
@@ -84,7 +84,7 @@ namespace pelsaZo.Presentation.Views
 
                 if (this.IsLoaded)
                 {
-                    var filteredData = ((DataContext as SkinViewModel).PERTINENTSKINSASSESSMENT).Where(l => l.Present > 0).ToArray();
+                    var filteredData = ((DataContext as SkinViewModel).PERTINENTSKINASSESSMENT).Where(l => l.Present > 0).ToArray();
 
 
 

@@ -12,9 +12,7 @@ namespace pelsaZo.Presentation.Views
     using System.Windows.Threading;
     using System.Threading;
     using pelsaZo.Application;
-    using pelsaZo.Framework.ActivityMonitoring;
-    using pelsaZo.Framework.Trace;
-    using pelsaZo.Framework.Utility;
+    using pelsaZo.Framework;
     using pelsaZo.Library;
     using pelsaZo.Library.Scripts;
     using pelsaZo.Presentation.Services;

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using pelsaZo.Application.Views.Interfaces;
 using pelsaZo.Presentation.Views;
-using MahApps.Metro.Controls;
 
 namespace pelsaZo.Presentation.Views
 {

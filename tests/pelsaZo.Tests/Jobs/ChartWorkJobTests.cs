@@ -76,8 +76,7 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void CloseChart_ReportsMissingUnitBaseAndTimesOutOfOrder_ThenLocksTheChart()
         {
-            // The service's billing settings, as synchronization brings them (no billing generation).
-            fixture.Seed("INSERT OR REPLACE INTO SERVICES_BILLING (SERVICE_ID, GENERATE_METHOD) VALUES (1, 0)");
+            // The service's billing settings (SERVICES_BILLING, no billing generation) came with the configuration download.
             fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = NULL, BASE_ID = NULL, DT_DISP = '2024-05-01 10:01:00', DT_ENROUTE = '2024-05-01 09:00:00' WHERE PRID = " + prid);
 
             var issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();

@@ -142,8 +142,8 @@ namespace EmsServer
         }
 
         /// <summary>
-        /// The user a Basic header names ("userId:secret", or "username:secret"), or null. The secret must be the token
-        /// the user got at login, the stored (encrypted) password, the plain password, or, for a user without Okta,
+        /// The user a Basic header names ("userId:secret", or "username:secret"), or null. The secret must be an unexpired
+        /// token the user got at a login, the stored (encrypted) password, the plain password, or, for a user without Okta,
         /// the fixed text the gateway client sends in place of a password.
         /// </summary>
         private Dictionary<string, object> Authorize(Call call)
@@ -175,9 +175,9 @@ namespace EmsServer
                 return null;
             }
             var okta = Convert.ToInt64(user["okta"]) == 1;
-            var token = user["token"] as string;
             var password = (string)user["password"];
-            var allowed = (!string.IsNullOrEmpty(token) && secret == token)
+            var tokenUser = Store.TokenUser(secret);
+            var allowed = (tokenUser != null && Convert.ToInt64(tokenUser["user_id"]) == Convert.ToInt64(user["user_id"]))
                 || secret == password || Store.EncryptPassword(secret) == password
                 || (!okta && secret == "user password");
             return allowed ? user : null;

@@ -72,8 +72,8 @@ namespace EmsServer
 
             const string Patient = V1 + @"patient/(?<sid>\d+)";
             On("GET", Patient, c => Authorized(c, () => SearchPatients(c)));
-            On("GET", Patient + @"/info/(?<ptid>\d+)", c => Authorized(c, () => WithPatient(c, p => Grt("PATIENT", new[] { Store.Parse((string)p["data"]) }))));
-            On("GET", Patient + @"/info/(?<ptid>\d+)/data", c => Authorized(c, () => WithPatient(c, PatientData)));
+            On("GET", Patient + @"/info/(?<ptid>\d+)", c => Authorized(c, () => WithPatient(c, p => PatientData(p, "PATIENT"))));
+            On("GET", Patient + @"/info/(?<ptid>\d+)/data", c => Authorized(c, () => WithPatient(c, p => PatientData(p, "PT_MAIN"))));
             On("GET", Patient + @"/info/(?<ptid>\d+)/subscribed", c => Authorized(c, () => WithPatient(c, p => IsSubscriber(c, p))));
 
             On("GET", V1 + @"device/(?<sid>\d+)/status", c => Authorized(c, () =>
@@ -166,8 +166,8 @@ namespace EmsServer
             {
                 return Reply.Error(401, "The user name or password is not valid");
             }
-            var token = user["token"] as string ?? Guid.NewGuid().ToString("N");
-            Store.Execute("UPDATE users SET token = @p0 WHERE user_id = @p1", token, user["user_id"]);
+            DateTime expires;
+            var token = Store.IssueToken(Convert.ToInt64(user["user_id"]), out expires);
             return Reply.Json(new { HasOktaToken = Convert.ToInt64(user["okta"]) == 1, Token = token, UserId = user["user_id"], Message = string.Empty });
         }
 
@@ -260,10 +260,13 @@ namespace EmsServer
             return patient == null ? Reply.Error(404, "Patient " + call["ptid"] + " was not found") : handler(patient);
         }
 
-        /// <summary>The patient's row (under the local patient table's name) and each of its stored data tables.</summary>
-        private static Reply PatientData(Dictionary<string, object> patient)
+        /// <summary>
+        /// The patient's row (PATIENT for Info, the local patient table PT_MAIN for Data) and each of its stored data
+        /// tables, under their local names (PT_SUMMARY, PT_HISTORY, PT_MEDS, PT_ALLERGIES, ...).
+        /// </summary>
+        private static Reply PatientData(Dictionary<string, object> patient, string mainTable)
         {
-            var tables = new List<DataTable> { GenericReturn.Table("PT_MAIN", new[] { Store.Parse((string)patient["data"]) }) };
+            var tables = new List<DataTable> { GenericReturn.Table(mainTable, new[] { Store.Parse((string)patient["data"]) }) };
             tables.AddRange(Store.Parse((string)patient["tables"]).Properties().Select(t => GenericReturn.Table(t.Name, ((JArray)t.Value).Cast<JObject>())));
             return Reply.Json(GenericReturn.Of(tables.ToArray()));
         }

@@ -27,9 +27,9 @@ namespace EmsServer
             {
                 return SoapReply(operation, ValidateUser(argument("username"), argument("spassword")));
             }
-            var token = header("TokenHeader");
-            var user = string.IsNullOrEmpty(token) ? null : Store.Single("SELECT user_id FROM users WHERE token = @p0 AND (@p1 IS NULL OR username = @p1 COLLATE NOCASE)", token, header("Username"));
-            if (user == null)
+            var user = Store.TokenUser(header("TokenHeader"));
+            var username = header("Username");
+            if (user == null || (username != null && !string.Equals((string)user["username"], username, StringComparison.OrdinalIgnoreCase)))
             {
                 return SoapReply(operation, new GenericReturn { StatusCode = 401, StatusMessage = "The token is not valid" });
             }
@@ -59,18 +59,17 @@ namespace EmsServer
             }
         }
 
-        /// <summary>A service token (the user's current one, else a new one) for a user whose password (as the client sends it, or plain) matches.</summary>
+        /// <summary>A new service token for a user whose password (as the client sends it, or plain) matches.</summary>
         private GenericReturn ValidateUser(string username, string password)
         {
-            var user = Store.Single("SELECT user_id, token FROM users WHERE username = @p0 COLLATE NOCASE AND (password = @p1 OR password = @p2)",
+            var user = Store.Single("SELECT user_id FROM users WHERE username = @p0 COLLATE NOCASE AND (password = @p1 OR password = @p2)",
                 username, password, Store.EncryptPassword(password ?? string.Empty));
             if (user == null)
             {
                 return new GenericReturn { StatusCode = 1, StatusMessage = "The user name or password is not valid" };
             }
-            var token = user["token"] as string ?? Guid.NewGuid().ToString("N");
-            var expires = DateTime.UtcNow.AddHours(double.Parse(Store.Setting("tokenHours") ?? "8", CultureInfo.InvariantCulture));
-            Store.Execute("UPDATE users SET token = @p0 WHERE user_id = @p1", token, user["user_id"]);
+            DateTime expires;
+            var token = Store.IssueToken(Convert.ToInt64(user["user_id"]), out expires);
             return new GenericReturn
             {
                 ReturnData = token,

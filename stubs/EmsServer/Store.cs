@@ -23,7 +23,8 @@ namespace EmsServer
         private const string Ddl = @"
 CREATE TABLE IF NOT EXISTS settings (name TEXT PRIMARY KEY, value TEXT);
 CREATE TABLE IF NOT EXISTS services (service_id INTEGER PRIMARY KEY, data TEXT);
-CREATE TABLE IF NOT EXISTS users (user_id INTEGER PRIMARY KEY, username TEXT, password TEXT, okta INTEGER, token TEXT);
+CREATE TABLE IF NOT EXISTS users (user_id INTEGER PRIMARY KEY, username TEXT, password TEXT, okta INTEGER);
+CREATE TABLE IF NOT EXISTS tokens (token TEXT PRIMARY KEY, user_id INTEGER, expires TEXT);
 CREATE TABLE IF NOT EXISTS user_services (user_id INTEGER, service_id INTEGER);
 CREATE TABLE IF NOT EXISTS units (unit_id INTEGER PRIMARY KEY, service_id INTEGER, device_id TEXT, data TEXT);
 CREATE TABLE IF NOT EXISTS dispatches (id INTEGER PRIMARY KEY AUTOINCREMENT, service_id INTEGER, unit_id INTEGER, disp_id TEXT, ts_modified TEXT, data TEXT);
@@ -54,9 +55,9 @@ CREATE TABLE IF NOT EXISTS ekg_cases (id INTEGER PRIMARY KEY, service_id INTEGER
             var isNew = !File.Exists(file);
             _connection = new SQLiteConnection("Data Source=" + file);
             _connection.Open();
+            Execute(Ddl);
             if (isNew)
             {
-                Execute(Ddl);
                 Seed(dataDirectory);
             }
         }
@@ -164,6 +165,24 @@ CREATE TABLE IF NOT EXISTS ekg_cases (id INTEGER PRIMARY KEY, service_id INTEGER
         }
 
         public string EncryptPassword(string plain) { return EncryptPassword(plain, Setting("cipherKey")); }
+
+        /// <summary>
+        /// A new token for the user, valid for settings.tokenHours; the user's other tokens stay valid until they expire.
+        /// </summary>
+        public string IssueToken(long userId, out DateTime expires)
+        {
+            var token = Guid.NewGuid().ToString("N");
+            expires = DateTime.UtcNow.AddHours(double.Parse(Setting("tokenHours") ?? "8", CultureInfo.InvariantCulture));
+            Execute("INSERT INTO tokens (token, user_id, expires) VALUES (@p0, @p1, @p2)", token, userId, expires.ToString(TimeFormat, CultureInfo.InvariantCulture));
+            return token;
+        }
+
+        /// <summary>The user (user_id, username) of an unexpired token, or null.</summary>
+        public Dictionary<string, object> TokenUser(string token)
+        {
+            return string.IsNullOrEmpty(token) ? null : Single(
+                "SELECT u.user_id, u.username FROM tokens t JOIN users u ON u.user_id = t.user_id WHERE t.token = @p0 AND t.expires > @p1", token, Now());
+        }
         #endregion
 
         #region seeding

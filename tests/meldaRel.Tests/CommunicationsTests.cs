@@ -207,6 +207,7 @@ namespace meldaRel.Tests
 
             Assert.Equal(301L, Convert.ToInt64(connectionManager.ExecuteScalar("select PTID from PR_MAIN where PRID = 43")));
             Assert.Equal("Smith", connectionManager.ExecuteScalar("select LNAME from PT_MAIN where PTID = 301"));
+            Assert.Equal("Aspirin", connectionManager.ExecuteScalar("select MED_NAME from PT_MEDS where PTID = 301 and PRID = 43"));
         }
 
         [Fact]

@@ -191,7 +191,7 @@ namespace pelsaZo.emsWebApi.gateway.Tests
                 Assert.Equal(new[] { "301", "302" }, Column(byName, "PATIENT", "PTID"));
                 Assert.Equal(new[] { "301" }, Column(byNameAndDob, "PATIENT", "PTID"));
                 Assert.Equal(new[] { "Jones" }, Column(info, "PATIENT", "LNAME"));
-                Assert.Equal(new[] { "Aspirin" }, Column(data, "PR_MEDICATIONS", "MEDICATION"));
+                Assert.Equal(new[] { "Aspirin" }, Column(data, "PT_MEDS", "MED_NAME"));
                 Assert.Equal(1, patients.IsSubscriber(new IsSubscriberRequest { ServiceId = 1, PatientId = 301, DispatchDateTime = "2024-06-01 10:00" }));
                 Assert.Equal(0, patients.IsSubscriber(new IsSubscriberRequest { ServiceId = 1, PatientId = 302, DispatchDateTime = "2024-06-01 10:00" }));
             }

@@ -86,8 +86,9 @@ namespace pelsaZo.Tests
             row["PRID"] = 7m;
             row["REFREC"] = 2m;
             row["ADDR1"] = "9 River Rd";
-            // A working field is bound like a column but never written.
+            // A working field, added or set through the indexer, is bound like a column but never written.
             row.Add("ISSAVED", "True");
+            row["OLDVALUEMENTAL"] = "Alert";
 
             var id = DataContext.Current.Query("PR_ADDRESS").Insert(row).AsNonQuery("SQL_PR_ADDRESS_ID");
             Assert.True(id > 0);
@@ -106,6 +107,9 @@ namespace pelsaZo.Tests
             var city = DataContext.Current.Query("PR_ADDRESS").Select("CITY").Where(col => col.Column("PRID").IsEqualTo(7m)).AsTable();
             Assert.Equal("Shelbyville", city.Rows[0]["CITY"]);
             Assert.Single(city.Columns.Cast<System.Data.DataColumn>());
+            // A column the table lacks fails instead of reading back as its own name.
+            Assert.ThrowsAny<Exception>(() => DataContext.Current.Query("PR_ADDRESS").Select("ADDR2").AsTable());
+            Assert.ThrowsAny<Exception>(() => DataContext.Current.Query("PR_ADDRESS").SelectAllColumns().Where(new { ADDR2 = "ADDR2" }).AsTable());
 
             // Without criteria an update goes by the primary key.
             DataContext.Current.Query("PR_MAIN").Insert(new TableRow("PR_MAIN") { ["PRID"] = 7m, ["LOCATION"] = "Base" }).AsNonQuery();
@@ -120,6 +124,29 @@ namespace pelsaZo.Tests
             Assert.Null(Address(7, 2));
             database.CreateCommand("INSERT INTO PR_ADDRESS (PRID) VALUES (9)").AsNonQuery();
             Assert.Equal(1, DataContext.Current.Query("PR_ADDRESS").Delete().Where(new Dictionary<string, object> { { "ADDR1", null } }).AsNonQuery());
+        }
+
+        [Fact]
+        public void OneLoadedRowDeletesByTheKeyItHoldsAndInsertsNewRows()
+        {
+            // As the race and obtained-from screens save a multiple selection.
+            database.CreateCommand("INSERT INTO PR_ADDRESS (SQL_PR_ADDRESS_ID, PRID, REFREC) VALUES (1, 20, 1), (2, 20, 2)").AsNonQuery();
+            var row = Address(20, 1);
+            row["SQL_PR_ADDRESS_ID"] = 2L;
+            Assert.Equal(1, DataContext.Current.Query("PR_ADDRESS").Delete(row).AsNonQuery());
+            row["REFREC"] = 3m;
+            DataContext.Current.Query("PR_ADDRESS").Insert(row).AsNonQuery();
+            row["REFREC"] = 4m;
+            DataContext.Current.Query("PR_ADDRESS").Insert(row).AsNonQuery();
+            Assert.Equal(new[] { 1m, 3m, 4m }, DataContext.Current.Query("PR_ADDRESS").Select("REFREC").Where(new { PRID = 20m }).AsRows().Select(r => r.Value<decimal>("REFREC")).OrderBy(r => r));
+            Assert.NotNull(Address(20, 1));
+
+            // A free identity the caller gives (the EKG import's next ID) is kept.
+            var given = DataContext.Current.Query("PR_ADDRESS").SelectAllColumns().EmptyRow();
+            given["SQL_PR_ADDRESS_ID"] = 50L;
+            given["PRID"] = 21m;
+            DataContext.Current.Query("PR_ADDRESS").Insert(given).AsNonQuery();
+            Assert.Equal(50L, Convert.ToInt64(DataContext.Current.Query("PR_ADDRESS").Select("SQL_PR_ADDRESS_ID").Where(new { PRID = 21m }).AsTable().Rows[0][0]));
         }
     }
 }

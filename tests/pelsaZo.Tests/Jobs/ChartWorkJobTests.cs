@@ -66,7 +66,26 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal("Fell from ladder", Column("PR_MAIN", "HPI"));
             var billing = fixture.Resolve<IBillingInformationService>();
             billing.InsertPaymentDetails(prid, 2);
-            Assert.Equal(2m, billing.GetPrimaryPaymentDetails(prid)["PRIMARY_PAY_METHOD"].GetDecimal());
+            Assert.Equal(2m, billing.GetPrimaryPaymentDetails(prid)["PRIMARY_PAYMETHOD"].GetDecimal());
+
+            // An other complaint's unit (OtherComplaintController) and a follow-up's hospital unit
+            // (FollowupCommentController) are picked into the row's column and listed by name.
+            fixture.Seed("INSERT OR REPLACE INTO TB_NHTSA_CCDURUNITS (ID, NAME) VALUES (901, 'Hours'); INSERT OR REPLACE INTO TB_HOSPITAL_UNIT (ID, NAME) VALUES (902, 'ICU')");
+            var hpi = fixture.Resolve<ICCSCHPIService>();
+            var complaint = hpi.GetTableRow("PR_COMPLAINT", new Dictionary<string, object> { { "PRID", prid }, { "SEQ", 1m } });
+            complaint["PRID"] = prid;
+            complaint["SEQ"] = 1m;
+            complaint["COMPLAINT"] = "Nausea";
+            complaint["DURUNIT"] = 901m;
+            hpi.SaveMainDetails(complaint, "SQL_PR_COMPLAINT_ID", "PR_COMPLAINT", "SQL_PR_COMPLAINT_ID");
+            Assert.Equal("Hours", hpi.GetOtherComplaintDataView(prid).Single().DurationUnitName);
+            var followups = fixture.Resolve<IFollowupService>();
+            var comment = DataContext.Current.Query("PR_PT_FOLLOWUP").SelectAllColumns().EmptyRow();
+            comment["PRID"] = prid;
+            comment["SEQ"] = 1m;
+            comment["HOSPUNIT"] = 902m;
+            followups.SaveExtRptDetails(comment, "SQL_PR_PT_FOLLOWUP_ID", "PR_PT_FOLLOWUP", "SQL_PR_PT_FOLLOWUP_ID");
+            Assert.Equal("ICU", followups.GetFollowupCommentDataView(prid).Single().HospitalUnit);
 
             // The chart audit (AuditController) keeps who changed what.
             Assert.True(fixture.Resolve<IAuditService>().InsertAudit(new AuditModel { UserId = 7, DT = DateTime.Now, Template = "Vitals saved", PRID = (int)prid, DeviceId = "TABLET-01" }));

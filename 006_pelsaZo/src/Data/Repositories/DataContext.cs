@@ -33,7 +33,7 @@ namespace pelsaZo.Data.Repositories
         }
 
         /// <summary>
-        /// The table's primary key and identity, read once from the database.
+        /// The table's columns, primary key and identity, read once from the database.
         /// </summary>
         internal TableSchema GetSchema(string tableName)
         {
@@ -52,15 +52,20 @@ namespace pelsaZo.Data.Repositories
             return schema;
         }
 
+        /// <summary>
+        /// Brackets, not double quotes: SQLite reads an unknown double-quoted name as a text
+        /// literal, so a wrong column would read back as its own name instead of failing.
+        /// </summary>
         internal static string Quote(string name)
         {
-            return "\"" + name.Replace("\"", "\"\"") + "\"";
+            return "[" + name + "]";
         }
 
         internal class TableSchema
         {
             public TableSchema(DataTable tableInfo)
             {
+                Columns = new HashSet<string>(tableInfo.Rows.Cast<DataRow>().Select(r => r["name"].ToString()), StringComparer.OrdinalIgnoreCase);
                 var keys = tableInfo.Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["pk"]) > 0).ToList();
                 PrimaryKey = keys.Select(r => r["name"].ToString()).ToList();
                 // A lone INTEGER key is the rowid, which the database fills on insert.
@@ -69,6 +74,8 @@ namespace pelsaZo.Data.Repositories
                     IdentityColumn = PrimaryKey[0];
                 }
             }
+
+            public HashSet<string> Columns { get; private set; }
 
             public List<string> PrimaryKey { get; private set; }
 

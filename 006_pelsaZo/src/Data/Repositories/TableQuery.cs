@@ -185,7 +185,7 @@ namespace pelsaZo.Data.Repositories
             switch (kind)
             {
                 case Kind.Insert:
-                    var names = SavedColumns().Where(c => row[c] != null).ToList();
+                    var names = SavedColumns().Where(c => row[c] != null && !IsStoredIdentity(c)).ToList();
                     var insert = "INSERT INTO " + DataContext.Quote(tableName)
                                  + " (" + string.Join(", ", names.Select(DataContext.Quote)) + ") VALUES ("
                                  + string.Join(", ", names.Select(c => AddParameter(parameters, row[c]))) + ")";
@@ -206,7 +206,7 @@ namespace pelsaZo.Data.Repositories
                         return identity == null || identity == DBNull.Value ? 0 : Convert.ToInt32(identity);
                     }
                 case Kind.Update:
-                    var where = criteria.Count > 0 ? criteria : KeyCriteria();
+                    var where = criteria.Count > 0 ? criteria : KeyCriteria(false);
                     var set = SavedColumns().Where(c => !where.ContainsKey(c) && !string.Equals(c, row.IdentityColumn, StringComparison.OrdinalIgnoreCase)).ToList();
                     if (set.Count == 0)
                     {
@@ -217,7 +217,7 @@ namespace pelsaZo.Data.Repositories
                     return Run(update + WhereSql(where, parameters), parameters).AsNonQuery();
                 case Kind.Delete:
                     var delete = "DELETE FROM " + DataContext.Quote(tableName);
-                    return Run(delete + WhereSql(criteria.Count > 0 || row == null ? criteria : KeyCriteria(), parameters), parameters).AsNonQuery();
+                    return Run(delete + WhereSql(criteria.Count > 0 || row == null ? criteria : KeyCriteria(true), parameters), parameters).AsNonQuery();
                 default:
                     throw new InvalidOperationException("A select is run with AsRows, AsTable or EmptyRow.");
             }
@@ -229,23 +229,40 @@ namespace pelsaZo.Data.Repositories
         }
 
         /// <summary>
-        /// The row's table columns, without the working fields added to it.
+        /// The row's columns that the table has: not the working fields added to it, nor the
+        /// fields screens set through the indexer.
         /// </summary>
         private IEnumerable<string> SavedColumns()
         {
-            return row.PropertyNames.Where(c => !row.IsAddedColumn(c));
+            var columns = context.GetSchema(tableName).Columns;
+            return row.PropertyNames.Where(c => !row.IsAddedColumn(c) && columns.Contains(c));
         }
 
         /// <summary>
-        /// The row's identity, else its primary key, else all its original values.
+        /// True when the column is the table's identity and a stored row already holds the row's
+        /// value: the race and obtained-from screens insert through one row that carries the key
+        /// of a stored row, which the database then gives anew. A free value the caller set stays.
         /// </summary>
-        private Dictionary<string, object> KeyCriteria()
+        private bool IsStoredIdentity(string column)
+        {
+            var parameters = new List<KeyValuePair<string, object>>();
+            return string.Equals(column, context.GetSchema(tableName).IdentityColumn, StringComparison.OrdinalIgnoreCase)
+                   && Run("SELECT COUNT(*) FROM " + DataContext.Quote(tableName)
+                          + WhereSql(new Dictionary<string, object> { { column, row[column] } }, parameters), parameters).AsScalar<long>() > 0;
+        }
+
+        /// <summary>
+        /// The row's identity, else its primary key, else all its values: as read for an update,
+        /// as held now for a delete (screens put the key of the row to delete into a loaded row).
+        /// </summary>
+        private Dictionary<string, object> KeyCriteria(bool current)
         {
             var schema = context.GetSchema(tableName);
+            Func<string, object> value = c => current ? row[c] : row.GetOriginalValue(c) ?? row[c];
             var key = !string.IsNullOrEmpty(row.IdentityColumn) ? new List<string> { row.IdentityColumn }
                       : schema.PrimaryKey.Count > 0 ? schema.PrimaryKey
-                      : SavedColumns().Where(c => row.GetOriginalValue(c) != null).ToList();
-            return key.ToDictionary(c => c, c => row.GetOriginalValue(c) ?? row[c]);
+                      : SavedColumns().Where(c => value(c) != null).ToList();
+            return key.ToDictionary(c => c, value);
         }
 
         private static string WhereSql(Dictionary<string, object> where, List<KeyValuePair<string, object>> parameters)

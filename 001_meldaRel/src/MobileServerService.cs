@@ -739,7 +739,7 @@ namespace meldaRel
 
         /// <summary>
         /// Logs in to the token endpoint with the configured service username and password. The
-        /// result is returned, not stored; GetToken is the caller that saves it to TokenData.
+        /// result is returned, not stored; its callers (GetToken, the retry after a 401) save it to TokenData.
         /// </summary>
         private TokenInfo GenerateNewToken()
         {

@@ -66,7 +66,7 @@ namespace EmsServer
             On("PUT", Chart + @"upload/(?<prid>\d+)/setpartialchartstatus", c => Authorized(c, () =>
             {
                 bool partial;
-                return bool.TryParse(c.Query["isPartialChart"], out partial) ? ChangeChart(c, "partial = " + (partial ? 1 : 0)) : Reply.Error(400, "isPartialChart must be True or False");
+                return bool.TryParse(c.Query["isPartialChart"], out partial) ? ChangeChart(c, "partial = @p3", partial ? 1 : 0) : Reply.Error(400, "isPartialChart must be True or False");
             }));
             On("PUT", Chart + "close", c => Authorized(c, () => CloseChart(c)));
 
@@ -212,10 +212,10 @@ namespace EmsServer
             return Reply.Json(new GenericReturn { ReturnData = id.ToString(), StatusMessage = "Image " + id + " stored for chart " + prid });
         }
 
-        /// <summary>Applies a change (SQL SET text; @p2 is now) to a stored chart, or refuses an unknown one with 404.</summary>
-        private Reply ChangeChart(Call call, string set)
+        /// <summary>Applies a change (SQL SET text; @p2 is now, @p3 the value) to a stored chart, or refuses an unknown one with 404.</summary>
+        private Reply ChangeChart(Call call, string set, object value = null)
         {
-            var changed = Store.Execute("UPDATE charts SET " + set + " WHERE service_id = @p0 AND prid = @p1", call.Id("sid"), call.Id("prid"), Store.Now());
+            var changed = Store.Execute("UPDATE charts SET " + set + " WHERE service_id = @p0 AND prid = @p1", call.Id("sid"), call.Id("prid"), Store.Now(), value);
             return changed == 0 ? Reply.Error(404, "Chart " + call["prid"] + " was not found") : Reply.Json(new GenericReturn { ReturnData = call["prid"], StatusMessage = "OK" });
         }
 

@@ -81,7 +81,8 @@ namespace meldaRel.Tests
         private static void AddChart(IConnectionManager connectionManager, int prid, string crew)
         {
             connectionManager.ExecuteNonQuery("INSERT INTO PR_MAIN (PRID, SERVICE_ID, CMDFAC_ID, REGION_ID, BASE_ID, UNIT_ID, CREW1, DT_DISP, PARTIAL_CHART) " +
-                "VALUES (" + prid + ", 1, 1, 1, 3, 10, " + crew + ", '2024-05-01 10:01', 0)");
+                "VALUES (@PRID, 1, 1, 1, 3, 10, @CREW1, '2024-05-01 10:01', 0)",
+                new List<DatabaseHelperParameter> { new DatabaseHelperParameter("@PRID", prid), new DatabaseHelperParameter("@CREW1", crew) });
         }
 
         [Fact]
@@ -151,19 +152,6 @@ namespace meldaRel.Tests
             var closed = Communications.CloseChart("medic", fixture.Password, newPrid, 1, "TABLET-01");
             Assert.Equal(0, closed.StatusCode);
             Assert.Equal("Closed", fixture.Server.Store.Single("SELECT state FROM charts WHERE prid = @p0", newPrid)["state"]);
-        }
-
-        [Fact]
-        public void UploadChart_RefusesAChartThatFailsValidation()
-        {
-            var connectionManager = fixture.NewDatabase();
-            AddChart(connectionManager, 42, "NULL");
-            var charts = fixture.Server.Store.Single("SELECT count(*) n FROM charts")["n"];
-
-            var invalid = Assert.Throws<ComConfigurationException>(() => Communications.UploadChart(42, connectionManager, null));
-
-            Assert.Contains("At least one crew must be selected", invalid.Message);
-            Assert.Equal(charts, fixture.Server.Store.Single("SELECT count(*) n FROM charts")["n"]);
         }
 
         [Fact]

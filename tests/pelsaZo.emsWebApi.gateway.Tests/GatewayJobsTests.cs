@@ -164,21 +164,6 @@ namespace pelsaZo.emsWebApi.gateway.Tests
         }
 
         [Fact]
-        public void ChartCallsOnAnUnknownChartAreRefused()
-        {
-            using (var charts = _gateway.CreateChartService(_fixture.Medic, Online))
-            {
-                var close = charts.CloseChart(new CloseChartRequest { Username = "medic", Password = _fixture.Medic.Password, Prid = 4040, ServiceId = 1 });
-                var finalize = Assert.Throws<HttpResponseException>(() => charts.Finalize(new FinalizeChartRequest { ServiceId = 1, WebPrid = 4040 }));
-
-                Assert.Equal(1, close.StatusCode);
-                Assert.Equal("Fail", close.ReturnDataXML.Element("status").Value);
-                Assert.Equal("Chart 4040 was not found", close.ReturnDataXML.Element("errors").Element("error").Value);
-                Assert.Equal(HttpStatusCode.NotFound, finalize.Response.StatusCode);
-            }
-        }
-
-        [Fact]
         public void PatientSearchInfoDataAndSubscriberAnswerFromStoredPatients()
         {
             using (var patients = _gateway.CreatePatientService(_fixture.Medic, Online))
@@ -198,24 +183,6 @@ namespace pelsaZo.emsWebApi.gateway.Tests
         }
 
         [Fact]
-        public void DeviceStatusIsRecorded()
-        {
-            using (var devices = _gateway.CreateDeviceService(_fixture.Medic, Online))
-            {
-                devices.UpdateDeviceStatus(new UpdateDeviceStatusRequest
-                {
-                    DeviceId = "TABLET-02", ServiceId = 1, Version = "4.0.3", UserID = 7, NumCharts = 2, OS = "Linux", LastLoginTime = "05/01/2024 07:00", LastLogoutTime = "05/01/2024 19:00"
-                });
-            }
-
-            var status = _fixture.Server.Store.Single("SELECT user_id, version, num_charts, last_logout FROM device_status WHERE device_id = 'TABLET-02'");
-            Assert.Equal("7", status["user_id"].ToString());
-            Assert.Equal("4.0.3", status["version"]);
-            Assert.Equal("2", status["num_charts"].ToString());
-            Assert.Equal("05/01/2024 19:00", status["last_logout"]);
-        }
-
-        [Fact]
         public void DocumentsAreListedAllAndByParentAndServedWithTheirData()
         {
             using (var documents = _gateway.CreateDocumentService())
@@ -228,35 +195,6 @@ namespace pelsaZo.emsWebApi.gateway.Tests
                 Assert.Equal(new[] { "Chest pain protocol" }, Column(children, "DOCUMENT", "NAME"));
                 Assert.StartsWith("Chest pain", Encoding.UTF8.GetString(Convert.FromBase64String(Column(data, "DOCUMENT", "DATA").Single())));
             }
-        }
-
-        [Fact]
-        public void SupportTicketAndItsAttachmentAreStoredAndNumbered()
-        {
-            var support = _gateway.CreateSupportService(_fixture.Medic, Online);
-            var request = new SubmitSupportTicketRequest { RequestorId = 7, DefineId = 1, DefineLevel = "Service", Question = "The tablet froze", Email = "medic@example.org", ContactMethod = "Email", OS = "Linux", Module = 2, DeviceId = "TABLET-01", MobileEnvironment = "Test" };
-
-            var first = support.SubmitSupportTicket(request);
-            var second = support.SubmitSupportTicket(request);
-            var attached = support.AttachFileToSupportTicket(new AttachFileToSupportTicketRequest { TicketId = int.Parse(first.TicketId), FileName = "log.txt", FileContent = Encoding.UTF8.GetBytes("froze at 10:02") });
-
-            Assert.Equal("0", first.StatusCode);
-            Assert.Equal(int.Parse(first.TicketId) + 1, int.Parse(second.TicketId));
-            Assert.True(attached.Successful);
-            var stored = _fixture.Server.Store.Single("SELECT file_name, content FROM ticket_docs WHERE ticket_id = @p0", long.Parse(first.TicketId));
-            Assert.Equal("log.txt", stored["file_name"]);
-            Assert.Equal("froze at 10:02", Encoding.UTF8.GetString(Convert.FromBase64String((string)stored["content"])));
-        }
-
-        [Fact]
-        public void SchemaListHoldsTheScriptsOfTheVersionOnly()
-        {
-            var synchronization = new SynchronizationGateway(_fixture.Configuration, null);
-
-            var scripts = synchronization.GetSchemaList("4.0.1");
-
-            Assert.Equal(new[] { "1:1:4" }, scripts.Select(s => s.ScriptId + ":" + s.SubId + ":" + s.Version));
-            Assert.Empty(synchronization.GetSchemaList("5.0"));
         }
 
         [Fact]

@@ -28,7 +28,7 @@ namespace pelsaZo.Tests.Data
         {
             var mine = ChartPatientTests.SaveChart("Ray", 41, new DateTime(2024, 5, 5, 8, 0, 0));
             var other = ChartPatientTests.SaveChart("Sue", 42, new DateTime(2024, 5, 5, 9, 0, 0));
-            db.Seed("INSERT INTO REQUESTRESPONSE_COMMANDS (REQACTION, REQACTIONDESC, ISRESPONSED) VALUES ('ASSIGNROOM', '" + mine + "|12B|General', 1), ('ERCHAT', '" + mine + "|2|5', NULL)");
+            db.Seed("INSERT INTO REQUESTRESPONSE_COMMANDS (REQACTION, REQACTIONDESC, ISRESPONSED) VALUES ('ASSIGNROOM', @p0, 1), ('ERCHAT', @p1, NULL)", mine + "|12B|General", mine + "|2|5");
             OptiMobileContext.Current.CurrentUser = new User { UserId = 41 };
             var gateway = new ChartGateway(db.Database);
 

@@ -59,9 +59,9 @@ namespace pelsaZo.Tests.Data
         /// <summary>
         /// Seeds reference rows (code tables, users) as synchronization would fill them.
         /// </summary>
-        public void Seed(string sql)
+        public void Seed(string sql, params object[] values)
         {
-            Manager.ExecuteNonQuery(sql);
+            Manager.ExecuteNonQuery(sql, values.Select((v, i) => new DatabaseHelperParameter("@p" + i, v)).ToList());
         }
 
         public void Dispose()

@@ -120,7 +120,7 @@ namespace pelsaZo.Tests.Data
             // The PTA meds screen keeps the chosen route in ROUTE: an IV's number when ROUTE_CODED
             // is 1, a route when it is 2; the list shows either.
             db.Seed("INSERT OR REPLACE INTO TB_MEDS_ROUTES (ID, NAME) VALUES (1, 'IM'), (2, 'SL')");
-            db.Seed("UPDATE PR_PRIOR_MEDS SET DT = '2024-05-01 10:00:00', ROUTE_CODED = MEDSEQ - " + (meds[0].MedSeq - 1) + ", ROUTE = 2 WHERE PRID = " + prid);
+            db.Seed("UPDATE PR_PRIOR_MEDS SET DT = '2024-05-01 10:00:00', ROUTE_CODED = MEDSEQ - @p0, ROUTE = 2 WHERE PRID = @p1", meds[0].MedSeq - 1, prid);
             Assert.Equal(new[] { "IV#2", "SL" }, gateway.GetPatientChartMeds(prid).Select(m => m.IVOtherRoute));
         }
     }

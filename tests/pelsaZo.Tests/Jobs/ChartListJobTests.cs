@@ -120,7 +120,7 @@ namespace pelsaZo.Tests.Jobs
 
             // A chart without crew is refused by the upload's checks.
             var noCrew = StartChart(dispatch, new DispatchCallDetails { DispatchId = "24-0778" }, 7);
-            fixture.Seed("UPDATE PR_MAIN SET CREW1 = NULL WHERE PRID = " + noCrew);
+            fixture.Seed("UPDATE PR_MAIN SET CREW1 = NULL WHERE PRID = @p0", noCrew);
             Assert.Contains("crew", Assert.ThrowsAny<Exception>(() => communication.UploadChart((int)noCrew, fixture.Manager)).Message);
 
             // Delete (PatientRecordController.DeleteChart): the run and its rows go.

@@ -34,7 +34,7 @@ namespace pelsaZo.Tests.Jobs
 
         private object Column(string table, string column)
         {
-            return fixture.Manager.ExecuteScalar("SELECT " + column + " FROM " + table + " WHERE PRID = " + prid);
+            return fixture.Manager.ExecuteScalar("SELECT " + column + " FROM " + table + " WHERE PRID = @p0", new List<DatabaseHelperParameter> { new DatabaseHelperParameter("@p0", prid) });
         }
 
         [Fact]
@@ -96,14 +96,14 @@ namespace pelsaZo.Tests.Jobs
         public void CloseChart_ReportsMissingUnitBaseAndTimesOutOfOrder_ThenLocksTheChart()
         {
             // The service's billing settings (SERVICES_BILLING, no billing generation) came with the configuration download.
-            fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = NULL, BASE_ID = NULL, DT_DISP = '2024-05-01 10:01:00', DT_ENROUTE = '2024-05-01 09:00:00' WHERE PRID = " + prid);
+            fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = NULL, BASE_ID = NULL, DT_DISP = '2024-05-01 10:01:00', DT_ENROUTE = '2024-05-01 09:00:00' WHERE PRID = @p0", prid);
 
             var issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
             Assert.Contains("Unit is missing", issues);
             Assert.Contains("Base is missing", issues);
             Assert.Contains(issues, m => m != null && m.Contains("cannot be less than"));
 
-            fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = 10, BASE_ID = 3, DT_ENROUTE = '2024-05-01 10:05:00' WHERE PRID = " + prid);
+            fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = 10, BASE_ID = 3, DT_ENROUTE = '2024-05-01 10:05:00' WHERE PRID = @p0", prid);
             issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
             Assert.DoesNotContain("Unit is missing", issues);
             Assert.DoesNotContain(issues, m => m != null && m.Contains("cannot be less than"));

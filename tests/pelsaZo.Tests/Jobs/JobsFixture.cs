@@ -13,6 +13,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -96,9 +97,9 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>Runs SQL on the local database (reference rows as synchronization fills them).</summary>
-        public void Seed(string sql)
+        public void Seed(string sql, params object[] values)
         {
-            Manager.ExecuteNonQuery(sql);
+            Manager.ExecuteNonQuery(sql, values.Select((v, i) => new DatabaseHelperParameter("@p" + i, v)).ToList());
         }
 
         public void Dispose()

@@ -37,7 +37,7 @@ namespace pelsaZo.Tests.ViewModels
         public void SavingComplications_DeletesTheDroppedOnesAndInsertsTheNewlyChosen()
         {
             var prid = db.NewPrid();
-            db.Seed("INSERT INTO PR_PROC_COMPLICATIONS (PRID, EVENTID, COMPLICATION) VALUES (" + prid + ", 5, 4500), (" + prid + ", 5, 4501)");
+            db.Seed("INSERT INTO PR_PROC_COMPLICATIONS (PRID, EVENTID, COMPLICATION) VALUES (@p0, 5, 4500), (@p0, 5, 4501)", prid);
             var service = new VitalService(null);
             var editor = new Editor();
             editor.TablesRequired[TableStringDeclarations.PR_PROCEDURES] = new TableRow(TableStringDeclarations.PR_PROCEDURES);

@@ -424,7 +424,7 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         private void NoPatientCommand()
         {
-            // This copies the stored version of a row into the row in memory. REC_ID, primary keys
+            // This copies the stored version of a row into the row in memory. REC_ID, the identity
             // and the listed columns are skipped, so the identity and linkage of the row are kept.
             Action<TableRow, string[]> updateRow = (tableRow, avoidColumns) =>
             {

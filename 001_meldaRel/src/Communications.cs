@@ -81,6 +81,12 @@ namespace meldaRel
         /// </summary>
         public static string CurrentPassword { get; set; }
 
+        /// <summary>
+        /// Name of the signed-in user, which the SOAP calls sign in with; without it the name the
+        /// local USERS table holds for CurrentUserID.
+        /// </summary>
+        public static string CurrentUserName { get; set; }
+
         public static int CurrentServiceID { get; set; }
 
         public static UserCredentials UserCredentials { get; set; }
@@ -89,11 +95,6 @@ namespace meldaRel
         /// Set by the program; every gateway service asks it whether an Okta sign-in is needed.
         /// </summary>
         public static IOktaOnlineAuthenticationService OktaOnlineAuthenticationService { get; set; }
-
-        /// <summary>
-        /// Name of the user last verified here, kept with the user's id.
-        /// </summary>
-        private static KeyValuePair<int, string> verifiedUser;
 
         private static GatewayConfiguration gatewayConfiguration;
         private static ISendHttpRequest sendHttpRequest;
@@ -188,18 +189,18 @@ namespace meldaRel
 
             CurrentUserID = response.UserId;
             CurrentPassword = password;
-            verifiedUser = new KeyValuePair<int, string>(response.UserId, userName);
+            CurrentUserName = userName;
             UserCredentials = new UserCredentials { UserId = response.UserId, Password = password, IsOktaEnabled = response.HasOktaToken, Token = response.Token };
             return new UserGateway(gatewayConfiguration, sendHttpRequest).GetUserServiceList(response.UserId);
         }
 
         /// <summary>
-        /// The server calls for the current user; the user name comes from the last verification or
-        /// the local USERS table.
+        /// The server calls for the current user, signed in under CurrentUserName or the name the
+        /// local USERS table holds.
         /// </summary>
         private static MobileServerService Server(IGatewayController gateway)
         {
-            var userName = verifiedUser.Key == CurrentUserID ? verifiedUser.Value : null;
+            var userName = CurrentUserName;
             if (userName == null && ConnectionManager != null && File.Exists(ConnectionManager.DatabaseFilePath))
             {
                 userName = new MobileDatabaseSQLite(ConnectionManager).GetUsername(CurrentUserID);

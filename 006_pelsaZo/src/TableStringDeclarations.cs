@@ -209,7 +209,7 @@ namespace pelsaZo
         public const string PR_PT_MOLST = "PR_PT_MOLST";
         public const string PR_PT_PHONE = "PR_PT_PHONE";
         public const string PR_PT_PMHX_OBTAINED_FROM = "PR_PT_PMHX_OBTAINED_FROM";
-        public const string PR_PT_PMHX_OBTAINED_FROM_PRID = "PR_PT_PMHX_OBTAINED_FROM_PRID";
+        public const string PR_PT_PMHX_OBTAINED_FROM_PRID = "PRID";
         public const string PR_PT_POSITION = "PR_PT_POSITION";
         public const string PR_PTMOVED_FROM = "PR_PTMOVED_FROM";
         public const string PR_PTMOVED_VIA = "PR_PTMOVED_VIA";
@@ -277,7 +277,7 @@ namespace pelsaZo
         public const string TB_NEMSIS3_STATE_ELEMENTS = "TB_NEMSIS3_STATE_ELEMENTS";
         public const string TB_PAINSCALE = "TB_PAINSCALE";
         public const string TB_PMHX_FROM = "TB_PMHX_FROM";
-        public const string TB_PMHX_FROM_ID = "TB_PMHX_FROM_ID";
+        public const string TB_PMHX_FROM_ID = "ID";
         public const string TB_PRCATEGORY = "TB_PRCATEGORY";
         public const string TB_PRCITY = "TB_PRCITY";
         public const string TB_PRFORM_CUSTOM_PDF = "TB_PRFORM_CUSTOM_PDF";

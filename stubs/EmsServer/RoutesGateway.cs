@@ -312,10 +312,14 @@ namespace EmsServer
         }
         #endregion
 
-        /// <summary>The unit's "dbKey:sqlitePwd", AES-256-CBC with key SHA256(deviceId) and IV MD5(serviceId), base64.</summary>
+        /// <summary>
+        /// The unit's "dbKey:sqlitePwd", AES-256-CBC with key SHA256(deviceId) and IV MD5(serviceId), base64; the
+        /// device id is the unit's own or that of a device registered under the unit's device name (as for dispatches).
+        /// </summary>
         private Reply DeviceKey(Call call)
         {
-            var unit = Store.Single("SELECT data FROM units WHERE service_id = @p0 AND device_id = @p1", call.Id("sid"), call["device"]);
+            var unit = Store.Single("SELECT data FROM units WHERE service_id = @p0 AND (device_id = @p1 " +
+                "OR device_id IN (SELECT device_name FROM devices WHERE service_id = @p0 AND device_id = @p1))", call.Id("sid"), call["device"]);
             if (unit == null)
             {
                 return Reply.Error(404, "Device " + call["device"] + " was not found");

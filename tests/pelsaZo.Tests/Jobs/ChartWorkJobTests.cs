@@ -46,12 +46,16 @@ namespace pelsaZo.Tests.Jobs
             row["PRID"] = prid;
             row["DT"] = new DateTime(2024, 5, 1, 10, 20, 0);
             row["VS_HR"] = 88;
+            row["RHY_CODED"] = 1;
+            row["RHY_ID"] = 5;
             vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
             var eventId = row["SQL_PR_VITALS_ID"].GetDecimal();
             row["EVENTID"] = eventId;
             vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
             Assert.True(eventId > 0);
             Assert.Equal(88m, vitals.GetEditableVitals(eventId, prid)["VS_HR"].GetDecimal());
+            // The first rhythm of the chart, as a medication's rhythm before is filled in.
+            Assert.Equal(5m, vitals.GetVitalRhythm(prid, 0).Rows.Cast<System.Data.DataRow>().Single()["RHY_ID"].GetDecimal());
 
             // Motor vehicle crash (AutomatedCollisionController): the vehicle texts on PR_MVI.
             var collision = fixture.Resolve<IAutomatedCollisionService>();
@@ -90,6 +94,21 @@ namespace pelsaZo.Tests.Jobs
             // The chart audit (AuditController) keeps who changed what.
             Assert.True(fixture.Resolve<IAuditService>().InsertAudit(new AuditModel { UserId = 7, DT = DateTime.Now, Template = "Vitals saved", PRID = (int)prid, DeviceId = "TABLET-01" }));
             Assert.Equal("Vitals saved", Column("AUDIT_ALL_MOBILE", "TEMPLATE"));
+        }
+
+        /// <summary>
+        /// NFIRS: opening its page makes the chart's record (NFIRSController.InitializePrNfirs); a
+        /// changed field is saved over it.
+        /// </summary>
+        [Fact]
+        public void Nfirs_IsMadeWhenItsPageOpens_AndSavedAgain()
+        {
+            var nfirs = fixture.Resolve<INFIRS_Service>();
+            var record = fixture.Resolve<NFIRSController>().InitializePrNfirs((long)prid);
+            Assert.Equal(7L, nfirs.Select((long)prid).LoginUserId);
+            record.LocationName = "Barn";
+            Assert.True(nfirs.Save(record));
+            Assert.Equal("Barn", nfirs.Select((long)prid).LocationName);
         }
 
         [Fact]

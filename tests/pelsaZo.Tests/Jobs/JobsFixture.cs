@@ -1,6 +1,7 @@
 using EmsServer;
 using Funq;
 using pelsaZo.Application.Services;
+using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Database;
 using pelsaZo.emsWebApi.gateway;
@@ -20,10 +21,12 @@ namespace pelsaZo.Tests.Jobs
 {
     /// <summary>
     /// What the program has after its first start on a device: the server stand-in (stubs/EmsServer)
-    /// on the address App.config names, the medic (user 7, service 1) signed in, and the local
-    /// database made as SetupDevice makes it (meldaRel's CreateDatabase over 008 from the served
-    /// schema 006 src/Data/Schema/pelsaZo.sql). The services come from 006's ServiceRegistrar, as
-    /// the program builds them; only the message box (a WPF window) is replaced by a recorder.
+    /// on the address App.config names, the medic (user 7, service 1) signed in as the program signs
+    /// in (AuthenticationService), this device registered as the unit "Medic 1" (TABLET-01), and the
+    /// local database made as SetupDevice makes it (meldaRel's CreateDatabase over 008 from the
+    /// served schema 006 src/Data/Schema/pelsaZo.sql). The services and controllers come from 006's
+    /// ServiceRegistrar and ControllerRegistrar, as the program builds them; only the message box
+    /// (a WPF window) is replaced by a recorder.
     /// </summary>
     public sealed class JobsFixture : IDisposable
     {
@@ -47,28 +50,33 @@ namespace pelsaZo.Tests.Jobs
 
             // As ApplicationController.Run starts it (the program's Okta check always answers here).
             meldaRel.Communications.OktaOnlineAuthenticationService = new NoOktaCheck();
-            meldaRel.Communications.CurrentServiceID = 1;
             WarmUpSoapClient();
-            meldaRel.Communications.VerifyUserAccount("medic", Password);
             Manager = new ConnectionManagerSQLite(new ConnectionManagerConfiguration(Path.Combine(Folder, "local.db"), string.Empty));
-            meldaRel.Communications.ConnectionManager = Manager;
-            Assert.True(meldaRel.Communications.CreateDatabase(Manager));
-            // SetupDevice then downloads the service's configuration (SERVICES, CMDFAC, code tables).
-            if (meldaRel.Communications.StartConfigurationUpdates(Manager))
-            {
-                while (meldaRel.Communications.ContinueConfigDownload(Manager))
-                {
-                }
-            }
             Database = new SQLiteDatabase(Manager);
-            DataContext.Current = new DataContext(Database);
-
             new ServiceRegistrar().RegisterDependencies(Container);
+            new ControllerRegistrar().RegisterDependencies(Container);
             Container.Register(Manager);
             Container.Register<IDatabase>(Database);
             Container.Register<IMessageBoxService>(Messages);
             Container.Register<IGatewayConfiguration>(c => new GatewayConfiguration());
             Container.Register<ISendHttpRequest>(c => new SendHttpRequest());
+
+            // SetupDevice: the online sign-in of AlternateLoginController, the service and device
+            // name of the service window, then the database and the service's configuration
+            // (SERVICES, CMDFAC, code tables) through the program's Communications.
+            Assert.NotNull(Resolve<IAuthenticationService>().VerifyUserAccount("medic", "medic1"));
+            meldaRel.Communications.CurrentServiceID = 1;
+            var communication = Wrappers.Communications.GetInstanceOfEmsCommunication(Manager, Resolve<IGatewayController>());
+            Exception error = null;
+            Assert.True(communication.RegisterDevice(Manager, "TABLET-01", ref error), error?.Message);
+            Assert.True(communication.CreateDatabase(Manager));
+            if (communication.StartConfigurationUpdates(Manager))
+            {
+                while (communication.ContinueConfigDownload(Manager))
+                {
+                }
+            }
+            DataContext.Current = new DataContext(Database);
         }
 
         /// <summary>

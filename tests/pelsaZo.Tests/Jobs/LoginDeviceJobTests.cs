@@ -6,6 +6,7 @@ using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.emsWebApi.gateway;
+using pelsaZo.emsWebApi.gateway.Requests;
 using pelsaZo.Framework.Data;
 using System;
 using System.Collections.ObjectModel;
@@ -96,6 +97,19 @@ namespace pelsaZo.Tests.Jobs
             Assert.True(ApplicationController.IsViewExistInMdt("V_PT_RELATIVES"));
             Assert.False(ApplicationController.IsViewExistInMdt("PR_MAIN"));
             Assert.Equal(24, ApplicationController.GetEkgImportHours());
+        }
+
+        /// <summary>
+        /// SetupDevice asks for the database key of this device by its id (its machine name until
+        /// the database keeps another), which the fixture registered under the unit's device name.
+        /// (DeviceKeyService then decrypts it with DPAPI, which Mono lacks: the repository is asked.)
+        /// </summary>
+        [Fact]
+        public void DeviceKey_IsGivenForTheRegisteredDevice_AndRefusedForAnUnknownOne()
+        {
+            var repository = fixture.Resolve<IDeviceKeyRepository>();
+            Assert.False(string.IsNullOrWhiteSpace(repository.GetDeviceKey(new GetDeviceKeyRequest { DeviceId = Environment.MachineName, ServiceId = "1" })));
+            Assert.ThrowsAny<Exception>(() => repository.GetDeviceKey(new GetDeviceKeyRequest { DeviceId = "NOT-REGISTERED", ServiceId = "1" }));
         }
 
         [Fact]

@@ -100,6 +100,7 @@ namespace pelsaZo.Application.Services
 
                 Communications.CurrentUserID = Convert.ToInt32(authenticationResponse.UserId);
                 Communications.CurrentPassword = password;
+                Communications.CurrentUserName = user.UserName;
 
                 CreateUserCredentials(password, authenticationResponse.HasOktaToken, authenticationResponse.Token);
 
@@ -128,6 +129,7 @@ namespace pelsaZo.Application.Services
             if (OfflineUserValidation(user, password))
             {
                 Communications.CurrentUserID = Convert.ToInt32(user.UserId);
+                Communications.CurrentUserName = user.UserName;
                 Communications.CurrentPassword = Convert.ToBase64String(new MDTComm.tripleDES().Encrypt(password, false));
                 CreateUserCredentials(Communications.CurrentPassword, OktaEnabledForLocalLogin(user.UserName), string.Empty);
 

@@ -357,7 +357,7 @@ namespace pelsaZo.Data.Gateways
                       "  ZIP_CODE, BOX_BOOK_NUMBER, INCIDENT_TYPE_FID, PROPERTY_USED_FID, PRIMARY_ACTION_TAKEN_FID, LOCK_NUM, DIRECTIONS, PRID) VALUES (@sqlId, @IncidentId, @FDID, @LoginUserId, @ServiceId, " +
                       "  @LocationName, @Directions, @NumberMilePost,  @StreetPrefixCodeId, @HighwayName, @StreetSuffixCodeId, @StreetTypeId, " +
                       "  @LocationTypeId, @RoomNumber, @City, @State,  @ZipCode, @BoxBookNumberId, @IncidentTypeId, @PropertyTypeId, " +
-                      "  @PrimaryActionTakeId, @LockNumber, @Directions, @prId )";
+                      "  @PrimaryActionTakeId, @LockNumber, @Directions, @PrId )";
 
             var result = 0;
 
@@ -428,7 +428,7 @@ namespace pelsaZo.Data.Gateways
                       "PROPERTY_USED_FID=@PropertyTypeId,  " +
                       "PRIMARY_ACTION_TAKEN_FID=@PrimaryActionTakeId, " +
                       "LOCK_NUM=@LockNumber " +
-                      "WHERE PRID=@prId";
+                      "WHERE PRID=@PrId";
 
             var result = 0;
 

@@ -96,7 +96,7 @@ namespace pelsaZo.Data.Gateways
             // this patient, skipping the excluded event; the outer query then returns every rhythm
             // row at that exact time, so ties on DT yield several rows. Rows with neither a coded
             // nonzero rhythm nor free-text vs_rhy are never considered.
-            string query = "select eventid, rhy_coded, rhy_id,vs_rhy,vit_dt dt from pr_vitals,(select " + fl + " from pr_vitals where eventid <> @eventid and ((rhy_coded = 1 AND rhy_id <> 0 AND rhy_id IS NOT NULL) OR vs_rhy IS NOT NULL) and prid=@prid group by prid) crit where ((rhy_coded = 1 AND rhy_id <> 0 AND rhy_id IS NOT NULL)  OR vs_rhy IS NOT NULL) and dt=vit_Dt and prid=@prid ";
+            string query = "select eventid, rhy_coded, rhy_id,vs_rhy,vit_dt dt from pr_vitals,(select " + fl + " from pr_vitals where eventid <> @EVENTID and ((rhy_coded = 1 AND rhy_id <> 0 AND rhy_id IS NOT NULL) OR vs_rhy IS NOT NULL) and prid=@PRID group by prid) crit where ((rhy_coded = 1 AND rhy_id <> 0 AND rhy_id IS NOT NULL)  OR vs_rhy IS NOT NULL) and dt=vit_Dt and prid=@PRID ";
 
             return _database.CreateCommand(query)
             .AddParameter("@PRID", DbType.Int64, prid).AddParameter("@EVENTID", DbType.Int64, exclude).AsDataTable();

@@ -53,6 +53,10 @@ namespace pelsaZo.Presentation
         private Microsoft.AspNet.SignalR.Client.IHubProxy _hub;
         private Microsoft.AspNet.SignalR.Client.HubConnection connection;
         private static string dbname;
+        /// <summary>
+        /// Compared against lower-cased command-line arguments, so it must stay lower-case.
+        /// </summary>
+        private const string cleardb = "cleardb";
         [DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto)]
         static extern bool SetForegroundWindow(System.IntPtr hWnd);
 
@@ -110,7 +114,7 @@ namespace pelsaZo.Presentation
             LogStartup();
             // Runs before any connection is opened in this process, so this process holds no
             // handle on the file it may delete.
-            DatabaseHousekeeping.ClearDB(Environment.GetCommandLineArgs());
+            ClearDB();
            
             ExecuteAction.Initialize();
 
@@ -219,13 +223,47 @@ namespace pelsaZo.Presentation
             bootstrapper.AddRegistrar(new Presentation.Services.ViewRegistrar());
             bootstrapper.AddRegistrar(new SettingsRegistrar());
 
-            DatabaseHousekeeping.PrepareDatabaseFile(OptiMobileContext.Current.CurrentDatabaseName);
+            // Convert.ToBoolean returns false for a missing setting and throws for text other than
+            // true or false. When the setting is true and the database exists, the file is renamed
+            // to pelsaZoNonSync.db in the working directory. File.Move throws if a file of that
+            // name is already there.
+            if (Convert.ToBoolean(ConfigurationManager.AppSettings["CreateSyncDataBase"]) && File.Exists(OptiMobileContext.Current.CurrentDatabaseName))
+            {
+                if (File.Exists(OptiMobileContext.Current.CurrentDatabaseName))
+                {
+                    File.Move(OptiMobileContext.Current.CurrentDatabaseName, "pelsaZoNonSync.db");
+                }
+
+            }
+            else if (new SynchronizerRebootTracker().RebootStatus)
+            {
+                LogManager.GetLogger(LogType.Info).Info("A reboot occurred during the first startup.");
+                LogManager.GetLogger(LogType.Info).Info("The existing database file is being deleted " + OptiMobileContext.Current.CurrentDatabaseName);
+
+                if(File.Exists(OptiMobileContext.Current.CurrentDatabaseName))
+                {
+                    File.Delete(OptiMobileContext.Current.CurrentDatabaseName);
+                }
+
+                new SynchronizerRebootTracker().RebootStatus = false;
+
+
+            }
+            //get existing database size
+            FileInfo databasefileinfo = new FileInfo(OptiMobileContext.Current.CurrentDatabaseName);
+
+            // A zero-length file holds no database; removing it means the critical-table check is
+            // skipped and a new database can be created in its place.
+            if(databasefileinfo.Exists && databasefileinfo.Length == 0)
+            {
+                databasefileinfo.Delete();
+            }
 
             if(File.Exists(OptiMobileContext.Current.CurrentDatabaseName))
             {
                 // Only an existing file is checked, because a freshly created database has no
                 // critical rows yet.
-                if(DatabaseHousekeeping.TryCheckForMissingCriticalTableData(OptiMobileContext.Current.CurrentDatabaseName, OptiMobileContext.Current.DPArray))
+                if(TryCheckForMissingCriticalTableData())
                 {
                     string strTitle = "pelsaZo cannot continue";
                     string strMessage = "A fatal issue with the last synchronization attempt has been detected.\r\n\r\nYour existing database will be backed up.\r\nPlease contact support for assistance.\r\npelsaZo will be shutdown.";
@@ -738,6 +776,110 @@ namespace pelsaZo.Presentation
             return bindingItems;
         }
 
+        /// <summary>
+        /// True only when the check returns a list and some table in it has zero rows. A null or
+        /// empty list, a SQLiteException (taken to mean a new database) or any other error gives
+        /// false, so a failing check never blocks startup. It uses its own connection manager,
+        /// disposed before the bootstrapper runs.
+        /// </summary>
+        private static bool TryCheckForMissingCriticalTableData()
+        {
+            try
+            {
+                using (var cnManager = new pelsaZo.Framework.Data.Sqlite.ConnectionManagerSQLite(new ConnectionManagerConfiguration(OptiMobileContext.Current.CurrentDatabaseName, OptiMobileContext.Current.DPArray)))
+                {
+                    using (var conn = cnManager.GetOpenConnection())
+                    {
+                        var checkApi = new pelsaZo.Synchronization.SynchronizationAttemptApi(new pelsaZo.Synchronization.SynchronizationAttemptApiRepository(conn));
+
+                        var checkList = checkApi.GetCriticalTableValuation();
+
+                        /*
+                         * If checkList was NULL it would mean the stored procedure didn't return a result
+                         */
+
+                        if (checkList != null)
+                        {
+                            /*
+                             * If any of the critical database tables had ZERO rows, we should use the Emergency database
+                             */
+
+                            if (checkList.Any(a => a.RowCount == 0))
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                }
+            }
+            catch (SQLiteException)
+            {
+                LogManager.GetLogger(LogType.Info).Info("A new database has been created. Critical tables are not expected.");
+                return false;
+            }
+            catch (Exception e)
+            {
+                LogManager.GetLogger(LogType.Info).Info("The Critical Database test was skipped because of an internal error.", e);
+                return false;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Acts only when there are at least two user arguments; GetCommandLineArgs includes the
+        /// executable at index 0. The first user argument is the file to delete. Example: "app.exe
+        /// charts.db CLEARDB" deletes charts.db, while "app.exe cleardb" does nothing.
+        /// </summary>
+        private static void ClearDB()
+        {
+            try
+            {
+                string[] args = Environment.GetCommandLineArgs();
+                if (args.Length > 2)
+                {
+                    // This local dbname shadows the static field of the same name.
+                    string dbname = args[1].ToString();
+                    LogManager.GetLogger(LogType.Info).Info("database name: " + dbname);
+                    foreach (string arg in args)
+                    {
+                        LogManager.GetLogger(LogType.Info).Info("arg value " + arg);
+                        // Matching ignores case because the argument is lower-cased before
+                        // comparison with the lower-case constant. Every argument is tested,
+                        // including the executable path and the database name.
+                        if (arg.ToLower() == cleardb)
+                        {
+                            // Up to three attempts. Each waits 1 s before deleting and another 1 s
+                            // after a failure, so the worst case is about 6 s. A missing file
+                            // makes every pass a no-op.
+                            for(int i = 1;i <= 3;i++)
+                            {
+                                if (File.Exists(dbname))
+                                {
+                                    try
+                                    {                                        
+                                        Thread.Sleep(1000);
+                                        File.Delete(dbname);
+                                        LogManager.GetLogger(LogType.Info).Info(dbname + "-Database file deleted.");
+                                        break;
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        LogManager.GetLogger(LogType.Info).Error(string.Format("Retry: {0} ClearDB- Failed to Delete Database file. {1} ",i, ex.Message));
+                                        Thread.Sleep(1000);
+                                    }
+                                }
+                            }
+                           
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                LogManager.GetLogger(LogType.Info).Error("ClearDB- Failed. " + ex.Message);
+            }
+        }
         private static string pwd;
         #region Hub 
         /// <summary>

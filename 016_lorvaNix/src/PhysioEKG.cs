@@ -1307,6 +1307,8 @@ namespace lorvaNix
                     caseProcessing();
                 }
 
+                // The timer of an earlier rise is stopped: processingComplete stops only the newest one.
+                tmrImport?.Stop();
                 tmrImport = new System.Timers.Timer(200);
                 tmrImport.Elapsed += (sender, e) => processingComplete();
                 tmrImport.Enabled = true;

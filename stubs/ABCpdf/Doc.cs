@@ -1,6 +1,7 @@
 // Stand-in for WebSupergoo.ABCpdf10.Doc (ABCpdf 10), a renderer that is not rebuilt: it keeps pages of plain text
 // lines and frames. HTML is reduced to its text (no script, no layout engine), text is wrapped to the current Rect
-// with an average character width, and Save writes a small PDF (Helvetica) or an XPS.
+// with an average character width, and Save writes a small PDF (Helvetica) or an XPS. Rendering and saving need the
+// ABCpdf licence, which is refused here (XSettings.cs): AddText, AddImageHtml and Save throw LicenseException.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,6 +78,7 @@ namespace WebSupergoo.ABCpdf10
         /// <summary>Writes text from the top of Rect down; lines that do not fit are dropped. Returns 0 when none fit.</summary>
         public int AddText(string text)
         {
+            XSettings.Demand(typeof(Doc), "render text");
             var lines = this.Wrap(text);
             return this.Place(lines, false) > 0 ? ++this.lastId : 0;
         }
@@ -84,6 +86,7 @@ namespace WebSupergoo.ABCpdf10
         /// <summary>Writes the text of the HTML into Rect; what does not fit stays in the chain that Chainable and AddImageToChain continue.</summary>
         public int AddImageHtml(string html)
         {
+            XSettings.Demand(typeof(Doc), "render HTML");
             return this.Chain(this.Wrap(HtmlToText(html)));
         }
 
@@ -134,6 +137,7 @@ namespace WebSupergoo.ABCpdf10
         /// <summary>Writes the document to path: XPS when SaveOptions.FileExtension (or else the path's extension) is ".xps", else PDF.</summary>
         public void Save(string path)
         {
+            XSettings.Demand(typeof(Doc), "save");
             var extension = string.IsNullOrEmpty(this.SaveOptions.FileExtension) ? Path.GetExtension(path) : this.SaveOptions.FileExtension;
             if (string.Equals(extension, ".xps", StringComparison.OrdinalIgnoreCase))
             {

@@ -59,11 +59,10 @@ namespace EmsServer
             }
         }
 
-        /// <summary>A new service token for a user whose password (as the client sends it, or plain) matches.</summary>
+        /// <summary>A new service token for a user whose password (as the client sends it, encrypted) matches.</summary>
         private GenericReturn ValidateUser(string username, string password)
         {
-            var user = Store.Single("SELECT user_id FROM users WHERE username = @p0 COLLATE NOCASE AND (password = @p1 OR password = @p2)",
-                username, password, Store.EncryptPassword(password ?? string.Empty));
+            var user = Store.Single("SELECT user_id FROM users WHERE username = @p0 COLLATE NOCASE AND password = @p1", username, password);
             if (user == null)
             {
                 return new GenericReturn { StatusCode = 1, StatusMessage = "The user name or password is not valid" };

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using ZOLL.CodeData.Parser;
@@ -186,7 +187,21 @@ namespace lorvaNix.Tests
             Assert.Equal(ClassNotLicensed, Assert.Throws<COMException>(() => import.getEvents(c)).ErrorCode);
             Assert.Equal(ClassNotLicensed, Assert.Throws<COMException>(() => import.getBinary(c)).ErrorCode);
             import.importComplete(c);
+
+            // Two more cases within the 200 ms import timer: processing completes, and no timer goes on after the listening stops.
+            string importFolder = Folder("ProgramData", "Physio-Control", "DevComm Rcv", "Import");
+            foreach (string prid in new[] { "PR-101", "PR-102" })
+            {
+                Write(received = Path.Combine(Folder("received"), prid + ".json"), PhysioCase(prid, powerOn));
+                File.Move(received, Path.Combine(importFolder, prid + ".json"));
+                Assert.True(SpinWait.SpinUntil(() => !File.Exists(Path.Combine(importFolder, prid + ".json")), 5000));
+            }
             import.stopListeningForImport();
+            Func<int> completed = () => { lock (seen.Seen) return seen.Seen.Count(s => s == "processingCaseComplete"); };
+            Thread.Sleep(500);
+            int count = completed();
+            Thread.Sleep(500);
+            Assert.Equal(count, completed());
             Assert.True(File.Exists(Path.Combine(ProgramData, "Physio-Control", "Databases", "Demo", "PR-100.json")));
         }
 
@@ -282,7 +297,7 @@ namespace lorvaNix.Tests
                 import.CloudMonitorSerialNumber = "AR12345";
                 import.EncodedString = Convert.ToBase64String(Encoding.UTF8.GetBytes("medic:wrong"));
                 Assert.Empty(import.getCases());
-                import.EncodedString = Convert.ToBase64String(Encoding.UTF8.GetBytes("medic:medic1"));
+                import.EncodedString = Convert.ToBase64String(Encoding.UTF8.GetBytes("medic:" + server.EncryptPassword("medic1")));
 
                 EKGCase c = import.getCases().Single();
                 DateTime powerOn = DateTime.Today.AddHours(10).AddMinutes(5);

@@ -281,9 +281,9 @@ namespace pelsaZo.Application
 
     /// <summary>
     /// Used to store DynamicControls
-    /// </summary>
     /// (an object field, made on first use: DynamicControlData holds WPF types, and the context
     /// must load where WPF is absent, as in the tests of the services beneath)
+    /// </summary>
     private object allDynamicControls;
 
     /// <summary>
@@ -817,8 +817,8 @@ namespace pelsaZo.Application
     /// </summary>
     public Window ActiveWindow
     {
-        get { return (Window)activeWindow; }
-        set { activeWindow = value; }
+      get { return (Window)activeWindow; }
+      set { activeWindow = value; }
     }
 
     private object activeWindow;

@@ -7,7 +7,7 @@ namespace pelsaZo.Domain
     /// </summary>
     public class PatientDetails
     {
-        public decimal PTID { get; set; }
+        public decimal? PTID { get; set; }
         public decimal PRID { get; set; }
         public string ServicePatientId { get; set; }
         public string PatientRunId { get; set; }
@@ -42,6 +42,6 @@ namespace pelsaZo.Domain
         public decimal Relatednok { get; set; }
         public int RelativeId { get; set; }
         public bool IsPatient { get; set; }
-        public decimal ParentPtid { get; set; }
+        public decimal? ParentPtid { get; set; }
     }
 }

@@ -47,7 +47,7 @@ namespace pelsaZo.Presentation.UserControls
         /// </summary>
         private void Clear_Click(object sender, RoutedEventArgs e)
         {
-            (gridBox.ItemsSource as IEnumerable<MultiSelectionTable>).ForEach(v =>
+            (DataContext as MultipleSelectPopupDataContext).Table.ForEach(v =>
             {
                 v.Present = 0;
                 v.NotPresent = 0;

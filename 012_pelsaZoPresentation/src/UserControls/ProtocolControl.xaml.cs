@@ -22,6 +22,27 @@ namespace pelsaZo.Presentation.UserControls
             RecurringButtonCollection.DataContextChanged += RecurringButtonCollection_DataContextChanged;
             FlowChartProtocol.SizeChanged += FlowChartProtocol_SizeChanged;
             FlowChartProtocol.DataContextChanged += FlowChartProtocol_DataContextChanged;
+            DataContextChanged += ProtocolControl_DataContextChanged;
+        }
+
+        /// <summary>
+        /// Inside the chart window the data context is the chart from the start, and its
+        /// ProtocolModel is set later (ShowProtocol), so the chart, breadcrumb and recurring
+        /// buttons are built again when it arrives.
+        /// </summary>
+        private void ProtocolControl_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var chartModel = e.NewValue as ChartViewModel;
+            if (chartModel == null) return;
+            chartModel.PropertyChanged += (s, args) =>
+            {
+                if (args.PropertyName == "ProtocolModel" && DataContext == chartModel)
+                {
+                    ResetLayout();
+                    GenerateBreadCrumb();
+                    RecurringButtonCollection_DataContextChanged(RecurringButtonCollection, new DependencyPropertyChangedEventArgs());
+                }
+            };
         }
 
         /// <summary>

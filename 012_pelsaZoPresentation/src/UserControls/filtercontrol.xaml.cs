@@ -57,6 +57,9 @@ namespace pelsaZo.Presentation.UserControls
             InitializeComponent();
             // Must come after InitializeComponent because the setter focuses txtFilter.
             this.SelectedItems = new List<object>();
+            // The hosting popup's data context (PopupDataContext, MultipleSelectPopupDataContext)
+            // holds the list's view source as Items.
+            SetBinding(ItemsProperty, new Binding("Items"));
         }
 
         private void AddFilter()

@@ -11,7 +11,8 @@ namespace pelsaZo.Presentation.Views
     public partial class AdminViewControl : UserControl
     {
         /// <summary>
-        /// The markup has an Update button and Messageblock status text, with no handlers attached.
+        /// The markup holds the settings fields, the Update, Clear Database and Register Device
+        /// buttons and the Messageblock status text, bound to the AdminViewModel; no handlers.
         /// </summary>
         public AdminViewControl()
         {

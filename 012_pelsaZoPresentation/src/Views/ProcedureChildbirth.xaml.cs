@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace pelsaZo.Presentation.Views
@@ -15,6 +16,18 @@ namespace pelsaZo.Presentation.Views
         public ProcedureChildbirth()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A field's button opens the pick list of the combo box its Tag names.
+        /// </summary>
+        private void PickList_Click(object sender, RoutedEventArgs e)
+        {
+            var pickList = (sender as Button)?.Tag as ComboBox;
+            if (pickList != null)
+            {
+                pickList.IsDropDownOpen = true;
+            }
         }
     }
 }

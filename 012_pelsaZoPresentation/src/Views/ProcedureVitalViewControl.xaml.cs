@@ -13,7 +13,7 @@ namespace pelsaZo.Presentation.Views
 	public partial class ProcedureVital : UserControl
 	{
 		/// <summary>
-		/// The markup holds only an empty Grid, so this control shows nothing.
+		/// Lists the procedures; picking one sets SelectedProcedure, which opens its screen.
 		/// </summary>
 		public ProcedureVital()
 		{

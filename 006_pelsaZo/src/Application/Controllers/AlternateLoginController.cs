@@ -130,11 +130,14 @@ namespace pelsaZo.Application.Controllers
                 // list, so a stale list from an earlier attempt is never handed back.
                 _messageBoxService.ShowOk("Authentication Failed", ex.Message, CustomDialogIcon.Information);
                 _serviceList = null;
-                return;
             }
 
             if (_serviceList == null)
+            {
+                // The command comes back after a failed verification, so the user can try again.
+                model.ValidateCommand = new RelayCommand<AlternateLoginViewModel>(ValidateUserCredentials, CanValidate);
                 return;
+            }
 
 
             // Setting DialogResult to true is what makes ShowLoginWindow copy the credentials and

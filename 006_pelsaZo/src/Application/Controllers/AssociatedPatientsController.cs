@@ -75,7 +75,8 @@ namespace pelsaZo.Application.Controllers
                 this.viewModel.NewPatient = new RelayCommand<AssociatedPatientsViewModel>(NewChart, CanAddNewPatient);
                 this.viewModel.RemovePatient = new RelayCommand<AssociatedPatientsViewModel>(RemoveChart, CanRemoveChart);
                 this.viewModel.FocusPatient = new RelayCommand<AssociatedPatientsViewModel>(FocusChart, CanFocusChart);
-                this.viewModel.MouseDoubleClickCommand = new RelayCommand<AssociatedPatientsViewModel>(FocusChart);
+                // A double-click passes no parameter, so the chart opens from this controller's model.
+                this.viewModel.MouseDoubleClickCommand = new RelayCommand<AssociatedPatientsViewModel>(m => FocusChart(this.viewModel));
             }
         }
 

@@ -198,7 +198,7 @@ namespace pelsaZo.Application.Controllers
         {
             // The whole PR_FLUIDS row is saved on every property change, not just the changed
             // column.
-            fluidsService.SaveFluids(tables[TableStringDeclarations.PR_FLUIDS], TableStringDeclarations.PR_FLUIDS, ColumnStringDeclarations.SQL_PR_FLUIDS_ID);
+            fluidsService.SaveFluids(tables[TableStringDeclarations.PR_FLUIDS], TableStringDeclarations.PR_FLUIDS, ColumnStringDeclarations.SQL_PR_FLUIDS_ID, ColumnStringDeclarations.SQL_PR_FLUIDS_ID);
 
             if (fluidsViewModel.ChartModel != null)
             {
@@ -218,7 +218,7 @@ namespace pelsaZo.Application.Controllers
                 // The source is the PR_FLUIDS_V2 row whose AMOUNT or UNITS changed. Each item row
                 // is saved on its own.
                 TableRow tableRow = source as TableRow;
-                fluidsService.SaveFluids(tableRow, TableStringDeclarations.PR_FLUIDS_V2, ColumnStringDeclarations.SQL_PR_FLUIDS_V2_ID);
+                fluidsService.SaveFluids(tableRow, TableStringDeclarations.PR_FLUIDS_V2, ColumnStringDeclarations.SQL_PR_FLUIDS_V2_ID, ColumnStringDeclarations.SQL_PR_FLUIDS_V2_ID);
             }
         }
 

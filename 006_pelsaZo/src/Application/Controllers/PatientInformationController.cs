@@ -424,11 +424,11 @@ namespace pelsaZo.Application.Controllers
                     for (var index = 0; index < patientViewModel.RelativeInformation.Count; index++)
                     {
                         PatientDetails relativePatient = patientViewModel.RelativeInformation[index];
-                        if (this.patientInformationService.IsPatient(relativePatient.PTID))
+                        if (this.patientInformationService.IsPatient(relativePatient.PTID.Value))
                         {
                             if (this.messageBoxService.ShowYesNo(StringDeclarations.DeleteConfirmation, MessageDeclarations.DeletePatientRelative, CustomDialogIcon.Information) == CustomDialogResult.Yes)
                             {
-                                var prMainTableRow = patientInformationService.GetAssociatedPatientDetailsPRMain(relativePatient.PTID);
+                                var prMainTableRow = patientInformationService.GetAssociatedPatientDetailsPRMain(relativePatient.PTID.Value);
                                 // Clearing PTID, PTRUN_ID and TRIAGE_CODE detaches the relative's
                                 // run report from that patient without deleting the run itself.
                                 prMainTableRow[ColumnStringDeclarations.PTID] = null;
@@ -437,12 +437,12 @@ namespace pelsaZo.Application.Controllers
                                 patientInformationService.SavePatientDetails(prMainTableRow, ColumnStringDeclarations.SQL_PR_MAIN_ID, TableStringDeclarations.PR_MAIN);
                                 // Patient data is deleted only when no chart still refers to this
                                 // PTID, so a person attached to other runs keeps their record.
-                                if (chartService.GetPatientChartCount(relativePatient.PTID) == 0)
+                                if (chartService.GetPatientChartCount(relativePatient.PTID.Value) == 0)
                                 {
-                                    this.patientInformationService.DeletePatientDetails(relativePatient.PTID);
+                                    this.patientInformationService.DeletePatientDetails(relativePatient.PTID.Value);
                                     this.patientInformationService.DeleteRelativeDetails((decimal)relativePatient.RelativeId);
                                 }
-                                ResetTableBasedOnPatientDeletion(relativePatient.PTID, prMainTableRow[ColumnStringDeclarations.PRID].GetDecimal());
+                                ResetTableBasedOnPatientDeletion(relativePatient.PTID.Value, prMainTableRow[ColumnStringDeclarations.PRID].GetDecimal());
                             }
                             else
                             {
@@ -455,7 +455,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             // For a plain relative, the link row is deleted only if deleting the
                             // patient row succeeded, so a failed delete leaves the list intact.
-                            if (this.patientInformationService.DeletePatientDetails(relativePatient.PTID))
+                            if (this.patientInformationService.DeletePatientDetails(relativePatient.PTID.Value))
                             {
                                 this.patientInformationService.DeleteRelativeDetails((decimal)relativePatient.RelativeId);
                             }
@@ -475,10 +475,10 @@ namespace pelsaZo.Application.Controllers
                 patientInformationService.SavePatientDetails(prMainTableRows, ColumnStringDeclarations.SQL_PR_MAIN_ID, TableStringDeclarations.PR_MAIN);
                 // The patient tables are reset before the chart count is checked. Reset itself
                 // clears the PTID tables only when no charts remain.
-                ResetTableBasedOnPatientDeletion(patientViewModel.Patient.PTID, chartDetails.PRID);
-                if (chartService.GetPatientChartCount(patientViewModel.Patient.PTID) == 0)
+                ResetTableBasedOnPatientDeletion(patientViewModel.Patient.PTID.Value, chartDetails.PRID);
+                if (chartService.GetPatientChartCount(patientViewModel.Patient.PTID.Value) == 0)
                 {
-                    this.patientInformationService.DeletePatientDetails(patientViewModel.Patient.PTID);
+                    this.patientInformationService.DeletePatientDetails(patientViewModel.Patient.PTID.Value);
                     // Patient is cleared only when the record was really deleted. Otherwise the
                     // view keeps the patient until the refresh message reloads it.
                     patientViewModel.Patient = null;
@@ -642,20 +642,20 @@ namespace pelsaZo.Application.Controllers
                     // This follows the same rules as deleting a relative during patient deletion,
                     // but it needs a second confirmation when the relative is also a patient on a
                     // run.
-                    if (this.patientInformationService.IsPatient(patientViewModel.SelectedRelativeInformation.PTID))
+                    if (this.patientInformationService.IsPatient(patientViewModel.SelectedRelativeInformation.PTID.Value))
                     {
                         if (this.messageBoxService.ShowYesNo(StringDeclarations.DeleteConfirmation, MessageDeclarations.DeletePatientRelative, CustomDialogIcon.Information) == CustomDialogResult.Yes)
                         {
-                            var prMainTableRow = patientInformationService.GetAssociatedPatientDetailsPRMain(patientViewModel.SelectedRelativeInformation.PTID);
+                            var prMainTableRow = patientInformationService.GetAssociatedPatientDetailsPRMain(patientViewModel.SelectedRelativeInformation.PTID.Value);
                             prMainTableRow[ColumnStringDeclarations.PTID] = null;
                             prMainTableRow[ColumnStringDeclarations.PTRUN_ID] = null;
                             prMainTableRow[ColumnStringDeclarations.TRIAGE_CODE] = null;
                             patientInformationService.SavePatientDetails(prMainTableRow, ColumnStringDeclarations.SQL_PR_MAIN_ID, TableStringDeclarations.PR_MAIN);
-                            if (chartService.GetPatientChartCount(patientViewModel.SelectedRelativeInformation.PTID) == 0)
+                            if (chartService.GetPatientChartCount(patientViewModel.SelectedRelativeInformation.PTID.Value) == 0)
                             {
-                                this.patientInformationService.DeletePatientDetails(patientViewModel.SelectedRelativeInformation.PTID);
+                                this.patientInformationService.DeletePatientDetails(patientViewModel.SelectedRelativeInformation.PTID.Value);
                             }
-                            ResetTableBasedOnPatientDeletion(patientViewModel.SelectedRelativeInformation.PTID, prMainTableRow[ColumnStringDeclarations.PRID].GetDecimal());
+                            ResetTableBasedOnPatientDeletion(patientViewModel.SelectedRelativeInformation.PTID.Value, prMainTableRow[ColumnStringDeclarations.PRID].GetDecimal());
                             // The associated relative row is removed only if the direct link
                             // delete succeeded, because the && operator short-circuits. The list
                             // is refreshed only when both deletes succeed.
@@ -680,7 +680,7 @@ namespace pelsaZo.Application.Controllers
                     {
                         // The relative link is deleted only after the patient row has been deleted
                         // successfully.
-                        if (this.patientInformationService.DeletePatientDetails(this.patientViewModel.SelectedRelativeInformation.PTID) && this.patientInformationService.DeleteRelativeDetails((decimal)this.patientViewModel.SelectedRelativeInformation.RelativeId))
+                        if (this.patientInformationService.DeletePatientDetails(this.patientViewModel.SelectedRelativeInformation.PTID.Value) && this.patientInformationService.DeleteRelativeDetails((decimal)this.patientViewModel.SelectedRelativeInformation.RelativeId))
                         {
                             GetRelativeInformation();
                         }

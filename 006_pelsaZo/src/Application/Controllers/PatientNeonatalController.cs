@@ -59,7 +59,7 @@ namespace pelsaZo.Application.Controllers
 
         private void AttachModel()
         {
-            decimal ptid = patient.PTID;
+            decimal ptid = patient.PTID.Value;
             model.ChartModel = OptiMobileContext.Current.GetChartModel(patient.PRID);
             new[] { LookupStringDeclarations.NEONATALDELIVERYTYPE, LookupStringDeclarations.NEONATALBLOODTYPE, LookupStringDeclarations.NEONATALCOMPLICATION, LookupStringDeclarations.NEONATALFATALHR }
                 .Concat(PickTables.Values)

@@ -56,6 +56,7 @@ namespace pelsaZo.Application.Controllers
                 _model.ChartModel = OptiMobileContext.Current.GetChartModel(prid);
 
                 Lookups[LookupStringDeclarations.LEVELOFCAREPERPROTOCOL] = new ObservableCollection<object>(lookupService.GetLookupFor(LookupStringDeclarations.LEVELOFCAREPERPROTOCOL));
+                Lookups[LookupStringDeclarations.ALSASSESSMENT] = new ObservableCollection<object>(lookupService.GetLookupFor(LookupStringDeclarations.ALSASSESSMENT));
                 Lookups[LookupStringDeclarations.TB_NHTSA_DISASTER] = new ObservableCollection<object>(lookupService.GetLookupFor(LookupStringDeclarations.TB_NHTSA_DISASTER));
                 Lookups[LookupStringDeclarations.OTHEREMS] = new ObservableCollection<object>(sceneService.GetLookupForOtherEms());
 
@@ -69,6 +70,10 @@ namespace pelsaZo.Application.Controllers
                 Tables.ForEach(t => _model.Tables.AddTableProperty(t.Key, t.Value));
                 Lookups.ForEach(t => _model.Lookups.AddLookupsProperty(t.Key, t.Value));
                 AddPropertyForMultipleSelection(_model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_DISASTER), TableStringDeclarations.PR_DISASTER, DisasterValue, LookupStringDeclarations.TB_NHTSA_DISASTER, ColumnStringDeclarations.ID);
+                // The ALS assessment pick-list (PR_MAIN.ALS_ASSESSMENT), as the CC/HPI page shows it.
+                _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).Property(PropertyStringDeclarations.ALSASSESSMENTVALUE, typeof(LookupValue),
+                    () => Lookups[LookupStringDeclarations.ALSASSESSMENT].FirstOrDefault(l => (l as LookupValue).Value.Compare(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT])),
+                    s => Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT] = s == null ? null : (s as LookupValue).Value);
 
                 _model.IsVisibleOtherAgencies = true;
                 _model.IsVisibleDisaster = true;

@@ -40,8 +40,8 @@ namespace pelsaZo.Application.Controllers
         private PRExamController prExamController;
         // The skin's exam location and the names its rows take in the chart's tables.
         private const int SkinLocationId = 1;
-        private const string PrExamSkin = "PR_EXAM_SKIN";
-        private const string PrExamNegativeSkin = "PR_EXAM_NEGATIVE_SKIN";
+        private const string PrExamSkin = "PR_EXAM_SKINS";
+        private const string PrExamNegativeSkin = "PR_EXAM_NEGATIVE_SKINS";
         private const string PrExamSkinFindings = "PR_EXAM_SKIN_FINDINGS";
         public SkinController(ISecondarySurveyService secondarySurveyService,
             ChartDetails chartDetails,

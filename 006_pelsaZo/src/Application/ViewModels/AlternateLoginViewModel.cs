@@ -47,7 +47,8 @@ namespace pelsaZo.Application.ViewModels
         }
 
         /// <summary>
-        /// Command setters raise no notification, so assign commands before the view binds.
+        /// Command setters raise PropertyChanged: the controller assigns the commands after the view
+        /// has bound to this model.
         /// </summary>
         public ICommand CancelCommand
         {
@@ -55,6 +56,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 cancelCommand = value;
+                RaisePropertyChanged("CancelCommand");
             }
 
         }
@@ -65,6 +67,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 clearCommand = value;
+                RaisePropertyChanged("ClearCommand");
             }
 
         }
@@ -95,6 +98,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 validateCommand = value;
+                RaisePropertyChanged("ValidateCommand");
             }
         }
 
@@ -134,6 +138,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 niteModeCommandOnLogin = value;
+                RaisePropertyChanged("NiteModeCommandOnLogin");
             }
         }
 

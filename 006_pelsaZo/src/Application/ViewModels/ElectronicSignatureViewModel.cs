@@ -22,6 +22,7 @@ namespace pelsaZo.Application.ViewModels
         private List<ElectronicSignature> signatureList;
         private DateTime? lastSignedDate;
         private bool saveSignatureEnabled;
+        private ICommand saveSignatureCommand;
 
         public ObservableCollection<LookupValue> Crews
         {
@@ -111,6 +112,18 @@ namespace pelsaZo.Application.ViewModels
         /// </summary>
         public Button ClearButton { get; set; }
 
-        public ICommand SaveSignatureCommand { get; set; }
+        /// <summary>
+        /// Raises PropertyChanged: the controller assigns it when the tab is attached, after the
+        /// view may have bound to this model.
+        /// </summary>
+        public ICommand SaveSignatureCommand
+        {
+            get { return saveSignatureCommand; }
+            set
+            {
+                saveSignatureCommand = value;
+                RaisePropertyChanged("SaveSignatureCommand");
+            }
+        }
     }
 }

@@ -244,8 +244,8 @@ namespace pelsaZo.Application.ViewModels
         }
 
         /// <summary>
-        /// Command properties raise no change notification, so they should be assigned before the
-        /// view binds to them.
+        /// Command setters raise PropertyChanged: the controller assigns the commands after the view
+        /// has bound to this model.
         /// </summary>
         public ICommand UnitSettingsCommand
         {
@@ -253,6 +253,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 unitSettingsCommand = value;
+                RaisePropertyChanged("UnitSettingsCommand");
             }
         }
         public ICommand DispatchCommand
@@ -261,6 +262,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 dispatchCommand = value;
+                RaisePropertyChanged("DispatchCommand");
             }
         }
         public ICommand PatientRecordCommand
@@ -269,6 +271,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 patientRecordCommand = value;
+                RaisePropertyChanged("PatientRecordCommand");
             }
         }
         public ICommand DocsCommand
@@ -277,6 +280,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 docsCommand = value;
+                RaisePropertyChanged("DocsCommand");
             }
         }
         public ICommand SupportCommand
@@ -285,6 +289,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 supportCommand = value;
+                RaisePropertyChanged("SupportCommand");
             }
         }
         public ICommand AdminCommand
@@ -293,6 +298,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 adminCommand = value;
+                RaisePropertyChanged("AdminCommand");
             }
         }
         public ICommand SelectChartCommand
@@ -301,6 +307,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 selectChartCommand = value;
+                RaisePropertyChanged("SelectChartCommand");
             }
         }
 
@@ -322,6 +329,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 newChartCommand = value;
+                RaisePropertyChanged("NewChartCommand");
             }
         }
 
@@ -331,6 +339,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 niteModeCommand = value;
+                RaisePropertyChanged("NiteModeCommand");
             }
         }
 
@@ -340,6 +349,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 logoutCommand = value;
+                RaisePropertyChanged("LogoutCommand");
             }
         }
 

@@ -135,8 +135,8 @@ namespace pelsaZo.Application.ViewModels
 		}
 
 		/// <summary>
-		/// Command setters raise no PropertyChanged, so a command assigned after the view binds is
-		/// not picked up by the UI.
+		/// Command setters raise PropertyChanged: the controller assigns the commands after the view
+		/// has bound to this model.
 		/// </summary>
 		public ICommand CancelCommand
 		{
@@ -147,6 +147,7 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_cancelCommand = value;
+				RaisePropertyChanged("CancelCommand");
 			}
 		}
 
@@ -159,6 +160,7 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_clearCommand = value;
+				RaisePropertyChanged("ClearCommand");
 			}
 		}
 
@@ -171,6 +173,7 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_validateCommand = value;
+				RaisePropertyChanged("ValidateCommand");
 			}
 		}
 
@@ -369,7 +372,7 @@ namespace pelsaZo.Application.ViewModels
 		}
 
 		/// <summary>
-		/// Like the other commands, this raises no change notification when replaced.
+		/// Like the other commands, this raises PropertyChanged when replaced.
 		/// </summary>
 		public ICommand NiteModeCommandOnLogin
 		{
@@ -380,6 +383,7 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_niteModeCommandOnLogin = value;
+				RaisePropertyChanged("NiteModeCommandOnLogin");
 			}
 		}
 	}

@@ -123,10 +123,11 @@ namespace pelsaZo.Application.ViewModels
                 return this.cancelCommand;
             }
 
-            // Command setters raise no change notification. Assign them before the view binds.
+            // Command setters raise PropertyChanged: the controller assigns them after the view binds.
             set
             {
                 this.cancelCommand = value;
+                this.RaisePropertyChanged("CancelCommand");
             }
         }
 
@@ -143,6 +144,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 this.clearCommand = value;
+                this.RaisePropertyChanged("ClearCommand");
             }
         }
 
@@ -159,6 +161,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 this.validateCommand = value;
+                this.RaisePropertyChanged("ValidateCommand");
             }
         }
 

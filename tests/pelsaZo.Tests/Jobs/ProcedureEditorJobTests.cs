@@ -84,8 +84,8 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
-        /// A fluid's amount changed twice on the fluids page (FluidsController.OnTableChanged) is one
-        /// row holding the last amount and its unit.
+        /// A fluid's amount saved twice through the fluids service with its id column, as
+        /// FluidsController.OnTableChanged saves it, is one row holding the last amount and its unit.
         /// </summary>
         [Fact]
         public void Fluids_AnAmountChangedTwiceIsOneRowWithTheLastAmount()

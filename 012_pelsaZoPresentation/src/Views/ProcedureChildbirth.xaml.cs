@@ -1,4 +1,3 @@
-using System.Windows;
 using System.Windows.Controls;
 
 namespace pelsaZo.Presentation.Views
@@ -16,18 +15,6 @@ namespace pelsaZo.Presentation.Views
         public ProcedureChildbirth()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// A field's button opens the pick list of the combo box its Tag names.
-        /// </summary>
-        private void PickList_Click(object sender, RoutedEventArgs e)
-        {
-            var pickList = (sender as Button)?.Tag as ComboBox;
-            if (pickList != null)
-            {
-                pickList.IsDropDownOpen = true;
-            }
         }
     }
 }

@@ -36,17 +36,5 @@ namespace pelsaZo.Presentation.Views
             Keyboard.Focus(btnMedication);
             btnMedication.Focusable = true;
         }
-
-        /// <summary>
-        /// A field's button opens the pick list of the combo box its Tag names.
-        /// </summary>
-        private void PickList_Click(object sender, RoutedEventArgs e)
-        {
-            var pickList = (sender as Button)?.Tag as ComboBox;
-            if (pickList != null)
-            {
-                pickList.IsDropDownOpen = true;
-            }
-        }
     }
 }

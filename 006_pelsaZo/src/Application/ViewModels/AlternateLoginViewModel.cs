@@ -47,8 +47,7 @@ namespace pelsaZo.Application.ViewModels
         }
 
         /// <summary>
-        /// Command setters raise PropertyChanged: the controller assigns the commands after the view
-        /// has bound to this model.
+        /// Command setters raise no notification, so assign commands before the view binds.
         /// </summary>
         public ICommand CancelCommand
         {
@@ -56,7 +55,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 cancelCommand = value;
-                RaisePropertyChanged("CancelCommand");
             }
 
         }
@@ -67,7 +65,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 clearCommand = value;
-                RaisePropertyChanged("ClearCommand");
             }
 
         }
@@ -92,6 +89,10 @@ namespace pelsaZo.Application.ViewModels
             }
         }
 
+        /// <summary>
+        /// Raises PropertyChanged: ValidateUserCredentials clears it and, after a failed check,
+        /// gives it back while the window is shown.
+        /// </summary>
         public ICommand ValidateCommand
         {
             get { return validateCommand; }
@@ -138,7 +139,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 niteModeCommandOnLogin = value;
-                RaisePropertyChanged("NiteModeCommandOnLogin");
             }
         }
 

@@ -12,7 +12,6 @@ namespace pelsaZo.Application.ViewModels
         private decimal _prid;
         private decimal recId;
         private string enterMobileMsgtoER = string.Empty;
-        private ICommand sendChatCommand;
         private ObservableCollection<ERMobileChatModel> gridValue = new ObservableCollection<ERMobileChatModel>();
 
         public ERMobileChatViewModel(IERMobileChatView view) : base(view)
@@ -62,17 +61,6 @@ namespace pelsaZo.Application.ViewModels
             }
         }
 
-        /// <summary>
-        /// Raises PropertyChanged: the controller assigns it after the view has bound to this model.
-        /// </summary>
-        public ICommand SendChatCommand
-        {
-            get { return sendChatCommand; }
-            set
-            {
-                sendChatCommand = value;
-                RaisePropertyChanged("SendChatCommand");
-            }
-        }
+        public ICommand SendChatCommand { get; set; }
     }
 }

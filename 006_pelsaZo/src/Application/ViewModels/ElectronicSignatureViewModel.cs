@@ -113,8 +113,8 @@ namespace pelsaZo.Application.ViewModels
         public Button ClearButton { get; set; }
 
         /// <summary>
-        /// Raises PropertyChanged: the controller assigns it when the tab is attached, after the
-        /// view may have bound to this model.
+        /// Raises PropertyChanged: opening Signatures again while it is shown attaches a new
+        /// controller, which replaces this command under the bound view.
         /// </summary>
         public ICommand SaveSignatureCommand
         {

@@ -244,8 +244,8 @@ namespace pelsaZo.Application.ViewModels
         }
 
         /// <summary>
-        /// Command setters raise PropertyChanged: the controller assigns the commands after the view
-        /// has bound to this model.
+        /// Command properties raise no change notification, so they should be assigned before the
+        /// view binds to them.
         /// </summary>
         public ICommand UnitSettingsCommand
         {
@@ -253,7 +253,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 unitSettingsCommand = value;
-                RaisePropertyChanged("UnitSettingsCommand");
             }
         }
         public ICommand DispatchCommand
@@ -262,7 +261,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 dispatchCommand = value;
-                RaisePropertyChanged("DispatchCommand");
             }
         }
         public ICommand PatientRecordCommand
@@ -271,7 +269,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 patientRecordCommand = value;
-                RaisePropertyChanged("PatientRecordCommand");
             }
         }
         public ICommand DocsCommand
@@ -280,7 +277,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 docsCommand = value;
-                RaisePropertyChanged("DocsCommand");
             }
         }
         public ICommand SupportCommand
@@ -289,7 +285,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 supportCommand = value;
-                RaisePropertyChanged("SupportCommand");
             }
         }
         public ICommand AdminCommand
@@ -298,7 +293,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 adminCommand = value;
-                RaisePropertyChanged("AdminCommand");
             }
         }
         public ICommand SelectChartCommand
@@ -307,7 +301,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 selectChartCommand = value;
-                RaisePropertyChanged("SelectChartCommand");
             }
         }
 
@@ -329,7 +322,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 newChartCommand = value;
-                RaisePropertyChanged("NewChartCommand");
             }
         }
 
@@ -339,7 +331,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 niteModeCommand = value;
-                RaisePropertyChanged("NiteModeCommand");
             }
         }
 
@@ -349,7 +340,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 logoutCommand = value;
-                RaisePropertyChanged("LogoutCommand");
             }
         }
 

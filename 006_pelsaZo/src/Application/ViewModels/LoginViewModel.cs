@@ -135,8 +135,8 @@ namespace pelsaZo.Application.ViewModels
 		}
 
 		/// <summary>
-		/// Command setters raise PropertyChanged: the controller assigns the commands after the view
-		/// has bound to this model.
+		/// Command setters raise no PropertyChanged, so a command assigned after the view binds is
+		/// not picked up by the UI.
 		/// </summary>
 		public ICommand CancelCommand
 		{
@@ -147,7 +147,6 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_cancelCommand = value;
-				RaisePropertyChanged("CancelCommand");
 			}
 		}
 
@@ -160,10 +159,12 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_clearCommand = value;
-				RaisePropertyChanged("ClearCommand");
 			}
 		}
 
+		/// <summary>
+		/// Raises PropertyChanged: LoginController.UpdateLogin clears it while the window is shown.
+		/// </summary>
 		public ICommand ValidateCommand
 		{
 			get
@@ -372,7 +373,7 @@ namespace pelsaZo.Application.ViewModels
 		}
 
 		/// <summary>
-		/// Like the other commands, this raises PropertyChanged when replaced.
+		/// Like the other commands, this raises no change notification when replaced.
 		/// </summary>
 		public ICommand NiteModeCommandOnLogin
 		{
@@ -383,7 +384,6 @@ namespace pelsaZo.Application.ViewModels
 			set
 			{
 				_niteModeCommandOnLogin = value;
-				RaisePropertyChanged("NiteModeCommandOnLogin");
 			}
 		}
 	}

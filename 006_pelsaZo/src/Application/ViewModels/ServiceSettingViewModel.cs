@@ -123,11 +123,10 @@ namespace pelsaZo.Application.ViewModels
                 return this.cancelCommand;
             }
 
-            // Command setters raise PropertyChanged: the controller assigns them after the view binds.
+            // Command setters raise no change notification. Assign them before the view binds.
             set
             {
                 this.cancelCommand = value;
-                this.RaisePropertyChanged("CancelCommand");
             }
         }
 
@@ -144,7 +143,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 this.clearCommand = value;
-                this.RaisePropertyChanged("ClearCommand");
             }
         }
 
@@ -161,7 +159,6 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 this.validateCommand = value;
-                this.RaisePropertyChanged("ValidateCommand");
             }
         }
 

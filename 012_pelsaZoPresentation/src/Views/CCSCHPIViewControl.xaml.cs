@@ -15,8 +15,6 @@ namespace pelsaZo.Presentation.Views
         {
             InitializeComponent();
             this.otherComplaint.SelectionChanged += this.otherComplaint_SelectionChanged;
-            // The caption button opens the pick list beside it.
-            this.btnAlsAssessment.Click += (s, e) => this.cmbAlsAssessment.IsDropDownOpen = true;
         }
 
         #endregion

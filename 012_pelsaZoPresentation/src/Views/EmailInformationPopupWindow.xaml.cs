@@ -8,8 +8,6 @@ namespace pelsaZo.Presentation.Views
         public EmailInformationPopupWindow()
         {
             InitializeComponent();
-            // The caption button opens the pick list beside it.
-            btnOutcomeType.Click += (s, e) => cmbEmailType.IsDropDownOpen = true;
             // Sized from the primary screen, so 1920 by 1080 gives 748.8 wide by 259.2 high.
             Height = SystemParameters.PrimaryScreenHeight * 0.24;
             Width = SystemParameters.PrimaryScreenWidth * 0.39;

@@ -10,8 +10,6 @@ namespace pelsaZo.Presentation.Views
     { 
         public ExternalReportPopupWindow() {
             InitializeComponent();
-            // The caption button opens the pick list beside it.
-            btnDelta.Click += (s, e) => cmbReportType.IsDropDownOpen = true;
             // Size is a fraction of the primary screen. For example, 1080 x 0.24 = 259.2 high and
             // 1920 x 0.39 = 748.8 wide.
             Height=SystemParameters.PrimaryScreenHeight * 0.24;

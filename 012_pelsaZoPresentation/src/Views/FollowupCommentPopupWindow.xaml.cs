@@ -12,8 +12,6 @@ namespace pelsaZo.Presentation.Views
         public FollowupCommentPopupWindow()
         {
             InitializeComponent();
-            // The caption button opens the pick list beside it.
-            btnDelta.Click += (s, e) => cmbHospitalUnit.IsDropDownOpen = true;
             // Size is a fraction of the primary screen in device-independent units. For example,
             // 1080 x 0.45 = 486 high and 1920 x 0.54 = 1036.8 wide.
             Height = SystemParameters.PrimaryScreenHeight * 0.45;

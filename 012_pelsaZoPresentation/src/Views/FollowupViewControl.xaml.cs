@@ -22,13 +22,6 @@ namespace pelsaZo.Presentation.Views
             InitializeComponent();
             extRpt.SelectionChanged += extRpt_SelectionChanged;
             commentGrid.SelectionChanged += commentGrid_SelectionChanged;
-            // Each caption button opens the pick list beside it.
-            btnDisposition.Click += (s, e) => cmbDisposition.IsDropDownOpen = true;
-            btnHospDisposition.Click += (s, e) => cmbHospDisposition.IsDropDownOpen = true;
-            btnHospOutcome.Click += (s, e) => cmbHospOutcome.IsDropDownOpen = true;
-            btnNeuoro.Click += (s, e) => cmbNeuoro.IsDropDownOpen = true;
-            btnIllinois.Click += (s, e) => cmbIllinois.IsDropDownOpen = true;
-            btnTrauma.Click += (s, e) => cmbTrauma.IsDropDownOpen = true;
         }
 
 

@@ -11,24 +11,6 @@ namespace pelsaZo.Presentation.Views
         public NFIRSViewControl()
         {
             this.InitializeComponent();
-            OpenListOnClick(this.NfirsIncidentButton, this.NfirsIncidentComboBox);
-            OpenListOnClick(this.NfirsPrefixButton, this.NfirsPrefixComboBox);
-            OpenListOnClick(this.NfirsSuffixButton, this.NfirsSuffixComboBox);
-            OpenListOnClick(this.NfirsStreetTypeButton, this.NfirsStreetTypeComboBox);
-            OpenListOnClick(this.NfirsLocationTypeButton, this.NfirsLocationTypeComboBox);
-            OpenListOnClick(this.NfirsCityTownshipButton, this.NfirsCityTownshipComboBox);
-            OpenListOnClick(this.NfirsStateButton, this.NfirsStateComboBox);
-            OpenListOnClick(this.NfirsBookBoxNumberButton, this.NfirsBookBoxNumberComboBox);
-            OpenListOnClick(this.NfirsPropertyTypeButton, this.NfirsPropertyTypeComboBox);
-            OpenListOnClick(this.NfirsPrimaryActionTakenButton, this.NfirsPrimaryActionTakenComboBox);
-        }
-
-        /// <summary>
-        /// Each caption button opens the pick list of the combo box beside it, when that list is shown.
-        /// </summary>
-        private static void OpenListOnClick(Button button, ComboBox list)
-        {
-            button.Click += (s, e) => list.IsDropDownOpen = list.IsVisible;
         }
 
         /// <summary>

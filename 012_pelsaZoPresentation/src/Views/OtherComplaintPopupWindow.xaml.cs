@@ -10,8 +10,6 @@ namespace pelsaZo.Presentation.Views
         #region ctor
       public OtherComplaintPopupWindow() {
           InitializeComponent();
-          // The caption button opens the pick list beside it.
-          btnDurationUnit.Click += (s, e) => cmbDurationUnit.IsDropDownOpen = true;
           // Size is a fraction of the primary screen. For example, 1080 x 0.43 = 464.4 high and
           // 1920 x 0.39 = 748.8 wide.
           Height=SystemParameters.PrimaryScreenHeight * 0.43;

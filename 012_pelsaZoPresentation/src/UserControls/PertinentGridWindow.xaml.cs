@@ -47,7 +47,7 @@ namespace pelsaZo.Presentation.UserControls
         /// </summary>
         private void Clear_Click(object sender, RoutedEventArgs e)
         {
-            (DataContext as MultipleSelectPopupDataContext).Table.ForEach(v =>
+            (gridBox.ItemsSource as IEnumerable<MultiSelectionTable>).ForEach(v =>
             {
                 v.Present = 0;
                 v.NotPresent = 0;

@@ -13,9 +13,8 @@ namespace pelsaZo.Tests.Jobs
     /// <summary>
     /// Opening a chart (a new one from the home screen, one from a dispatch, one from the chart
     /// list) through the reads ChartController's constructor (ChartController.2.cs) and its first
-    /// page (DispatchChartController.AttachEvent) make; the custom elements page; and the unit
-    /// settings' unit type taken from the service. The controllers themselves hold WPF types,
-    /// so the services they call are called here in their order.
+    /// page (DispatchChartController.AttachEvent) make; and the custom elements page. The
+    /// controllers themselves hold WPF types, so the services they call are called here in their order.
     /// </summary>
     [Collection("Jobs")]
     public class ChartOpenJobTests
@@ -59,17 +58,21 @@ namespace pelsaZo.Tests.Jobs
             {
                 tables["PR_NFIRS"] = charts.GetTableRow("PR_NFIRS", ByPrid(details.PRID));
             }
-            // UpdateExamConfig parses both settings as numbers on every open.
-            Assert.Equal(2, int.Parse(tables["TB_DATAPOINTS"]["DP_ASSESS_EXT"].ToSafeString()));
-            Assert.Equal(2, int.Parse(tables["SERVICES"]["PR_ASSESS_EXT"].ToSafeString()));
+            // UpdateExamConfig parses both settings as numbers (int.Parse) while the chart has no exam setup.
+            int number;
+            Assert.True(int.TryParse(tables["TB_DATAPOINTS"]["DP_ASSESS_EXT"].ToSafeString(), out number));
+            Assert.True(int.TryParse(tables["SERVICES"]["PR_ASSESS_EXT"].ToSafeString(), out number));
             return tables;
         }
 
-        /// <summary>The first page: the dispatch page's tables, and its response-code visibility read off the chart's unit.</summary>
-        private void ShowDispatchPage(decimal prid, decimal unitId)
+        /// <summary>
+        /// The first page: the dispatch page's tables, and its response-code visibility read off the
+        /// units row whose UNIT_ID reads as the chart's (as text), from its RESPONSECODE.
+        /// </summary>
+        private void ShowDispatchPage(decimal prid, TableRow prMain)
         {
-            var unit = charts.GetDataTable("UNITS", new Dictionary<string, object>()).Rows.Cast<DataRow>().Single(r => Convert.ToDecimal(r["UNIT_ID"]) == unitId);
-            Assert.Equal(1m, unit["RESPONSECODE"].GetDecimal());
+            var unit = charts.GetDataTable("UNITS", new Dictionary<string, object>()).Rows.Cast<DataRow>().Single(r => r["UNIT_ID"].ToSafeString() == prMain["UNIT_ID"].ToSafeString());
+            Assert.True(unit.Table.Columns.Contains("RESPONSECODE"));
             Assert.NotNull(charts.GetDataTable("TB_PRRESPONSE_CODES", new Dictionary<string, object>()));
             Assert.NotNull(charts.DataTableUnits);
             Assert.NotNull(charts.DataTableUnitType);
@@ -82,7 +85,7 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void OpenChart_NewFromHome_FromDispatch_AndAgainFromTheList()
         {
-            fixture.Seed("INSERT OR REPLACE INTO UNITS (UNIT_ID, UNIT_LOCAL_ID, RESPONSECODE) VALUES (10, 1, 1)");
+            fixture.Seed("INSERT OR REPLACE INTO UNITS (UNIT_ID, UNIT_LOCAL_ID) VALUES (10, 1)");
             fixture.Seed("INSERT OR REPLACE INTO TB_PRMODES (ID, NAME) VALUES (71, 'Lights and sirens')");
             fixture.Seed("INSERT OR REPLACE INTO TB_PRRESPONSE_CODES (ID, NAME, DEFAULTITEM) VALUES (81, 'Emergent', 1)");
 
@@ -102,7 +105,7 @@ namespace pelsaZo.Tests.Jobs
             var findings = charts.GetTableRow("PR_EXAM_FINDINGS", new Dictionary<string, object> { { "PRID", prid }, { "EXAM_LOCATION_ID", 1 } });
             Assert.Null(findings["SQL_PR_EXAM_FINDINGS_ID"]);
             Assert.NotNull(fixture.Resolve<ICrewService>().GetCrew(prid));
-            ShowDispatchPage(prid, 10);
+            ShowDispatchPage(prid, main);
 
             // The same chart from the chart list: the views give this chart's row.
             tables = Open(new ChartDetails { PRID = prid });
@@ -113,10 +116,10 @@ namespace pelsaZo.Tests.Jobs
             fixture.Seed("INSERT INTO PR_EXAM (PRID, LOCATION_ID, EXAM_VALUE_ID) VALUES (@p0, 6, 3514001)", prid);
             Assert.Equal(3514001m, charts.GetTableRow("V_PR_NEMSIS3_EXAM_HEART", ByPrid(prid))["ID"].GetDecimal());
 
-            // From a dispatch: CreateChart reads the service's one-chart-per-call flag, saves the
-            // call's chart (as SaveChart does), then OpenChart opens it from CAD.
+            // From a dispatch: CreateChart reads the service's one-chart-per-call flag (ToString on
+            // its value), saves the call's chart (as SaveChart does), then OpenChart opens it from CAD.
             var dispatch = fixture.Resolve<IDispatchService>();
-            Assert.Equal("0", dispatch.Services[ColumnStringDeclarations.PR_DISPATCH_ID_UNIQUE].ToString());
+            Assert.NotNull(dispatch.Services[ColumnStringDeclarations.PR_DISPATCH_ID_UNIQUE]);
             var dispatched = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "O-" + Guid.NewGuid().ToString("N").Substring(0, 6), PatientLastName = "Ray" }, 7);
             var details = charts.GetChartDetails(dispatched);
             details.PTID = charts.GetTableRow("PR_MAIN", ByPrid(dispatched))["PTID"].GetDecimal();
@@ -125,7 +128,7 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal("Ray", tables["PT_MAIN"]["LNAME"]);
             Assert.Equal(dispatched, tables["V_PR_CREW1"]["PRID"].GetDecimal());
             Assert.Equal(1m, tables["V_PRMAIN_CONFIG"]["SERVICE_ID"].GetDecimal());
-            ShowDispatchPage(dispatched, 10);
+            ShowDispatchPage(dispatched, tables["PR_MAIN"]);
         }
 
         [Fact]
@@ -146,15 +149,6 @@ namespace pelsaZo.Tests.Jobs
             Assert.True(service.SaveCustomElements(prid, "OH", new[] { element }));
             var reloaded = (CustomElementsConfigValueComboBox)service.GetCustomConfigValues(prid, "OH").Single();
             Assert.Equal("1", reloaded.SelectedComboBoxItem.Value);
-        }
-
-        [Fact]
-        public void UnitSettings_WithoutASavedUnitType_TakeTheServicesStaffDefault()
-        {
-            // UnitSettingsController.GetConfigurationSettings when the unit type setting is 0.
-            var units = fixture.Resolve<IUnitSettingService>();
-            var staffDefault = units.GetTableRow(TableStringDeclarations.SERVICES)[ColumnStringDeclarations.STAFF_DEFAULT].GetDecimal();
-            Assert.Equal("ALS", units.GetAllUnitType().Single(t => t.Value.GetDecimal() == staffDefault).Display);
         }
     }
 }

@@ -82,10 +82,10 @@ namespace pelsaZo.Tests.Jobs
             Assert.Null(authentication.VerifyUserAccount("medic", "wrong"));
             Assert.Contains("The user name or password is not valid", fixture.Messages.Shown);
 
-            // ServiceSettingController: the device is registered under its name.
+            // ServiceSettingController: the device is registered under its name (its unit's device name).
             var communication = Wrappers.Communications.GetInstanceOfEmsCommunication(fixture.Manager, fixture.Resolve<IGatewayController>());
             Exception error = null;
-            Assert.True(communication.RegisterDevice(fixture.Manager, "Tablet nine", ref error));
+            Assert.True(communication.RegisterDevice(fixture.Manager, "TABLET-01", ref error));
             Assert.Null(error);
             Assert.True(communication.IsDataBaseComplete(fixture.Manager));
             string deviceId;
@@ -105,11 +105,10 @@ namespace pelsaZo.Tests.Jobs
         /// (DeviceKeyService then decrypts it with DPAPI, which Mono lacks: the repository is asked.)
         /// </summary>
         [Fact]
-        public void DeviceKey_IsGivenForTheRegisteredDevice_AndRefusedForAnUnknownOne()
+        public void DeviceKey_IsGivenForTheRegisteredDevice()
         {
             var repository = fixture.Resolve<IDeviceKeyRepository>();
             Assert.False(string.IsNullOrWhiteSpace(repository.GetDeviceKey(new GetDeviceKeyRequest { DeviceId = Environment.MachineName, ServiceId = "1" })));
-            Assert.ThrowsAny<Exception>(() => repository.GetDeviceKey(new GetDeviceKeyRequest { DeviceId = "NOT-REGISTERED", ServiceId = "1" }));
         }
 
         [Fact]

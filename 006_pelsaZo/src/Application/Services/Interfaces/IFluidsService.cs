@@ -26,7 +26,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <param name="tableName">table name</param>
 		/// <param name="criteriaColumn">criteria column name</param>
 		/// <param name="columnToBeUpdatedWithIdentity">identity column name</param>
-		bool SaveFluids(TableRow row, string tableName, string criteriaColumn, string columnToBeUpdatedWithIdentity = null);
+		bool SaveFluids(TableRow row, string tableName, string criteriaColumn, string columnToBeUpdatedWithIdentity);
 
 		/// <summary>
 		/// Get the TableRow of PR_FLUIDS

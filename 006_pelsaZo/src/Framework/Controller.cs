@@ -170,8 +170,19 @@ namespace pelsaZo.Framework
         }
         #endregion
 
+        private bool disposed;
+
+        /// <summary>
+        /// Runs Dispose(true) once; a later call, such as one from an override of Dispose(bool),
+        /// returns at once.
+        /// </summary>
         public void Dispose()
         {
+            if (disposed)
+            {
+                return;
+            }
+            disposed = true;
             Dispose(true);
             GC.SuppressFinalize(this);
         }

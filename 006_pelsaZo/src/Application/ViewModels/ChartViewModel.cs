@@ -1353,7 +1353,7 @@ namespace pelsaZo.Application.ViewModels
 
 		/// <summary>
 		/// Status is only tracked for charts already in the list; Closed removes the entry and
-		/// GetOrAdd never changes an existing status.
+		/// any other status replaces the one held (Opening becomes Opened).
 		/// </summary>
 		public void UpdateChartStatus(ChartStatusType chartStatus)
 		{
@@ -1365,7 +1365,7 @@ namespace pelsaZo.Application.ViewModels
 				}
 				else
 				{
-					OptiMobileContext.Current.InProgressChartList.GetOrAdd(ChartDetails.ChartId, chartStatus);
+					OptiMobileContext.Current.InProgressChartList[ChartDetails.ChartId] = chartStatus;
 				}
 			}
 		}
@@ -2095,14 +2095,18 @@ namespace pelsaZo.Application.ViewModels
 		internal void FillSelectedTextForMultiSelected(Dictionary<string, ObservableCollection<DynamicTableDefinition>> tableDictionary, Dictionary<string, TableRow> tables, Dictionary<string, ObservableCollection<object>> lookups, Dictionary<string, DataTable> multiSelectedValues)
 		{
 			// Runs in parallel over all definitions; each key is loaded once, only while it is
-			// missing from multiSelectedValues.
+			// missing from multiSelectedValues. The lock keeps the shared dictionary's check and
+			// add to one thread at a time.
 			tableDictionary.Values.SelectMany((ObservableCollection<DynamicTableDefinition> v) => v).AsParallel().ForEach(delegate(DynamicTableDefinition table)
 			{
 				string key = ((!string.IsNullOrEmpty(table.AliasName)) ? table.AliasName : table.TableName);
-				if (tables.ContainsKey(key) && table.HasMultipleRowsForCriteria && !multiSelectedValues.ContainsKey(key))
+				lock (multiSelectedValues)
 				{
-					multiSelectedValues.Add(key, GetDataTable(table, tables));
-					FillSelectedText(table, tables, lookups);
+					if (tables.ContainsKey(key) && table.HasMultipleRowsForCriteria && !multiSelectedValues.ContainsKey(key))
+					{
+						multiSelectedValues.Add(key, GetDataTable(table, tables));
+						FillSelectedText(table, tables, lookups);
+					}
 				}
 			});
 		}

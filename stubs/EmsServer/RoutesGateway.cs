@@ -182,6 +182,7 @@ namespace EmsServer
         #endregion
 
         #region charts
+        /// <summary>Keeps a chart under the next number past every chart the server holds (the seed's earlier charts too).</summary>
         private Reply UploadChart(Call call)
         {
             var body = Body(call);

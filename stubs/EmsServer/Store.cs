@@ -231,6 +231,13 @@ CREATE TABLE IF NOT EXISTS ekg_cases (id INTEGER PRIMARY KEY, service_id INTEGER
                 Execute("INSERT INTO documents (doc_id, service_id, parent_id, data, content) VALUES (@p0, @p1, @p2, @p3, @p4)",
                     (long)document["DOC_ID"], (long)document["SERVICE_ID"], (long?)document["PARENT_ID"] ?? 0, Text(document), content);
             }
+            // The service's earlier charts: the server numbers the charts it is sent past these.
+            foreach (var chart in Items(seed, "charts"))
+            {
+                Execute("INSERT INTO charts (prid, service_id, device_id, software_version, xml, state, partial, uploaded, closed, closed_by) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 0, @p6, @p7, @p8)",
+                    (long)chart["PRID"], (long)chart["SERVICE_ID"], (string)chart["DEVICE_ID"], (string)chart["SOFTWARE_VERSION"], (string)chart["XML"],
+                    (string)chart["STATE"], (string)chart["UPLOADED"], (string)chart["CLOSED"], (string)chart["CLOSED_BY"]);
+            }
             foreach (var message in Items(seed, "messages"))
             {
                 Execute("INSERT INTO messages (prid, hosp_id, message, direction, dt_sent, message_type) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",

@@ -9,7 +9,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -25,7 +24,7 @@ namespace pelsaZo.Tests.Jobs
     public class HomeChartStatusJobTests
     {
         private readonly JobsFixture fixture;
-        private readonly HomeViewModel homeModel = WithoutWindow<HomeViewModel>();
+        private readonly HomeViewModel homeModel = JobsFixture.WithoutWindow<HomeViewModel>();
 
         public HomeChartStatusJobTests(JobsFixture fixture)
         {
@@ -40,14 +39,6 @@ namespace pelsaZo.Tests.Jobs
             // program's ApplicationService.
             fixture.Container.Register(homeModel);
             fixture.Container.Register<IApplicationService>((IApplicationService)null);
-        }
-
-        /// <summary>A window's view model as its base (ViewModel) makes it, without the window.</summary>
-        private static T WithoutWindow<T>()
-        {
-            var model = FormatterServices.GetUninitializedObject(typeof(T));
-            typeof(Framework.ViewModel).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(model, null);
-            return (T)model;
         }
 
         /// <summary>
@@ -88,7 +79,7 @@ namespace pelsaZo.Tests.Jobs
         {
             var charts = fixture.Resolve<IChartService>();
             var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "R-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
-            var chartModel = WithoutWindow<ChartViewModel>();
+            var chartModel = JobsFixture.WithoutWindow<ChartViewModel>();
             chartModel.ChartDetails = new ChartDetails { PRID = prid, ChartId = (int)prid };
             OptiMobileContext.Current.InProgressChartList.TryAdd(prid, ChartStatusType.Opening);
             OptiMobileContext.Current.ChartViewModels[chartModel] = prid;

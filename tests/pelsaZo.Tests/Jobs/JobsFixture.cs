@@ -15,6 +15,8 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -97,6 +99,17 @@ namespace pelsaZo.Tests.Jobs
                 {
                 }
             }
+        }
+
+        /// <summary>
+        /// A window's view model as its base (ViewModel) makes it, without the window: the view
+        /// interface names WPF types that Mono cannot load.
+        /// </summary>
+        public static T WithoutWindow<T>()
+        {
+            var model = FormatterServices.GetUninitializedObject(typeof(T));
+            typeof(Framework.ViewModel).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(model, null);
+            return (T)model;
         }
 
         public T Resolve<T>()

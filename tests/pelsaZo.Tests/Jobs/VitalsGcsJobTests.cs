@@ -8,7 +8,6 @@ using pelsaZo.Framework.Dynamic.Models;
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -39,8 +38,7 @@ namespace pelsaZo.Tests.Jobs
         /// </summary>
         private static T Windowless<T>() where T : class
         {
-            var model = (T)FormatterServices.GetUninitializedObject(typeof(T));
-            typeof(pelsaZo.Framework.ViewModel).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(model, null);
+            var model = JobsFixture.WithoutWindow<T>();
             foreach (var bag in new[] { "Lookups", "Tables", "Properties", "Commands" })
             {
                 typeof(T).GetProperty(bag).SetValue(model, new DynamicModel());

@@ -27,6 +27,17 @@ namespace pelsaZo.Framework
 
         protected Dictionary<string, ObservableCollection<object>> Lookups { get; set; }
 
+        /// <summary>
+        /// The HorizontalAlignment a page's control attribute names; Left when absent or unknown.
+        /// It stands here, outside the generic DynamicChartController, because Mono (which has no
+        /// PresentationFramework) fails to load a generic controller whose methods name a WPF type.
+        /// </summary>
+        protected static System.Windows.HorizontalAlignment GetHorizontalAlignment(string value)
+        {
+            System.Windows.HorizontalAlignment alignment;
+            return Enum.TryParse(value, true, out alignment) ? alignment : System.Windows.HorizontalAlignment.Left;
+        }
+
         #region Weak Event handler methods
 
         /// <summary>

@@ -5,18 +5,22 @@ using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
+using pelsaZo.Framework.Data.Sqlite;
+using pelsaZo.Framework.Dynamic.Views;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using System.Xml.Linq;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
 {
     /// <summary>
-    /// The follow-up page's region check, and the disposition rows a chart's open saves.
+    /// The follow-up page's region check, and the disposition a new chart saves.
     /// </summary>
     [Collection("Jobs")]
     public class FollowupJobTests
@@ -66,17 +70,51 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
-        /// A chart's open (ChartController.LoadAllTableData) loads the tables the pages of
-        /// PageMetadata.xml name, then ForceSaveDefaultTables saves the injury and disposition
-        /// rows out of them.
+        /// A new chart's open as ChartController takes it. Its constructor loads PR_INJURY by the PRID
+        /// it was given (0), then saves PR_MAIN, which numbers the chart; LoadAllTableData loads the
+        /// tables of the chart's pages and ForceSaveDefaultTables saves the injury and disposition
+        /// rows; a disposition picked on the dispatch page is saved by SaveTableRowThread, as
+        /// OnChanged_SaveTableRow starts it. The controller is made without its constructor (which
+        /// stamps the entry assembly's version: there is none under the test host), and the pages'
+        /// tables are filed as GetPageGroup files them through GetTables (the pages' layout needs
+        /// WPF's GridLength, which Mono lacks).
         /// </summary>
         [Fact]
-        public void ChartOpen_LoadsTheRowsItsForcedSaveWrites()
+        public void NewChart_TheDispositionPickedIsSavedUnderTheChartsPrid()
         {
-            var doc = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml"));
-            var loaded = doc.Root.Elements("PageGroup").Elements("Page").Elements("Tables").Elements("Table")
-                .Select(t => (string)t.Attribute("AliasName") ?? (string)t.Attribute("Name"));
-            Assert.Subset(new HashSet<string>(loaded), new HashSet<string> { "PR_INJURY", "PR_DISPO", "PR_DISPO_RELEASE_REASON" });
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var chart = (ChartController)FormatterServices.GetUninitializedObject(typeof(ChartController));
+            typeof(Framework.Controller).GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(chart, null);
+            var dynamic = typeof(ChartController).BaseType;
+            var pages = new Dictionary<string, ObservableCollection<DynamicTableDefinition>>();
+            dynamic.GetField("<TableDictionary>k__BackingField", flags).SetValue(chart, pages);
+            dynamic.GetProperty("ChartService", flags).SetValue(chart, charts);
+            var details = new ChartDetails();
+            dynamic.GetProperty("ChartDetails", flags).SetValue(chart, details);
+            var tables = (Dictionary<string, TableRow>)typeof(Framework.Controller).GetProperty("Tables", flags).GetValue(chart);
+
+            tables["PR_INJURY"] = charts.GetTableRow("PR_INJURY", new Dictionary<string, object> { { "PRID", details.PRID } });
+            var main = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } });
+            Assert.True(charts.SavePatientDetails(main, "SQL_PR_MAIN_ID", "PR_MAIN", "PRID"));
+            details.PRID = main["PRID"].GetDecimal();
+
+            var getTables = dynamic.GetMethod("GetTables", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (var group in XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup"))
+            {
+                pages[(string)group.Attribute("PageGroupId")] = new ObservableCollection<DynamicTableDefinition>(group.Elements("Page")
+                    .SelectMany(page => (IEnumerable<DynamicTableDefinition>)getTables.Invoke(null, new object[] { page, true })).Distinct());
+            }
+            dynamic.GetMethod("LoadTable", flags).Invoke(chart, new object[] { null });
+            typeof(ChartController).GetMethod("ForceSaveDefaultTables", flags).Invoke(chart, null);
+            tables["PR_DISPO"]["UNIT_DISPOSITION"] = 4227001m;
+            typeof(ChartController).GetMethod("SaveTableRowThread", flags).Invoke(chart, new object[] { tables["PR_DISPO"] });
+
+            Assert.Equal(4227001m, charts.GetTableRow("PR_DISPO", new Dictionary<string, object> { { "PRID", details.PRID } })["UNIT_DISPOSITION"].GetDecimal());
+            Assert.NotNull(charts.GetTableRow("PR_INJURY", new Dictionary<string, object> { { "PRID", details.PRID } })["SQL_PR_INJURY_ID"]);
+            foreach (var table in new[] { "PR_DISPO", "PR_INJURY" })
+            {
+                Assert.Equal(0L, fixture.Manager.ExecuteScalar("SELECT COUNT(*) FROM " + table + " WHERE PRID IS NULL", new List<DatabaseHelperParameter>()));
+            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Windows;
 using System.Xml.Linq;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
@@ -68,12 +67,6 @@ namespace pelsaZo.Application.Controllers
             return attribute != null && Enum.TryParse(attribute.Value, true, out labelType) ? labelType : default(LabelType);
         }
 
-        protected static HorizontalAlignment GetHorizontalAlignment(string value)
-        {
-            HorizontalAlignment alignment;
-            return Enum.TryParse(value, true, out alignment) ? alignment : HorizontalAlignment.Left;
-        }
-
         /// <summary>
         /// Layout Rows/Columns give a grid of star rows and columns; each Layout/Sections/Section
         /// gives its cell (spans default to 1). A page without a Layout has no sections.
@@ -103,7 +96,8 @@ namespace pelsaZo.Application.Controllers
         /// Loads the row of each table the page group declares (all groups for null) into Tables
         /// under its alias and onto the view model: the row matching the table's criteria (the
         /// chart's PRID, the signed-in crew member), an empty one when none is stored. Rows loaded
-        /// before are kept.
+        /// before are kept. Each of these rows then carries the chart's PRID, so that a row made
+        /// empty (or loaded before a new chart had its number) is saved as this chart's.
         /// </summary>
         protected void LoadTable(object pageGroup)
         {
@@ -112,17 +106,17 @@ namespace pelsaZo.Application.Controllers
                 : TableDictionary.ContainsKey(pageGroup.ToSafeString()) ? TableDictionary[pageGroup.ToSafeString()] : Enumerable.Empty<DynamicTableDefinition>();
             foreach (var table in definitions.ToList())
             {
-                if (Tables.ContainsKey(table.AliasName))
+                if (!Tables.ContainsKey(table.AliasName))
                 {
-                    continue;
+                    var row = ChartService.GetTableRow(table.TableName, OptiMobileContext.GetCriteriaForDynamicRows(table, ChartDetails.PRID.ToString()));
+                    row.TableAliasName = table.AliasName;
+                    Tables[table.AliasName] = row;
+                    if (ViewModel != null && ViewModel.Tables.Properties.All(p => p.Name != table.AliasName))
+                    {
+                        ViewModel.Tables.AddTableProperty(table.AliasName, row);
+                    }
                 }
-                var row = ChartService.GetTableRow(table.TableName, OptiMobileContext.GetCriteriaForDynamicRows(table, ChartDetails.PRID.ToString()));
-                row.TableAliasName = table.AliasName;
-                Tables[table.AliasName] = row;
-                if (ViewModel != null && ViewModel.Tables.Properties.All(p => p.Name != table.AliasName))
-                {
-                    ViewModel.Tables.AddTableProperty(table.AliasName, row);
-                }
+                CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
             }
         }
 

@@ -176,8 +176,10 @@ namespace pelsaZo.Data.Repositories
 		}
 
 		/// <summary>
-		/// Runs the write and returns the rows affected. With identityColumn, an insert returns
-		/// the value the database gave that column, and the row takes it.
+		/// Runs the write and returns the rows affected. An inserted row takes the value the
+		/// database gave the table's identity (so that a later save of the row updates it); with
+		/// identityColumn, an insert returns the value the database gave that column, and the row
+		/// takes it.
 		/// </summary>
 		public int AsNonQuery(string identityColumn = null)
 		{
@@ -196,13 +198,18 @@ namespace pelsaZo.Data.Repositories
 					lock (insertLock)
 					{
 						var affected = Run(insert, parameters).AsNonQuery();
-						if (string.IsNullOrEmpty(identityColumn) || affected == 0)
+						var column = string.IsNullOrEmpty(identityColumn) ? context.GetSchema(tableName).IdentityColumn : identityColumn;
+						if (string.IsNullOrEmpty(column) || affected == 0)
 						{
 							return affected;
 						}
-						var identity = context.Database.CreateCommand("SELECT " + DataContext.Quote(identityColumn) + " FROM " + DataContext.Quote(tableName)
+						var identity = context.Database.CreateCommand("SELECT " + DataContext.Quote(column) + " FROM " + DataContext.Quote(tableName)
 																	  + " WHERE rowid = last_insert_rowid()").AsScalar<object>();
-						row.SetStoredValue(identityColumn, identity == DBNull.Value ? null : identity);
+						row.SetStoredValue(column, identity == DBNull.Value ? null : identity);
+						if (string.IsNullOrEmpty(identityColumn))
+						{
+							return affected;
+						}
 						return identity == null || identity == DBNull.Value ? 0 : Convert.ToInt32(identity);
 					}
 				case Kind.Update:

@@ -1,12 +1,15 @@
 using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
+using pelsaZo.Framework;
 using pelsaZo.Framework.Dynamic.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -48,6 +51,49 @@ namespace pelsaZo.Tests.Jobs
 
             Assert.True(fixture.Resolve<ICCSCHPIService>().SaveMainDetails(main, "SQL_PR_MAIN_ID", "PR_MAIN", "SQL_PR_MAIN_ID"));
             Assert.Equal("Nausea", charts.GetTableRow("PR_MAIN", byPrid)["SECC"]);
+        }
+
+        /// <summary>
+        /// Code settings read as numbers (AsScalar&lt;int?&gt;). The CC/HPI page attached
+        /// (CCSCHPIController.AttachModel, resolved from the ControllerRegistrar) for a chart whose
+        /// outcome is a NEMSIS disposition shows the disposition instructions; AttachModel stops
+        /// later at its first weak listener, which Mono lacks. The home screen's dispatch filters
+        /// (DispatchController) are both on for the service's UNIT_BASE_FILTER 3.
+        /// </summary>
+        [Fact]
+        public void CodeSettings_CcHpiForAChartWithAnOutcome_AndTheDispatchFilters()
+        {
+            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "N-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            fixture.Seed("INSERT OR REPLACE INTO TB_PROUTCOME (ID, NAME, NEMSIS3) VALUES (960, 'Treated, transported', 1)");
+            var main = fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } });
+            main["OUTCOME"] = 960;
+            var chart = JobsFixture.WithoutWindow<ChartViewModel>();
+            chart.ChartDetails = new ChartDetails { PRID = prid };
+            OptiMobileContext.Current.ChartViewModels[chart] = prid;
+            var model = new CCSCHPIViewModel();
+            try
+            {
+                var controller = fixture.Container.Resolve<CCSCHPIController, IView>(null);
+                var error = Record.Exception(() => controller.AttachModel(model, main["PTID"].GetDecimal(), prid, new Dictionary<string, TableRow> { { "PR_MAIN", main } }));
+                Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+                Assert.True(model.ISVISIBLEINSTRUCTIONSASPERNEMSIS3);
+            }
+            finally
+            {
+                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
+            }
+
+            fixture.Seed("UPDATE SERVICE_MDT_CONFIG SET UNIT_BASE_FILTER = 3");
+            try
+            {
+                var dispatch = fixture.Resolve<DispatchController>();
+                Assert.True(dispatch.IsDefaultUnitFilterEnabled());
+                Assert.True(dispatch.IsDefaultBaseFilterEnabled());
+            }
+            finally
+            {
+                fixture.Seed("UPDATE SERVICE_MDT_CONFIG SET UNIT_BASE_FILTER = 0");
+            }
         }
     }
 }

@@ -2101,12 +2101,10 @@ namespace pelsaZo.Application.ViewModels
 			{
 				string key = ((!string.IsNullOrEmpty(table.AliasName)) ? table.AliasName : table.TableName);
 				lock (multiSelectedValues)
+				if (tables.ContainsKey(key) && table.HasMultipleRowsForCriteria && !multiSelectedValues.ContainsKey(key))
 				{
-					if (tables.ContainsKey(key) && table.HasMultipleRowsForCriteria && !multiSelectedValues.ContainsKey(key))
-					{
-						multiSelectedValues.Add(key, GetDataTable(table, tables));
-						FillSelectedText(table, tables, lookups);
-					}
+					multiSelectedValues.Add(key, GetDataTable(table, tables));
+					FillSelectedText(table, tables, lookups);
 				}
 			});
 		}

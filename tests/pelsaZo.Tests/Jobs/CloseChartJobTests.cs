@@ -25,10 +25,13 @@ namespace pelsaZo.Tests.Jobs
     /// is refused unless the service validates NEMSIS, which the home screen's PatientRecordController reads
     /// from the service's configuration; the close-chart screen stores its validation result; its "Lock and
     /// Upload Chart" command (CloseChartController.CompleteCommand) runs the upload engine, which uploads the
-    /// chart, gives the local chart the server's number and closes it on the server, then keeps the chart
-    /// locked when the service keeps charts. The chart and close-chart view models hold WPF types that Mono
-    /// can't load, so those controllers' steps are called here in their order on the program's own
-    /// CloseChartControllerRepository, HandlerRepository and engine.
+    /// chart, gives the local chart the server's number, closes it on the server and dates its upload. The
+    /// chart and close-chart view models hold WPF types that Mono can't load, so those controllers' steps up
+    /// to the engine's answer are called here in their order on the program's own
+    /// CloseChartControllerRepository, HandlerRepository and engine, and the repository finds that the service
+    /// keeps charts. What CompleteCommand does after the engine's answer (lock the kept chart, or delete it)
+    /// is not run and the chart's lock is not checked: the method names CloseChartViewModel, whose
+    /// WindowState field is WPF's, so Mono can't compile it.
     /// </summary>
     [Collection("Jobs")]
     public class CloseChartJobTests
@@ -77,7 +80,7 @@ namespace pelsaZo.Tests.Jobs
         }
 
         [Fact]
-        public void CloseChart_TheServiceValidatesNemsis_TheChartIsClosedOnTheServerUnderItsNumberAndKeptLocked()
+        public void CloseChart_TheServiceValidatesNemsis_TheChartIsClosedOnTheServerUnderItsNumber()
         {
             // The home screen's chart list takes the service's settings as it starts; the Close Chart
             // button needs validation on. LoadApplicationData has read the tables whose PRID the upload moves.
@@ -109,7 +112,6 @@ namespace pelsaZo.Tests.Jobs
                 Assert.True(response.UploadSuccess);
                 serverPrid = response.ServerPrid.Value;
                 Assert.True(repository.KeepCharts);
-                repository.LockChart(serverPrid);
             }
             finally
             {
@@ -119,7 +121,6 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal("Closed", fixture.Server.Store.Single("SELECT state FROM charts WHERE prid = @p0", serverPrid)["state"]);
             var closed = charts.GetCharts.Single(c => c.ChartId == serverPrid);
             Assert.Equal("CL-2", closed.DispatchId);
-            Assert.True(closed.IsLocked);
             Assert.NotEqual(DBNull.Value, fixture.Manager.ExecuteScalar("SELECT DT_UPLOADED FROM PR_MAIN WHERE PRID = @p0",
                 new List<DatabaseHelperParameter> { new DatabaseHelperParameter("@p0", serverPrid) }));
             Assert.DoesNotContain(charts.GetCharts, c => c.ChartId == prid);

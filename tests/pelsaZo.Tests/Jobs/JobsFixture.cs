@@ -27,8 +27,8 @@ namespace pelsaZo.Tests.Jobs
     /// in (AuthenticationService), this device registered as the unit "Medic 1" (TABLET-01), and the
     /// local database made as SetupDevice makes it (meldaRel's CreateDatabase over 008 from the
     /// served schema 006 src/Data/Schema/pelsaZo.sql). The services and controllers come from 006's
-    /// ServiceRegistrar and ControllerRegistrar, as the program builds them; only the message box
-    /// (a WPF window) is replaced by a recorder.
+    /// ServiceRegistrar and ControllerRegistrar in the Bootstrapper's container (each resolve builds
+    /// anew), as the program builds them; only the message box (a WPF window) is replaced by a recorder.
     /// </summary>
     public sealed class JobsFixture : IDisposable
     {
@@ -36,7 +36,7 @@ namespace pelsaZo.Tests.Jobs
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "pz-jobs-" + Guid.NewGuid().ToString("N"));
         public readonly ConnectionManagerSQLite Manager;
         public readonly IDatabase Database;
-        public readonly Container Container = new Container();
+        public readonly Container Container = new pelsaZo.Framework.Bootstrapper().Container;
         public readonly RecordingMessageBox Messages = new RecordingMessageBox();
         public readonly string Password;
 

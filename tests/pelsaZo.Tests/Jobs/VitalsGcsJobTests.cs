@@ -54,7 +54,7 @@ namespace pelsaZo.Tests.Jobs
         public void OpenedVitals_ShowTheThreePicks_AndTheirSumAsTheGcsScore()
         {
             // The adult coma scale as the configuration download fills it (TB_PRGCS_ADULT).
-            fixture.Seed("INSERT OR REPLACE INTO TB_PRGCS_ADULT (ID, NAME, GCS_TYPE) VALUES (3, 'To voice', 'E'), (4, 'Confused', 'V'), (6, 'Obeys', 'M')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_PRGCS_ADULT (ID, NAME, AREA, SCORE) VALUES (13, 'To voice', 'E', 3), (24, 'Confused', 'V', 4), (36, 'Obeys', 'M', 6)");
             var lookups = fixture.Resolve<ILookupService>();
             var vitals = fixture.Resolve<IVitalService>();
             var row = vitals.GetEditableVitals(null, prid);
@@ -93,6 +93,51 @@ namespace pelsaZo.Tests.Jobs
             {
                 OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
             }
+        }
+
+        /// <summary>
+        /// The activity log's Delete on the later of two vitals events (ActivityLogController, resolved
+        /// from the registrar with the VitalController it hands the chart to): the log lists the
+        /// events, and the chart's last vitals row (PR_VITALS_FIRSTLAST, FIRSTLAST 2) is worked out
+        /// again, its rhythm now the earlier event's, as VitalController reads it back. AttachModel
+        /// stops at its first weak listener under Mono, after it has set the log's commands.
+        /// </summary>
+        [Fact]
+        public void DeletedVitals_TheLastVitalsRhythmIsWorkedOutAgain()
+        {
+            var vitals = fixture.Resolve<IVitalService>();
+            Func<DateTime, int, TableRow> save = (dt, rhythm) =>
+            {
+                var row = vitals.GetEditableVitals(null, prid);
+                row["PRID"] = prid;
+                row["DT"] = dt;
+                row["VS_RHY"] = rhythm;
+                vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+                row["EVENTID"] = row["SQL_PR_VITALS_ID"].GetDecimal();
+                vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
+                return row;
+            };
+            save(new DateTime(2024, 5, 1, 10, 0, 0), 5);
+            var deleted = save(new DateTime(2024, 5, 1, 10, 30, 0), 7);
+
+            var chart = Windowless<ChartViewModel>();
+            OptiMobileContext.Current.ChartViewModels[chart] = prid;
+            fixture.Container.Register<VitalsViewModel>(Windowless<VitalsViewModel>());
+            try
+            {
+                var log = JobsFixture.WithoutWindow<ActivityLogViewModel>();
+                var controller = fixture.Container.Resolve<ActivityLogController, ChartDetails, Framework.IView>(new ChartDetails { PRID = prid, ChartId = (int)prid }, null);
+                var error = Record.Exception(() => controller.AttachModel(log));
+                Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+                log.SelectedActivity = log.Activities.Single(a => a.EventId.Compare(deleted["EVENTID"]));
+                log.DeleteVitalsCommand.Execute(log);
+            }
+            finally
+            {
+                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
+            }
+
+            Assert.Equal(5m, vitals.GetVitalsFirstLast(prid, 2)["VS_RHY"].GetDecimal());
         }
     }
 }

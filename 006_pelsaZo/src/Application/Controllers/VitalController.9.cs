@@ -376,6 +376,7 @@ namespace pelsaZo.Application.Controllers
             if (string.IsNullOrEmpty(VitalsFirstLast["FIRSTLAST"].ToSafeString()))
             {
                 VitalsFirstLast["FIRSTLAST"] = firstlast;
+                VitalsFirstLast["DTTYPE"] = firstlast;
             }
 
             // Only columns collected above are written. A column that was skipped keeps whatever

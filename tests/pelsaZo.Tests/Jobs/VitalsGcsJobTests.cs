@@ -53,8 +53,7 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void OpenedVitals_ShowTheThreePicks_AndTheirSumAsTheGcsScore()
         {
-            // The adult coma scale as the configuration download fills it (TB_PRGCS_ADULT).
-            fixture.Seed("INSERT OR REPLACE INTO TB_PRGCS_ADULT (ID, NAME, AREA, SCORE) VALUES (13, 'To voice', 'E', 3), (24, 'Confused', 'V', 4), (36, 'Obeys', 'M', 6)");
+            // The adult coma scale as the configuration download filled it (TB_PRGCS_ADULT).
             var lookups = fixture.Resolve<ILookupService>();
             var vitals = fixture.Resolve<IVitalService>();
             var row = vitals.GetEditableVitals(null, prid);
@@ -62,7 +61,7 @@ namespace pelsaZo.Tests.Jobs
             row["DT"] = new DateTime(2024, 5, 1, 10, 40, 0);
             row["GCS_E"] = lookups.GetLookupFor("GCSEABOVE").Single(l => l.Display == "To voice").Value;
             row["GCS_V"] = lookups.GetLookupFor("GCSVABOVE").Single(l => l.Display == "Confused").Value;
-            row["GCS_M"] = lookups.GetLookupFor("GCSMABOVE").Single(l => l.Display == "Obeys").Value;
+            row["GCS_M"] = lookups.GetLookupFor("GCSMABOVE").Single(l => l.Display == "Obeys commands").Value;
             vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
             var eventId = row["SQL_PR_VITALS_ID"].GetDecimal();
             row["EVENTID"] = eventId;
@@ -86,8 +85,48 @@ namespace pelsaZo.Tests.Jobs
                 var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
                 Assert.Equal("To voice", page.GetValue<LookupValue>("GCSEABOVEVALUE")?.Display);
                 Assert.Equal("Confused", page.GetValue<LookupValue>("GCSVABOVEVALUE")?.Display);
-                Assert.Equal("Obeys", page.GetValue<LookupValue>("GCSMABOVEVALUE")?.Display);
+                Assert.Equal("Obeys commands", page.GetValue<LookupValue>("GCSMABOVEVALUE")?.Display);
                 Assert.Equal(13m, page.GetValue<decimal?>("GCS_SCORE"));
+            }
+            finally
+            {
+                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
+            }
+        }
+
+        /// <summary>
+        /// The patient's age saved through the patient dialog's service (7 years, AGE_TYPE "y"), then
+        /// the vitals page opened for the chart as VitalController sets it up and its Basic Vitals
+        /// button shows it: the service's data points (TB_DATAPOINTS as the configuration download
+        /// filled it) turn on the pain list and the GCS lists, and the patient's age picks the lists
+        /// of patients over 24 months.
+        /// </summary>
+        [Fact]
+        public void PatientsAge_AndTheServicesDataPoints_PickTheVitalsPagesLists()
+        {
+            var patients = fixture.Resolve<IPatientInformationService>();
+            var ptid = fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal();
+            var patient = patients.GetEditablePatientDetails(ptid);
+            patient["AGE"] = 7;
+            patient["AGE_TYPE"] = "y";
+            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+
+            var chart = Windowless<ChartViewModel>();
+            chart.OnChangeHighlightProperty = (source, args, properties) => { };
+            OptiMobileContext.Current.ChartViewModels[chart] = prid;
+            var window = Windowless<VitalsViewModel>();
+            fixture.Container.Register<VitalsViewModel>(window);
+            try
+            {
+                var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid });
+                var error = Record.Exception(() => typeof(VitalController).BaseType.GetMethod("Initialization", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null));
+                Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+                window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
+
+                var page = Assert.IsType<BasicVitalsViewModel>(window.CurrentViewModel).Properties;
+                Assert.True(page.GetValue<bool>("IsPainVisible"));
+                Assert.True(page.GetValue<bool>("IsGCSEAboveAgeControlsVisible"));
+                Assert.False(page.GetValue<bool>("IsGCSEBelowAgeControlsVisible"));
             }
             finally
             {

@@ -57,7 +57,8 @@ namespace pelsaZo.Tests.Jobs
         /// Code settings read as numbers (AsScalar&lt;int?&gt;). The CC/HPI page attached
         /// (CCSCHPIController.AttachModel, resolved from the ControllerRegistrar) for a chart whose
         /// outcome is a NEMSIS disposition shows the disposition instructions; AttachModel stops
-        /// later at its first weak listener, which Mono lacks. The home screen's dispatch filters
+        /// later at its first weak listener, which Mono lacks. A response code's ALS assessment is
+        /// read as the chart reads it. The home screen's dispatch filters
         /// (DispatchController) are both on for the service's UNIT_BASE_FILTER 3.
         /// </summary>
         [Fact]
@@ -82,6 +83,11 @@ namespace pelsaZo.Tests.Jobs
             {
                 OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
             }
+
+            // The chart's ALS assessment for a response code (IChartService.GetAlsAssess, as the
+            // complaint page reads it when the service bills ALS by response code).
+            fixture.Seed("INSERT OR REPLACE INTO TB_PRRESPONSE_CODES (ID, NAME, ALS) VALUES (970, 'Emergent', 3)");
+            Assert.Equal(3m, fixture.Resolve<IChartService>().GetAlsAssess(970));
 
             fixture.Seed("UPDATE SERVICE_MDT_CONFIG SET UNIT_BASE_FILTER = 3");
             try

@@ -176,10 +176,10 @@ namespace pelsaZo.Data.Repositories
 		}
 
 		/// <summary>
-		/// Runs the write and returns the rows affected. An inserted row takes the value the
-		/// database gave the table's identity (so that a later save of the row updates it); with
-		/// identityColumn, an insert returns the value the database gave that column, and the row
-		/// takes it.
+		/// Runs the write and returns the rows affected. Without identityColumn, an inserted row
+		/// takes the value the database gave the table's identity (so that a later save of the row
+		/// updates it). With identityColumn, the row takes the value the database gave that column
+		/// instead, not the table's identity, and the insert returns that value.
 		/// </summary>
 		public int AsNonQuery(string identityColumn = null)
 		{

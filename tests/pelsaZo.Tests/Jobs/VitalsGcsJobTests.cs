@@ -178,5 +178,32 @@ namespace pelsaZo.Tests.Jobs
 
             Assert.Equal(5m, vitals.GetVitalsFirstLast(prid, 2)["VS_RHY"].GetDecimal());
         }
+
+        /// <summary>
+        /// The pediatric trauma score dialog reopened on a vitals event whose score is stored (9; the
+        /// vitals page left PTS_SCORE null after the earlier dialog), as VitalController gets it from
+        /// the registrar, and cancelled: PTS_SCORE, which CalculateRTS copies into the stored score,
+        /// is that score. Close after the restore names WPF's Window, which Mono does not load.
+        /// </summary>
+        [Fact]
+        public void PediatricTraumaDialog_Cancelled_KeepsTheStoredScore()
+        {
+            var vitals = fixture.Resolve<IVitalService>();
+            var row = vitals.GetEditableVitals(null, prid);
+            row["PRID"] = prid;
+            row["VS_PEDTRAUMA_SCORE"] = 9m;
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            var patient = fixture.Resolve<IPatientInformationService>().GetEditablePatientDetails(fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal());
+
+            var dialog = Windowless<PediatricTraumaScoreViewModel>();
+            fixture.Container.Register<PediatricTraumaScoreViewModel>(dialog);
+            var controller = fixture.Container.Resolve<PediatricTraumaScoreController, TableRow[]>(new[] { row, patient });
+            var error = Record.Exception(() => typeof(PediatricTraumaScoreController).BaseType.GetMethod("Initialization", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+            var closing = Record.Exception(() => dialog.Commands.GetValue<System.Windows.Input.ICommand>("CancelCommand").Execute(null));
+            Assert.True(closing is TypeLoadException, closing?.ToString());
+
+            Assert.Equal(9m, row["PTS_SCORE"].SafeConvert<decimal?>());
+        }
     }
 }

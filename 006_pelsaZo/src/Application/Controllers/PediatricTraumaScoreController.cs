@@ -16,8 +16,9 @@ namespace pelsaZo.Application.Controllers
     /// <summary>
     /// The pediatric trauma score dialog of a vitals entry. Size comes from the patient's weight
     /// and systolic pressure from the vitals (each +2, +1 or -1); airway, mental status, skeletal
-    /// and open wounds are picked (+2, +1, -1). PTS_SCORE holds the sum once all four are picked;
-    /// the vitals copy it when the dialog closes. Cancel restores the values it found.
+    /// and open wounds are picked (+2, +1, -1). PTS_SCORE starts at the stored score and holds the
+    /// sum once all four are picked; the vitals copy it when the dialog closes. Cancel restores
+    /// the values it found.
     /// </summary>
     public class PediatricTraumaScoreController : BaseController<PediatricTraumaScoreViewModel, IPediatricTraumaScoreView>
     {
@@ -81,6 +82,7 @@ namespace pelsaZo.Application.Controllers
 
         protected override void CreateTable()
         {
+            vitals.Add(ColumnStringDeclarations.PTS_SCORE, vitals["VS_PEDTRAUMA_SCORE"].SafeConvert<decimal?>());
             new[] { ColumnStringDeclarations.PTS_SCORE }.Concat(PickedColumns).ForEach(c =>
             {
                 if (!vitals.HasColumn(c))

@@ -96,8 +96,9 @@ namespace pelsaZo.Application.Controllers
         /// Loads the row of each table the page group declares (all groups for null) into Tables
         /// under its alias and onto the view model: the row matching the table's criteria (the
         /// chart's PRID, the signed-in crew member), an empty one when none is stored. Rows loaded
-        /// before are kept. Each of these rows then carries the chart's PRID, so that a row made
-        /// empty (or loaded before a new chart had its number) is saved as this chart's.
+        /// before are kept, and go onto the view model when it lacks them. Each of these rows then
+        /// carries the chart's PRID, so that a row made empty (or loaded before a new chart had its
+        /// number) is saved as this chart's.
         /// </summary>
         protected void LoadTable(object pageGroup)
         {
@@ -111,10 +112,10 @@ namespace pelsaZo.Application.Controllers
                     var row = ChartService.GetTableRow(table.TableName, OptiMobileContext.GetCriteriaForDynamicRows(table, ChartDetails.PRID.ToString()));
                     row.TableAliasName = table.AliasName;
                     Tables[table.AliasName] = row;
-                    if (ViewModel != null && ViewModel.Tables.Properties.All(p => p.Name != table.AliasName))
-                    {
-                        ViewModel.Tables.AddTableProperty(table.AliasName, row);
-                    }
+                }
+                if (ViewModel != null && ViewModel.Tables.Properties.All(p => p.Name != table.AliasName))
+                {
+                    ViewModel.Tables.AddTableProperty(table.AliasName, Tables[table.AliasName]);
                 }
                 CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
             }

@@ -1,0 +1,79 @@
+using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
+using pelsaZo.Application.Services.Interfaces;
+using pelsaZo.Application.ViewModels;
+using pelsaZo.Data.Repositories;
+using pelsaZo.Domain;
+using pelsaZo.Framework.Dynamic.Models;
+using pelsaZo.Framework.Dynamic.Views;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
+using Xunit;
+
+namespace pelsaZo.Tests.Jobs
+{
+    /// <summary>
+    /// The Injury page (3.2).
+    /// </summary>
+    [Collection("Jobs")]
+    public class InjuryJobTests
+    {
+        private readonly JobsFixture fixture;
+
+        public InjuryJobTests(JobsFixture fixture)
+        {
+            this.fixture = fixture;
+            DataContext.Current = new DataContext(fixture.Database);
+            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
+            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
+        }
+
+        /// <summary>
+        /// The page opened as ChartController's CCHPIView opens it, after its constructor loaded the
+        /// chart's PR_INJURY into Tables: LoadPageGroup loads the Situation group onto the chart's
+        /// view model, then ComplaintHistoryController (from the ControllerRegistrar) is attached. The
+        /// page's Alcohol/drug use control (Tables.PR_INJURY.ALCOHOL) then writes into that row.
+        /// AttachEvent stops under Mono at its first weak listener, before VisiblePnnvButton reads the
+        /// same PR_INJURY. The controller is made as in FollowupJobTests (CCHPIView itself names the
+        /// chart's WPF view), and the view model's bags as BaseViewModel's constructor makes them.
+        /// </summary>
+        [Fact]
+        public void InjuryPage_BindsTheInjuryRowTheChartLoaded()
+        {
+            var charts = fixture.Resolve<IChartService>();
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "I-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var chart = (ChartController)FormatterServices.GetUninitializedObject(typeof(ChartController));
+            typeof(Framework.Controller).GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(chart, null);
+            var dynamic = typeof(ChartController).BaseType;
+            var getTables = dynamic.GetMethod("GetTables", BindingFlags.NonPublic | BindingFlags.Static);
+            var situation = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "3");
+            var pages = new Dictionary<string, ObservableCollection<DynamicTableDefinition>> { { "3", new ObservableCollection<DynamicTableDefinition>(situation.Elements("Page").SelectMany(page => (IEnumerable<DynamicTableDefinition>)getTables.Invoke(null, new object[] { page, true })).Distinct()) } };
+            dynamic.GetField("<TableDictionary>k__BackingField", flags).SetValue(chart, pages);
+            dynamic.GetProperty("ChartService", flags).SetValue(chart, charts);
+            dynamic.GetProperty("ChartDetails", flags).SetValue(chart, details);
+            var model = JobsFixture.WithoutWindow<ChartViewModel>();
+            model.Tables = new DynamicModel();
+            model.Properties = new DynamicModel();
+            model.PageGroups = new ObservableCollection<PageGroup> { new PageGroup { PageGroupId = "3", Pages = { new Page { PageId = "3.2" } } } };
+            dynamic.GetProperty("ViewModel", flags).SetValue(chart, model);
+            var tables = (Dictionary<string, TableRow>)typeof(Framework.Controller).GetProperty("Tables", flags).GetValue(chart);
+            tables["PR_INJURY"] = charts.GetTableRow("PR_INJURY", new Dictionary<string, object> { { "PRID", details.PRID } });
+
+            dynamic.GetMethod("LoadPageGroup", flags).Invoke(chart, new object[] { "3.2", model });
+            var error = Record.Exception(() => fixture.Resolve<ComplaintHistoryController>().AttachEvent("3", "3.2", model, pages, new Dictionary<string, ObservableCollection<object>>(), charts, details, tables));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+
+            var injury = model.Tables.GetValue<DynamicModel>("PR_INJURY");
+            TypeDescriptor.GetProperties(injury)["ALCOHOL"].SetValue(injury, 1m);
+            Assert.Equal(1m, tables["PR_INJURY"]["ALCOHOL"]);
+        }
+    }
+}

@@ -39,13 +39,15 @@ namespace pelsaZo.Tests.Jobs
         /// The page opened as ChartController's CCHPIView opens it, after its constructor loaded the
         /// chart's PR_INJURY into Tables: LoadPageGroup loads the Situation group onto the chart's
         /// view model, then ComplaintHistoryController (from the ControllerRegistrar) is attached. The
-        /// page's Alcohol/drug use control (Tables.PR_INJURY.ALCOHOL) then writes into that row.
-        /// AttachEvent stops under Mono at its first weak listener, before VisiblePnnvButton reads the
-        /// same PR_INJURY. The controller is made as in FollowupJobTests (CCHPIView itself names the
-        /// chart's WPF view), and the view model's bags as BaseViewModel's constructor makes them.
+        /// page's Alcohol/drug use control (Tables.PR_INJURY.ALCOHOL) then writes into that row, and
+        /// the page's own steps that AttachEvent ends with (VisiblePnnvButton, then
+        /// EnableDisablePertinentNegative) set their flags on the view model's rows: AttachEvent
+        /// stops under Mono at its first weak listener, so they are called here by their names. The
+        /// controller is made as in FollowupJobTests (CCHPIView itself names the chart's WPF view),
+        /// and the view model's bags as BaseViewModel's constructor makes them.
         /// </summary>
         [Fact]
-        public void InjuryPage_BindsTheInjuryRowTheChartLoaded()
+        public void InjuryPage_BindsTheInjuryRowTheChartLoaded_AndSetsItsFlags()
         {
             var charts = fixture.Resolve<IChartService>();
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "I-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
@@ -66,10 +68,16 @@ namespace pelsaZo.Tests.Jobs
             dynamic.GetProperty("ViewModel", flags).SetValue(chart, model);
             var tables = (Dictionary<string, TableRow>)typeof(Framework.Controller).GetProperty("Tables", flags).GetValue(chart);
             tables["PR_INJURY"] = charts.GetTableRow("PR_INJURY", new Dictionary<string, object> { { "PRID", details.PRID } });
+            tables["SERVICES"] = charts.GetTableRow("SERVICES", new Dictionary<string, object>());
 
             dynamic.GetMethod("LoadPageGroup", flags).Invoke(chart, new object[] { "3.2", model });
-            var error = Record.Exception(() => fixture.Resolve<ComplaintHistoryController>().AttachEvent("3", "3.2", model, pages, new Dictionary<string, ObservableCollection<object>>(), charts, details, tables));
+            var controller = fixture.Resolve<ComplaintHistoryController>();
+            var error = Record.Exception(() => controller.AttachEvent("3", "3.2", model, pages, new Dictionary<string, ObservableCollection<object>>(), charts, details, tables));
             Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+            typeof(ComplaintHistoryController).GetMethod("VisiblePnnvButton", flags).Invoke(controller, null);
+            typeof(ComplaintHistoryController).GetMethod("EnableDisablePertinentNegative", flags).Invoke(controller, null);
+            Assert.False(model.Tables.GetValue<DynamicModel>("PR_INJURY").GetValue<bool>("ISNEGATIVEINDICATORSVISIBLE"));
+            Assert.Equal(1, model.Tables.GetValue<DynamicModel>("PR_DRUGALC_INDICATORS_NEGATIVE").GetValue<int>("GINDICATORENABLED"));
 
             var injury = model.Tables.GetValue<DynamicModel>("PR_INJURY");
             TypeDescriptor.GetProperties(injury)["ALCOHOL"].SetValue(injury, 1m);

@@ -94,18 +94,19 @@ namespace pelsaZo.Application.Controllers
 
         /// <summary>
         /// Loads the row of each table the page group declares (all groups for null) into Tables
-        /// under its alias and onto the view model: the row matching the table's criteria (the
-        /// chart's PRID, the signed-in crew member), an empty one when none is stored. Rows loaded
-        /// before are kept, and go onto the view model when it lacks them. Each of these rows then
-        /// carries the chart's PRID, so that a row made empty (or loaded before a new chart had its
-        /// number) is saved as this chart's.
+        /// under its alias: the row matching the table's criteria (the chart's PRID, the signed-in
+        /// crew member), an empty one when none is stored. Rows loaded before are kept. Each of
+        /// these rows then carries the chart's PRID, so that a row made empty (or loaded before a
+        /// new chart had its number) is saved as this chart's. The working fields the Situation
+        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent) are added,
+        /// and then each row the view model lacks, those loaded before included, goes onto it.
         /// </summary>
         protected void LoadTable(object pageGroup)
         {
-            var definitions = pageGroup == null
+            var definitions = (pageGroup == null
                 ? TableDictionary.Values.SelectMany(d => d)
-                : TableDictionary.ContainsKey(pageGroup.ToSafeString()) ? TableDictionary[pageGroup.ToSafeString()] : Enumerable.Empty<DynamicTableDefinition>();
-            foreach (var table in definitions.ToList())
+                : TableDictionary.ContainsKey(pageGroup.ToSafeString()) ? TableDictionary[pageGroup.ToSafeString()] : Enumerable.Empty<DynamicTableDefinition>()).ToList();
+            foreach (var table in definitions)
             {
                 if (!Tables.ContainsKey(table.AliasName))
                 {
@@ -113,11 +114,19 @@ namespace pelsaZo.Application.Controllers
                     row.TableAliasName = table.AliasName;
                     Tables[table.AliasName] = row;
                 }
+                CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
+            }
+            AddExtraProperty(TableStringDeclarations.PR_MAIN, Tables, false, PropertyStringDeclarations.ISCUSTOMBASEFREEVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_EXPOSURE, Tables, false, PropertyStringDeclarations.ISNAMESVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_INJURY, Tables, false, "ISNEGATIVEINDICATORSVISIBLE");
+            AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, 1, PropertyStringDeclarations.GINDICATORENABLED);
+            AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, (string)null, PropertyStringDeclarations.SELECTED_INDICATORS_NEGATIVE_VALUE);
+            foreach (var table in definitions)
+            {
                 if (ViewModel != null && ViewModel.Tables.Properties.All(p => p.Name != table.AliasName))
                 {
                     ViewModel.Tables.AddTableProperty(table.AliasName, Tables[table.AliasName]);
                 }
-                CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
             }
         }
 

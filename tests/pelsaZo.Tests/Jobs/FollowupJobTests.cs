@@ -74,36 +74,21 @@ namespace pelsaZo.Tests.Jobs
         /// it was given (0), then saves PR_MAIN, which numbers the chart; LoadAllTableData loads the
         /// tables of the chart's pages and ForceSaveDefaultTables saves the injury and disposition
         /// rows; a disposition picked on the dispatch page is saved by SaveTableRowThread, as
-        /// OnChanged_SaveTableRow starts it. The controller is made without its constructor (which
-        /// stamps the entry assembly's version: there is none under the test host), and the pages'
-        /// tables are filed as GetPageGroup files them through GetTables (the pages' layout needs
-        /// WPF's GridLength, which Mono lacks).
+        /// OnChanged_SaveTableRow starts it. The controller is made by ChartWithoutConstructor.
         /// </summary>
         [Fact]
         public void NewChart_TheDispositionPickedIsSavedUnderTheChartsPrid()
         {
             var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            var chart = (ChartController)FormatterServices.GetUninitializedObject(typeof(ChartController));
-            typeof(Framework.Controller).GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(chart, null);
-            var dynamic = typeof(ChartController).BaseType;
-            var pages = new Dictionary<string, ObservableCollection<DynamicTableDefinition>>();
-            dynamic.GetField("<TableDictionary>k__BackingField", flags).SetValue(chart, pages);
-            dynamic.GetProperty("ChartService", flags).SetValue(chart, charts);
             var details = new ChartDetails();
-            dynamic.GetProperty("ChartDetails", flags).SetValue(chart, details);
-            var tables = (Dictionary<string, TableRow>)typeof(Framework.Controller).GetProperty("Tables", flags).GetValue(chart);
+            var chart = ChartWithoutConstructor(charts, details, out _, out var tables);
+            var dynamic = typeof(ChartController).BaseType;
 
             tables["PR_INJURY"] = charts.GetTableRow("PR_INJURY", new Dictionary<string, object> { { "PRID", details.PRID } });
             var main = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } });
             Assert.True(charts.SavePatientDetails(main, "SQL_PR_MAIN_ID", "PR_MAIN", "PRID"));
             details.PRID = main["PRID"].GetDecimal();
 
-            var getTables = dynamic.GetMethod("GetTables", BindingFlags.NonPublic | BindingFlags.Static);
-            foreach (var group in XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup"))
-            {
-                pages[(string)group.Attribute("PageGroupId")] = new ObservableCollection<DynamicTableDefinition>(group.Elements("Page")
-                    .SelectMany(page => (IEnumerable<DynamicTableDefinition>)getTables.Invoke(null, new object[] { page, true })).Distinct());
-            }
             dynamic.GetMethod("LoadTable", flags).Invoke(chart, new object[] { null });
             typeof(ChartController).GetMethod("ForceSaveDefaultTables", flags).Invoke(chart, null);
             tables["PR_DISPO"]["UNIT_DISPOSITION"] = 4227001m;
@@ -115,6 +100,32 @@ namespace pelsaZo.Tests.Jobs
             {
                 Assert.Equal(0L, fixture.Manager.ExecuteScalar("SELECT COUNT(*) FROM " + table + " WHERE PRID IS NULL", new List<DatabaseHelperParameter>()));
             }
+        }
+
+        /// <summary>
+        /// ChartController made without its constructor (which stamps the entry assembly's version:
+        /// there is none under the test host), with the chart service and details it is given and
+        /// the pages' tables filed by page group as GetPageGroup files them through GetTables (the
+        /// pages' layout needs WPF's GridLength, which Mono lacks); its Tables start empty.
+        /// </summary>
+        internal static ChartController ChartWithoutConstructor(IChartService charts, ChartDetails details, out Dictionary<string, ObservableCollection<DynamicTableDefinition>> pages, out Dictionary<string, TableRow> tables)
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var chart = (ChartController)FormatterServices.GetUninitializedObject(typeof(ChartController));
+            typeof(Framework.Controller).GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(chart, null);
+            var dynamic = typeof(ChartController).BaseType;
+            pages = new Dictionary<string, ObservableCollection<DynamicTableDefinition>>();
+            var getTables = dynamic.GetMethod("GetTables", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (var group in XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup"))
+            {
+                pages[(string)group.Attribute("PageGroupId")] = new ObservableCollection<DynamicTableDefinition>(group.Elements("Page")
+                    .SelectMany(page => (IEnumerable<DynamicTableDefinition>)getTables.Invoke(null, new object[] { page, true })).Distinct());
+            }
+            dynamic.GetField("<TableDictionary>k__BackingField", flags).SetValue(chart, pages);
+            dynamic.GetProperty("ChartService", flags).SetValue(chart, charts);
+            dynamic.GetProperty("ChartDetails", flags).SetValue(chart, details);
+            tables = (Dictionary<string, TableRow>)typeof(Framework.Controller).GetProperty("Tables", flags).GetValue(chart);
+            return chart;
         }
     }
 }

@@ -10,11 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.IO;
-using System.Linq;
 using System.Reflection;
-using System.Runtime.Serialization;
-using System.Xml.Linq;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -43,8 +39,8 @@ namespace pelsaZo.Tests.Jobs
         /// the page's own steps that AttachEvent ends with (VisiblePnnvButton, then
         /// EnableDisablePertinentNegative) set their flags on the view model's rows: AttachEvent
         /// stops under Mono at its first weak listener, so they are called here by their names. The
-        /// controller is made as in FollowupJobTests (CCHPIView itself names the chart's WPF view),
-        /// and the view model's bags as BaseViewModel's constructor makes them.
+        /// controller is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself names
+        /// the chart's WPF view), and the view model's bags as BaseViewModel's constructor makes them.
         /// </summary>
         [Fact]
         public void InjuryPage_BindsTheInjuryRowTheChartLoaded_AndSetsItsFlags()
@@ -52,21 +48,13 @@ namespace pelsaZo.Tests.Jobs
             var charts = fixture.Resolve<IChartService>();
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "I-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
             var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            var chart = (ChartController)FormatterServices.GetUninitializedObject(typeof(ChartController));
-            typeof(Framework.Controller).GetConstructor(flags, null, Type.EmptyTypes, null).Invoke(chart, null);
+            var chart = FollowupJobTests.ChartWithoutConstructor(charts, details, out var pages, out var tables);
             var dynamic = typeof(ChartController).BaseType;
-            var getTables = dynamic.GetMethod("GetTables", BindingFlags.NonPublic | BindingFlags.Static);
-            var situation = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "3");
-            var pages = new Dictionary<string, ObservableCollection<DynamicTableDefinition>> { { "3", new ObservableCollection<DynamicTableDefinition>(situation.Elements("Page").SelectMany(page => (IEnumerable<DynamicTableDefinition>)getTables.Invoke(null, new object[] { page, true })).Distinct()) } };
-            dynamic.GetField("<TableDictionary>k__BackingField", flags).SetValue(chart, pages);
-            dynamic.GetProperty("ChartService", flags).SetValue(chart, charts);
-            dynamic.GetProperty("ChartDetails", flags).SetValue(chart, details);
             var model = JobsFixture.WithoutWindow<ChartViewModel>();
             model.Tables = new DynamicModel();
             model.Properties = new DynamicModel();
             model.PageGroups = new ObservableCollection<PageGroup> { new PageGroup { PageGroupId = "3", Pages = { new Page { PageId = "3.2" } } } };
             dynamic.GetProperty("ViewModel", flags).SetValue(chart, model);
-            var tables = (Dictionary<string, TableRow>)typeof(Framework.Controller).GetProperty("Tables", flags).GetValue(chart);
             tables["PR_INJURY"] = charts.GetTableRow("PR_INJURY", new Dictionary<string, object> { { "PRID", details.PRID } });
             tables["SERVICES"] = charts.GetTableRow("SERVICES", new Dictionary<string, object>());
 

@@ -47,6 +47,23 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// The set-up ShowAsMainWindow runs (BaseController.Initialization) before it shows the
+        /// window. Mono's WindowsBase has no weak-event manager (PropertyChangedEventManager.AddListener
+        /// is not implemented), so here it stops at the first listener, after the lists are made.
+        /// </summary>
+        private static void SetUp(object controller)
+        {
+            var error = Record.Exception(() => controller.GetType().BaseType.GetMethod("Initialization", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+        }
+
+        /// <summary>The PTID of the chart's PR_MAIN.</summary>
+        private decimal ChartsPatient()
+        {
+            return fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal();
+        }
+
+        /// <summary>
         /// A vitals event whose three coma-scale picks are stored: opening it, the page's lists show
         /// the picks and the page's total is their sum (VitalController.CreateBaseVitalProperties).
         /// </summary>
@@ -76,11 +93,7 @@ namespace pelsaZo.Tests.Jobs
             try
             {
                 var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid, SelectedEventId = eventId });
-                // The set-up ShowAsMainWindow runs before it shows the window. Mono's WindowsBase has
-                // no weak-event manager (PropertyChangedEventManager.AddListener is not implemented),
-                // so here it stops at the page's first listener, after its lists are made.
-                var error = Record.Exception(() => typeof(VitalController).BaseType.GetMethod("Initialization", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null));
-                Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+                SetUp(controller);
 
                 var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
                 Assert.Equal("To voice", page.GetValue<LookupValue>("GCSEABOVEVALUE")?.Display);
@@ -105,8 +118,7 @@ namespace pelsaZo.Tests.Jobs
         public void PatientsAge_AndTheServicesDataPoints_PickTheVitalsPagesLists()
         {
             var patients = fixture.Resolve<IPatientInformationService>();
-            var ptid = fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal();
-            var patient = patients.GetEditablePatientDetails(ptid);
+            var patient = patients.GetEditablePatientDetails(ChartsPatient());
             patient["AGE"] = 7;
             patient["AGE_TYPE"] = "y";
             Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
@@ -119,8 +131,7 @@ namespace pelsaZo.Tests.Jobs
             try
             {
                 var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid });
-                var error = Record.Exception(() => typeof(VitalController).BaseType.GetMethod("Initialization", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null));
-                Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+                SetUp(controller);
                 window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
 
                 var page = Assert.IsType<BasicVitalsViewModel>(window.CurrentViewModel).Properties;
@@ -193,13 +204,12 @@ namespace pelsaZo.Tests.Jobs
             row["PRID"] = prid;
             row["VS_PEDTRAUMA_SCORE"] = 9m;
             vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
-            var patient = fixture.Resolve<IPatientInformationService>().GetEditablePatientDetails(fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal());
+            var patient = fixture.Resolve<IPatientInformationService>().GetEditablePatientDetails(ChartsPatient());
 
             var dialog = Windowless<PediatricTraumaScoreViewModel>();
             fixture.Container.Register<PediatricTraumaScoreViewModel>(dialog);
             var controller = fixture.Container.Resolve<PediatricTraumaScoreController, TableRow[]>(new[] { row, patient });
-            var error = Record.Exception(() => typeof(PediatricTraumaScoreController).BaseType.GetMethod("Initialization", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(controller, null));
-            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+            SetUp(controller);
             var closing = Record.Exception(() => dialog.Commands.GetValue<System.Windows.Input.ICommand>("CancelCommand").Execute(null));
             Assert.True(closing is TypeLoadException, closing?.ToString());
 

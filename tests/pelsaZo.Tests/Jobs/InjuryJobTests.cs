@@ -10,6 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Data;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -37,13 +39,17 @@ namespace pelsaZo.Tests.Jobs
         /// view model, then ComplaintHistoryController (from the ControllerRegistrar) is attached. The
         /// page's Alcohol/drug use control (Tables.PR_INJURY.ALCOHOL) then writes into that row, and
         /// the page's own steps that AttachEvent ends with (VisiblePnnvButton, then
-        /// EnableDisablePertinentNegative) set their flags on the view model's rows: AttachEvent
-        /// stops under Mono at its first weak listener, so they are called here by their names. The
-        /// controller is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself names
-        /// the chart's WPF view), and the view model's bags as BaseViewModel's constructor makes them.
+        /// EnableDisablePertinentNegative) set their flags on the view model's rows, for a service
+        /// that applies pertinent negatives and a chart whose alcohol/drug negative is recorded.
+        /// AttachEvent stops under Mono at its first weak listener, so they are called here by their
+        /// names, as is its loading of the diagnosis lists' stored rows (GetDataTable). A primary
+        /// diagnosis picked (ALL_DIAGNOSIS_VALUE, the list SaveDataTableThread reads) is then saved by
+        /// SaveDataTableThread, as OnChanged_SaveDataTable starts it, and read back. The controller is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself
+        /// names the chart's WPF view), and the view model's bags as BaseViewModel's constructor
+        /// makes them.
         /// </summary>
         [Fact]
-        public void InjuryPage_BindsTheInjuryRowTheChartLoaded_AndSetsItsFlags()
+        public void InjuryPage_BindsTheInjuryRowTheChartLoaded_SetsItsFlags_AndSavesADiagnosisPick()
         {
             var charts = fixture.Resolve<IChartService>();
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "I-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
@@ -59,17 +65,30 @@ namespace pelsaZo.Tests.Jobs
             tables["SERVICES"] = charts.GetTableRow("SERVICES", new Dictionary<string, object>());
 
             dynamic.GetMethod("LoadPageGroup", flags).Invoke(chart, new object[] { "3.2", model });
+            tables["SERVICES"]["PR_PERTNEG"] = 1;
+            tables["PR_NEGATIVE_INDICATOR"]["CODE"] = 8801019m;
             var controller = fixture.Resolve<ComplaintHistoryController>();
-            var error = Record.Exception(() => controller.AttachEvent("3", "3.2", model, pages, new Dictionary<string, ObservableCollection<object>>(), charts, details, tables));
+            var lookups = new Dictionary<string, ObservableCollection<object>> { { "DIAGNOSIS", new ObservableCollection<object>() } };
+            var error = Record.Exception(() => controller.AttachEvent("3", "3.2", model, pages, lookups, charts, details, tables));
             Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
             typeof(ComplaintHistoryController).GetMethod("VisiblePnnvButton", flags).Invoke(controller, null);
             typeof(ComplaintHistoryController).GetMethod("EnableDisablePertinentNegative", flags).Invoke(controller, null);
-            Assert.False(model.Tables.GetValue<DynamicModel>("PR_INJURY").GetValue<bool>("ISNEGATIVEINDICATORSVISIBLE"));
-            Assert.Equal(1, model.Tables.GetValue<DynamicModel>("PR_DRUGALC_INDICATORS_NEGATIVE").GetValue<int>("GINDICATORENABLED"));
+            Assert.True(model.Tables.GetValue<DynamicModel>("PR_INJURY").GetValue<bool>("ISNEGATIVEINDICATORSVISIBLE"));
+            Assert.Equal(0, model.Tables.GetValue<DynamicModel>("PR_DRUGALC_INDICATORS_NEGATIVE").GetValue<int>("GINDICATORENABLED"));
 
             var injury = model.Tables.GetValue<DynamicModel>("PR_INJURY");
             TypeDescriptor.GetProperties(injury)["ALCOHOL"].SetValue(injury, 1m);
             Assert.Equal(1m, tables["PR_INJURY"]["ALCOHOL"]);
+
+            var stored = (Dictionary<string, DataTable>)typeof(ComplaintHistoryController).GetField("_multiSelectedValues", flags).GetValue(controller);
+            foreach (var table in pages["3"].Where(t => t.TableName == "PR_DIAGNOSIS"))
+            {
+                stored[table.AliasName] = (DataTable)typeof(ComplaintHistoryController).GetMethod("GetDataTable", flags).Invoke(controller, new object[] { table });
+            }
+            model.OnChangeHighlightProperty = (source, args, properties) => { };
+            tables["PR_DIAGNOSIS_PRIMARY"]["ALL_DIAGNOSIS_VALUE"] = "5000;";
+            typeof(ComplaintHistoryController).GetMethod("SaveDataTableThread", flags).Invoke(controller, new object[] { tables["PR_DIAGNOSIS_PRIMARY"] });
+            Assert.Equal(5000m, charts.GetDataTable("PR_DIAGNOSIS", new Dictionary<string, object> { { "PRID", details.PRID }, { "RANK", 1 } }).Rows.Cast<DataRow>().Single()["ID"].GetDecimal());
         }
     }
 }

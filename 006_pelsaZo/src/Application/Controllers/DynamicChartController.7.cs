@@ -98,8 +98,10 @@ namespace pelsaZo.Application.Controllers
         /// crew member), an empty one when none is stored. Rows loaded before are kept. Each of
         /// these rows then carries the chart's PRID, so that a row made empty (or loaded before a
         /// new chart had its number) is saved as this chart's. The working fields the Situation
-        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent) are added,
-        /// and then each row the view model lacks, those loaded before included, goes onto it.
+        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent) are added, with
+        /// each multi-row table's ValueProperty and TextProperty (which FillSelectedTextForMultiSelected
+        /// fills later) and PR_CARDIAC_ARREST's unknown-time flags, and then each row the view model
+        /// lacks, those loaded before included, goes onto it.
         /// </summary>
         protected void LoadTable(object pageGroup)
         {
@@ -115,12 +117,22 @@ namespace pelsaZo.Application.Controllers
                     Tables[table.AliasName] = row;
                 }
                 CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
+                if (table.HasMultipleRowsForCriteria)
+                {
+                    AddExtraProperty(table.AliasName, Tables, (string)null, table.ValueProperty);
+                    AddExtraProperty(table.AliasName, Tables, (string)null, table.TextProperty);
+                }
             }
             AddExtraProperty(TableStringDeclarations.PR_MAIN, Tables, false, PropertyStringDeclarations.ISCUSTOMBASEFREEVISIBLE);
             AddExtraProperty(TableStringDeclarations.PR_EXPOSURE, Tables, false, PropertyStringDeclarations.ISNAMESVISIBLE);
             AddExtraProperty(TableStringDeclarations.PR_INJURY, Tables, false, "ISNEGATIVEINDICATORSVISIBLE");
             AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, 1, PropertyStringDeclarations.GINDICATORENABLED);
             AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, (string)null, PropertyStringDeclarations.SELECTED_INDICATORS_NEGATIVE_VALUE);
+            new[]
+            {
+                PropertyStringDeclarations.ISALSINITIATEDUNKNOWN, PropertyStringDeclarations.ISWITNESSEDUNKNOWN, PropertyStringDeclarations.ISCPRSTARTEDUNKNOWN, PropertyStringDeclarations.ISFIRSTDEFIBUNKNOWN,
+                PropertyStringDeclarations.ISCPRDISCONTINUEDUNKNOWN, PropertyStringDeclarations.ISCIRCULATIONRETURNEDUNKNOWN, PropertyStringDeclarations.ISVENTILATIONRETURNEDUNKNOWN
+            }.ForEach(flag => AddExtraProperty(TableStringDeclarations.PR_CARDIAC_ARREST, Tables, true, flag));
             foreach (var table in definitions)
             {
                 if (ViewModel != null && ViewModel.Tables.Properties.All(p => p.Name != table.AliasName))

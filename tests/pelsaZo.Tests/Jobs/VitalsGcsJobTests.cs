@@ -63,6 +63,16 @@ namespace pelsaZo.Tests.Jobs
             return fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal();
         }
 
+        /// <summary>The chart's patient's age in years, saved through the patient dialog's service.</summary>
+        private void SavePatientsAge(int years)
+        {
+            var patients = fixture.Resolve<IPatientInformationService>();
+            var patient = patients.GetEditablePatientDetails(ChartsPatient());
+            patient["AGE"] = years;
+            patient["AGE_TYPE"] = "y";
+            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+        }
+
         /// <summary>
         /// A vitals event whose three coma-scale picks are stored: opening it, the page's lists show
         /// the picks and the page's total is their sum (VitalController.CreateBaseVitalProperties).
@@ -117,11 +127,7 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void PatientsAge_AndTheServicesDataPoints_PickTheVitalsPagesLists()
         {
-            var patients = fixture.Resolve<IPatientInformationService>();
-            var patient = patients.GetEditablePatientDetails(ChartsPatient());
-            patient["AGE"] = 7;
-            patient["AGE_TYPE"] = "y";
-            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+            SavePatientsAge(7);
 
             var chart = Windowless<ChartViewModel>();
             chart.OnChangeHighlightProperty = (source, args, properties) => { };
@@ -148,13 +154,15 @@ namespace pelsaZo.Tests.Jobs
         /// <summary>
         /// The activity log's Delete on the later of two vitals events (ActivityLogController, resolved
         /// from the registrar with the VitalController it hands the chart to): the log lists the
-        /// events, and the chart's last vitals row (PR_VITALS_FIRSTLAST, FIRSTLAST 2) is worked out
-        /// again, its rhythm now the earlier event's, as VitalController reads it back. AttachModel
-        /// stops at its first weak listener under Mono, after it has set the log's commands.
+        /// events, with the eye-opening text of the adult coma scale for a patient of 71 years, and
+        /// the chart's last vitals row (PR_VITALS_FIRSTLAST, FIRSTLAST 2) is worked out again, its
+        /// rhythm now the earlier event's, as VitalController reads it back. AttachModel stops at its
+        /// first weak listener under Mono, after it has set the log's commands.
         /// </summary>
         [Fact]
-        public void DeletedVitals_TheLastVitalsRhythmIsWorkedOutAgain()
+        public void ActivityLogVitals_ShowTheAdultsGcsText_AndDeletingOneWorksOutTheLastVitalsAgain()
         {
+            SavePatientsAge(71);
             var vitals = fixture.Resolve<IVitalService>();
             Func<DateTime, int, TableRow> save = (dt, rhythm) =>
             {
@@ -162,6 +170,7 @@ namespace pelsaZo.Tests.Jobs
                 row["PRID"] = prid;
                 row["DT"] = dt;
                 row["VS_RHY"] = rhythm;
+                row["GCS_E"] = 3m;
                 vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
                 row["EVENTID"] = row["SQL_PR_VITALS_ID"].GetDecimal();
                 vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
@@ -180,6 +189,7 @@ namespace pelsaZo.Tests.Jobs
                 var error = Record.Exception(() => controller.AttachModel(log));
                 Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
                 log.SelectedActivity = log.Activities.Single(a => a.EventId.Compare(deleted["EVENTID"]));
+                Assert.Equal("To voice", log.SelectedActivity.BasicVital.GCSEDisplay);
                 log.DeleteVitalsCommand.Execute(log);
             }
             finally

@@ -146,7 +146,7 @@ namespace pelsaZo.Application.Services
             TableRow tempRow = null;
             if (patientId.HasValue)
             {
-                tempRow = DataContext.Current.Query(TableStringDeclarations.PT_MAIN).SelectAllColumns().Where(new { ID = patientId.Value }).AsRows().FirstOrDefault();
+                tempRow = DataContext.Current.Query(TableStringDeclarations.PT_MAIN).SelectAllColumns().Where(new { PTID = patientId.Value }).AsRows().FirstOrDefault();
             }
             if (tempRow == null)
             {
@@ -509,7 +509,7 @@ namespace pelsaZo.Application.Services
             TableRow prRecord = DataContext.Current.Query(TableStringDeclarations.PR_MAIN).SelectAllColumns().Where(new { PRID = c.PRId }).AsRows().FirstOrDefault();
             // prRecord is used without a null check, so an activity whose PRId has no PR_MAIN row
             // throws here.
-            TableRow ptRecord = DataContext.Current.Query(TableStringDeclarations.PT_MAIN).SelectAllColumns().Where(new { ID = prRecord["PTID"] }).AsRows().FirstOrDefault();
+            TableRow ptRecord = DataContext.Current.Query(TableStringDeclarations.PT_MAIN).SelectAllColumns().Where(new { PTID = prRecord["PTID"] }).AsRows().FirstOrDefault();
             if (ptRecord != null)
             {
                 var age = ptRecord[ColumnStringDeclarations.AGE].SafeConvert<decimal>();

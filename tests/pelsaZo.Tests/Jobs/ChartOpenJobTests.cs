@@ -131,6 +131,31 @@ namespace pelsaZo.Tests.Jobs
             ShowDispatchPage(dispatched, tables["PR_MAIN"]);
         }
 
+        /// <summary>
+        /// A CAD update's date of birth stored as InsertCADDetails stores it (CAD_STOR_MAIN.PT_DOB)
+        /// and read back as the chart's Update CAD reads it (the reopened chart's row through
+        /// GetDispatchCallDetails); the scene grid's name saved as the referring/receiving page
+        /// saves PR_MAIN (SCENEGRID) and read back with the chart.
+        /// </summary>
+        [Fact]
+        public void CadDateOfBirth_AndSceneGridName_ReadBackAsSaved()
+        {
+            var dispatch = fixture.Resolve<IDispatchService>();
+            var prid = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "D-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            var cad = charts.GetTableRow("CAD_STOR_MAIN", ByPrid(prid));
+            cad["PRID"] = prid;
+            cad["PT_DOB"] = new DateTime(1990, 4, 2);
+            cad["TS_MODIFIED"] = DateTime.Now;
+            Assert.True(charts.SaveTableRow(cad, "CAD_STOR_MAIN", "SQL_CAD_STOR_MAIN_ID", "SQL_CAD_STOR_MAIN_ID"));
+            var main = charts.GetTableRow("PR_MAIN", ByPrid(prid));
+            main["SCENEGRID"] = "North 4";
+            Assert.True(fixture.Resolve<IReferringReceivingService>().SaveTableRow(main, "PR_MAIN", "SQL_PR_MAIN_ID", null));
+
+            var stored = charts.GetTableRows("CAD_STOR_MAIN", ByPrid(prid)).Single();
+            Assert.Equal(new DateTime(1990, 4, 2), dispatch.GetDispatchCallDetails(stored.ToDataRow(), "1").PatientDob);
+            Assert.Equal("North 4", charts.GetTableRow("PR_MAIN", ByPrid(prid))["SCENEGRID"]);
+        }
+
         [Fact]
         public void CustomElements_TheServicesElementsShow_AndTheChartKeepsTheAnswer()
         {

@@ -1,6 +1,6 @@
 // Stand-in for the Physio-Control LIFENET device communication library (COM interop LifeNetDevComm). No device link is rebuilt:
 // Communication only keeps its state. The import queue is the folder %AllUsersProfile%\Physio-Control\DevComm Rcv\Import, where a
-// received case file (the case format of CASECONNECTORLib) waits; with AutoImportOn each file that arrives is announced and moved
+// received case file (the case format of CASECONNECTORLib) waits; with AutoImportOn each file that arrives is, one at a time, announced and moved
 // into the first CODE-STAT database folder (..\Databases\<name>), or into ..\DevComm Rcv\FailedImport when there is none.
 using System;
 using System.IO;
@@ -41,6 +41,7 @@ namespace LifeNetDevComm
 
     public class Queue
     {
+        private static readonly object ImportLock = new object();
         private FileSystemWatcher _watcher;
         private readonly string _root;
 
@@ -69,7 +70,7 @@ namespace LifeNetDevComm
                 }
                 Directory.CreateDirectory(ImportFolder);
                 _watcher = new FileSystemWatcher(ImportFolder, "*.json");
-                _watcher.Created += (s, e) => Import(e.FullPath);
+                _watcher.Created += (s, e) => { lock (ImportLock) Import(e.FullPath); };
                 _watcher.EnableRaisingEvents = true;
             }
         }

@@ -188,13 +188,24 @@ namespace lorvaNix.Tests
             Assert.Equal(ClassNotLicensed, Assert.Throws<COMException>(() => import.getBinary(c)).ErrorCode);
             import.importComplete(c);
 
-            // Two more cases within the 200 ms import timer: processing completes, and no timer goes on after the listening stops.
+            // Two more cases within the 200 ms import timer, then twenty pairs of cases dropped together (a screen's "processing"
+            // handler waits up to 100 ms for the other case's): processing completes, and no timer goes on after the listening stops.
             string importFolder = Folder("ProgramData", "Physio-Control", "DevComm Rcv", "Import");
             foreach (string prid in new[] { "PR-101", "PR-102" })
             {
                 Write(received = Path.Combine(Folder("received"), prid + ".json"), PhysioCase(prid, powerOn));
                 File.Move(received, Path.Combine(importFolder, prid + ".json"));
                 Assert.True(SpinWait.SpinUntil(() => !File.Exists(Path.Combine(importFolder, prid + ".json")), 5000));
+            }
+            var together = new Barrier(2);
+            import.processingCase += () => together.SignalAndWait(100);
+            foreach (string[] pair in Enumerable.Range(0, 20).Select(i => new[] { "PR-2" + i + "A", "PR-2" + i + "B" }))
+            {
+                foreach (string prid in pair)
+                    Write(Path.Combine(Folder("received"), prid + ".json"), PhysioCase(prid, powerOn));
+                foreach (string prid in pair)
+                    File.Move(Path.Combine(Folder("received"), prid + ".json"), Path.Combine(importFolder, prid + ".json"));
+                Assert.True(SpinWait.SpinUntil(() => pair.All(prid => !File.Exists(Path.Combine(importFolder, prid + ".json"))), 5000));
             }
             import.stopListeningForImport();
             Func<int> completed = () => { lock (seen.Seen) return seen.Seen.Count(s => s == "processingCaseComplete"); };

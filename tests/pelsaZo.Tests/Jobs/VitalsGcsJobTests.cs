@@ -15,7 +15,10 @@ namespace pelsaZo.Tests.Jobs
     /// <summary>
     /// The vitals window's basic page: the coma score it shows (Tables.PR_VITALS.GCS_SCORE) from the
     /// eye, verbal and motor picks of its lists (Tables.PR_VITALS.GCSEABOVEVALUE, GCSVABOVEVALUE,
-    /// GCSMABOVEVALUE), through the VitalController the ControllerRegistrar builds for the chart.
+    /// GCSMABOVEVALUE), and its pain flag and eye-opening age flags for a 7-year-old (IsPainVisible,
+    /// IsGCSEAboveAgeControlsVisible, IsGCSEBelowAgeControlsVisible), through the VitalController the
+    /// ControllerRegistrar builds for the chart; the last vitals row after the activity log's delete;
+    /// the pediatric trauma dialog cancelled.
     /// </summary>
     [Collection("Jobs")]
     public class VitalsGcsJobTests

@@ -44,9 +44,9 @@ namespace pelsaZo.Tests.Jobs
         /// AttachEvent stops under Mono at its first weak listener, so they are called here by their
         /// names, as is its loading of the diagnosis lists' stored rows (GetDataTable). A primary
         /// diagnosis picked (ALL_DIAGNOSIS_VALUE, the list SaveDataTableThread reads) is then saved by
-        /// SaveDataTableThread, as OnChanged_SaveDataTable starts it, and read back. The controller is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself
-        /// names the chart's WPF view), and the view model's bags as BaseViewModel's constructor
-        /// makes them.
+        /// SaveDataTableThread, as OnChanged_SaveDataTable starts it, and read back. The controller
+        /// is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself names the chart's
+        /// WPF view), and the view model's bags as BaseViewModel's constructor makes them.
         /// </summary>
         [Fact]
         public void InjuryPage_BindsTheInjuryRowTheChartLoaded_SetsItsFlags_AndSavesADiagnosisPick()

@@ -25,10 +25,8 @@ namespace pelsaZo.Tests.Jobs
         public ChartOpenJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
+            fixture.SignIn();
             charts = fixture.Resolve<IChartService>();
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
         }
 
         private static Dictionary<string, object> ByPrid(decimal prid)

@@ -31,10 +31,8 @@ namespace pelsaZo.Tests.Jobs
         public FollowupJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
+            fixture.SignIn();
             charts = fixture.Resolve<IChartService>();
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
         }
 
         /// <summary>

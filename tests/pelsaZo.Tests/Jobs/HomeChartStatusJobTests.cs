@@ -29,11 +29,9 @@ namespace pelsaZo.Tests.Jobs
         public HomeChartStatusJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
+            fixture.SignIn();
             fixture.Messages.Shown.Clear();
             fixture.Messages.Answer = CustomDialogResult.Yes;
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
             homeModel.CurrentUser = OptiMobileContext.Current.CurrentUser;
             // In place of ViewModelRegistrar's HomeViewModel (with its window) and the WPF
             // program's ApplicationService.

@@ -28,9 +28,7 @@ namespace pelsaZo.Tests.Jobs
         public InjuryJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
+            fixture.SignIn();
         }
 
         /// <summary>

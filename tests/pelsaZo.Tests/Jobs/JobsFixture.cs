@@ -112,6 +112,14 @@ namespace pelsaZo.Tests.Jobs
             return (T)model;
         }
 
+        /// <summary>The medic (user 7) of service 1 signed in, on this device's local database.</summary>
+        public void SignIn()
+        {
+            DataContext.Current = new DataContext(Database);
+            pelsaZo.Application.OptiMobileContext.Current.CurrentUser = new Domain.User { UserId = 7, UserName = "medic" };
+            pelsaZo.Application.OptiMobileContext.Current.CurrentService = new Domain.Service { ServiceID = 1 };
+        }
+
         public T Resolve<T>()
         {
             return Container.Resolve<T>();

@@ -25,9 +25,7 @@ namespace pelsaZo.Tests.Jobs
         public PatientDetailsJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
+            fixture.SignIn();
         }
 
         /// <summary>

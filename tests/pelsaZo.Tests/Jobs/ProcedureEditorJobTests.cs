@@ -23,9 +23,7 @@ namespace pelsaZo.Tests.Jobs
         public ProcedureEditorJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
+            fixture.SignIn();
             vitals = fixture.Resolve<IVitalService>();
             prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "P-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
         }

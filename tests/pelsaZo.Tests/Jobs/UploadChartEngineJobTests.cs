@@ -30,10 +30,8 @@ namespace pelsaZo.Tests.Jobs
         public UploadChartEngineJobTests(JobsFixture fixture)
         {
             this.fixture = fixture;
-            DataContext.Current = new DataContext(fixture.Database);
+            fixture.SignIn();
             charts = fixture.Resolve<IChartService>();
-            OptiMobileContext.Current.CurrentUser = new User { UserId = 7, UserName = "medic" };
-            OptiMobileContext.Current.CurrentService = new Service { ServiceID = 1 };
         }
 
         private HandlerResponse Upload(decimal prid, out HandlerConfiguration configuration)

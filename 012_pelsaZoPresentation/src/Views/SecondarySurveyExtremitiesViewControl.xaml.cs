@@ -40,7 +40,7 @@ namespace pelsaZo.Presentation.Views
 
 
 
-                    (((DataContext as ExtremitiesViewModel).Tables).GetValue<DynamicModel>("PR_EXAM_NEGATIVE_EXTREMITIES")).SetValue("EXAM_VALUE_NEG_IDVALUE", filteredData);
+                    (((DataContext as ExtremitiesViewModel).Tables).GetValue<DynamicModel>("PR_EXAM_NEGATIVE_EXTREMITIES")).SetValue<System.Collections.IEnumerable>("EXAM_VALUE_NEG_IDVALUE", filteredData);
                 }
 
 
@@ -68,7 +68,7 @@ namespace pelsaZo.Presentation.Views
 
 
 
-                    (((DataContext as ExtremitiesViewModel).Tables).GetValue<DynamicModel>("PR_EXAM_EXTREMITIES")).SetValue("EXAM_VALUE_IDVALUE", filteredData);
+                    (((DataContext as ExtremitiesViewModel).Tables).GetValue<DynamicModel>("PR_EXAM_EXTREMITIES")).SetValue<System.Collections.IEnumerable>("EXAM_VALUE_IDVALUE", filteredData);
                 }
 
 

@@ -60,7 +60,7 @@ namespace pelsaZo.Presentation.Views
 
 
                     
-                    (((DataContext as SkinViewModel).Tables).GetValue<Framework.Dynamic.Models.DynamicModel>(ModelAssociatedNames.PR_EXAM_NEGATIVE_SKINS)).SetValue(ColumnNames.EXAM_VALUE_NEG_IDVALUE, filteredData);
+                    (((DataContext as SkinViewModel).Tables).GetValue<Framework.Dynamic.Models.DynamicModel>(ModelAssociatedNames.PR_EXAM_NEGATIVE_SKINS)).SetValue<System.Collections.IEnumerable>(ColumnNames.EXAM_VALUE_NEG_IDVALUE, filteredData);
                 }
 
 
@@ -88,7 +88,7 @@ namespace pelsaZo.Presentation.Views
 
 
 
-                    (((DataContext as SkinViewModel).Tables).GetValue<Framework.Dynamic.Models.DynamicModel>(ModelAssociatedNames.PR_EXAM_SKINS)).SetValue(ColumnNames.EXAM_VALUE_IDVALUE, filteredData);
+                    (((DataContext as SkinViewModel).Tables).GetValue<Framework.Dynamic.Models.DynamicModel>(ModelAssociatedNames.PR_EXAM_SKINS)).SetValue<System.Collections.IEnumerable>(ColumnNames.EXAM_VALUE_IDVALUE, filteredData);
                 }
 
 

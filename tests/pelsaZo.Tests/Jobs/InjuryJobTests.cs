@@ -18,7 +18,8 @@ using Xunit;
 namespace pelsaZo.Tests.Jobs
 {
     /// <summary>
-    /// The Injury page (3.2).
+    /// The Situation pages that ComplaintHistoryController serves: Injury (3.2), Exposure (3.10),
+    /// and the Scene page's factor lists (3.6).
     /// </summary>
     [Collection("Jobs")]
     public class InjuryJobTests
@@ -87,6 +88,69 @@ namespace pelsaZo.Tests.Jobs
             tables["PR_DIAGNOSIS_PRIMARY"]["ALL_DIAGNOSIS_VALUE"] = "5000;";
             typeof(ComplaintHistoryController).GetMethod("SaveDataTableThread", flags).Invoke(controller, new object[] { tables["PR_DIAGNOSIS_PRIMARY"] });
             Assert.Equal(5000m, charts.GetDataTable("PR_DIAGNOSIS", new Dictionary<string, object> { { "PRID", details.PRID }, { "RANK", 1 } }).Rows.Cast<DataRow>().Single()["ID"].GetDecimal());
+        }
+
+        /// <summary>
+        /// The Exposure page (3.10) opened as CCHPIView opens it: LoadPageGroup loads the Situation
+        /// group onto the chart's view model, the crew list's property (Tables.PR_EXPOSURE.CREW_IDVALUE)
+        /// is added as the chart's AddComboboxPropertyInThread adds it for the page's combo box (the
+        /// pages' sections need WPF's GridLength), and ComplaintHistoryController.AttachEvent fills
+        /// the list from the chart's crew. The medic picked in it runs the pick's handler
+        /// (ChangeVisibilityNames_PR_EXPOSURE, which ends by re-adding its weak listener: Mono stops
+        /// there) and then the page's save (OnChanged_SaveTableRow), as their listeners on CREW_ID
+        /// call them: PR_EXPOSURE is stored for him. Then the Scene page's dispatch-delay list
+        /// (Tables.PR_FACTORS_DF.SELECTED_DF_VALUE, the ValueProperty of its 3.6 table) set to
+        /// "other" (110) turns on the other-factor flag (ChangeVisibility_PR_FACTORS_OTHER) and is
+        /// saved by SaveDataTablePR_FactorsThread, as OnChanged_SaveDataTable's timer runs it, with
+        /// the table metadata the program loads at its start.
+        /// </summary>
+        [Fact]
+        public void ExposureCrewPick_SavesTheExposureRow_AndASceneFactorPickIsSaved()
+        {
+            var charts = fixture.Resolve<IChartService>();
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "E-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var chart = FollowupJobTests.ChartWithoutConstructor(charts, details, out var pages, out var tables);
+            var dynamic = typeof(ChartController).BaseType;
+            var lookups = (Dictionary<string, ObservableCollection<object>>)typeof(Framework.Controller).GetProperty("Lookups", flags).GetValue(chart);
+            lookups["NAMES"] = new ObservableCollection<object>();
+            var model = JobsFixture.WithoutWindow<ChartViewModel>();
+            model.Tables = new DynamicModel();
+            model.Properties = new DynamicModel();
+            model.Lookups = new DynamicModel();
+            model.Lookups.AddLookupsProperty("NAMES", lookups["NAMES"]);
+            model.PageGroups = new ObservableCollection<PageGroup> { new PageGroup { PageGroupId = "3", Pages = { new Page { PageId = "3.10" } } } };
+            model.CurrentView = new Page { PageId = "3.10", PageGroupId = "3" };
+            model.OnChangeHighlightProperty = (source, args, properties) => { };
+            dynamic.GetProperty("ViewModel", flags).SetValue(chart, model);
+            tables["SERVICES"] = charts.GetTableRow("SERVICES", new Dictionary<string, object>());
+            fixture.Seed("INSERT OR IGNORE INTO USERS (USER_ID, FNAME, LNAME) VALUES (7, 'Pat', 'Medic')");
+
+            dynamic.GetMethod("LoadPageGroup", flags).Invoke(chart, new object[] { "3.10", model });
+            dynamic.GetMethod("AddPropertyForComboBox", flags, null, new[] { typeof(DynamicModelBase), typeof(string), typeof(string), typeof(string), typeof(string) }, null)
+                .Invoke(chart, new object[] { model.Tables, "PR_EXPOSURE", "CREW_IDVALUE", "NAMES", "CREW_ID" });
+            var controller = fixture.Resolve<ComplaintHistoryController>();
+            var error = Record.Exception(() => controller.AttachEvent("3", "3.10", model, pages, lookups, charts, details, tables));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+
+            var exposure = model.Tables.GetValue<DynamicModel>("PR_EXPOSURE");
+            TypeDescriptor.GetProperties(exposure)["CREW_IDVALUE"].SetValue(exposure, lookups["NAMES"].Cast<LookupValue>().Single(l => l.Value.Compare(7)));
+            var picked = new PropertyChangedEventArgs("CREW_ID");
+            error = Record.Exception(() => typeof(ComplaintHistoryController).GetMethod("ChangeVisibilityNames_PR_EXPOSURE", flags).Invoke(controller, new object[] { tables["PR_EXPOSURE"], picked }));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+            typeof(ComplaintHistoryController).GetMethod("OnChanged_SaveTableRow", flags).Invoke(controller, new object[] { tables["PR_EXPOSURE"], picked });
+            Assert.True(exposure.GetValue<bool>("ISNAMESVISIBLE"));
+            Assert.NotNull(charts.GetTableRow("PR_EXPOSURE", new Dictionary<string, object> { { "PRID", details.PRID }, { "CREW_ID", 7 } })["SQL_PR_EXPOSURE_ID"]);
+
+            var stored = (Dictionary<string, DataTable>)typeof(ComplaintHistoryController).GetField("_multiSelectedValues", flags).GetValue(controller);
+            var delays = pages["3"].Single(t => t.AliasName == "PR_FACTORS_DF");
+            stored[delays.AliasName] = (DataTable)typeof(ComplaintHistoryController).GetMethod("GetDataTable", flags).Invoke(controller, new object[] { delays });
+            OptiMobileContext.Current.MetadataTables = new Collection<Framework.Data.Metadata.TableMetadata>(fixture.Resolve<Framework.Data.IMetadataProvider>().GetAllTables());
+            tables["PR_FACTORS_DF"]["SELECTED_DF_VALUE"] = "110;";
+            typeof(ComplaintHistoryController).GetMethod("ChangeVisibility_PR_FACTORS_OTHER", flags).Invoke(controller, new object[] { tables["PR_FACTORS_DF"], new PropertyChangedEventArgs("SELECTED_DF_VALUE") });
+            typeof(ComplaintHistoryController).GetMethod("SaveDataTablePR_FactorsThread", flags).Invoke(controller, new object[] { tables["PR_FACTORS_DF"] });
+            Assert.True(model.Tables.GetValue<DynamicModel>("PR_FACTORS_DF").GetValue<bool>("ISOTHERDFVISIBLE"));
+            Assert.Equal(110m, charts.GetDataTable("PR_FACTORS", new Dictionary<string, object> { { "PRID", details.PRID }, { "TYPE", "DF" } }).Rows.Cast<DataRow>().Single()["FACTOR_ID"].GetDecimal());
         }
     }
 }

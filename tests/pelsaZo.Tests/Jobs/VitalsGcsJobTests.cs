@@ -6,6 +6,8 @@ using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework.Dynamic.Models;
 using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using Xunit;
@@ -116,6 +118,74 @@ namespace pelsaZo.Tests.Jobs
             {
                 OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
             }
+        }
+
+        /// <summary>
+        /// A stored vitals event (systolic "120") opened for a service that applies pertinent
+        /// negatives, and its Basic Vitals page shown. The systolic's pertinent negative picked
+        /// (Tables.PR_NEGATIVE_BPS.BPSPERTINENTVALUE) runs OnNegativeBPSPropertyChanged, as its
+        /// listener on CODE calls it, which clears the systolic and disables its box; the room-air
+        /// answer (IsRoomAirAdded) runs OnIsRoomAirAddedPropertyChanged, which writes 1 to
+        /// VS_SAO2_ROOM. The pain scale dialog's comment then goes where OpenPainScaleWindow puts it
+        /// once the dialog closes (Tables.PR_VITALS.PAINSCALE_COMMENTS; the dialog is a WPF window,
+        /// so OpenPainScaleWindow stops at ShowAsMainWindow here), and the window's Save stores all
+        /// three in the event's PR_VITALS row (its closing names WPF's Window, which Mono does not
+        /// load).
+        /// </summary>
+        [Fact]
+        public void BasicVitals_BpPertinentNegativeClearsTheSystolic_RoomAirSavesOne_AndThePainScaleCommentIsKept()
+        {
+            var vitals = fixture.Resolve<IVitalService>();
+            var row = vitals.GetEditableVitals(null, prid);
+            row["PRID"] = prid;
+            row["DT"] = new DateTime(2024, 5, 1, 10, 50, 0);
+            row["VS_BPS"] = "120";
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            var eventId = row["SQL_PR_VITALS_ID"].GetDecimal();
+            row["EVENTID"] = eventId;
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
+            fixture.Seed("INSERT OR REPLACE INTO TB_NEMSIS3_PERT_NEGATIVE (ID, NAME) VALUES (8801023, 'Unable to Complete')");
+            fixture.Seed("UPDATE SERVICES SET PR_PERTNEG = 1");
+
+            var chart = Windowless<ChartViewModel>();
+            chart.OnChangeHighlightProperty = (source, args, properties) => { };
+            OptiMobileContext.Current.ChartViewModels[chart] = prid;
+            var window = Windowless<VitalsViewModel>();
+            fixture.Container.Register<VitalsViewModel>(window);
+            try
+            {
+                var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid, SelectedEventId = eventId });
+                SetUp(controller);
+                window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
+                var basic = Assert.IsType<BasicVitalsViewModel>(window.CurrentViewModel);
+                var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
+                Assert.Equal("120", page["VS_BPS"].ToSafeString());
+                var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+
+                var negative = window.Tables.GetValue<DynamicModel>("PR_NEGATIVE_BPS");
+                TypeDescriptor.GetProperties(negative)["BPSPERTINENTVALUE"].SetValue(negative, window.Lookups.GetValue<ObservableCollection<object>>("BPSPERTINENT").Cast<LookupValue>().Single(l => l.Value.Compare(8801023)));
+                typeof(VitalController).GetMethod("OnNegativeBPSPropertyChanged", flags).Invoke(controller, new object[] { null, new PropertyChangedEventArgs("CODE") });
+                Assert.Null(page["VS_BPS"]);
+                Assert.False(basic.IsBPSEnable);
+
+                basic.IsRoomAirAdded = true;
+                typeof(VitalController).GetMethod("OnIsRoomAirAddedPropertyChanged", flags).Invoke(controller, new object[] { basic, new PropertyChangedEventArgs("IsRoomAirAdded") });
+                Assert.Equal(1m, page["VS_SAO2_ROOM"]);
+
+                page.SetValue<string>("PAINSCALE_COMMENTS", "FLACC; Total: 3");
+                var saving = Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window));
+                Assert.True(saving is TypeLoadException, saving?.ToString());
+            }
+            finally
+            {
+                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
+                fixture.Seed("UPDATE SERVICES SET PR_PERTNEG = NULL");
+            }
+
+            var stored = vitals.GetEditableVitals(eventId, prid);
+            Assert.Null(stored["VS_BPS"]);
+            Assert.Equal(1m, stored["VS_SAO2_ROOM"].GetDecimal());
+            Assert.Equal("FLACC; Total: 3", stored["PAINSCALE_COMMENTS"]);
         }
 
         /// <summary>

@@ -98,7 +98,7 @@ namespace pelsaZo.Application.Controllers
         /// crew member), an empty one when none is stored. Rows loaded before are kept. Each of
         /// these rows then carries the chart's PRID, so that a row made empty (or loaded before a
         /// new chart had its number) is saved as this chart's. The working fields the Situation
-        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent) are added, with
+        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent and its pick handlers) are added, with
         /// each multi-row table's ValueProperty and TextProperty (which FillSelectedTextForMultiSelected
         /// fills later) and PR_CARDIAC_ARREST's unknown-time flags, and then each row the view model
         /// lacks, those loaded before included, goes onto it.
@@ -125,6 +125,15 @@ namespace pelsaZo.Application.Controllers
             }
             AddExtraProperty(TableStringDeclarations.PR_MAIN, Tables, false, PropertyStringDeclarations.ISCUSTOMBASEFREEVISIBLE);
             AddExtraProperty(TableStringDeclarations.PR_EXPOSURE, Tables, false, PropertyStringDeclarations.ISNAMESVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_EXPOSURE, Tables, (Domain.LookupValue)null, "FLUIDCONTACTVALUE");
+            AddExtraProperty(TableStringDeclarations.PR_EXPOSURE, Tables, (Domain.LookupValue)null, "EXPOSEDTOVALUE");
+            AddExtraProperty(TableStringDeclarations.PR_EXPOSURE_FLUIDTYPE, Tables, (System.Collections.IEnumerable)null, "SELECTED_TOE_VALUEVALUE");
+            AddExtraProperty(TableStringDeclarations.PR_EXPOSURE_EQUIPMENT, Tables, (System.Collections.IEnumerable)null, "SELECTED_PE_VALUEVALUE");
+            AddExtraProperty(TableStringDeclarations.PR_FACTORS_DF, Tables, false, PropertyStringDeclarations.ISOTHERDFVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_FACTORS_TURF, Tables, false, PropertyStringDeclarations.ISOTHERTURFVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_FACTORS_RF, Tables, false, PropertyStringDeclarations.ISOTHERRFVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_FACTORS_SF, Tables, false, PropertyStringDeclarations.ISOTHERSFVISIBLE);
+            AddExtraProperty(TableStringDeclarations.PR_FACTORS_TRNF, Tables, false, PropertyStringDeclarations.ISOTHERTRNFVISIBLE);
             AddExtraProperty(TableStringDeclarations.PR_INJURY, Tables, false, "ISNEGATIVEINDICATORSVISIBLE");
             AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, 1, PropertyStringDeclarations.GINDICATORENABLED);
             AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, (string)null, PropertyStringDeclarations.SELECTED_INDICATORS_NEGATIVE_VALUE);

@@ -209,7 +209,7 @@ namespace pelsaZo.Application.Controllers
                 return;
 
             var val = vm.IsRoomAirAdded.GetValueOrDefault() ? 1 : 0;
-            Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<int>(ColumnStringDeclarations.VS_SAO2_ROOM, val);
+            Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.VS_SAO2_ROOM, val);
         }
 
         private void OnBPSystolicPropertyChanged(Object source, PropertyChangedEventArgs args)

@@ -98,7 +98,8 @@ namespace pelsaZo.Application.Controllers
         /// crew member), an empty one when none is stored. Rows loaded before are kept. Each of
         /// these rows then carries the chart's PRID, so that a row made empty (or loaded before a
         /// new chart had its number) is saved as this chart's. The working fields the Situation
-        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent) are added, with
+        /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent) and the Neuro pages
+        /// set on PR_NABC and PR_NEGATIVE_GCSSCORE (NeuroController) are added, with
         /// each multi-row table's ValueProperty and TextProperty (which FillSelectedTextForMultiSelected
         /// fills later) and PR_CARDIAC_ARREST's unknown-time flags, and then each row the view model
         /// lacks, those loaded before included, goes onto it.
@@ -128,6 +129,9 @@ namespace pelsaZo.Application.Controllers
             AddExtraProperty(TableStringDeclarations.PR_INJURY, Tables, false, "ISNEGATIVEINDICATORSVISIBLE");
             AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, 1, PropertyStringDeclarations.GINDICATORENABLED);
             AddExtraProperty(TableStringDeclarations.PR_DRUGALC_INDICATORS_NEGATIVE, Tables, (string)null, PropertyStringDeclarations.SELECTED_INDICATORS_NEGATIVE_VALUE);
+            new[] { PropertyStringDeclarations.VISIBLEBROSELOWCOLOR, PropertyStringDeclarations.VISIBLECOLLAPSEDRTSCOLUMN, PropertyStringDeclarations.VISIBLECOLLAPSEDPRTSCOLUMN }.ForEach(flag => AddExtraProperty(TableStringDeclarations.PR_NABC, Tables, false, flag));
+            new[] { PropertyStringDeclarations.LKWPERTINENTENABLED, PropertyStringDeclarations.GCSEYEENABLED, PropertyStringDeclarations.GCSVENABLED, PropertyStringDeclarations.GCSMENABLED, PropertyStringDeclarations.TOTSCOREENABLED }.ForEach(flag => AddExtraProperty(TableStringDeclarations.PR_NABC, Tables, 1, flag));
+            AddExtraProperty(TableStringDeclarations.PR_NEGATIVE_GCSSCORE, Tables, (Domain.LookupValue)null, "CODEVALUE");
             new[]
             {
                 PropertyStringDeclarations.ISALSINITIATEDUNKNOWN, PropertyStringDeclarations.ISWITNESSEDUNKNOWN, PropertyStringDeclarations.ISCPRSTARTEDUNKNOWN, PropertyStringDeclarations.ISFIRSTDEFIBUNKNOWN,

@@ -714,7 +714,7 @@ namespace pelsaZo.Application.Controllers
                 && _gcs1Columns.Where(c => !string.IsNullOrEmpty(_tables[TableStringDeclarations.PR_NABC][c].ToSafeString())).Count() > 0
                 && !IsPrNegativeApplied())
             {
-                _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NABC).SetValue(ColumnStringDeclarations.GCS1, Convert.ToDecimal(gcsE + gcsM + gcsV));
+                _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NABC).SetValue<decimal?>(ColumnStringDeclarations.GCS1, Convert.ToDecimal(gcsE + gcsM + gcsV));
             }
 
 
@@ -763,7 +763,7 @@ namespace pelsaZo.Application.Controllers
                 {
                     // RTS is written only if BP or respiration has a value. GCS alone does not
                     // produce an RTS.
-                    _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NABC).SetValue("RTS", Convert.ToDecimal(rts));
+                    _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NABC).SetValue<decimal?>("RTS", Convert.ToDecimal(rts));
                 }
 
             }
@@ -774,7 +774,7 @@ namespace pelsaZo.Application.Controllers
             {
                 // Pediatric score is the plain sum of six components. For example, 2+2+1+2+1+2 =
                 // 10.
-                _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NABC).SetValue("PTS_TOTAL", Convert.ToDecimal(ptsSize + ptsBp + ptsSke + ptsAir + ptsCns + ptsWou));
+                _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NABC).SetValue<decimal?>("PTS_TOTAL", Convert.ToDecimal(ptsSize + ptsBp + ptsSke + ptsAir + ptsCns + ptsWou));
             }
 
 

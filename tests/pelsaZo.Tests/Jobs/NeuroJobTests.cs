@@ -1,0 +1,142 @@
+using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
+using pelsaZo.Application.Services.Interfaces;
+using pelsaZo.Application.ViewModels;
+using pelsaZo.Common.Logger;
+using pelsaZo.Data.Repositories;
+using pelsaZo.Domain;
+using pelsaZo.Framework;
+using pelsaZo.Framework.Dynamic.Models;
+using pelsaZo.Framework.Dynamic.Views;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Xunit;
+
+namespace pelsaZo.Tests.Jobs
+{
+    /// <summary>
+    /// The Neuro/Airway pages (4.1 Neuro, 4.2 Mental Status, 4.5 Airway).
+    /// </summary>
+    [Collection("Jobs")]
+    public class NeuroJobTests
+    {
+        private const BindingFlags Flags = BindingFlags.NonPublic | BindingFlags.Instance;
+        private readonly JobsFixture fixture;
+
+        public NeuroJobTests(JobsFixture fixture)
+        {
+            this.fixture = fixture;
+            fixture.SignIn();
+        }
+
+        /// <summary>
+        /// The pages opened as ChartController's NeuroAirwayView opens them, on a chart of a patient
+        /// of 7 years: the chart's lookups as it loads them when it opens (LoadLookupsInThread; no
+        /// lookup there names a NEMSIS version), the combo boxes' VALUE properties as
+        /// AddComboboxPropertyInThread adds them for the ComboBox controls of PageMetadata.xml (its
+        /// control objects name WPF types, so the file is read here), then for each page LoadPageGroup
+        /// and NeuroController.AttachEvent (from the ControllerRegistrar). Under Mono AttachEvent
+        /// stops at its first weak listener, after the page's own steps; the next AttachEvent would
+        /// first remove that listener through WPF's manager, which Mono lacks too, so each page gets
+        /// the controller anew. On 4.1 the GCS picks E4 V5 M6 are made through the page's lists, each
+        /// followed by what OnChanged_SaveTableRow does for PR_NABC (SetGcs1RtsAndPtsTotal, then
+        /// SaveTableRowThread), with the GCS section shown (ISVISIBLEGCSSECTION, an extra property of
+        /// the chart's metadata; PageMetadata.xml has none). 4.2 refills the GCS lists for the
+        /// patient's age, the pick still in them; 4.5 sets the ET tube unit "mm", saved and read back.
+        /// With a total-GCS pertinent negative on the chart's row, 4.1 opens with the total's entry
+        /// off, and a pick clears the negative's selection (PR_NEGATIVE_GCSSCORE.CODEVALUE) and saves
+        /// no total.
+        /// </summary>
+        [Fact]
+        public void NeuroPagesOpen_GcsE4V5M6SavesGcs1Of15_AndTheAirwayPageKeepsMm()
+        {
+            var charts = fixture.Resolve<IChartService>();
+            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "N4-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            var byPrid = new Dictionary<string, object> { { "PRID", prid } };
+            var patients = fixture.Resolve<IPatientInformationService>();
+            var patient = patients.GetEditablePatientDetails(charts.GetTableRow("PR_MAIN", byPrid)["PTID"].GetDecimal());
+            patient["AGE"] = 7;
+            patient["AGE_TYPE"] = "y";
+            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+            var details = new ChartDetails { PRID = prid, PTID = patient["PTID"].GetDecimal() };
+
+            // The chart as its constructor leaves it (the rows the neuro pages read) and its open.
+            var chart = FollowupJobTests.ChartWithoutConstructor(charts, details, out var pages, out var tables);
+            var dynamic = typeof(ChartController).BaseType;
+            tables["PT_MAIN"] = charts.GetEditablePatientDetails(details.PTID);
+            tables["PR_MAIN"] = charts.GetTableRow("PR_MAIN", byPrid);
+            tables["SERVICES"] = charts.GetTableRow("SERVICES", new Dictionary<string, object>());
+            tables["TB_DATAPOINTS"] = charts.GetTableRow("TB_DATAPOINTS", new Dictionary<string, object>());
+            var model = JobsFixture.WithoutWindow<ChartViewModel>();
+            model.Tables = new DynamicModel();
+            model.Properties = new DynamicModel();
+            model.Lookups = new DynamicModel();
+            model.OnChangeHighlightProperty = (source, args, properties) => { };
+            model.StateGateManager = new StateGateManager(LogManager.GetLogger(LogType.FileLogger));
+            model.Properties.Property("ISVISIBLEGCSSECTION", typeof(bool), () => true, v => { });
+            var metadata = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "4");
+            var group = new PageGroup { PageGroupId = "4" };
+            metadata.Elements("Page").ForEach(page => group.Pages.Add(new Page { PageGroupId = "4", PageId = (string)page.Attribute("PageId") }));
+            model.PageGroups = new ObservableCollection<PageGroup> { group };
+            dynamic.GetProperty("ViewModel", Flags).SetValue(chart, model);
+            var lookups = (Dictionary<string, ObservableCollection<object>>)typeof(Controller).GetProperty("Lookups", Flags).GetValue(chart);
+            var previousCategories = OptiMobileContext.Current.PRCategory;
+            OptiMobileContext.Current.PRCategory = charts.GetDataTable("TB_PRCATEGORY", new Dictionary<string, object>());
+            try
+            {
+                ChartControllerHelper.LoadLookupsInThread(model, lookups, charts, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicLookupResource.xml")), fixture.Resolve<ILookupService>(), details, null);
+                dynamic.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "4.1", model });
+                var addCombo = dynamic.GetMethod("AddPropertyForComboBox", Flags, null, new[] { typeof(DynamicModelBase), typeof(string), typeof(string), typeof(string), typeof(string) }, null);
+                foreach (var control in metadata.Descendants("Control").Where(c => (string)c.Attribute("Type") == "ComboBox"))
+                {
+                    addCombo.Invoke(chart, new object[] { model.Tables, (string)control.Attribute("Table"), (string)control.Attribute("Column") + "VALUE", (string)control.Attribute("Lookup"), (string)control.Attribute("Column") });
+                }
+                Func<string, NeuroController> open = pageId =>
+                {
+                    dynamic.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { pageId, model });
+                    var controller = fixture.Container.Resolve<NeuroController, IView>(null);
+                    var error = Record.Exception(() => controller.AttachEvent("4", pageId, model, pages, tables, lookups, charts, details, pageId));
+                    Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+                    return controller;
+                };
+                var nabc = model.Tables.GetValue<DynamicModel>("PR_NABC");
+
+                var neuro = open("4.1");
+                Assert.True(nabc.GetValue<bool>("VISIBLEBROSELOWCOLOR"));
+                Action<NeuroController, string, string, decimal> pick = (controller, column, list, score) =>
+                {
+                    TypeDescriptor.GetProperties(nabc)[column + "VALUE"].SetValue(nabc, lookups[list].Cast<LookupValue>().Single(l => l.Value.GetDecimal() == score));
+                    typeof(NeuroController).GetMethod("SetGcs1RtsAndPtsTotal", Flags).Invoke(controller, new object[] { new PropertyChangedEventArgs(column) });
+                    typeof(NeuroController).GetMethod("SaveTableRowThread", Flags).Invoke(controller, new object[] { tables["PR_NABC"] });
+                };
+                pick(neuro, "GCS_EYE_1", "PRGCSPEDIE", 4m);
+                pick(neuro, "GCS_VERBAL_1", "PRGCSPEDIV", 5m);
+                pick(neuro, "GCS_MOTOR_1", "PRGCSPEDIM", 6m);
+                Assert.Equal(15m, charts.GetTableRow("PR_NABC", byPrid)["GCS1"].GetDecimal());
+
+                open("4.2");
+                Assert.Equal(4m, nabc.GetValue<LookupValue>("GCS_EYE_1VALUE")?.Value.GetDecimal());
+
+                var airway = open("4.5");
+                typeof(NeuroController).GetMethod("SaveTableRowThread", Flags).Invoke(airway, new object[] { tables["PR_NABC"] });
+                Assert.Equal("mm", charts.GetTableRow("PR_NABC", byPrid)["AIR_ETT_SIZE_UNIT"]);
+
+                tables["PR_NEGATIVE_GCSSCORE"]["CODE"] = 7701001m;
+                neuro = open("4.1");
+                Assert.Equal(0, nabc.GetValue<int>("TOTSCOREENABLED"));
+                pick(neuro, "GCS_EYE_1", "PRGCSPEDIE", 3m);
+                Assert.Null(charts.GetTableRow("PR_NABC", byPrid)["GCS1"]);
+            }
+            finally
+            {
+                OptiMobileContext.Current.PRCategory = previousCategories;
+            }
+        }
+    }
+}

@@ -145,7 +145,7 @@ namespace pelsaZo.Data.Repositories
 				}
 				tableRow.RowState = TableRowState.Original;
 				return tableRow;
-			}).ToList();
+			}).ToArray();
 		}
 
 		public DataTable AsTable()

@@ -1,4 +1,6 @@
 using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
+using pelsaZo.Application.Helpers;
 using pelsaZo.Application.Services;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data.Repositories;
@@ -7,13 +9,14 @@ using pelsaZo.Framework.Data.Sqlite;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
 {
     /// <summary>
     /// Work on an open chart: sections filled as their controllers save them, the checks before
-    /// closing and the lock, and the crew's electronic signature.
+    /// closing and the lock, the crew's electronic signature and the signature forms.
     /// </summary>
     [Collection("Jobs")]
     public class ChartWorkJobTests
@@ -149,6 +152,41 @@ namespace pelsaZo.Tests.Jobs
             signatures.DeleteSignature(prid);
             Assert.Empty(signatures.GetSignatures(prid));
             Assert.Null(signatures.GetLatestSignature(prid));
+        }
+
+        /// <summary>
+        /// The Signatures button (ChartController.ShowSignatureView): SignatureController gives each
+        /// shown form tab its controller from the registrar. The chart's patient is Ann Ray. The
+        /// standard form's view model holds WPF types (Visibility) that Mono cannot load, so its
+        /// Section I pick is followed by reading: SetPatientSignatureView parses the section's text
+        /// and fills it through UpdateDynamicFields, called here on the registrar's controller. The
+        /// non-PDF form's pick handlers first check the view model's signature tabs (SignatureTabItem,
+        /// WPF types too), so they are followed by reading as far as the service they call: the
+        /// picked form's text (GetFormText), and its custom fields' values (GetCustomFormResult).
+        /// </summary>
+        [Fact]
+        public void SignatureForms_TheStandardFormShowsThePatientsName_AndANonPdfFormsTextLoads()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_PRFORM_STANDARD (ID, NAME, SECTION_I_TEXT) VALUES (1, 'Transport', 'I, |$pt.fname$| |$pt.lname$|, agree.')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_PRFORMS_CUSTOM (ID, NAME, TEXT) VALUES (6, 'Refusal', 'I refuse care (run |$pr_main-dispid$|).')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_PRFORMS_CUSTOM_FIELDS (ID, NAME, TABLE_NAME, COLUMN_NAME) VALUES (1, 'Run', 'pr_main', 'dispid')");
+            var details = charts.GetChartDetails(prid);
+            details.PTID = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal();
+
+            var standard = fixture.Container.Resolve<StandardSignatureController, ChartDetails>(details);
+            var text = charts.GetTableRow("TB_PRFORM_STANDARD", new Dictionary<string, object>())["SECTION_I_TEXT"].ToSafeString();
+            var tabs = new Dictionary<string, string>();
+            var patient = new Dictionary<string, string>();
+            var tags = new Dictionary<string, string>();
+            var fields = new HashSet<string>();
+            SignatureHelpers.ParseToGetTab(text, ref tabs, ref patient, ref fields, ref tags);
+            var shown = typeof(StandardSignatureController).GetMethod("UpdateDynamicFields", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(standard, new object[] { text, tabs, patient, fields, tags });
+            Assert.Equal("I, Ann Ray, agree.", shown);
+
+            var forms = fixture.Resolve<IActivityLogService>();
+            var form = fixture.Resolve<ILookupService>().GetLookupFor("FORMS").Single(l => l.Display == "Refusal");
+            Assert.Equal("I refuse care (run |$pr_main-dispid$|).", forms.GetFormText(Convert.ToDecimal(form.Value))["TEXT"]);
+            Assert.Equal(Column("PR_MAIN", "DISPID"), forms.GetCustomFormResult(prid, new HashSet<string> { "PR_MAIN-DISPID" })["pr_main-dispid"]);
         }
     }
 }

@@ -41,10 +41,12 @@ namespace pelsaZo.Tests.Jobs
         /// that applies pertinent negatives and a chart whose alcohol/drug negative is recorded.
         /// AttachEvent stops under Mono at its first weak listener, so they are called here by their
         /// names, as is its loading of the diagnosis lists' stored rows (GetDataTable). A primary
-        /// diagnosis picked (ALL_DIAGNOSIS_VALUE, the list SaveDataTableThread reads) is then saved by
-        /// SaveDataTableThread, as OnChanged_SaveDataTable starts it, and read back. The controller
-        /// is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself names the chart's
-        /// WPF view), and the view model's bags as BaseViewModel's constructor makes them.
+        /// diagnosis picked (ALL_DIAGNOSIS_VALUE, the list SaveDataTableThread reads), then a secondary
+        /// one picked through the view model, reach OnChanged_SaveDataTable as AttachEvent's listeners
+        /// hand it a row's change (the row's raise logs and drops a throw, as in the program); both are
+        /// read back (a throw inside SaveDataTableThread's static gate leaves later saves undone). The
+        /// controller is made by FollowupJobTests.ChartWithoutConstructor (CCHPIView itself names the
+        /// chart's WPF view), and the view model's bags as BaseViewModel's constructor makes them.
         /// </summary>
         [Fact]
         public void InjuryPage_BindsTheInjuryRowTheChartLoaded_SetsItsFlags_AndSavesADiagnosisPick()
@@ -84,9 +86,19 @@ namespace pelsaZo.Tests.Jobs
                 stored[table.AliasName] = (DataTable)typeof(ComplaintHistoryController).GetMethod("GetDataTable", flags).Invoke(controller, new object[] { table });
             }
             model.OnChangeHighlightProperty = (source, args, properties) => { };
+            // The tables' metadata, read at the program's start (LoadApplicationData): the list saves look their table up there.
+            OptiMobileContext.Current.MetadataTables = new Collection<Framework.Data.Metadata.TableMetadata>(fixture.Resolve<Framework.Data.IMetadataProvider>().GetAllTables());
+            var listeners = new[]
+            {
+                new PatientDetailsJobTests.ColumnListener(tables["PR_DIAGNOSIS_PRIMARY"], "ALL_DIAGNOSIS_VALUE", controller, "OnChanged_SaveDataTable"),
+                new PatientDetailsJobTests.ColumnListener(tables["PR_DIAGNOSIS_SECONDARY"], "SELECTED_SECONDARY_DIAGNOSIS_VALUE", controller, "OnChanged_SaveDataTable")
+            };
             tables["PR_DIAGNOSIS_PRIMARY"]["ALL_DIAGNOSIS_VALUE"] = "5000;";
-            typeof(ComplaintHistoryController).GetMethod("SaveDataTableThread", flags).Invoke(controller, new object[] { tables["PR_DIAGNOSIS_PRIMARY"] });
+            var secondary = model.Tables.GetValue<DynamicModel>("PR_DIAGNOSIS_SECONDARY");
+            TypeDescriptor.GetProperties(secondary)["SELECTED_SECONDARY_DIAGNOSIS_VALUE"].SetValue(secondary, "5001");
+            GC.KeepAlive(listeners);
             Assert.Equal(5000m, charts.GetDataTable("PR_DIAGNOSIS", new Dictionary<string, object> { { "PRID", details.PRID }, { "RANK", 1 } }).Rows.Cast<DataRow>().Single()["ID"].GetDecimal());
+            Assert.Equal(5001m, charts.GetDataTable("PR_DIAGNOSIS", new Dictionary<string, object> { { "PRID", details.PRID }, { "RANK", 2 } }).Rows.Cast<DataRow>().Single()["ID"].GetDecimal());
         }
     }
 }

@@ -90,7 +90,7 @@ namespace pelsaZo.Tests.Jobs
         /// column to the controller's handler, as Controller.AddWeakEventListener(row, handler,
         /// column) has it delivered. The row holds its subscribers weakly: keep the listener alive.
         /// </summary>
-        private sealed class ColumnListener
+        internal sealed class ColumnListener
         {
             private readonly string column;
             private readonly PropertyChangedEventHandler handler;

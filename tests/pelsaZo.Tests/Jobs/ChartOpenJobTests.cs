@@ -1,4 +1,5 @@
 using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
@@ -6,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -130,7 +132,7 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
-        /// A CAD update's date of birth stored as InsertCADDetails stores it (CAD_STOR_MAIN.PT_DOB)
+        /// A CAD update's date of birth stored by the chart's InsertCADDetails (CAD_STOR_MAIN.PT_DOB)
         /// and read back as the chart's Update CAD reads it (the reopened chart's row through
         /// GetDispatchCallDetails); the scene grid's name saved as the referring/receiving page
         /// saves PR_MAIN (SCENEGRID) and read back with the chart.
@@ -140,11 +142,11 @@ namespace pelsaZo.Tests.Jobs
         {
             var dispatch = fixture.Resolve<IDispatchService>();
             var prid = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "D-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
-            var cad = charts.GetTableRow("CAD_STOR_MAIN", ByPrid(prid));
-            cad["PRID"] = prid;
-            cad["PT_DOB"] = new DateTime(1990, 4, 2);
-            cad["TS_MODIFIED"] = DateTime.Now;
-            Assert.True(charts.SaveTableRow(cad, "CAD_STOR_MAIN", "SQL_CAD_STOR_MAIN_ID", "SQL_CAD_STOR_MAIN_ID"));
+            var chart = FollowupJobTests.ChartWithoutConstructor(charts, new ChartDetails { PRID = prid }, out _, out var tables);
+            // The constructor's rows: CAD_STOR_MAIN by PRID; and the lock its field initializer makes.
+            typeof(ChartController).GetField("insertCADLock", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(chart, new object());
+            tables["CAD_STOR_MAIN"] = charts.GetTableRow("CAD_STOR_MAIN", ByPrid(prid));
+            chart.InsertCADDetails(new DispatchCallDetails { PatientDob = new DateTime(1990, 4, 2) });
             var main = charts.GetTableRow("PR_MAIN", ByPrid(prid));
             main["SCENEGRID"] = "North 4";
             Assert.True(fixture.Resolve<IReferringReceivingService>().SaveTableRow(main, "PR_MAIN", "SQL_PR_MAIN_ID", null));

@@ -188,8 +188,10 @@ namespace lorvaNix.Tests
             Assert.Equal(ClassNotLicensed, Assert.Throws<COMException>(() => import.getBinary(c)).ErrorCode);
             import.importComplete(c);
 
-            // Two more cases within the 200 ms import timer, then twenty pairs of cases dropped together (a screen's "processing"
-            // handler waits up to 100 ms for the other case's): processing completes, and no timer goes on after the listening stops.
+            // Two more cases within the 200 ms import timer, then twenty pairs of cases dropped together. The barrier holds each case at
+            // its "processing" event, before PhysioEKG replaces the import timer, up to 100 ms for its pair's other case: two imports raised
+            // at once would replace the timer together and leave one running; raised one at a time, as the queue raises them, each waits
+            // alone. Processing completes, and no timer goes on after the listening stops.
             string importFolder = Folder("ProgramData", "Physio-Control", "DevComm Rcv", "Import");
             foreach (string prid in new[] { "PR-101", "PR-102" })
             {

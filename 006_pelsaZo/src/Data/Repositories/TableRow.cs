@@ -62,7 +62,8 @@ namespace pelsaZo.Data.Repositories
 		}
 
 		/// <summary>
-		/// A missing column reads as null; setting one adds it.
+		/// A missing column reads as null; setting one adds it. Every set raises the change, an
+		/// equal value too: pages assign a column to itself to run its handlers.
 		/// </summary>
 		public object this[string columnName]
 		{
@@ -78,12 +79,9 @@ namespace pelsaZo.Data.Repositories
 					AddColumn(columnName, value == null ? typeof(object) : value.GetType(), null);
 				}
 				value = value == DBNull.Value ? null : value;
-				if (Equals(values[columnName], value))
-				{
-					return;
-				}
+				var changed = !Equals(values[columnName], value);
 				values[columnName] = value;
-				if (RowState == TableRowState.Original)
+				if (changed && RowState == TableRowState.Original)
 				{
 					RowState = TableRowState.Updated;
 				}

@@ -242,8 +242,9 @@ namespace pelsaZo.Application.Controllers
             _lookups[LookupStringDeclarations.ALLMULTICITYFROMTB_FIPS] = new ObservableCollection<object>();
             _lookups[LookupStringDeclarations.ALLMULTICITYFROMTB_FIPSREC] = new ObservableCollection<object>();
 
-            // Lookups are loaded in parallel, and each one writes to its own key in _lookups.
-            _lookupsRequired.AsParallel()
+            // Lookups are loaded one after another: _lookups and the lookup cache are not
+            // thread-safe.
+            _lookupsRequired
                     .ForEach(l => { _lookups[l.Key] = new ObservableCollection<object>(_lookupService.GetLookupFor(l.Value)); });
 
             // Makes array snapshots of the US and Canadian state lists. The casts will fail at run
@@ -290,14 +291,13 @@ namespace pelsaZo.Application.Controllers
             // collections.
             _model.lookups = _lookups;
 
-            // Lookup and table properties are registered in parallel, which assumes
-            // AddLookupsProperty and AddTableProperty can be called from more than one thread at a
-            // time.
-            _lookups.AsParallel()
+            // Lookup and table properties are registered one after another: the model's property
+            // list is not thread-safe.
+            _lookups
                     .ForEach(l => { _model.Lookups.AddLookupsProperty(l.Key, l.Value); });
 
             //add tables to the model
-            _tables.AsParallel()
+            _tables
                     .ForEach(t =>
                     {
                         _model.Tables.AddTableProperty(t.Key, t.Value);

@@ -315,7 +315,7 @@ namespace pelsaZo.Application.Controllers
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN)
                      .SetValue(ColumnStringDeclarations.ISHOSPITALREFNAMEDROPDOWNVISIBLE, (hospId == decimal.Zero));
                 _tables[TableStringDeclarations.PR_MAIN][PropertyStringDeclarations.REF_IDVALUE] = null;
-                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue(ColumnStringDeclarations.REF_ID, hospId);
+                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue<decimal?>(ColumnStringDeclarations.REF_ID, hospId);
                 UpdateHospitalDetails(TableStringDeclarations.HOSPITALREFERRING, ColumnStringDeclarations.REF_ID);
             }
         }
@@ -329,7 +329,7 @@ namespace pelsaZo.Application.Controllers
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN)
                      .SetValue(ColumnStringDeclarations.ISHOSPITALRECNAMEDROPDOWNVISIBLE, (hospId == decimal.Zero));
                 _tables[TableStringDeclarations.PR_MAIN][PropertyStringDeclarations.REC_IDVALUE] = null;
-                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue(ColumnStringDeclarations.REC_ID, hospId);
+                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue<decimal?>(ColumnStringDeclarations.REC_ID, hospId);
                 UpdateHospitalDetails(TableStringDeclarations.HOSPITALRECEIVING, ColumnStringDeclarations.REC_ID);
             }
         }
@@ -349,7 +349,7 @@ namespace pelsaZo.Application.Controllers
                      .SetValue(ColumnStringDeclarations.ISEMSREFNAMEDROPDOWNVISIBLE, (emsId == decimal.Zero));
                 _tables[TableStringDeclarations.PR_MAIN][PropertyStringDeclarations.REF_IDEMSVALUE] = null;
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue<LookupValue>(PropertyStringDeclarations.REF_IDEMSVALUE, null);
-                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue(ColumnStringDeclarations.REF_ID, emsId);
+                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue<decimal?>(ColumnStringDeclarations.REF_ID, emsId);
                 UpdateEmsDetails();
                 // If the ID is not in the EMS list, for example zero, the name is set to an empty
                 // string.
@@ -375,7 +375,7 @@ namespace pelsaZo.Application.Controllers
                      .SetValue(ColumnStringDeclarations.ISEMSRECNAMEDROPDOWNVISIBLE, (emsId == decimal.Zero));
                 _tables[TableStringDeclarations.PR_MAIN][PropertyStringDeclarations.REC_IDEMSVALUE] = null;
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue<LookupValue>(PropertyStringDeclarations.REC_IDEMSVALUE, null);
-                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue(ColumnStringDeclarations.REC_ID, emsId);
+                model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue<decimal?>(ColumnStringDeclarations.REC_ID, emsId);
                 var dr = _allEms.Select().FirstOrDefault(r => r[ColumnStringDeclarations.ID].Compare(emsId));
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN)
                      .SetValue(ColumnStringDeclarations.REC_IDEMSNAME, dr != null ? dr[ColumnStringDeclarations.NAME].ToSafeString() : string.Empty);

@@ -1,12 +1,21 @@
 using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services;
 using pelsaZo.Application.Services.Interfaces;
+using pelsaZo.Application.ViewModels;
+using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
+using pelsaZo.Framework;
 using pelsaZo.Framework.Data.Sqlite;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Data;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -107,6 +116,50 @@ namespace pelsaZo.Tests.Jobs
             record.LocationName = "Barn";
             Assert.True(nfirs.Save(record));
             Assert.Equal("Barn", nfirs.Select((long)prid).LocationName);
+        }
+
+        /// <summary>
+        /// The referring/receiving page (1.5) as ChartController's ReferringReceivingView attaches the
+        /// registrar's ReferringReceivingController to the chart's PR_MAIN, with the tables the
+        /// program's start reads (ApplicationController.LoadApplicationData) and the chart's lookups
+        /// (ChartControllerHelper.LoadLookupsInThread): AttachModel loads the page's two addresses
+        /// (PR_ADDRESS, REFREC 1 and 2) and stops under Mono at its first weak listener. A typed referring address and cross street go to OnPR_ADDRESSREFChanged, as the
+        /// row's listener hands them on; it saves the row and reads V_LOCATION_REF again. NFIRS
+        /// (NFIRSController.UpdateAddress) then reads the cross street.
+        /// </summary>
+        [Fact]
+        public void ReferringAddress_ShowsInTheLocationView_AndNfirsReadsItsCrossStreet()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var details = new ChartDetails { PRID = prid };
+            var read = typeof(ApplicationController).GetMethod("ReadTable", BindingFlags.NonPublic | BindingFlags.Static);
+            Func<string, DataTable> table = name => (DataTable)read.Invoke(null, new object[] { fixture.Resolve<ILookupGateway>(), name });
+            OptiMobileContext.Current.AllHospitalsDataTable = table("HOSPITAL");
+            OptiMobileContext.Current.AllEMSDataTable = table("EMS");
+            OptiMobileContext.Current.AllTBPrCityDataTable = table("TB_PRCITY");
+            OptiMobileContext.Current.AllCountyDataTable = table("TB_COUNTY");
+            OptiMobileContext.Current.TbfipsDataTable = table("TB_FIPS");
+            var chart = JobsFixture.WithoutWindow<ChartViewModel>();
+            chart.Lookups = new Framework.Dynamic.Models.DynamicModel();
+            chart.Properties = new Framework.Dynamic.Models.DynamicModel();
+            chart.StateGateManager = new StateGateManager(Common.Logger.LogManager.GetLogger(Common.Logger.LogType.FileLogger));
+            chart.OnChangeHighlightProperty = (source, args, properties) => { };
+            var lookups = new Dictionary<string, ObservableCollection<object>>();
+            typeof(ChartControllerHelper).GetMethod("LoadLookupsInThread", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { chart, lookups, charts,
+                File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicLookupResource.xml")), fixture.Resolve<ILookupService>(), details, null });
+            var page = fixture.Container.Resolve<ReferringReceivingController, ChartDetails, IView>(details, null);
+            var main = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } });
+            var error = Record.Exception(() => page.AttachModel(new ReferringReceivingViewModel(), main, chart, new Dictionary<string, TableRow>(), lookups));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+            var tables = (Dictionary<string, TableRow>)typeof(ReferringReceivingController).GetField("_tables", flags).GetValue(page);
+            foreach (var typed in new[] { new[] { "ADDR1", "12 Elm St" }, new[] { "CROSS_STREET", "Oak Ave" } })
+            {
+                tables["PR_ADDRESSREF"][typed[0]] = typed[1];
+                typeof(ReferringReceivingController).GetMethod("OnPR_ADDRESSREFChanged", flags).Invoke(page, new object[] { tables["PR_ADDRESSREF"], new PropertyChangedEventArgs(typed[0]) });
+            }
+
+            Assert.Equal("12 Elm St", tables["V_LOCATION_REF"]["ADDR1"]);
+            Assert.Equal("Oak Ave", fixture.Resolve<NFIRSController>().UpdateAddress((long)prid).Directions);
         }
 
         [Fact]

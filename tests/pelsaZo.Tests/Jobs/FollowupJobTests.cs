@@ -50,10 +50,9 @@ namespace pelsaZo.Tests.Jobs
             main["REC_TYPE"] = 2;
             main["REC_ID"] = 950;
             Assert.True(charts.SavePatientDetails(main, "SQL_PR_MAIN_ID", "PR_MAIN", "PRID"));
-            var referring = charts.GetTableRow("PR_ADDRESSREF", new Dictionary<string, object> { { "PRID", prid } });
-            referring["PRID"] = prid;
+            var referring = charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", prid }, { "REFREC", 1 } });
             referring["STATE"] = "OH";
-            Assert.True(charts.SavePatientDetails(referring, "SQL_PR_ADDRESSREF_ID", "PR_ADDRESSREF", "SQL_PR_ADDRESSREF_ID"));
+            Assert.True(charts.SavePatientDetails(referring, "SQL_PR_ADDRESS_ID", "PR_ADDRESS", "SQL_PR_ADDRESS_ID"));
 
             var controller = fixture.Container.Resolve<FollowupController, IView>(null);
             var model = new FollowupViewModel();

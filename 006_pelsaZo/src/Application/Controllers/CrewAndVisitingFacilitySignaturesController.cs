@@ -79,7 +79,7 @@ namespace pelsaZo.Application.Controllers
             var rows = new Dictionary<string, TableRow>
             {
                 { TableStringDeclarations.PR_MAIN, chartService.GetTableRow(TableStringDeclarations.PR_MAIN, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, chartDetails.PRID } }) },
-                { TableStringDeclarations.PR_ADDRESSREC, chartService.GetTableRow(TableStringDeclarations.PR_ADDRESSREC, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, chartDetails.PRID } }) }
+                { TableStringDeclarations.PR_ADDRESSREC, chartService.GetTableRow(TableStringDeclarations.PR_ADDRESS, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, chartDetails.PRID }, { ColumnStringDeclarations.REFREC, 2 } }) }
             };
             OnChartRowsChanged(rows);
         }

@@ -25,8 +25,11 @@ namespace pelsaZo.Framework.Dynamic.Models
         {
             EnsureNotSealed();
 
-            _properties.Add(propertyDefinition);
-            DataErrorSupport.AddValidationRule(propertyDefinition.Name, propertyDefinition.Validate);
+            lock (_properties)
+            {
+                _properties.Add(propertyDefinition);
+                DataErrorSupport.AddValidationRule(propertyDefinition.Name, propertyDefinition.Validate);
+            }
         }
         /// <summary>
         /// Only a registered definition is touched; an unregistered one is ignored without error.

@@ -162,6 +162,57 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal("Oak Ave", fixture.Resolve<NFIRSController>().UpdateAddress((long)prid).Directions);
         }
 
+        /// <summary>
+        /// The PMHx page attached as ChartController attaches it, to the chart's PR_MAIN row
+        /// (AttachModel stops under Mono at its first weak listener, the one on the page's view
+        /// model): a last oral intake entered goes to OnValueChanged, as that listener hands it on.
+        /// Another page's save of the chart's PR_MAIN row (the referring/receiving page's) keeps it.
+        /// </summary>
+        [Fact]
+        public void LastOralIntake_IsKeptAfterAnotherPagesMainSave()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var page = fixture.Container.Resolve<PmhxMedsAllergyController, ChartDetails, IView>(new ChartDetails { PRID = prid }, null);
+            var main = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } });
+            var model = new PmhxMedsAllergyViewModel();
+            var error = Record.Exception(() => page.AttachModel(model, main));
+            Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
+            var taken = new DateTime(2024, 5, 1, 8, 30, 0);
+            model.LastOralIntake = taken;
+            typeof(PmhxMedsAllergyController).GetMethod("OnValueChanged", flags).Invoke(page, new object[] { model, new PropertyChangedEventArgs("LastOralIntake") });
+
+            Assert.True(fixture.Resolve<IReferringReceivingService>().SaveTableRow(main, "PR_MAIN", "SQL_PR_MAIN_ID", null));
+            Assert.Equal(taken, fixture.Resolve<IPMHXMedsAllergyService>().GetEmergencyInfoFromPRMain(prid).LASTORALINTAKE);
+        }
+
+        /// <summary>
+        /// Burns: SecondarySurveyController.SaveBurnExaminationDetails fills one PR_EXAM_BURNS row
+        /// per burnt body part and degree (its parts are the body diagram's WPF adorners, which Mono
+        /// cannot load, so the row is filled here as it fills it) and saves it through the survey
+        /// service; the area's assessment on the injury list reads its degree back.
+        /// </summary>
+        [Fact]
+        public void Burns_AreSavedAndReadBackWithTheirArea()
+        {
+            var survey = fixture.Resolve<ISecondarySurveyService>();
+            var exam = survey.GetEditableBodyAssessments();
+            exam["PRID"] = prid;
+            exam["SEQ"] = 1m;
+            exam["LOCATION_ID"] = 7;
+            Assert.True(survey.SaveAssessment(exam, "PR_EXAM", "SQL_PR_EXAM_ID", string.Empty));
+            var burn = survey.GetEditableBurnExaminationDetails();
+            burn["PRID"] = prid;
+            burn["NEMSIS_EXAM_AREA"] = 7m;
+            burn["BURN_TYPE"] = 2;
+            burn["TYPE"] = "A";
+            burn["BURN_PERCENTAGE"] = 4.5d;
+            Assert.True(survey.SaveAssessment(burn, "PR_EXAM_BURNS", "SQL_PR_EXAM_BURNS_ID", string.Empty));
+
+            var stored = survey.GetEditableBurnExaminationDetails(prid);
+            Assert.Equal(new object[] { 2m, "A", 4.5m }, new[] { stored["BURN_TYPE"].GetDecimal(), stored["TYPE"], stored["BURN_PERCENTAGE"].GetDecimal() });
+            Assert.Equal("2", survey.GetInjuryAssessments(prid, 1).Single().Burns.ToSafeString());
+        }
+
         [Fact]
         public void CloseChart_ReportsMissingUnitBaseAndTimesOutOfOrder_ThenLocksTheChart()
         {

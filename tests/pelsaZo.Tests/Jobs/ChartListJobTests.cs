@@ -1,11 +1,15 @@
 using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services.Interfaces;
+using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.emsWebApi.gateway;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -59,8 +63,8 @@ namespace pelsaZo.Tests.Jobs
             return Convert.ToDecimal(prMain["PRID"]);
         }
 
-        [Fact]
-        public void ChartFromDispatch_TakesTheCadCall_AndShowsInTheUsersChartList()
+        /// <summary>The device's CAD calls as the dispatch list receives them (Communications.RefreshCAD).</summary>
+        private DataRow CadCall()
         {
             fixture.Seed("UPDATE MOBILEDB_INFO SET MACHINEID = 'TABLET-01'");
             DataTable cad = null;
@@ -74,8 +78,13 @@ namespace pelsaZo.Tests.Jobs
             {
                 communication.UpdatedCadData -= onCad;
             }
+            return cad.Rows.Cast<DataRow>().Single();
+        }
 
-            var call = dispatch.GetDispatchCallDetails(cad.Rows.Cast<DataRow>().Single(), "1");
+        [Fact]
+        public void ChartFromDispatch_TakesTheCadCall_AndShowsInTheUsersChartList()
+        {
+            var call = dispatch.GetDispatchCallDetails(CadCall(), "1");
             Assert.Equal("24-0501", call.DispatchId);
             Assert.False(dispatch.GetDispatchDetailsFromPRMain(call.DispatchId));
             var prid = StartChart(dispatch, call, 7);
@@ -88,6 +97,42 @@ namespace pelsaZo.Tests.Jobs
             // Another crew's chart is not in this user's list.
             var others = StartChart(dispatch, new DispatchCallDetails { DispatchId = "X-1" }, 99);
             Assert.DoesNotContain(charts.GetCharts, c => c.ChartId == others);
+        }
+
+        /// <summary>
+        /// Create Chart on the dispatch list: DispatchController from the registrar, with the rows
+        /// its AttachModel loads (the service, CMDFAC and REGION; AttachModel itself names WPF's
+        /// CollectionViewSource, which Mono cannot load), parses the CAD call (GetDispatchDetails)
+        /// and saves its chart (SaveChart, as CreateChart runs it; the call is given a number of its
+        /// own, so 24-0501 stays without a chart). The call's IFR and tail number (its unit
+        /// registration) are on the chart's PR_MAIN. The controller's CAD list handler names WPF's
+        /// Window too, so it is taken off the CAD updates afterwards.
+        /// </summary>
+        [Fact]
+        public void ChartFromDispatch_KeepsTheCallsIfrAndTailNumber()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var cad = CadCall();
+            var controller = fixture.Resolve<DispatchController>();
+            try
+            {
+                typeof(DispatchController).GetField("service", flags).SetValue(controller, dispatch.Services);
+                typeof(DispatchController).GetField("cmdfac", flags).SetValue(controller, charts.GetTableRow("CMDFAC", new Dictionary<string, object>()));
+                typeof(DispatchController).GetField("region", flags).SetValue(controller, charts.GetTableRow("REGION", new Dictionary<string, object>()));
+                var model = new DispatchViewModel();
+                model.SelectedDispatchCallDetail = controller.GetDispatchDetails(cad);
+                model.SelectedDispatchCallDetail.DispatchId = "T-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                typeof(DispatchController).GetMethod("SaveChart", flags).Invoke(controller, new object[] { model });
+            }
+            finally
+            {
+                communication.UpdatedCadData -= (Wrappers.Communications.UpdatedCADDataEventHandler)Delegate.CreateDelegate(typeof(Wrappers.Communications.UpdatedCADDataEventHandler), controller, "communication_UpdatedCADData");
+            }
+
+            var prid = ((TableRow)typeof(DispatchController).GetField("prMain", flags).GetValue(controller))["PRID"];
+            var main = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } });
+            Assert.Equal(1m, main["IFR"].GetDecimal());
+            Assert.Equal("N501PZ", main["TAIL_NUMBER"]);
         }
 
         [Fact]

@@ -25,11 +25,8 @@ namespace pelsaZo.Framework.Dynamic.Models
         {
             EnsureNotSealed();
 
-            lock (_properties)
-            {
-                _properties.Add(propertyDefinition);
-                DataErrorSupport.AddValidationRule(propertyDefinition.Name, propertyDefinition.Validate);
-            }
+            _properties.Add(propertyDefinition);
+            DataErrorSupport.AddValidationRule(propertyDefinition.Name, propertyDefinition.Validate);
         }
         /// <summary>
         /// Only a registered definition is touched; an unregistered one is ignored without error.

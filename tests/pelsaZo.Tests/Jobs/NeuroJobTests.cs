@@ -46,8 +46,10 @@ namespace pelsaZo.Tests.Jobs
         /// first remove that listener through WPF's manager, which Mono lacks too, so each page gets
         /// the controller anew. On 4.1 the GCS picks E4 V5 M6 are made through the page's lists, each
         /// followed by what OnChanged_SaveTableRow does for PR_NABC (SetGcs1RtsAndPtsTotal, then
-        /// SaveTableRowThread), with the GCS section shown (ISVISIBLEGCSSECTION, an extra property of
-        /// the chart's metadata; PageMetadata.xml has none). 4.2 refills the GCS lists for the
+        /// SaveTableRowThread); GCS1 is filled only while ISVISIBLEGCSSECTION is true, the extra
+        /// property of PageMetadata.xml (read through GetExtraColumns, as LoadPagesFromXml does),
+        /// which AddExtraPropertyForValidation registers as the chart opens (no validation rules
+        /// here) and which holds for the service's DP_GCS 1. 4.2 refills the GCS lists for the
         /// patient's age, the pick still in them; 4.5 sets the ET tube unit "mm", saved and read back.
         /// With a total-GCS pertinent negative on the chart's row, 4.1 opens with the total's entry
         /// off, and a pick clears the negative's selection (PR_NEGATIVE_GCSSCORE.CODEVALUE) and saves
@@ -79,17 +81,22 @@ namespace pelsaZo.Tests.Jobs
             model.Lookups = new DynamicModel();
             model.OnChangeHighlightProperty = (source, args, properties) => { };
             model.StateGateManager = new StateGateManager(LogManager.GetLogger(LogType.FileLogger));
-            model.Properties.Property("ISVISIBLEGCSSECTION", typeof(bool), () => true, v => { });
-            var metadata = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "4");
+            var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml"));
+            model.ExtraProperties = document.Root.Elements("ExtraProperties").SelectMany(e => (IEnumerable<ExtraProperty>)dynamic.GetMethod("GetExtraColumns", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { e })).ToList();
+            var metadata = document.Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "4");
             var group = new PageGroup { PageGroupId = "4" };
             metadata.Elements("Page").ForEach(page => group.Pages.Add(new Page { PageGroupId = "4", PageId = (string)page.Attribute("PageId") }));
             model.PageGroups = new ObservableCollection<PageGroup> { group };
             dynamic.GetProperty("ViewModel", Flags).SetValue(chart, model);
             var lookups = (Dictionary<string, ObservableCollection<object>>)typeof(Controller).GetProperty("Lookups", Flags).GetValue(chart);
             var previousCategories = OptiMobileContext.Current.PRCategory;
+            var previousValidation = OptiMobileContext.Current.ValidationController;
             OptiMobileContext.Current.PRCategory = charts.GetDataTable("TB_PRCATEGORY", new Dictionary<string, object>());
             try
             {
+                OptiMobileContext.Current.ValidationController = fixture.Resolve<ValidationController>();
+                OptiMobileContext.Current.ValidationController.LoadDataValidationRules();
+                model.AddExtraPropertyForValidation(tables, new Collection<Page>(group.Pages));
                 ChartControllerHelper.LoadLookupsInThread(model, lookups, charts, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicLookupResource.xml")), fixture.Resolve<ILookupService>(), details, null);
                 dynamic.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "4.1", model });
                 var addCombo = dynamic.GetMethod("AddPropertyForComboBox", Flags, null, new[] { typeof(DynamicModelBase), typeof(string), typeof(string), typeof(string), typeof(string) }, null);
@@ -136,6 +143,7 @@ namespace pelsaZo.Tests.Jobs
             finally
             {
                 OptiMobileContext.Current.PRCategory = previousCategories;
+                OptiMobileContext.Current.ValidationController = previousValidation;
             }
         }
     }

@@ -42,8 +42,8 @@ namespace pelsaZo.Tests.Jobs
         /// delivered by ColumnListener: AttachModel's last step gives the new patient the
         /// service's country, whose listener clears the address fields through the country list
         /// the service downloaded (TB_COUNTRY); a typed date of birth gives AGE and AGE_TYPE, the
-        /// census-tract command the tract the server knows for the typed state and zip (text), and
-        /// Save saves them.
+        /// census-tract command the tract the server knows for the typed state and zip (text), the
+        /// gender picked from the served list (TB_GENDER) its ID, and Save saves them.
         /// </summary>
         [Fact]
         public void NewPatient_TypedDateOfBirth_GivesTheAgeThatIsSaved()
@@ -77,6 +77,8 @@ namespace pelsaZo.Tests.Jobs
             patient["STATE"] = "IL";
             patient["ZIP"] = "62701";
             window.CensusTractCommand.Execute(window);
+            var female = window.Lookups["GENDER"].Cast<LookupValue>().Single(g => g.Display == "Female");
+            TypeDescriptor.GetProperties(window.Tables["PT_MAIN"])["SEXVALUE"].SetValue(window.Tables["PT_MAIN"], female);
             // Save, then the window's dialog result, which needs the window this view model lacks.
             Assert.IsType<NullReferenceException>(Record.Exception(() => window.SaveCommand.Execute(window)));
             GC.KeepAlive(listeners);
@@ -87,6 +89,7 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal(30m, saved["AGE"].GetDecimal());
             Assert.Equal("y", saved["AGE_TYPE"]);
             Assert.Equal("0015.00", saved["CENSUS_TRACT"]);
+            Assert.Equal("F", saved["SEX"]);
         }
 
         /// <summary>

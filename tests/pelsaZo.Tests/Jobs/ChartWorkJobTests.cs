@@ -269,7 +269,7 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void SignatureForms_TheStandardFormShowsThePatientsName_AndANonPdfFormsTextLoads()
         {
-            fixture.Seed("INSERT OR REPLACE INTO TB_PRFORM_STANDARD (ID, NAME, SECTION_I_TEXT) VALUES (1, 'Transport', 'I, |$pt.fname$| |$pt.lname$|, agree.')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_PRFORM_STANDARD (ID, NAME, SECTION_I_TEXT) VALUES (1, 'Transport', 'I, |$pt.fname$| |$pt.lname$|, agree (run |$pr_main-dispid$|).')");
             fixture.Seed("INSERT OR REPLACE INTO TB_PRFORMS_CUSTOM (ID, NAME, TEXT) VALUES (6, 'Refusal', 'I refuse care (run |$pr_main-dispid$|).')");
             fixture.Seed("INSERT OR REPLACE INTO TB_PRFORMS_CUSTOM_FIELDS (ID, NAME, TABLE_NAME, COLUMN_NAME) VALUES (1, 'Run', 'pr_main', 'dispid')");
             var details = charts.GetChartDetails(prid);
@@ -283,7 +283,7 @@ namespace pelsaZo.Tests.Jobs
             var fields = new HashSet<string>();
             SignatureHelpers.ParseToGetTab(text, ref tabs, ref patient, ref fields, ref tags);
             var shown = typeof(StandardSignatureController).GetMethod("UpdateDynamicFields", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(standard, new object[] { text, tabs, patient, fields, tags });
-            Assert.Equal("I, Ann Ray, agree.", shown);
+            Assert.Equal("I, Ann Ray, agree (run " + Column("PR_MAIN", "DISPID") + ").", shown);
 
             var forms = fixture.Resolve<IActivityLogService>();
             var form = fixture.Resolve<ILookupService>().GetLookupFor("FORMS").Single(l => l.Display == "Refusal");

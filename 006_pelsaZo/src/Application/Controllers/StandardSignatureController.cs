@@ -152,10 +152,6 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
             }
-            if (tabTag.Count>0)
-            {
-                signatureText=SignatureHelpers.RemoveTabTags(tabTag, signatureText);
-            }
 
             Dictionary<string, string> formResult = this._activityLogService.GetCustomFormResult(this._chartDetails.PRID, customFormData);
             if (formResult.Count > 0)
@@ -167,6 +163,10 @@ namespace pelsaZo.Application.Controllers
                         signatureText = signatureText.Replace(key.ToSafeString(), formResult[key].ToSafeString());
                     }
                 }
+            }
+            if (tabTag.Count>0)
+            {
+                signatureText=SignatureHelpers.RemoveTabTags(tabTag, signatureText);
             }
 
             return signatureText;

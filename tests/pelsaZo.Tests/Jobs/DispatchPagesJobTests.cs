@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -63,9 +62,7 @@ namespace pelsaZo.Tests.Jobs
             var dynamic = typeof(ChartController).BaseType;
             dynamic.GetProperty("ViewModel", Flags).SetValue(chart, model);
             lookups = (Dictionary<string, ObservableCollection<object>>)typeof(Framework.Controller).GetProperty("Lookups", Flags).GetValue(chart);
-            typeof(ChartController).Assembly.GetType("pelsaZo.Application.Controllers.ChartControllerHelper").GetMethod("LoadLookupsInThread", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { model, lookups, charts, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicLookupResource.xml")),
-                    fixture.Resolve<ILookupService>(), details, dynamic.GetProperty("NemsisVersion", Flags).GetValue(chart) });
+            fixture.LoadChartLookups(model, lookups, details, (string)dynamic.GetProperty("NemsisVersion", Flags).GetValue(chart));
             return model;
         }
 
@@ -128,13 +125,7 @@ namespace pelsaZo.Tests.Jobs
         /// </summary>
         private ReferringReceivingViewModel OpenReferringReceiving(ChartDetails details, out TableRow main)
         {
-            var readTable = typeof(ApplicationController).GetMethod("ReadTable", BindingFlags.NonPublic | BindingFlags.Static);
-            Func<string, System.Data.DataTable> read = name => (System.Data.DataTable)readTable.Invoke(null, new object[] { fixture.Resolve<pelsaZo.Data.Gateways.Interfaces.ILookupGateway>(), name });
-            OptiMobileContext.Current.AllHospitalsDataTable = read("HOSPITAL");
-            OptiMobileContext.Current.AllEMSDataTable = read("EMS");
-            OptiMobileContext.Current.AllTBPrCityDataTable = read("TB_PRCITY");
-            OptiMobileContext.Current.AllCountyDataTable = read("TB_COUNTY");
-            OptiMobileContext.Current.TbfipsDataTable = read("TB_FIPS");
+            fixture.LoadStartTables();
             var chartModel = OpenChart(details, out _, out _, out var tables, out var lookups);
             var page = new ReferringReceivingViewModel();
             var controller = fixture.Container.Resolve<ReferringReceivingController, ChartDetails, Framework.IView>(details, null);

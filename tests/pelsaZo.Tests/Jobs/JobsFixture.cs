@@ -120,6 +120,43 @@ namespace pelsaZo.Tests.Jobs
             pelsaZo.Application.OptiMobileContext.Current.CurrentService = new Domain.Service { ServiceID = 1 };
         }
 
+        /// <summary>
+        /// The chart's lookups as its lookup thread loads them when it opens
+        /// (ChartControllerHelper.LoadLookupsInThread over DynamicLookupResource.xml).
+        /// </summary>
+        public void LoadChartLookups(pelsaZo.Application.ViewModels.ChartViewModel model, Dictionary<string, System.Collections.ObjectModel.ObservableCollection<object>> lookups, Domain.ChartDetails details, string nemsisVersion = null)
+        {
+            pelsaZo.Application.Controllers.ChartControllerHelper.LoadLookupsInThread(model, lookups, Resolve<IChartService>(),
+                File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicLookupResource.xml")), Resolve<ILookupService>(), details, nemsisVersion);
+        }
+
+        /// <summary>
+        /// The tables the program's start reads for the places the pages look up
+        /// (ApplicationController.LoadApplicationData): hospitals, EMS, cities, counties, FIPS.
+        /// </summary>
+        public void LoadStartTables()
+        {
+            var read = typeof(pelsaZo.Application.Controllers.ApplicationController).GetMethod("ReadTable", BindingFlags.NonPublic | BindingFlags.Static);
+            Func<string, System.Data.DataTable> table = name => (System.Data.DataTable)read.Invoke(null, new object[] { Resolve<pelsaZo.Data.Gateways.Interfaces.ILookupGateway>(), name });
+            var context = pelsaZo.Application.OptiMobileContext.Current;
+            context.AllHospitalsDataTable = table("HOSPITAL");
+            context.AllEMSDataTable = table("EMS");
+            context.AllTBPrCityDataTable = table("TB_PRCITY");
+            context.AllCountyDataTable = table("TB_COUNTY");
+            context.TbfipsDataTable = table("TB_FIPS");
+        }
+
+        /// <summary>The chart's patient's age in years, saved through the patient dialog's service; gives the PTID.</summary>
+        public decimal SavePatientsAge(decimal prid, int years)
+        {
+            var patients = Resolve<IPatientInformationService>();
+            var patient = patients.GetEditablePatientDetails(Resolve<IChartService>().GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal());
+            patient["AGE"] = years;
+            patient["AGE_TYPE"] = "y";
+            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+            return patient["PTID"].GetDecimal();
+        }
+
         public T Resolve<T>()
         {
             return Container.Resolve<T>();

@@ -61,12 +61,7 @@ namespace pelsaZo.Tests.Jobs
             var charts = fixture.Resolve<IChartService>();
             var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "N4-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
             var byPrid = new Dictionary<string, object> { { "PRID", prid } };
-            var patients = fixture.Resolve<IPatientInformationService>();
-            var patient = patients.GetEditablePatientDetails(charts.GetTableRow("PR_MAIN", byPrid)["PTID"].GetDecimal());
-            patient["AGE"] = 7;
-            patient["AGE_TYPE"] = "y";
-            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
-            var details = new ChartDetails { PRID = prid, PTID = patient["PTID"].GetDecimal() };
+            var details = new ChartDetails { PRID = prid, PTID = fixture.SavePatientsAge(prid, 7) };
 
             // The chart as its constructor leaves it (the rows the neuro pages read) and its open.
             var chart = FollowupJobTests.ChartWithoutConstructor(charts, details, out var pages, out var tables);
@@ -97,7 +92,7 @@ namespace pelsaZo.Tests.Jobs
                 OptiMobileContext.Current.ValidationController = fixture.Resolve<ValidationController>();
                 OptiMobileContext.Current.ValidationController.LoadDataValidationRules();
                 model.AddExtraPropertyForValidation(tables, new Collection<Page>(group.Pages));
-                ChartControllerHelper.LoadLookupsInThread(model, lookups, charts, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicLookupResource.xml")), fixture.Resolve<ILookupService>(), details, null);
+                fixture.LoadChartLookups(model, lookups, details);
                 dynamic.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "4.1", model });
                 var addCombo = dynamic.GetMethod("AddPropertyForComboBox", Flags, null, new[] { typeof(DynamicModelBase), typeof(string), typeof(string), typeof(string), typeof(string) }, null);
                 foreach (var control in metadata.Descendants("Control").Where(c => (string)c.Attribute("Type") == "ComboBox"))

@@ -66,14 +66,44 @@ namespace pelsaZo.Tests.Jobs
             return fixture.Resolve<IChartService>().GetTableRow("PR_MAIN", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal();
         }
 
-        /// <summary>The chart's patient's age in years, saved through the patient dialog's service.</summary>
-        private void SavePatientsAge(int years)
+        /// <summary>
+        /// A vitals event of the chart, filled by the caller, saved as the vitals window saves a new
+        /// one: stored, then stored again with its own key as its EVENTID.
+        /// </summary>
+        private TableRow SaveEvent(Action<TableRow> fill)
         {
-            var patients = fixture.Resolve<IPatientInformationService>();
-            var patient = patients.GetEditablePatientDetails(ChartsPatient());
-            patient["AGE"] = years;
-            patient["AGE_TYPE"] = "y";
-            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+            var vitals = fixture.Resolve<IVitalService>();
+            var row = vitals.GetEditableVitals(null, prid);
+            row["PRID"] = prid;
+            fill(row);
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            row["EVENTID"] = row["SQL_PR_VITALS_ID"].GetDecimal();
+            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
+            return row;
+        }
+
+        /// <summary>
+        /// The vitals window opened from the chart window on an event (0: a new one), its view model
+        /// without its window and VitalController from the registrar set up as ShowAsMainWindow sets
+        /// it up; the chart window is closed afterwards.
+        /// </summary>
+        private void InVitalsWindow(decimal eventId, Action<VitalController, VitalsViewModel> use)
+        {
+            var chart = Windowless<ChartViewModel>();
+            chart.OnChangeHighlightProperty = (source, args, properties) => { };
+            OptiMobileContext.Current.ChartViewModels[chart] = prid;
+            var window = Windowless<VitalsViewModel>();
+            fixture.Container.Register<VitalsViewModel>(window);
+            try
+            {
+                var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid, SelectedEventId = eventId });
+                SetUp(controller);
+                use(controller, window);
+            }
+            finally
+            {
+                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
+            }
         }
 
         /// <summary>
@@ -85,39 +115,22 @@ namespace pelsaZo.Tests.Jobs
         {
             // The adult coma scale as the configuration download filled it (TB_PRGCS_ADULT).
             var lookups = fixture.Resolve<ILookupService>();
-            var vitals = fixture.Resolve<IVitalService>();
-            var row = vitals.GetEditableVitals(null, prid);
-            row["PRID"] = prid;
-            row["DT"] = new DateTime(2024, 5, 1, 10, 40, 0);
-            row["GCS_E"] = lookups.GetLookupFor("GCSEABOVE").Single(l => l.Display == "To voice").Value;
-            row["GCS_V"] = lookups.GetLookupFor("GCSVABOVE").Single(l => l.Display == "Confused").Value;
-            row["GCS_M"] = lookups.GetLookupFor("GCSMABOVE").Single(l => l.Display == "Obeys commands").Value;
-            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
-            var eventId = row["SQL_PR_VITALS_ID"].GetDecimal();
-            row["EVENTID"] = eventId;
-            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
-
-            // The chart window the vitals window opens from, and the vitals window's view model.
-            var chart = Windowless<ChartViewModel>();
-            chart.OnChangeHighlightProperty = (source, args, properties) => { };
-            OptiMobileContext.Current.ChartViewModels[chart] = prid;
-            var window = Windowless<VitalsViewModel>();
-            fixture.Container.Register<VitalsViewModel>(window);
-            try
+            var eventId = SaveEvent(row =>
             {
-                var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid, SelectedEventId = eventId });
-                SetUp(controller);
+                row["DT"] = new DateTime(2024, 5, 1, 10, 40, 0);
+                row["GCS_E"] = lookups.GetLookupFor("GCSEABOVE").Single(l => l.Display == "To voice").Value;
+                row["GCS_V"] = lookups.GetLookupFor("GCSVABOVE").Single(l => l.Display == "Confused").Value;
+                row["GCS_M"] = lookups.GetLookupFor("GCSMABOVE").Single(l => l.Display == "Obeys commands").Value;
+            })["EVENTID"].GetDecimal();
 
+            InVitalsWindow(eventId, (controller, window) =>
+            {
                 var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
                 Assert.Equal("To voice", page.GetValue<LookupValue>("GCSEABOVEVALUE")?.Display);
                 Assert.Equal("Confused", page.GetValue<LookupValue>("GCSVABOVEVALUE")?.Display);
                 Assert.Equal("Obeys commands", page.GetValue<LookupValue>("GCSMABOVEVALUE")?.Display);
                 Assert.Equal(13m, page.GetValue<decimal?>("GCS_SCORE"));
-            }
-            finally
-            {
-                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
-            }
+            });
         }
 
         /// <summary>
@@ -135,54 +148,45 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void BasicVitals_BpPertinentNegativeClearsTheSystolic_RoomAirSavesOne_AndThePainScaleCommentIsKept()
         {
-            var vitals = fixture.Resolve<IVitalService>();
-            var row = vitals.GetEditableVitals(null, prid);
-            row["PRID"] = prid;
-            row["DT"] = new DateTime(2024, 5, 1, 10, 50, 0);
-            row["VS_BPS"] = "120";
-            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
-            var eventId = row["SQL_PR_VITALS_ID"].GetDecimal();
-            row["EVENTID"] = eventId;
-            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
+            var eventId = SaveEvent(row =>
+            {
+                row["DT"] = new DateTime(2024, 5, 1, 10, 50, 0);
+                row["VS_BPS"] = "120";
+            })["EVENTID"].GetDecimal();
             fixture.Seed("INSERT OR REPLACE INTO TB_NEMSIS3_PERT_NEGATIVE (ID, NAME) VALUES (8801023, 'Unable to Complete')");
             fixture.Seed("UPDATE SERVICES SET PR_PERTNEG = 1");
 
-            var chart = Windowless<ChartViewModel>();
-            chart.OnChangeHighlightProperty = (source, args, properties) => { };
-            OptiMobileContext.Current.ChartViewModels[chart] = prid;
-            var window = Windowless<VitalsViewModel>();
-            fixture.Container.Register<VitalsViewModel>(window);
             try
             {
-                var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid, SelectedEventId = eventId });
-                SetUp(controller);
-                window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
-                var basic = Assert.IsType<BasicVitalsViewModel>(window.CurrentViewModel);
-                var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
-                Assert.Equal("120", page["VS_BPS"].ToSafeString());
-                var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                InVitalsWindow(eventId, (controller, window) =>
+                {
+                    window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
+                    var basic = Assert.IsType<BasicVitalsViewModel>(window.CurrentViewModel);
+                    var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
+                    Assert.Equal("120", page["VS_BPS"].ToSafeString());
+                    var flags = BindingFlags.NonPublic | BindingFlags.Instance;
 
-                var negative = window.Tables.GetValue<DynamicModel>("PR_NEGATIVE_BPS");
-                TypeDescriptor.GetProperties(negative)["BPSPERTINENTVALUE"].SetValue(negative, window.Lookups.GetValue<ObservableCollection<object>>("BPSPERTINENT").Cast<LookupValue>().Single(l => l.Value.Compare(8801023)));
-                typeof(VitalController).GetMethod("OnNegativeBPSPropertyChanged", flags).Invoke(controller, new object[] { null, new PropertyChangedEventArgs("CODE") });
-                Assert.Null(page["VS_BPS"]);
-                Assert.False(basic.IsBPSEnable);
+                    var negative = window.Tables.GetValue<DynamicModel>("PR_NEGATIVE_BPS");
+                    TypeDescriptor.GetProperties(negative)["BPSPERTINENTVALUE"].SetValue(negative, window.Lookups.GetValue<ObservableCollection<object>>("BPSPERTINENT").Cast<LookupValue>().Single(l => l.Value.Compare(8801023)));
+                    typeof(VitalController).GetMethod("OnNegativeBPSPropertyChanged", flags).Invoke(controller, new object[] { null, new PropertyChangedEventArgs("CODE") });
+                    Assert.Null(page["VS_BPS"]);
+                    Assert.False(basic.IsBPSEnable);
 
-                basic.IsRoomAirAdded = true;
-                typeof(VitalController).GetMethod("OnIsRoomAirAddedPropertyChanged", flags).Invoke(controller, new object[] { basic, new PropertyChangedEventArgs("IsRoomAirAdded") });
-                Assert.Equal(1m, page["VS_SAO2_ROOM"]);
+                    basic.IsRoomAirAdded = true;
+                    typeof(VitalController).GetMethod("OnIsRoomAirAddedPropertyChanged", flags).Invoke(controller, new object[] { basic, new PropertyChangedEventArgs("IsRoomAirAdded") });
+                    Assert.Equal(1m, page["VS_SAO2_ROOM"]);
 
-                page.SetValue<string>("PAINSCALE_COMMENTS", "FLACC; Total: 3");
-                var saving = Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window));
-                Assert.True(saving is TypeLoadException, saving?.ToString());
+                    page.SetValue<string>("PAINSCALE_COMMENTS", "FLACC; Total: 3");
+                    var saving = Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window));
+                    Assert.True(saving is TypeLoadException, saving?.ToString());
+                });
             }
             finally
             {
-                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
                 fixture.Seed("UPDATE SERVICES SET PR_PERTNEG = NULL");
             }
 
-            var stored = vitals.GetEditableVitals(eventId, prid);
+            var stored = fixture.Resolve<IVitalService>().GetEditableVitals(eventId, prid);
             Assert.Null(stored["VS_BPS"]);
             Assert.Equal(1m, stored["VS_SAO2_ROOM"].GetDecimal());
             Assert.Equal("FLACC; Total: 3", stored["PAINSCALE_COMMENTS"]);
@@ -198,28 +202,17 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void PatientsAge_AndTheServicesDataPoints_PickTheVitalsPagesLists()
         {
-            SavePatientsAge(7);
+            fixture.SavePatientsAge(prid, 7);
 
-            var chart = Windowless<ChartViewModel>();
-            chart.OnChangeHighlightProperty = (source, args, properties) => { };
-            OptiMobileContext.Current.ChartViewModels[chart] = prid;
-            var window = Windowless<VitalsViewModel>();
-            fixture.Container.Register<VitalsViewModel>(window);
-            try
+            InVitalsWindow(0, (controller, window) =>
             {
-                var controller = fixture.Container.Resolve<VitalController, ChartDetails>(new ChartDetails { PRID = prid });
-                SetUp(controller);
                 window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
 
                 var page = Assert.IsType<BasicVitalsViewModel>(window.CurrentViewModel).Properties;
                 Assert.True(page.GetValue<bool>("IsPainVisible"));
                 Assert.True(page.GetValue<bool>("IsGCSEAboveAgeControlsVisible"));
                 Assert.False(page.GetValue<bool>("IsGCSEBelowAgeControlsVisible"));
-            }
-            finally
-            {
-                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
-            }
+            });
         }
 
         /// <summary>
@@ -233,20 +226,14 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void ActivityLogVitals_ShowTheAdultsGcsText_AndDeletingOneWorksOutTheLastVitalsAgain()
         {
-            SavePatientsAge(71);
+            fixture.SavePatientsAge(prid, 71);
             var vitals = fixture.Resolve<IVitalService>();
-            Func<DateTime, int, TableRow> save = (dt, rhythm) =>
+            Func<DateTime, int, TableRow> save = (dt, rhythm) => SaveEvent(row =>
             {
-                var row = vitals.GetEditableVitals(null, prid);
-                row["PRID"] = prid;
                 row["DT"] = dt;
                 row["VS_RHY"] = rhythm;
                 row["GCS_E"] = 3m;
-                vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
-                row["EVENTID"] = row["SQL_PR_VITALS_ID"].GetDecimal();
-                vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID");
-                return row;
-            };
+            });
             save(new DateTime(2024, 5, 1, 10, 0, 0), 5);
             var deleted = save(new DateTime(2024, 5, 1, 10, 30, 0), 7);
 

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -49,6 +50,61 @@ namespace pelsaZo.Tests.Jobs
 
             Assert.True(fixture.Resolve<ICCSCHPIService>().SaveMainDetails(main, "SQL_PR_MAIN_ID", "PR_MAIN", "SQL_PR_MAIN_ID"));
             Assert.Equal("Nausea", charts.GetTableRow("PR_MAIN", byPrid)["SECC"]);
+        }
+
+        /// <summary>
+        /// Page 3.1 opened as ChartController's CCSCHPIView opens it: the registrar's
+        /// CCSCHPIController attached to a new view model with the chart's rows. Under Mono
+        /// AttachModel stops at its first weak listener; its steps on the rows after it are taken
+        /// here: its three listeners (PR_MAIN, PR_INJURY_LOCATION, PR_DISPO_INSTRUCTIONS, each for
+        /// every change) and ChangeVisibility_PR_DISPO_INSTRUCTIONS, which clears the instructions'
+        /// description through the view model (no instruction 3 picked). A chief complaint typed
+        /// in the page's text box (Tables.PR_MAIN.CC) is then saved by the PR_MAIN listener, with
+        /// the receiving type and ID page 1.5 put on the chart's row.
+        /// </summary>
+        [Fact]
+        public void ChiefComplaint_TypedOnTheOpenedPage_IsSaved()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "C-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            var charts = fixture.Resolve<IChartService>();
+            var byPrid = new Dictionary<string, object> { { "PRID", prid } };
+            var tables = new Dictionary<string, TableRow>
+            {
+                { "PR_MAIN", charts.GetTableRow("PR_MAIN", byPrid) },
+                { "SERVICES", charts.GetTableRow("SERVICES", new Dictionary<string, object>()) },
+                { "TB_DATAPOINTS", charts.GetTableRow("TB_DATAPOINTS", new Dictionary<string, object>()) }
+            };
+            tables["PR_MAIN"]["REC_TYPE"] = 2;
+            tables["PR_MAIN"]["REC_ID"] = 44m;
+            var chart = JobsFixture.WithoutWindow<ChartViewModel>();
+            chart.ChartDetails = new ChartDetails { PRID = prid };
+            chart.OnChangeHighlightProperty = (source, args, properties) => { };
+            OptiMobileContext.Current.ChartViewModels[chart] = prid;
+            try
+            {
+                var model = new CCSCHPIViewModel();
+                var controller = fixture.Container.Resolve<CCSCHPIController, IView>(null);
+                var error = Record.Exception(() => controller.AttachModel(model, tables["PR_MAIN"]["PTID"].GetDecimal(), prid, tables));
+                Assert.True(error?.GetBaseException() is NotImplementedException, error?.ToString());
+                foreach (var listener in new Dictionary<string, string> { { "PR_MAIN", "OnChangedPR_Main" }, { "PR_INJURY_LOCATION", "OnChangedPR_INJURY_LOCATION" }, { "PR_DISPO_INSTRUCTIONS", "OnChangedPR_DISPO_INSTRUCTIONS" } })
+                {
+                    tables[listener.Key].PropertyChanged += (PropertyChangedEventHandler)typeof(CCSCHPIController).GetMethod(listener.Value, flags).CreateDelegate(typeof(PropertyChangedEventHandler), controller);
+                }
+                typeof(CCSCHPIController).GetMethod("ChangeVisibility_PR_DISPO_INSTRUCTIONS", flags).Invoke(controller, null);
+
+                var page = model.Tables.GetValue<DynamicModel>("PR_MAIN");
+                TypeDescriptor.GetProperties(page)["CC"].SetValue(page, "Chest pain");
+                var saved = charts.GetTableRow("PR_MAIN", byPrid);
+                Assert.Equal("Chest pain", saved["CC"]);
+                Assert.Equal(2m, saved["REC_TYPE"].GetDecimal());
+                Assert.Equal(44m, saved["REC_ID"].GetDecimal());
+                GC.KeepAlive(controller);
+            }
+            finally
+            {
+                OptiMobileContext.Current.ChartViewModels.TryRemove(chart, out _);
+            }
         }
 
         /// <summary>

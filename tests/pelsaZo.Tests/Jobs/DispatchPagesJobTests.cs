@@ -4,6 +4,7 @@ using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
+using pelsaZo.Framework.Data.Sqlite;
 using pelsaZo.Framework.Dynamic.Models;
 using pelsaZo.Framework.Dynamic.Views;
 using System;
@@ -73,8 +74,10 @@ namespace pelsaZo.Tests.Jobs
         /// of base North: the unit list keeps North's unit and the unit not restricted to its base,
         /// and drops South's restricted unit. AttachEvent stops under Mono at its first weak
         /// listener; its last steps, PR_MAIN's listener (OnChangedPR_MAIN) and BASE_ID assigned to
-        /// itself, are taken here. The PR_MAIN save the listener starts on a thread of its own stops
-        /// under Mono at its USNG check, which names WPF's Window; nothing here reads it.
+        /// itself, are taken here, with the release reason row's listener (OnChanged_SaveTableRow).
+        /// The PR_MAIN save the listener starts on a thread of its own stops under Mono at its USNG
+        /// check, which names WPF's Window; nothing here reads it. Opening 1.1 again (its
+        /// LoadPageGroup) saves no empty release reason row.
         /// </summary>
         [Fact]
         public void DispatchPage_ListsTheUnitsOfTheChartsBase()
@@ -98,8 +101,10 @@ namespace pelsaZo.Tests.Jobs
                     typeof(ChartController).BaseType.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "1.1", model });
                     var stop = Record.Exception(() => controller.AttachEvent(tables, charts, model, pages, lookups));
                     Assert.True(stop?.GetBaseException() is NotImplementedException, stop?.ToString());
+                    tables["PR_DISPO_RELEASE_REASON"].PropertyChanged += (PropertyChangedEventHandler)typeof(DispatchChartController).GetMethod("OnChanged_SaveTableRow", Flags).CreateDelegate(typeof(PropertyChangedEventHandler), controller);
                     tables["PR_MAIN"].PropertyChanged += (PropertyChangedEventHandler)typeof(DispatchChartController).GetMethod("OnChangedPR_MAIN", Flags).CreateDelegate(typeof(PropertyChangedEventHandler), controller);
                     tables["PR_MAIN"]["BASE_ID"] = tables["PR_MAIN"]["BASE_ID"];
+                    typeof(ChartController).BaseType.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "1.1", model });
                 }
                 catch (Exception e)
                 {
@@ -114,6 +119,9 @@ namespace pelsaZo.Tests.Jobs
             Assert.Contains(601m, units);
             Assert.Contains(603m, units);
             Assert.DoesNotContain(602m, units);
+            Func<long> emptyReasons = () => (long)fixture.Manager.ExecuteScalar("SELECT COUNT(*) FROM PR_DISPO_RELEASE_REASON WHERE PRID = @p0 AND ID IS NULL", new List<DatabaseHelperParameter> { new DatabaseHelperParameter("@p0", details.PRID) });
+            SpinWait.SpinUntil(() => emptyReasons() > 0, TimeSpan.FromSeconds(2));
+            Assert.Equal(0L, emptyReasons());
         }
 
         /// <summary>

@@ -97,7 +97,8 @@ namespace pelsaZo.Application.Controllers
         /// under its alias: the row matching the table's criteria (the chart's PRID, the signed-in
         /// crew member), an empty one when none is stored. Rows loaded before are kept. Each of
         /// these rows then carries the chart's PRID, so that a row made empty (or loaded before a
-        /// new chart had its number) is saved as this chart's. The working fields the Situation
+        /// new chart had its number) is saved as this chart's; a row that has it is not set again
+        /// (that would raise its change and its page's save). The working fields the Situation
         /// pages set on the view model's rows (ComplaintHistoryController.AttachEvent and its pick handlers) and the Neuro pages
         /// set on PR_NABC and PR_NEGATIVE_GCSSCORE (NeuroController) are added, with
         /// each multi-row table's ValueProperty and TextProperty (which FillSelectedTextForMultiSelected
@@ -117,7 +118,10 @@ namespace pelsaZo.Application.Controllers
                     row.TableAliasName = table.AliasName;
                     Tables[table.AliasName] = row;
                 }
-                CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
+                if (!Equals(Tables[table.AliasName][ColumnStringDeclarations.PRID], ChartDetails.PRID))
+                {
+                    CheckAndUpdatePrid(Tables[table.AliasName], ColumnStringDeclarations.PRID, ChartDetails.PRID);
+                }
                 if (table.HasMultipleRowsForCriteria)
                 {
                     AddExtraProperty(table.AliasName, Tables, (string)null, table.ValueProperty);

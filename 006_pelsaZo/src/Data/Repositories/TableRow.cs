@@ -63,7 +63,8 @@ namespace pelsaZo.Data.Repositories
 
 		/// <summary>
 		/// A missing column reads as null; setting one adds it. Every set raises the change, an
-		/// equal value too: pages assign a column to itself to run its handlers.
+		/// equal value too: pages assign a column to itself to run its handlers. "Item[]" is raised
+		/// only when the value changed.
 		/// </summary>
 		public object this[string columnName]
 		{
@@ -85,7 +86,7 @@ namespace pelsaZo.Data.Repositories
 				{
 					RowState = TableRowState.Updated;
 				}
-				OnValueChanged(columnName);
+				OnValueChanged(columnName, changed);
 			}
 		}
 
@@ -199,7 +200,7 @@ namespace pelsaZo.Data.Repositories
 				if (!Equals(values[name], originalValues[name]))
 				{
 					values[name] = originalValues[name];
-					OnValueChanged(name);
+					OnValueChanged(name, true);
 				}
 			}
 			if (RowState == TableRowState.Updated)
@@ -250,12 +251,15 @@ namespace pelsaZo.Data.Repositories
 			return row;
 		}
 
-		private void OnValueChanged(string columnName)
+		private void OnValueChanged(string columnName, bool changed)
 		{
 			if (!IsStopRaiseChange)
 			{
 				RaisePropertyChanged(columnName);
-				RaisePropertyChanged("Item[]");
+				if (changed)
+				{
+					RaisePropertyChanged("Item[]");
+				}
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace pelsaZo.Tests.Jobs
     /// GCSMABOVEVALUE), and its pain flag and eye-opening age flags for a 7-year-old (IsPainVisible,
     /// IsGCSEAboveAgeControlsVisible, IsGCSEBelowAgeControlsVisible), through the VitalController the
     /// ControllerRegistrar builds for the chart; the last vitals row after the activity log's delete;
-    /// the pediatric trauma dialog cancelled.
+    /// the pain scale dialog's answers; the pediatric trauma dialog cancelled.
     /// </summary>
     [Collection("Jobs")]
     public class VitalsGcsJobTests
@@ -193,6 +193,47 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// The pain scale dialog on a new vitals event, as OpenPainScaleWindow builds it from the
+        /// event's blank item rows: the FLACC face list holds the answers of that field and scale
+        /// (TB_PAINSCALE as the configuration download filled it). One picked and OK writes the
+        /// comment into the PR_PAINSCALE row, which OpenPainScaleWindow copies into PAINSCALE_COMMENTS
+        /// once the dialog closes (not here: the dialog's ShowDialog names PresentationFramework,
+        /// which Mono lacks, so OpenPainScaleWindow stops there, after the set-up). The window's Save
+        /// stores the answered item row, and the event reopened finds it again.
+        /// </summary>
+        [Fact]
+        public void PainScaleDialog_OnANewEvent_ListsItsAnswers_AndThePickedItemIsFoundAgain()
+        {
+            var dialog = Windowless<PainScaleViewModel>();
+            fixture.Container.Register<PainScaleViewModel>(dialog);
+            decimal eventId = 0;
+            LookupValue picked = null;
+            InVitalsWindow(0, (controller, window) =>
+            {
+                window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
+                var opening = Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("PainScaleCommand").Execute(window.CurrentViewModel));
+                Assert.True(opening is System.IO.FileNotFoundException, opening?.ToString());
+
+                var face = dialog.Lookups.GetValue<ObservableCollection<object>>("PR_PAINSCALE_FACEFLACC").Cast<LookupValue>().ToList();
+                Assert.Equal(3, face.Count);
+                var item = dialog.Tables.GetValue<DynamicModel>("PR_PAINSCALE_FACEFLACC");
+                picked = face.Single(l => l.Display == "1 - Occasional grimace");
+                TypeDescriptor.GetProperties(item)["PAINSCALEVALUE"].SetValue(item, picked);
+                var closing = Record.Exception(() => dialog.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(null));
+                Assert.True(closing is TypeLoadException, closing?.ToString());
+                Assert.Equal("Face: 1 - Occasional grimace; Total: 1", window.Tables.GetValue<DynamicModel>("PR_PAINSCALE")["COMMENTSTRING"]);
+
+                var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
+                page.SetValue<DateTime?>("DT", new DateTime(2024, 5, 1, 11, 0, 0));
+                var saving = Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window));
+                Assert.True(saving is TypeLoadException, saving?.ToString());
+                eventId = page["EVENTID"].GetDecimal();
+            });
+
+            InVitalsWindow(eventId, (controller, window) => Assert.Equal(picked.Value.GetDecimal(), window.Tables.GetValue<DynamicModel>("PR_PAINSCALE_FACEFLACC")["PAINSCALE_ID"].GetDecimal()));
+        }
+
+        /// <summary>
         /// The patient's age saved through the patient dialog's service (7 years, AGE_TYPE "y"), then
         /// the vitals page opened for the chart as VitalController sets it up and its Basic Vitals
         /// button shows it: the service's data points (TB_DATAPOINTS as the configuration download
@@ -259,29 +300,32 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
-        /// The pediatric trauma score dialog reopened on a vitals event whose score is stored (9; the
-        /// vitals page left PTS_SCORE null after the earlier dialog), as VitalController gets it from
-        /// the registrar, and cancelled: PTS_SCORE, which CalculateRTS copies into the stored score,
-        /// is that score. Close after the restore names WPF's Window, which Mono does not load.
+        /// The pediatric trauma score dialog reopened on a saved vitals event whose score is stored
+        /// (9; the vitals page left PTS_SCORE null after the earlier dialog), as VitalController gets
+        /// it from the registrar, with its listener on the picks delivered (SetUp stops at it: the
+        /// row's own event stands in for the weak-event manager). An airway picked, then Cancel:
+        /// PTS_SCORE, which CalculateRTS copies into the stored score, is that score. Close after the
+        /// restore names WPF's Window, which Mono does not load.
         /// </summary>
         [Fact]
         public void PediatricTraumaDialog_Cancelled_KeepsTheStoredScore()
         {
-            var vitals = fixture.Resolve<IVitalService>();
-            var row = vitals.GetEditableVitals(null, prid);
-            row["PRID"] = prid;
-            row["VS_PEDTRAUMA_SCORE"] = 9m;
-            vitals.SaveVitals(row, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            var row = SaveEvent(r => r["VS_PEDTRAUMA_SCORE"] = 9m);
             var patient = fixture.Resolve<IPatientInformationService>().GetEditablePatientDetails(ChartsPatient());
 
             var dialog = Windowless<PediatricTraumaScoreViewModel>();
             fixture.Container.Register<PediatricTraumaScoreViewModel>(dialog);
             var controller = fixture.Container.Resolve<PediatricTraumaScoreController, TableRow[]>(new[] { row, patient });
             SetUp(controller);
+            var listeners = (System.Collections.IEnumerable)typeof(Framework.Controller).GetField("propertyChangedListeners", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+            row.PropertyChanged += listeners.Cast<Framework.PropertyChangedEventListener>().Single().Handler;
+            var page = dialog.Tables.GetValue<DynamicModel>("PR_VITALS");
+            TypeDescriptor.GetProperties(page)["AIRWAYVALUE"].SetValue(page, dialog.Lookups.GetValue<ObservableCollection<object>>("AIRWAY")[0]);
             var closing = Record.Exception(() => dialog.Commands.GetValue<System.Windows.Input.ICommand>("CancelCommand").Execute(null));
             Assert.True(closing is TypeLoadException, closing?.ToString());
 
             Assert.Equal(9m, row["PTS_SCORE"].SafeConvert<decimal?>());
+            GC.KeepAlive(controller);
         }
     }
 }

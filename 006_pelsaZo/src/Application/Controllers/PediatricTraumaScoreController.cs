@@ -153,6 +153,8 @@ namespace pelsaZo.Application.Controllers
         private void CancelCommand()
         {
             originalValues.ForEach(v => vitals[v.Key] = v.Value);
+            // Each pick put back recomputes the score (null while one is empty): the score last.
+            vitals[ColumnStringDeclarations.PTS_SCORE] = originalValues[ColumnStringDeclarations.PTS_SCORE];
             Model.Close();
         }
 

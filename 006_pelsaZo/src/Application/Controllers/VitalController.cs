@@ -281,6 +281,11 @@ namespace pelsaZo.Application.Controllers
             else
             {
                 tableRow = _vitalService.GetBlankTableRow("PR_PAINSCALE");
+                // The item's field and scale, accepted: the dialog looks the answers up by them,
+                // and an answered row is saved with them, so the reload finds it.
+                tableRow["FIELDNAME"] = FieldCriteria;
+                tableRow["SCALE_ID"] = ScaleId;
+                tableRow.AcceptChanges();
             }
             return tableRow;
         }

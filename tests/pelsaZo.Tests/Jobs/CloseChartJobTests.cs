@@ -15,7 +15,9 @@ using pelsaZo.UploadChartEngine;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -125,6 +127,52 @@ namespace pelsaZo.Tests.Jobs
                 new List<DatabaseHelperParameter> { new DatabaseHelperParameter("@p0", serverPrid) }));
             Assert.DoesNotContain(charts.GetCharts, c => c.ChartId == prid);
             Assert.False(charts.GetCharts.Single(c => c.ChartId == earlier).IsLocked);
+        }
+
+        /// <summary>
+        /// A schema in the export's XSD folder (./XSD/3.4.0/, read by the NEMSIS library's stand-in) that wants
+        /// eTimes.13 where the chart's document has its report, so the check names that element.
+        /// </summary>
+        private const string SchemaWantingDateAvailable =
+            "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='http://www.nemsis.org' elementFormDefault='qualified'>"
+            + "<xs:element name='EMSDataSet'><xs:complexType><xs:sequence><xs:element name='eTimes.13' type='xs:dateTime'/></xs:sequence>"
+            + "<xs:anyAttribute processContents='skip'/></xs:complexType></xs:element></xs:schema>";
+
+        /// <summary>
+        /// The close-chart screen's NEMSIS check on the registrar's CloseChartController: AttachModel takes the
+        /// chart's datasets and versions and rejects a bad configuration, and Validate runs each version through
+        /// the controller's repository (the screen's view model holds WPF types, so these steps are called here in
+        /// that order). The message that names an element gets that element's path and field from the locations
+        /// the program's start reads (LoadApplicationData).
+        /// </summary>
+        [Fact]
+        public void CloseChartValidation_AMessageNamingAnElement_GivesThatElementsPathAndField()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_NEMSIS3_DATASET_CONFIG (DATASET, CURRENT_VERSION) VALUES ('EMS', '3.4.0')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_NEMSIS_VALIDATION_DATA_LOCATIONS (ID, NEMSIS3_ELEMENTNUMBER, PATH, DISP_NAME) VALUES (1, 'eTimes.13', 'Dispatch -> Times', 'Date Available')");
+            fixture.LoadStartTables();
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "CL-3" }, 7) };
+            var controller = fixture.Container.Resolve<CloseChartController, ChartDetails>(details);
+            var repository = (ICloseChartControllerRepository)typeof(CloseChartController).GetField("_closeChartRepository", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
+            var reports = repository.GetNemsisReports(details);
+            repository.RejectInvalidNemsisConfigurations(reports.NemsisResultSets.Keys.ToList());
+
+            var folder = Path.Combine("XSD", "3.4.0");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "EMSDataSet.xsd"), SchemaWantingDateAvailable);
+            List<Application.ViewModels.ValidationSummaryRecord> results;
+            try
+            {
+                results = reports.NemsisResultSets.SelectMany(set => set.Value.SelectMany(version => repository.GetNemsisValidationResults(details.PRID, 7, set.Key, version.Trim()))).ToList();
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            var located = Assert.Single(results, r => r.Message.Contains("'eTimes.13'"));
+            Assert.Equal("Dispatch -> Times", located.Path);
+            Assert.Equal("Date Available", located.Field);
         }
     }
 }

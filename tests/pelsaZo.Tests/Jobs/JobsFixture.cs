@@ -132,13 +132,15 @@ namespace pelsaZo.Tests.Jobs
 
         /// <summary>
         /// The tables the program's start reads for the places the pages look up
-        /// (ApplicationController.LoadApplicationData): hospitals, EMS, cities, counties, FIPS.
+        /// (ApplicationController.LoadApplicationData): hospitals, EMS, cities, counties, FIPS; and the
+        /// places the NEMSIS validation messages point to.
         /// </summary>
         public void LoadStartTables()
         {
             var read = typeof(pelsaZo.Application.Controllers.ApplicationController).GetMethod("ReadTable", BindingFlags.NonPublic | BindingFlags.Static);
             Func<string, System.Data.DataTable> table = name => (System.Data.DataTable)read.Invoke(null, new object[] { Resolve<pelsaZo.Data.Gateways.Interfaces.ILookupGateway>(), name });
             var context = pelsaZo.Application.OptiMobileContext.Current;
+            context.NemsisValidationDataLocations = table("TB_NEMSIS_VALIDATION_DATA_LOCATIONS");
             context.AllHospitalsDataTable = table("HOSPITAL");
             context.AllEMSDataTable = table("EMS");
             context.AllTBPrCityDataTable = table("TB_PRCITY");

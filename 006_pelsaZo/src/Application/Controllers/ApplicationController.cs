@@ -298,6 +298,7 @@ namespace pelsaZo.Application.Controllers
                 context.ValidationController = _validationController;
                 _validationController.LoadDataValidationRules();
                 context.DataHighlightRulesAllTableColumn = ReadTable("TB_VALIDATION_FIELDS");
+                context.NemsisValidationDataLocations = ReadTable("TB_NEMSIS_VALIDATION_DATA_LOCATIONS");
                 context.PrintUploadValidationDataTables = new Collection<DataTable>(_validationController.RequiredTables.Distinct().Select(ReadTable).ToList());
 
                 SendSplashMessage("Loading the lookups...", 60);

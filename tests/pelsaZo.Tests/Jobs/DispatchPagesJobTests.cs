@@ -1,3 +1,6 @@
+using log4net.Appender;
+using log4net.Config;
+using log4net.Core;
 using pelsaZo.Application;
 using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services.Interfaces;
@@ -13,6 +16,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Xml;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -120,19 +124,61 @@ namespace pelsaZo.Tests.Jobs
         /// Page 1.5 opened as ChartController's ReferringReceivingView opens it: the
         /// ReferringReceivingController the registrar builds for the chart, attached to a new view
         /// model with the chart's PR_MAIN, tables and lookups, after the program's start has read the
-        /// tables the page looks places up in (ApplicationController.LoadApplicationData). AttachModel
-        /// stops under Mono at its first weak listener, after the page's lists and combo boxes are made.
+        /// tables the page looks places up in (ApplicationController.LoadApplicationData) and the
+        /// chart has loaded its page groups' tables after its lookups (LoadAllTableData's
+        /// LoadTable). AttachModel stops under Mono at its first weak listener, after the page's
+        /// lists and combo boxes are made; that listener stays on the controller's list,
+        /// unregistered, and is dropped here, so the handlers' own removals of it pass.
         /// </summary>
-        private ReferringReceivingViewModel OpenReferringReceiving(ChartDetails details, out TableRow main)
+        private ReferringReceivingViewModel OpenReferringReceiving(ChartDetails details, out TableRow main, out ReferringReceivingController controller, out Dictionary<string, TableRow> tables)
         {
             fixture.LoadStartTables();
-            var chartModel = OpenChart(details, out _, out _, out var tables, out var lookups);
+            var chartModel = OpenChart(details, out var chart, out _, out var chartTables, out var lookups);
+            typeof(ChartController).BaseType.GetMethod("LoadTable", Flags).Invoke(chart, new object[] { null });
             var page = new ReferringReceivingViewModel();
-            var controller = fixture.Container.Resolve<ReferringReceivingController, ChartDetails, Framework.IView>(details, null);
-            var stop = Record.Exception(() => controller.AttachModel(page, tables["PR_MAIN"], chartModel, tables, lookups));
+            var attached = fixture.Container.Resolve<ReferringReceivingController, ChartDetails, Framework.IView>(details, null);
+            var stop = Record.Exception(() => attached.AttachModel(page, chartTables["PR_MAIN"], chartModel, chartTables, lookups));
             Assert.True(stop?.GetBaseException() is NotImplementedException, stop?.ToString());
-            main = tables["PR_MAIN"];
+            ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(attached)).Clear();
+            controller = attached;
+            tables = chartTables;
+            main = chartTables["PR_MAIN"];
             return page;
+        }
+
+        /// <summary>
+        /// The page's row of the table and the page's handler of its changes on it, as AttachModel's
+        /// AddEventListener attaches it (its weak listeners stop under Mono).
+        /// </summary>
+        private static TableRow Listen(ReferringReceivingController controller, string table, string handler)
+        {
+            var row = ((Dictionary<string, TableRow>)typeof(ReferringReceivingController).GetField("_tables", Flags).GetValue(controller))[table];
+            row.PropertyChanged += (PropertyChangedEventHandler)typeof(ReferringReceivingController).GetMethod(handler, Flags).CreateDelegate(typeof(PropertyChangedEventHandler), controller);
+            return row;
+        }
+
+        /// <summary>
+        /// The errors written to the FileOnly log while the action runs: a row's listener that throws
+        /// is logged there by the row's event (WeakEvent.Raise). The log is held in memory meanwhile,
+        /// as a log4net configuration of the program would hold it.
+        /// </summary>
+        private static LoggingEvent[] ErrorsLogged(Action action)
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml("<log4net><appender name='Page' type='log4net.Appender.MemoryAppender' /><logger name='PageLogger'><level value='ALL' /><appender-ref ref='Page' /></logger></log4net>");
+            XmlConfigurator.Configure(xml.DocumentElement);
+            var appender = (MemoryAppender)((log4net.Repository.Hierarchy.Logger)log4net.LogManager.GetLogger("PageLogger").Logger).GetAppender("Page");
+            var logs = new Common.Logger.LogManager();
+            logs.TryAdd(Common.Logger.LogType.FileOnly, "PageLogger");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                logs.TryRemove(Common.Logger.LogType.FileOnly);
+            }
+            return appender.GetEvents().Where(e => e.Level >= Level.Error).ToArray();
         }
 
         /// <summary>
@@ -147,7 +193,7 @@ namespace pelsaZo.Tests.Jobs
         {
             fixture.Seed("INSERT OR REPLACE INTO TB_SCENEGRID (ID, NAME) VALUES (31, 'North 4'), (32, 'South 2')");
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "G-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
-            var page = OpenReferringReceiving(details, out var main);
+            var page = OpenReferringReceiving(details, out var main, out _, out _);
             var grids = page.Tables.GetValue<DynamicModel>("PR_MAIN");
             var choices = page.Lookups.GetValue<ObservableCollection<object>>("SCENEGRID").Cast<LookupValue>().ToList();
             grids.SetValue("SCENEGRIDREFVALUE", choices.Single(g => g.Display == "North 4"));
@@ -155,9 +201,82 @@ namespace pelsaZo.Tests.Jobs
             main["SCENEGRID"] = grids.GetValue<LookupValue>("SCENEGRIDREFVALUE").Display;
             Assert.True(fixture.Resolve<IReferringReceivingService>().SaveTableRow(main, "PR_MAIN", "SQL_PR_MAIN_ID", null));
 
-            grids = OpenReferringReceiving(details, out _).Tables.GetValue<DynamicModel>("PR_MAIN");
+            grids = OpenReferringReceiving(details, out _, out _, out _).Tables.GetValue<DynamicModel>("PR_MAIN");
             Assert.Equal("North 4", grids.GetValue<LookupValue>("SCENEGRIDREFVALUE")?.Display);
             Assert.Equal("South 2", grids.GetValue<LookupValue>("DESTGRIDRECVALUE")?.Display);
+        }
+
+        /// <summary>
+        /// Page 1.5 opened on a chart with a stored destination basis: AttachModel's last steps, the
+        /// basis list assigned to itself with the page's listener on it (OnPR_DESTINATIONBASISChanged,
+        /// which saves the list and hands it to the chart's PR_DESTINATION_BASIS row), log no error;
+        /// a second basis picked on the page (its list box, Tables.PR_DESTINATION_BASIS.DESTBASISVALUE)
+        /// is saved, and the list read back lands in the chart's row, which the chart loads with page
+        /// group 1's tables.
+        /// </summary>
+        [Fact]
+        public void ReferringReceivingPage_OpensWithoutAnError_AndADestinationBasisPickedReachesTheChart()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_DESTBASIS (ID, NAME) VALUES (21, 'Closest facility'), (22, 'Specialty resource')");
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "B-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            fixture.Seed("INSERT INTO PR_DESTINATION_BASIS (ID, PRID) VALUES (21, @p0)", details.PRID);
+            ReferringReceivingViewModel page = null;
+            ReferringReceivingController controller = null;
+            Dictionary<string, TableRow> tables = null;
+            var errors = ErrorsLogged(() =>
+            {
+                page = OpenReferringReceiving(details, out _, out controller, out tables);
+                var basis = Listen(controller, "PR_DESTINATION_BASIS", "OnPR_DESTINATIONBASISChanged");
+                basis["ID"] = basis["ID"];
+            });
+            Assert.True(errors.Length == 0, string.Join(Environment.NewLine, errors.Select(e => e.RenderedMessage + " " + e.ExceptionObject)));
+
+            var choices = page.Lookups.GetValue<ObservableCollection<object>>("DESTBASIS").Cast<LookupValue>();
+            page.Tables.GetValue<DynamicModel>("PR_DESTINATION_BASIS").SetValue<System.Collections.IEnumerable>("DESTBASISVALUE", choices.ToList());
+            Assert.Equal("21,22,", tables["PR_DESTINATION_BASIS"]["ID"]);
+        }
+
+        /// <summary>
+        /// On a chart whose referring side is an other location, a location picked on page 1.5
+        /// (ReferringOtherViewControl's combo, Tables.PR_ADDRESSREF.OTHERLOCATIONREFVALUE over the
+        /// OTHERLOCATION list) fills the referring address from the place table the program's start
+        /// reads (OptiMobileContext.AddressDataTable, from TB_OTHERLOCATION) and saves it; a county
+        /// then entered on the page (the county combo's PR_MAIN.REF_COUNTY) is copied to the address
+        /// and saved too. The page's handlers of both rows are attached as AddEventListener attaches
+        /// them. The page's own PR_MAIN saves stop under Mono at their USNG check (it names WPF's
+        /// Window) with PR_MAIN held silent; they are held off here as the page holds them off while
+        /// another of its PR_MAIN saves runs (_threadCountPrmain).
+        /// </summary>
+        [Fact]
+        public void OtherLocationPickedForTheReferringSide_FillsTheAddress_AndALaterEditIsSaved()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_OTHERLOCATION (ID, COMMONID, NAME, ADDR1, ADDR2, CITY, STATE, ZIP) VALUES (41, 41, 'County Fairground', '100 Fair Rd', 'Gate 3', 'Harrisburg', 'PA', '17110')");
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "O-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var stored = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } });
+            stored["REF_TYPE"] = 0m;
+            Assert.True(charts.SavePatientDetails(stored, "SQL_PR_MAIN_ID", "PR_MAIN", "PRID"));
+            var page = OpenReferringReceiving(details, out var main, out var controller, out _);
+            // The chart shows the page: OnPRMAINChanged acts only then.
+            page.ChartModel.CurrentView = page;
+            Listen(controller, "PR_ADDRESSREF", "OnPR_ADDRESSREFChanged");
+            Listen(controller, "PR_MAIN", "OnPRMAINChanged");
+            var mainSaves = typeof(ReferringReceivingController).GetField("_threadCountPrmain", BindingFlags.NonPublic | BindingFlags.Static);
+            mainSaves.SetValue(null, 1);
+            try
+            {
+                var location = page.Lookups.GetValue<ObservableCollection<object>>("OTHERLOCATION").Cast<LookupValue>().Single(l => l.Display == "County Fairground");
+                page.Tables.GetValue<DynamicModel>("PR_ADDRESSREF").SetValue("OTHERLOCATIONREFVALUE", location);
+                Func<TableRow> address = () => charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 1 } });
+                Assert.Equal(new object[] { "County Fairground", "100 Fair Rd", "Gate 3", "Harrisburg", "17110" },
+                    new[] { "NAME", "ADDR1", "ADDR2", "CITY", "ZIP" }.Select(c => address()[c]));
+
+                main["REF_COUNTY"] = 71m;
+                Assert.Equal(71m, address()["COUNTY"].GetDecimal());
+            }
+            finally
+            {
+                mainSaves.SetValue(null, 0);
+            }
         }
     }
 }

@@ -132,7 +132,8 @@ namespace pelsaZo.Tests.Jobs
 
         /// <summary>
         /// The tables the program's start reads for the places the pages look up
-        /// (ApplicationController.LoadApplicationData): hospitals, EMS, cities, counties, FIPS.
+        /// (ApplicationController.LoadApplicationData): hospitals, EMS, cities, counties, FIPS and
+        /// the other locations' addresses.
         /// </summary>
         public void LoadStartTables()
         {
@@ -144,6 +145,7 @@ namespace pelsaZo.Tests.Jobs
             context.AllTBPrCityDataTable = table("TB_PRCITY");
             context.AllCountyDataTable = table("TB_COUNTY");
             context.TbfipsDataTable = table("TB_FIPS");
+            context.AddressDataTable = table("TB_OTHERLOCATION");
         }
 
         /// <summary>The chart's patient's age in years, saved through the patient dialog's service; gives the PTID.</summary>

@@ -306,6 +306,7 @@ namespace pelsaZo.Application.Controllers
                 context.AllTBPrCityDataTable = ReadTable("TB_PRCITY");
                 context.AllCountyDataTable = ReadTable("TB_COUNTY");
                 context.TbfipsDataTable = ReadTable("TB_FIPS");
+                context.AddressDataTable = ReadTable("TB_OTHERLOCATION");
                 context.PRCategory = ReadTable("TB_PRCATEGORY");
 
                 SendSplashMessage("Loading the EKG import configuration...", 80);

@@ -131,22 +131,12 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
-        /// The tables the program's start reads for the places the pages look up
-        /// (ApplicationController.LoadApplicationData): hospitals, EMS, cities, counties, FIPS, the
-        /// other locations' addresses; and the places the NEMSIS validation messages point to.
+        /// The place tables as the program's start reads them (ApplicationController.LoadApplicationData
+        /// through ReadPlaceTables).
         /// </summary>
         public void LoadStartTables()
         {
-            var read = typeof(pelsaZo.Application.Controllers.ApplicationController).GetMethod("ReadTable", BindingFlags.NonPublic | BindingFlags.Static);
-            Func<string, System.Data.DataTable> table = name => (System.Data.DataTable)read.Invoke(null, new object[] { Resolve<pelsaZo.Data.Gateways.Interfaces.ILookupGateway>(), name });
-            var context = pelsaZo.Application.OptiMobileContext.Current;
-            context.NemsisValidationDataLocations = table("TB_NEMSIS_VALIDATION_DATA_LOCATIONS");
-            context.AllHospitalsDataTable = table("HOSPITAL");
-            context.AllEMSDataTable = table("EMS");
-            context.AllTBPrCityDataTable = table("TB_PRCITY");
-            context.AllCountyDataTable = table("TB_COUNTY");
-            context.TbfipsDataTable = table("TB_FIPS");
-            context.AddressDataTable = table("TB_OTHERLOCATION");
+            pelsaZo.Application.Controllers.ApplicationController.ReadPlaceTables(Resolve<pelsaZo.Data.Gateways.Interfaces.ILookupGateway>(), pelsaZo.Application.OptiMobileContext.Current);
         }
 
         /// <summary>The chart's patient's age in years, saved through the patient dialog's service; gives the PTID.</summary>

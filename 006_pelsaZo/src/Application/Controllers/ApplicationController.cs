@@ -298,16 +298,10 @@ namespace pelsaZo.Application.Controllers
                 context.ValidationController = _validationController;
                 _validationController.LoadDataValidationRules();
                 context.DataHighlightRulesAllTableColumn = ReadTable("TB_VALIDATION_FIELDS");
-                context.NemsisValidationDataLocations = ReadTable("TB_NEMSIS_VALIDATION_DATA_LOCATIONS");
                 context.PrintUploadValidationDataTables = new Collection<DataTable>(_validationController.RequiredTables.Distinct().Select(ReadTable).ToList());
 
                 SendSplashMessage("Loading the lookups...", 60);
-                context.AllHospitalsDataTable = ReadTable(TableStringDeclarations.HOSPITAL);
-                context.AllEMSDataTable = ReadTable("EMS");
-                context.AllTBPrCityDataTable = ReadTable("TB_PRCITY");
-                context.AllCountyDataTable = ReadTable("TB_COUNTY");
-                context.TbfipsDataTable = ReadTable("TB_FIPS");
-                context.AddressDataTable = ReadTable("TB_OTHERLOCATION");
+                ReadPlaceTables(_lookupGateway, context);
                 context.PRCategory = ReadTable("TB_PRCATEGORY");
 
                 SendSplashMessage("Loading the EKG import configuration...", 80);
@@ -329,6 +323,21 @@ namespace pelsaZo.Application.Controllers
         private DataTable ReadTable(string tableName)
         {
             return ReadTable(_lookupGateway, tableName);
+        }
+
+        /// <summary>
+        /// The places the pages look up (hospitals, EMS, cities, counties, FIPS, the other
+        /// locations' addresses) and the places the NEMSIS validation messages point to.
+        /// </summary>
+        internal static void ReadPlaceTables(ILookupGateway lookupGateway, OptiMobileContext context)
+        {
+            context.AllHospitalsDataTable = ReadTable(lookupGateway, TableStringDeclarations.HOSPITAL);
+            context.AllEMSDataTable = ReadTable(lookupGateway, "EMS");
+            context.AllTBPrCityDataTable = ReadTable(lookupGateway, "TB_PRCITY");
+            context.AllCountyDataTable = ReadTable(lookupGateway, "TB_COUNTY");
+            context.TbfipsDataTable = ReadTable(lookupGateway, "TB_FIPS");
+            context.AddressDataTable = ReadTable(lookupGateway, "TB_OTHERLOCATION");
+            context.NemsisValidationDataLocations = ReadTable(lookupGateway, "TB_NEMSIS_VALIDATION_DATA_LOCATIONS");
         }
 
         private static DataTable ReadTable(ILookupGateway lookupGateway, string tableName)

@@ -715,7 +715,11 @@ namespace pelsaZo.Application.ViewModels
         {
             Clear(address, ColumnStringDeclarations.NAME, ColumnStringDeclarations.ADDR1, ColumnStringDeclarations.ADDR2, ColumnStringDeclarations.CITY,
                 ColumnStringDeclarations.STATE, ColumnStringDeclarations.COUNTY, ColumnStringDeclarations.ZIP, ColumnStringDeclarations.APT_SUITE_ROOM,
-                ColumnStringDeclarations.COMMON_ID, ColumnStringDeclarations.CENSUS_TRACT, emsCityColumn);
+                ColumnStringDeclarations.CENSUS_TRACT, emsCityColumn);
+            // The picked location is cleared silently: its change runs the page's pick handler.
+            address.IsStopRaiseChange = true;
+            address[ColumnStringDeclarations.COMMON_ID] = null;
+            address.IsStopRaiseChange = false;
         }
 
         #endregion

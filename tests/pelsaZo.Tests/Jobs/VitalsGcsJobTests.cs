@@ -199,7 +199,8 @@ namespace pelsaZo.Tests.Jobs
         /// comment into the PR_PAINSCALE row, which OpenPainScaleWindow copies into PAINSCALE_COMMENTS
         /// once the dialog closes (not here: the dialog's ShowDialog names PresentationFramework,
         /// which Mono lacks, so OpenPainScaleWindow stops there, after the set-up). The window's Save
-        /// stores the answered item row, and the event reopened finds it again.
+        /// stores the answered item row, and the event reopened finds it again. A new event saved
+        /// with no answer stores no PR_PAINSCALE row (GetPainScaleRow accepts the blank item rows).
         /// </summary>
         [Fact]
         public void PainScaleDialog_OnANewEvent_ListsItsAnswers_AndThePickedItemIsFoundAgain()
@@ -231,6 +232,15 @@ namespace pelsaZo.Tests.Jobs
             });
 
             InVitalsWindow(eventId, (controller, window) => Assert.Equal(picked.Value.GetDecimal(), window.Tables.GetValue<DynamicModel>("PR_PAINSCALE_FACEFLACC")["PAINSCALE_ID"].GetDecimal()));
+
+            InVitalsWindow(0, (controller, window) =>
+            {
+                window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
+                var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
+                page.SetValue<DateTime?>("DT", new DateTime(2024, 5, 1, 11, 10, 0));
+                Assert.IsType<TypeLoadException>(Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window)));
+                Assert.Equal(0, fixture.Resolve<IVitalService>().GetDataTable("PR_PAINSCALE", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid }, { "EVENTID", page["EVENTID"].GetDecimal() } }).Rows.Count);
+            });
         }
 
         /// <summary>

@@ -245,10 +245,14 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
-        /// On a chart whose referring side is an other location, a location picked on page 1.5
-        /// (ReferringOtherViewControl's combo, Tables.PR_ADDRESSREF.OTHERLOCATIONREFVALUE over the
-        /// OTHERLOCATION list) fills the referring address from the place table the program's start
-        /// reads (OptiMobileContext.AddressDataTable, from TB_OTHERLOCATION) and saves it; a county
+        /// On a new chart, the referring side's Other button pressed on page 1.5 (its command, with
+        /// the page as the button passes it) logs no error: its reset clears the picked location
+        /// without running the page's pick handler, which with nothing picked throws (only the
+        /// hospital handler's re-attached weak listener, its last step, stops under Mono). A
+        /// location then picked (ReferringOtherViewControl's combo,
+        /// Tables.PR_ADDRESSREF.OTHERLOCATIONREFVALUE over the OTHERLOCATION list) fills the
+        /// referring address from the place table the program's start reads
+        /// (OptiMobileContext.AddressDataTable, from TB_OTHERLOCATION) and saves it; a county
         /// then entered on the page (the county combo's PR_MAIN.REF_COUNTY) is copied to the address
         /// and saved too. The page's handlers of both rows are attached as AddEventListener attaches
         /// them. The page's own PR_MAIN saves stop under Mono at their USNG check (it names WPF's
@@ -256,13 +260,10 @@ namespace pelsaZo.Tests.Jobs
         /// another of its PR_MAIN saves runs (_threadCountPrmain).
         /// </summary>
         [Fact]
-        public void OtherLocationPickedForTheReferringSide_FillsTheAddress_AndALaterEditIsSaved()
+        public void OtherButtonThenALocationPicked_FillsTheReferringAddress_AndALaterEditIsSaved()
         {
             fixture.Seed("INSERT OR REPLACE INTO TB_OTHERLOCATION (ID, COMMONID, NAME, ADDR1, ADDR2, CITY, STATE, ZIP) VALUES (41, 41, 'County Fairground', '100 Fair Rd', 'Gate 3', 'Harrisburg', 'PA', '17110')");
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "O-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
-            var stored = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } });
-            stored["REF_TYPE"] = 0m;
-            Assert.True(charts.SavePatientDetails(stored, "SQL_PR_MAIN_ID", "PR_MAIN", "PRID"));
             var page = OpenReferringReceiving(details, out var main, out var controller, out _);
             // The chart shows the page: OnPRMAINChanged acts only then.
             page.ChartModel.CurrentView = page;
@@ -272,6 +273,8 @@ namespace pelsaZo.Tests.Jobs
             mainSaves.SetValue(null, 1);
             try
             {
+                var errors = ErrorsLogged(() => page.OtherReferring.Execute(page)).Select(e => e.ExceptionObject.GetBaseException());
+                Assert.Empty(errors.Where(e => !(e is NotImplementedException)));
                 var location = page.Lookups.GetValue<ObservableCollection<object>>("OTHERLOCATION").Cast<LookupValue>().Single(l => l.Display == "County Fairground");
                 page.Tables.GetValue<DynamicModel>("PR_ADDRESSREF").SetValue("OTHERLOCATIONREFVALUE", location);
                 Func<TableRow> address = () => charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 1 } });

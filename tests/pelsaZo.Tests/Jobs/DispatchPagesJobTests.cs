@@ -254,15 +254,20 @@ namespace pelsaZo.Tests.Jobs
         /// referring address from the place table the program's start reads
         /// (OptiMobileContext.AddressDataTable, from TB_OTHERLOCATION) and saves it; a county
         /// then entered on the page (the county combo's PR_MAIN.REF_COUNTY) is copied to the address
-        /// and saved too. The page's handlers of both rows are attached as AddEventListener attaches
+        /// and saved too. The EMS button then pressed and an agency picked (EMSNAMEREF) fill the
+        /// agency's state into the saved address and its postal code into PR_MAIN.REF_ZIP (the
+        /// local EMS table holds the agency's STATE, COUNTY and ZIP that UpdateEmsDetails reads).
+        /// The page's handlers of both rows are attached as AddEventListener attaches
         /// them. The page's own PR_MAIN saves stop under Mono at their USNG check (it names WPF's
         /// Window) with PR_MAIN held silent; they are held off here as the page holds them off while
         /// another of its PR_MAIN saves runs (_threadCountPrmain).
         /// </summary>
         [Fact]
-        public void OtherButtonThenALocationPicked_FillsTheReferringAddress_AndALaterEditIsSaved()
+        public void OtherButtonThenALocationPicked_FillsTheReferringAddress_AndALaterEditAndAnAgencyPickedAreSaved()
         {
             fixture.Seed("INSERT OR REPLACE INTO TB_OTHERLOCATION (ID, COMMONID, NAME, ADDR1, ADDR2, CITY, STATE, ZIP) VALUES (41, 41, 'County Fairground', '100 Fair Rd', 'Gate 3', 'Harrisburg', 'PA', '17110')");
+            fixture.Seed("INSERT OR REPLACE INTO EMS (ID, NAME, STATE, COUNTY, ZIP) VALUES (61, 'County EMS', 'PA', 71, '17104')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_STATE (STATE, NAME, COUNTRY) VALUES ('PA', 'Pennsylvania', 1)");
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "O-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
             var page = OpenReferringReceiving(details, out var main, out var controller, out _);
             // The chart shows the page: OnPRMAINChanged acts only then.
@@ -283,6 +288,14 @@ namespace pelsaZo.Tests.Jobs
 
                 main["REF_COUNTY"] = 71m;
                 Assert.Equal(71m, address()["COUNTY"].GetDecimal());
+
+                // The pick handlers' weak listeners put back stay on the controller's list, unregistered
+                // (Mono): dropped, as after AttachModel.
+                ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
+                page.EMSReferring.Execute(page);
+                var agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREF").Cast<LookupValue>().Single(l => l.Display == "County EMS");
+                page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REF_IDEMSVALUE", agency);
+                Assert.Equal(new object[] { "PA", "17104" }, new[] { address()["STATE"], main["REF_ZIP"] });
             }
             finally
             {

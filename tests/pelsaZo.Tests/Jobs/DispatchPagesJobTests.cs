@@ -279,7 +279,7 @@ namespace pelsaZo.Tests.Jobs
             try
             {
                 var errors = ErrorsLogged(() => page.OtherReferring.Execute(page)).Select(e => e.ExceptionObject.GetBaseException());
-                Assert.Empty(errors.Where(e => !(e is NotImplementedException)));
+                Assert.DoesNotContain(errors, e => !(e is NotImplementedException));
                 var location = page.Lookups.GetValue<ObservableCollection<object>>("OTHERLOCATION").Cast<LookupValue>().Single(l => l.Display == "County Fairground");
                 page.Tables.GetValue<DynamicModel>("PR_ADDRESSREF").SetValue("OTHERLOCATIONREFVALUE", location);
                 Func<TableRow> address = () => charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 1 } });

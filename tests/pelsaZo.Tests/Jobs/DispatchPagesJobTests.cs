@@ -302,5 +302,42 @@ namespace pelsaZo.Tests.Jobs
                 mainSaves.SetValue(null, 0);
             }
         }
+
+        /// <summary>
+        /// On a new chart, the receiving side's EMS button pressed on page 1.5 (its command, with
+        /// the page as the button passes it) and an agency then picked (ReceivingEMSViewControl's
+        /// combo, Tables.PR_MAIN.REC_IDEMSVALUE over the EMSNAMEREC list), with no referring agency
+        /// picked before it, store the agency's state and county in the saved receiving address:
+        /// UpdateReceivingEmsDetails looks the county up in the receiving county list it fills
+        /// from the county table the program's start reads (OptiMobileContext.AllCountyDataTable,
+        /// from TB_COUNTY). The page's handlers of both rows are attached as AddEventListener
+        /// attaches them, and its PR_MAIN saves held off as in the Other-button test.
+        /// </summary>
+        [Fact]
+        public void ReceivingAgencyPicked_StoresTheAgencysCountyInTheReceivingAddress()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO EMS (ID, NAME, STATE, COUNTY, ZIP) VALUES (62, 'Lane EMS', 'OR', 72, '97402')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_STATE (STATE, NAME, COUNTRY) VALUES ('OR', 'Oregon', 1)");
+            fixture.Seed("INSERT OR REPLACE INTO TB_COUNTY (ID, NAME, STATE) VALUES (72, 'Lane', 'OR')");
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "R-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var page = OpenReferringReceiving(details, out _, out var controller, out _);
+            page.ChartModel.CurrentView = page;
+            Listen(controller, "PR_ADDRESSREC", "OnPR_ADDRESSRECChanged");
+            Listen(controller, "PR_MAIN", "OnPRMAINChanged");
+            var mainSaves = typeof(ReferringReceivingController).GetField("_threadCountPrmain", BindingFlags.NonPublic | BindingFlags.Static);
+            mainSaves.SetValue(null, 1);
+            try
+            {
+                page.EMSReceiving.Execute(page);
+                var agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREC").Cast<LookupValue>().Single(l => l.Display == "Lane EMS");
+                page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REC_IDEMSVALUE", agency);
+                var address = charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 2 } });
+                Assert.Equal(new object[] { "OR", 72m }, new[] { address["STATE"], address["COUNTY"].GetDecimal() });
+            }
+            finally
+            {
+                mainSaves.SetValue(null, 0);
+            }
+        }
     }
 }

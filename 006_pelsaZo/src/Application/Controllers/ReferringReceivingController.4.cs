@@ -92,13 +92,10 @@ namespace pelsaZo.Application.Controllers
                 //only update state lookup on initial selection
                 _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC).SetValue(PropertyStringDeclarations.STATEOTHERVALUE, _lookups[LookupStringDeclarations.ALLSTATE].Cast<LookupValue>().Where(l => ObjectExtensions.Compare(l.Value, dr[ColumnStringDeclarations.STATE])).FirstOrDefault());
 
-                // Fills COUNTYWITHSTATEOTHERREC, but the county value below is looked up in
-                // COUNTYWITHSTATE; unlike the referring path, COUNTYWITHSTATE is not cleared here
-                // first.
                 FillCountyLookupFromState(_tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.STATE], LookupStringDeclarations.COUNTYWITHSTATEOTHERREC, TableStringDeclarations.PR_ADDRESSREC);
                 
                 //only update state and county lookups on initial selection, other values should clear
-                _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC).SetValue(PropertyStringDeclarations.REC_COUNTYOTHERVALUE, _lookups[LookupStringDeclarations.COUNTYWITHSTATE].Cast<LookupValue>().Where(l => ObjectExtensions.Compare(l.Value, dr[ColumnStringDeclarations.COUNTY])).FirstOrDefault());
+                _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC).SetValue(PropertyStringDeclarations.REC_COUNTYOTHERVALUE, _lookups[LookupStringDeclarations.COUNTYWITHSTATEOTHERREC].Cast<LookupValue>().Where(l => ObjectExtensions.Compare(l.Value, dr[ColumnStringDeclarations.COUNTY])).FirstOrDefault());
                 _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC).SetValue<string>(ColumnStringDeclarations.ZIP, dr[ColumnStringDeclarations.ZIP].ToFiveCharZip());
             }
             else

@@ -254,7 +254,8 @@ namespace pelsaZo.Tests.Jobs
         /// referring address from the place table the program's start reads
         /// (OptiMobileContext.AddressDataTable, from TB_OTHERLOCATION) and saves it; a county
         /// then entered on the page (the county combo's PR_MAIN.REF_COUNTY) is copied to the address
-        /// and saved too. The EMS button then pressed and an agency picked (EMSNAMEREF) fill the
+        /// and saved too. The EMS button then pressed clears the picked location (the page's
+        /// PR_ADDRESSREF.COMMON_ID), and an agency picked (EMSNAMEREF) fills the
         /// agency's state into the saved address and its postal code into PR_MAIN.REF_ZIP (the
         /// local EMS table holds the agency's STATE, COUNTY and ZIP that UpdateEmsDetails reads).
         /// The page's handlers of both rows are attached as AddEventListener attaches
@@ -272,7 +273,7 @@ namespace pelsaZo.Tests.Jobs
             var page = OpenReferringReceiving(details, out var main, out var controller, out _);
             // The chart shows the page: OnPRMAINChanged acts only then.
             page.ChartModel.CurrentView = page;
-            Listen(controller, "PR_ADDRESSREF", "OnPR_ADDRESSREFChanged");
+            var addressRef = Listen(controller, "PR_ADDRESSREF", "OnPR_ADDRESSREFChanged");
             Listen(controller, "PR_MAIN", "OnPRMAINChanged");
             var mainSaves = typeof(ReferringReceivingController).GetField("_threadCountPrmain", BindingFlags.NonPublic | BindingFlags.Static);
             mainSaves.SetValue(null, 1);
@@ -293,6 +294,7 @@ namespace pelsaZo.Tests.Jobs
                 // (Mono): dropped, as after AttachModel.
                 ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
                 page.EMSReferring.Execute(page);
+                Assert.Null(addressRef["COMMON_ID"]);
                 var agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREF").Cast<LookupValue>().Single(l => l.Display == "County EMS");
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REF_IDEMSVALUE", agency);
                 Assert.Equal(new object[] { "PA", "17104" }, new[] { address()["STATE"], main["REF_ZIP"] });

@@ -199,8 +199,8 @@ namespace pelsaZo.Tests.Jobs
         /// comment into the PR_PAINSCALE row, which OpenPainScaleWindow copies into PAINSCALE_COMMENTS
         /// once the dialog closes (not here: the dialog's ShowDialog names PresentationFramework,
         /// which Mono lacks, so OpenPainScaleWindow stops there, after the set-up). The window's Save
-        /// stores the answered item row, and the event reopened finds it again. A new event saved
-        /// with no answer stores no PR_PAINSCALE row (GetPainScaleRow accepts the blank item rows).
+        /// stores the answered item row and none of the blank ones (GetPainScaleRow accepts them), and
+        /// the event reopened finds it again.
         /// </summary>
         [Fact]
         public void PainScaleDialog_OnANewEvent_ListsItsAnswers_AndThePickedItemIsFoundAgain()
@@ -229,18 +229,11 @@ namespace pelsaZo.Tests.Jobs
                 var saving = Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window));
                 Assert.True(saving is TypeLoadException, saving?.ToString());
                 eventId = page["EVENTID"].GetDecimal();
+                var stored = fixture.Resolve<IVitalService>().GetDataTable("PR_PAINSCALE", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid }, { "EVENTID", eventId } });
+                Assert.Equal(picked.Value.GetDecimal(), Assert.Single(stored.Rows.Cast<System.Data.DataRow>())["PAINSCALE_ID"].GetDecimal());
             });
 
             InVitalsWindow(eventId, (controller, window) => Assert.Equal(picked.Value.GetDecimal(), window.Tables.GetValue<DynamicModel>("PR_PAINSCALE_FACEFLACC")["PAINSCALE_ID"].GetDecimal()));
-
-            InVitalsWindow(0, (controller, window) =>
-            {
-                window.Commands.GetValue<System.Windows.Input.ICommand>("BasicVitalsCommand").Execute(null);
-                var page = window.Tables.GetValue<DynamicModel>("PR_VITALS");
-                page.SetValue<DateTime?>("DT", new DateTime(2024, 5, 1, 11, 10, 0));
-                Assert.IsType<TypeLoadException>(Record.Exception(() => window.Commands.GetValue<System.Windows.Input.ICommand>("SaveCommand").Execute(window)));
-                Assert.Equal(0, fixture.Resolve<IVitalService>().GetDataTable("PR_PAINSCALE", new System.Collections.Generic.Dictionary<string, object> { { "PRID", prid }, { "EVENTID", page["EVENTID"].GetDecimal() } }).Rows.Count);
-            });
         }
 
         /// <summary>

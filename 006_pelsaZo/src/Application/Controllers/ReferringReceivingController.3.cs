@@ -383,12 +383,12 @@ namespace pelsaZo.Application.Controllers
                             else
                             {
                                 // The valid ZIP is stored in upper case, for example "k1a 0b1"
-                                // becomes "K1A 0B1". Suppression is switched on here and nothing
-                                // in this method switches it back off for PR_MAIN.
+                                // becomes "K1A 0B1". PR_MAIN's change events are held off
+                                // while it is stored.
                                 _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
                                 _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_ZIP] = zip.ToUpper().ToSafeString();
 
-                                _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
+                                _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;
                                 // Lookup of city, county and state from the ZIP only runs for
                                 // country "1".
                                 if (_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.COUNTRY].ToSafeString() == "1")

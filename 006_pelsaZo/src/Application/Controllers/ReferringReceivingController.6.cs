@@ -420,7 +420,7 @@ namespace pelsaZo.Application.Controllers
                         }
 
                         _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
-                        _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.REF_ZIP] = (zip).ToSafeString();                        _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
+                        _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.REF_ZIP] = (zip).ToSafeString();                        _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;
                         // Reference-table filling runs only for country 1. Other countries keep
                         // exactly what was typed.
                         if (_tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.COUNTRY].ToSafeString() ==

@@ -258,6 +258,11 @@ namespace pelsaZo.Tests.Jobs
         /// PR_ADDRESSREF.COMMON_ID), and an agency picked (EMSNAMEREF) fills the
         /// agency's state into the saved address and its postal code into PR_MAIN.REF_ZIP (the
         /// local EMS table holds the agency's STATE, COUNTY and ZIP that UpdateEmsDetails reads).
+        /// That valid postal code then typed again in the page's zip box (PR_MAIN.REF_ZIP; an equal
+        /// value raises no "Item[]" change, which would run the handler again) leaves PR_MAIN's
+        /// changes raised after the handler's REF_ZIP branch, so a second agency then picked saves
+        /// its state on the address. Under Mono the branch's ZIP lookup stops at its listeners'
+        /// re-attach, before the handler's PR_MAIN save, which switches them back on too.
         /// The page's handlers of both rows are attached as AddEventListener attaches
         /// them. The page's own PR_MAIN saves stop under Mono at their USNG check (it names WPF's
         /// Window) with PR_MAIN held silent; they are held off here as the page holds them off while
@@ -267,8 +272,8 @@ namespace pelsaZo.Tests.Jobs
         public void OtherButtonThenALocationPicked_FillsTheReferringAddress_AndALaterEditAndAnAgencyPickedAreSaved()
         {
             fixture.Seed("INSERT OR REPLACE INTO TB_OTHERLOCATION (ID, COMMONID, NAME, ADDR1, ADDR2, CITY, STATE, ZIP) VALUES (41, 41, 'County Fairground', '100 Fair Rd', 'Gate 3', 'Harrisburg', 'PA', '17110')");
-            fixture.Seed("INSERT OR REPLACE INTO EMS (ID, NAME, STATE, COUNTY, ZIP) VALUES (61, 'County EMS', 'PA', 71, '17104')");
-            fixture.Seed("INSERT OR REPLACE INTO TB_STATE (STATE, NAME, COUNTRY) VALUES ('PA', 'Pennsylvania', 1)");
+            fixture.Seed("INSERT OR REPLACE INTO EMS (ID, NAME, STATE, COUNTY, ZIP) VALUES (61, 'County EMS', 'PA', 71, '17104'), (62, 'Lane EMS', 'OR', 72, '97402')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_STATE (STATE, NAME, COUNTRY) VALUES ('PA', 'Pennsylvania', 1), ('OR', 'Oregon', 1)");
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "O-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
             var page = OpenReferringReceiving(details, out var main, out var controller, out _);
             // The chart shows the page: OnPRMAINChanged acts only then.
@@ -292,12 +297,21 @@ namespace pelsaZo.Tests.Jobs
 
                 // The pick handlers' weak listeners put back stay on the controller's list, unregistered
                 // (Mono): dropped, as after AttachModel.
-                ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
+                var listeners = (System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller);
+                listeners.Clear();
                 page.EMSReferring.Execute(page);
                 Assert.Null(addressRef["COMMON_ID"]);
                 var agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREF").Cast<LookupValue>().Single(l => l.Display == "County EMS");
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REF_IDEMSVALUE", agency);
                 Assert.Equal(new object[] { "PA", "17104" }, new[] { address()["STATE"], main["REF_ZIP"] });
+
+                // Dropped again before each handler that detaches them.
+                listeners.Clear();
+                page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue<string>("REF_ZIP", "17104");
+                listeners.Clear();
+                agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREF").Cast<LookupValue>().Single(l => l.Display == "Lane EMS");
+                page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REF_IDEMSVALUE", agency);
+                Assert.Equal("OR", address()["STATE"]);
             }
             finally
             {
@@ -312,17 +326,21 @@ namespace pelsaZo.Tests.Jobs
         /// picked before it, store the agency's state and county in the saved receiving address:
         /// UpdateReceivingEmsDetails looks the county up in the receiving county list it fills
         /// from the county table the program's start reads (OptiMobileContext.AllCountyDataTable,
-        /// from TB_COUNTY). The page's handlers of both rows are attached as AddEventListener
-        /// attaches them, and its PR_MAIN saves held off as in the Other-button test.
+        /// from TB_COUNTY). A valid ZIP then typed in the receiving ZIP box
+        /// (Tables.PR_ADDRESSREC.ZIP) leaves PR_MAIN's changes raised, so a second agency then
+        /// picked stores its county there too, and its REC_ID is read back as stored (the row
+        /// saved through the page's service, as in the grids test). The page's handlers of both
+        /// rows are attached as AddEventListener attaches them, and its PR_MAIN saves held off as
+        /// in the Other-button test.
         /// </summary>
         [Fact]
         public void ReceivingAgencyPicked_StoresTheAgencysCountyInTheReceivingAddress()
         {
-            fixture.Seed("INSERT OR REPLACE INTO EMS (ID, NAME, STATE, COUNTY, ZIP) VALUES (62, 'Lane EMS', 'OR', 72, '97402')");
+            fixture.Seed("INSERT OR REPLACE INTO EMS (ID, NAME, STATE, COUNTY, ZIP) VALUES (62, 'Lane EMS', 'OR', 72, '97402'), (63, 'Linn EMS', 'OR', 73, '97321')");
             fixture.Seed("INSERT OR REPLACE INTO TB_STATE (STATE, NAME, COUNTRY) VALUES ('OR', 'Oregon', 1)");
-            fixture.Seed("INSERT OR REPLACE INTO TB_COUNTY (ID, NAME, STATE) VALUES (72, 'Lane', 'OR')");
+            fixture.Seed("INSERT OR REPLACE INTO TB_COUNTY (ID, NAME, STATE) VALUES (72, 'Lane', 'OR'), (73, 'Linn', 'OR')");
             var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "R-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
-            var page = OpenReferringReceiving(details, out _, out var controller, out _);
+            var page = OpenReferringReceiving(details, out var main, out var controller, out _);
             page.ChartModel.CurrentView = page;
             Listen(controller, "PR_ADDRESSREC", "OnPR_ADDRESSRECChanged");
             Listen(controller, "PR_MAIN", "OnPRMAINChanged");
@@ -333,8 +351,17 @@ namespace pelsaZo.Tests.Jobs
                 page.EMSReceiving.Execute(page);
                 var agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREC").Cast<LookupValue>().Single(l => l.Display == "Lane EMS");
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REC_IDEMSVALUE", agency);
-                var address = charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 2 } });
-                Assert.Equal(new object[] { "OR", 72m }, new[] { address["STATE"], address["COUNTY"].GetDecimal() });
+                Func<TableRow> address = () => charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 2 } });
+                Assert.Equal(new object[] { "OR", 72m }, new[] { address()["STATE"], address()["COUNTY"].GetDecimal() });
+
+                page.Tables.GetValue<DynamicModel>("PR_ADDRESSREC").SetValue<string>("ZIP", "97321");
+                // The first pick's weak listeners put back dropped, as in the Other-button test.
+                ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
+                agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREC").Cast<LookupValue>().Single(l => l.Display == "Linn EMS");
+                page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REC_IDEMSVALUE", agency);
+                Assert.Equal(73m, address()["COUNTY"].GetDecimal());
+                Assert.True(fixture.Resolve<IReferringReceivingService>().SaveTableRow(main, "PR_MAIN", "SQL_PR_MAIN_ID", null));
+                Assert.Equal(63m, charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } })["REC_ID"].GetDecimal());
             }
             finally
             {

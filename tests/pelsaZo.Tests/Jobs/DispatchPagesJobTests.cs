@@ -147,11 +147,20 @@ namespace pelsaZo.Tests.Jobs
             var attached = fixture.Container.Resolve<ReferringReceivingController, ChartDetails, Framework.IView>(details, null);
             var stop = Record.Exception(() => attached.AttachModel(page, chartTables["PR_MAIN"], chartModel, chartTables, lookups));
             Assert.True(stop?.GetBaseException() is NotImplementedException, stop?.ToString());
-            ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(attached)).Clear();
+            DropListeners(attached);
             controller = attached;
             tables = chartTables;
             main = chartTables["PR_MAIN"];
             return page;
+        }
+
+        /// <summary>
+        /// The weak listeners the page's handlers put back, left on the controller's list unregistered
+        /// (Mono), dropped, so the next handler's own removals of them pass.
+        /// </summary>
+        private static void DropListeners(Framework.Controller controller)
+        {
+            ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
         }
 
         /// <summary>
@@ -295,20 +304,16 @@ namespace pelsaZo.Tests.Jobs
                 main["REF_COUNTY"] = 71m;
                 Assert.Equal(71m, address()["COUNTY"].GetDecimal());
 
-                // The pick handlers' weak listeners put back stay on the controller's list, unregistered
-                // (Mono): dropped, as after AttachModel.
-                var listeners = (System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller);
-                listeners.Clear();
+                DropListeners(controller);
                 page.EMSReferring.Execute(page);
                 Assert.Null(addressRef["COMMON_ID"]);
                 var agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREF").Cast<LookupValue>().Single(l => l.Display == "County EMS");
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REF_IDEMSVALUE", agency);
                 Assert.Equal(new object[] { "PA", "17104" }, new[] { address()["STATE"], main["REF_ZIP"] });
 
-                // Dropped again before each handler that detaches them.
-                listeners.Clear();
+                DropListeners(controller);
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue<string>("REF_ZIP", "17104");
-                listeners.Clear();
+                DropListeners(controller);
                 agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREF").Cast<LookupValue>().Single(l => l.Display == "Lane EMS");
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REF_IDEMSVALUE", agency);
                 Assert.Equal("OR", address()["STATE"]);
@@ -355,8 +360,7 @@ namespace pelsaZo.Tests.Jobs
                 Assert.Equal(new object[] { "OR", 72m }, new[] { address()["STATE"], address()["COUNTY"].GetDecimal() });
 
                 page.Tables.GetValue<DynamicModel>("PR_ADDRESSREC").SetValue<string>("ZIP", "97321");
-                // The first pick's weak listeners put back dropped, as in the Other-button test.
-                ((System.Collections.IList)typeof(Framework.Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
+                DropListeners(controller);
                 agency = page.Lookups.GetValue<ObservableCollection<object>>("EMSNAMEREC").Cast<LookupValue>().Single(l => l.Display == "Linn EMS");
                 page.Tables.GetValue<DynamicModel>("PR_MAIN").SetValue("REC_IDEMSVALUE", agency);
                 Assert.Equal(73m, address()["COUNTY"].GetDecimal());

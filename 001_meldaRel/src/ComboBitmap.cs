@@ -112,7 +112,7 @@ namespace meldaRel
             int offsetX = 0;
             int offsetY = 0;
 
-            bmp = TrimWhiteSpace(bmp);
+            bmp = TrimWhiteSpace(bmp) ?? bmp;
 
             // One offset always stays 0, so the loop ends when the other offset reaches the edge
             // of the trimmed image.
@@ -126,10 +126,10 @@ namespace meldaRel
                 {
                     // In vertical mode the cut moves up to a blank row so text lines are not
                     // split.
-                    desiredImageHeight = FindWhiteRowFromEnd(bmp, offsetY, desiredImageHeight);
+                    desiredImageHeight = FindWhiteRowFromEnd(bmp, offsetY, offsetY + desiredImageHeight) - offsetY;
                 }
 
-                int desiredImageWidth = bmp.Width > offsetX + desiredWidth ? bmp.Width - offsetX : desiredWidth;
+                int desiredImageWidth = desiredWidth > bmp.Width - offsetX ? bmp.Width - offsetX : desiredWidth;
 
                 images.Add(Crop(bmp, offsetX, offsetY, desiredImageWidth, desiredImageHeight));
                 offsetX = currentMode.Equals(Mode.Vertical) ? 0 : offsetX + desiredImageWidth;

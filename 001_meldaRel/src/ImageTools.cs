@@ -47,11 +47,9 @@ namespace meldaRel
 
         public static DIImage ByteArrayToImage(byte[] byteArray)
         {
-            using (MemoryStream ms = new MemoryStream(byteArray))
-            {
-                // The image is returned after its source stream is disposed.
-                return DIImage.FromStream(ms);
-            }
+            MemoryStream ms = new MemoryStream(byteArray);
+            // The source stream is left open for the lifetime of the returned image.
+            return DIImage.FromStream(ms);
         }
 
         public static string ImageToBase64(DIImage image, System.Drawing.Imaging.ImageFormat format)

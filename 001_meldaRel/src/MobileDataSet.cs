@@ -966,7 +966,7 @@ namespace meldaRel
                 }
 
                 // Special case handling (Some code belongs outside the DAL level and are consider at the very least a hack on an exposed method)
-                sqlString = sqlString.Replace("||", "+");
+                sqlString = sqlString.Replace(nameField, nameField.Replace("+", "||"));
                 object obj = DataAccessHelper.ExecuteScalar(_connectionManager, sqlString);
 
                 if (obj != null)

@@ -200,9 +200,9 @@ namespace evteZa.BillingCmsLevel
             if (hasIvMedication)
                 alsProcedures.Add("IV Medication");
 
-            // "IM Medication" is added only when the chart does not already list it, so an IM
-            // medication on the chart does not match here by itself.
-            if (!procedures.Contains("IM Medication"))
+            // "IM Medication" is added only when the chart lists it, so an IM medication on the
+            // chart matches here by itself.
+            if (procedures.Contains("IM Medication"))
                 alsProcedures.Add("IM Medication");
 
             return alsProcedures;

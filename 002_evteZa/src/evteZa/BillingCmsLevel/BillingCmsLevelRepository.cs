@@ -33,7 +33,7 @@ namespace evteZa.BillingCmsLevel
                 var chart = new CmsServiceChart
                 {
                     AlsCrews = GetAlsCrew(serviceId, prid),
-                    AlsResponse = GetAlsResponseCode(prid),
+                    AlsResponse = GetAlsResponseCode(GetChartResponseCodeId(prid)),
                     AlsPage2 = GetAlsPage2(prid),
                     PrVitalsAssessedBy = GetAssessedByFromPrVitals(prid),
                     CmsRecord = GetCmsRecord(prid),
@@ -115,15 +115,20 @@ namespace evteZa.BillingCmsLevel
 
         public DataTable GetDataTable(string sql)
         {
-            // The connection is opened and closed for each query; if Fill throws, CloseConnection
-            // is not reached here.
+            // The connection is opened and closed for each query; CloseConnection runs even
+            // if Fill throws.
             _connectionManager.OpenConnection();
 
-            var dbCommand = _connectionManager.CreateDataAdapter(sql, _connectionManager);
             var ds = new DataSet();
-            dbCommand.Fill(ds);
-
-            _connectionManager.CloseConnection();
+            try
+            {
+                var dbCommand = _connectionManager.CreateDataAdapter(sql, _connectionManager);
+                dbCommand.Fill(ds);
+            }
+            finally
+            {
+                _connectionManager.CloseConnection();
+            }
 
             // Only the first table of the filled set is returned.
             return ds.Tables[0];
@@ -271,6 +276,25 @@ namespace evteZa.BillingCmsLevel
             return -1;
         }
 
+        private int GetChartResponseCodeId(int prid)
+        {
+            try
+            {
+                var result = DataAccessHelper.ExecuteScalar(_connectionManager, "select response_code from pr_main where prid = @prid",
+                    new System.Collections.Generic.List<DatabaseHelperParameter> { new DatabaseHelperParameter("@prid", prid) });
+                int code;
+                if (int.TryParse(result?.ToString(), out code))
+                {
+                    return code;
+                }
+            }
+            catch (Exception e)
+            {
+                LogManager.GetLogger(LogType.FILE).Error(nameof(GetChartResponseCodeId), e);
+            }
+            return -1;
+        }
+
         /// <summary>
         /// Gives the chart's crew members who are allowed advanced care for this service.
         /// </summary>
@@ -322,8 +346,8 @@ namespace evteZa.BillingCmsLevel
         }
 
         /// <summary>
-        /// Called with the chart id in CreateCmsServiceChart, so the id matched is the chart id and
-        /// not its response code.
+        /// Called with the chart's response code in CreateCmsServiceChart, so the id matched is the
+        /// response code id.
         /// </summary>
         public DataTable GetAlsResponseCode(int responseCode)
         {

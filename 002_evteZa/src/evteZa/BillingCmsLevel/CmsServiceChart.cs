@@ -45,20 +45,18 @@ namespace evteZa.BillingCmsLevel
                     if (responseCode > 1)
                     {
                         var assessment = AlsPage2?.Rows[0]["als_assessment"]?.ToString();
-                        // A blank assessment returns false at once, and the crew check below is
-                        // skipped.
-                        if (string.IsNullOrWhiteSpace(assessment))
-                            return false;
+                        // A blank assessment goes on to the crew check below.
                         // Throws if the stored assessment is not a number.
-                        if (int.Parse(assessment) > 1)
+                        if (!string.IsNullOrWhiteSpace(assessment) && int.Parse(assessment) > 1)
                             return true;
                     }
                 }
 
                 if(AlsCrews?.Rows.Count > 0)
                 {
-                    // Compares the assessed_by ids with all four crew slots, empty ones included.
-                    if (PrVitalsAssessedBy?.Rows.Cast<DataRow>().Select(dr => dr["assessed_by"].ToString()).ToList()
+                    // Compares the non-blank assessed_by ids with all four crew slots.
+                    if (PrVitalsAssessedBy?.Rows.Cast<DataRow>().Select(dr => dr["assessed_by"].ToString())
+                        .Where(id => !string.IsNullOrWhiteSpace(id)).ToList()
                         .Intersect(CrewIds).Any() == true)
                         return true;
                 }

@@ -196,6 +196,7 @@ namespace pelsaZo.Common.Compression
                             else
                             {
                                 fileToCreate = GetPathInsideFolder(destinationFile.FullName, entry.FullName);
+                                Directory.CreateDirectory(Path.GetDirectoryName(fileToCreate), CreateDataSecurity(FileSystemRights.Modify, InheritanceFlags.ObjectInherit, PropagationFlags.None));
                                 entry.ExtractToFile(fileToCreate, true);
                             }
                         }

@@ -25,7 +25,8 @@ namespace pelsaZo.Framework.Data.Metadata
             { "text", DbType.String },
             { "integer", DbType.Int64 },
             { "blob", DbType.Binary },
-            { "rowversion", DbType.DateTime}
+            { "int identity", DbType.Int32 },
+            { "rowversion", DbType.Binary}
         };
         /// <summary>
         /// Keys must match DataType exactly. The metadata provider lower-cases DataType, so these
@@ -46,7 +47,7 @@ namespace pelsaZo.Framework.Data.Metadata
             { "text", typeof(string) },
             { "integer", typeof(int?) },
             { "blob", typeof(byte[]) },
-            { "rowversion", typeof(DateTime?) }
+            { "rowversion", typeof(byte[]) }
         };
         private Dictionary<string, Type> typeMappings = new Dictionary<string, Type>
         {
@@ -63,7 +64,7 @@ namespace pelsaZo.Framework.Data.Metadata
             { "text", typeof(string) },
             { "integer", typeof(int) },
             { "blob", typeof(byte[]) },
-            { "rowversion", typeof(DateTime?) }
+            { "rowversion", typeof(byte[]) }
         };
         private Dictionary<SqlDbType, DbType> _sqlDbTypeToDbType = new Dictionary<SqlDbType, DbType>
         {

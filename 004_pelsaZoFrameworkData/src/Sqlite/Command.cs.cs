@@ -163,15 +163,16 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// </summary>
         public int AsNonQuery()
         {
+            var commandText = CommandText;
             // Check if the command text is an insert query
             if (Regex.IsMatch(CommandText, @"\bINSERT\b"))
             {
                 // Only text containing the whole uppercase word INSERT reaches here. The regex is
-                // case-sensitive, so "insert into" runs unpadded. The padded text replaces
-                // CommandText.
-                CommandText = GetUpdatedQuery(Connection, CommandText, Parameters.ToArray());
+                // case-sensitive, so "insert into" runs unpadded. The padded text is used for this
+                // run only; CommandText is left as given.
+                commandText = GetUpdatedQuery(Connection, CommandText, Parameters.ToArray());
             }
-            return DataAccess.ExecuteNonQuery(Connection, CommandText, Parameters.ToArray());
+            return DataAccess.ExecuteNonQuery(Connection, commandText, Parameters.ToArray());
         }
 
         public IEnumerable<T> AsResult<T>(Func<IDataReader, T> mapper)

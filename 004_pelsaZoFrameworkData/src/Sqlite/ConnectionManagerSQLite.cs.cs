@@ -105,9 +105,9 @@ namespace pelsaZo.Framework.Data.Sqlite
 
 
             var systemKey = Registry.LocalMachine;
-            // Opened writable, so this throws without write access to the key. If the key is
+            // Opened read-only, so no write access to the key is needed. If the key is
             // missing, softwareKey is null and the next line throws.
-            var softwareKey = systemKey.OpenSubKey(@"SOFTWARE\evteZa\pelsaZo\4.0", true);
+            var softwareKey = systemKey.OpenSubKey(@"SOFTWARE\evteZa\pelsaZo\4.0", false);
             var value = softwareKey.GetValue("DeviceKey").ToSafeString();
             var dbEncryption = softwareKey.GetValue("dbEncryption").ToSafeString();
             
@@ -131,80 +131,79 @@ namespace pelsaZo.Framework.Data.Sqlite
 
         public DbConnection OpenConnection()
         {
-            try
-            {
-                //background thread connections were read as open, but threw an error on access attempt. updated here to eliminate impossible access of closed connections.
-                if (_connection != null)
-                {
-                    if (_connection.State == ConnectionState.Open)
-                    {
-                        return _connection;
-                    }
-
-                    // A connection in any state other than Open is disposed and replaced, never
-                    // reopened.
-                    _connection.Dispose();
-                }
-            }
-            catch (Exception ex)
-            {
-                // If checking or disposing the old connection throws, its reference is dropped and
-                // a fresh one is opened below.
-                _connection = null;
-                LogManager.GetLogger(LogType.Error).Debug("Connection wasn't open. Opening a new one.", ex);
-            }
-
-            SQLiteConnection refreshConnection = new SQLiteConnection(ConnectionString);
-            refreshConnection.Open();
-            using (var command = new SQLiteCommand("PRAGMA activate_extensions='see-SEE_ACTIVATION_KEY_PLACEHOLDER'", refreshConnection))
-            {
-                command.ExecuteNonQuery();
-            }
-
-            string devicePass = null;
-            // A missing setting converts to false, so the device key is read by default. A value
-            // that is not a boolean string throws FormatException. Password is used only when the
-            // device key is skipped or blank.
-            if (!Convert.ToBoolean(ConfigurationManager.AppSettings["IgnoreNewDbEncryption"]))
-                devicePass = GetDeviceKey();
-            if (!string.IsNullOrWhiteSpace(devicePass))
-            {
-                using (var command = new SQLiteCommand("PRAGMA key='" + devicePass.Replace("'", "''") + "'", refreshConnection))
-                {
-                    command.ExecuteNonQuery();
-                }
-            }
-            else if (!string.IsNullOrWhiteSpace(Password))
-            {
-                using (var command = new SQLiteCommand("PRAGMA key='" + Password.Replace("'", "''") + "'", refreshConnection))
-                {
-                    command.ExecuteNonQuery();
-                }
-            }
-
-            // A positive cache_size counts pages, not bytes.
-            using (var command = new SQLiteCommand("PRAGMA cache_size=2048000", refreshConnection))
-            {
-                command.ExecuteNonQuery();
-            }
-            // page_size changes only a database with no pages yet, or one that is later vacuumed.
-            using (var command = new SQLiteCommand("PRAGMA page_size=65536", refreshConnection))
-            {
-                command.ExecuteNonQuery();
-            }
-            // With no rollback journal, an interrupted or failed transaction cannot be rolled
-            // back.
-            using (var command = new SQLiteCommand("PRAGMA journal_mode='OFF'", refreshConnection))
-            {
-                command.ExecuteNonQuery();
-            }
-            using (var command = new SQLiteCommand("PRAGMA synchronous='Normal'", refreshConnection))
-            {
-                command.ExecuteNonQuery();
-            }
-
             lock (_openConnectionLock)
             {
+                try
+                {
+                    //background thread connections were read as open, but threw an error on access attempt. updated here to eliminate impossible access of closed connections.
+                    if (_connection != null)
+                    {
+                        if (_connection.State == ConnectionState.Open)
+                        {
+                            return _connection;
+                        }
+
+                        // A connection in any state other than Open is disposed and replaced, never
+                        // reopened.
+                        _connection.Dispose();
+                    }
+                }
+                catch (Exception ex)
+                {
+                    // If checking or disposing the old connection throws, its reference is dropped and
+                    // a fresh one is opened below.
+                    _connection = null;
+                    LogManager.GetLogger(LogType.Error).Debug("Connection wasn't open. Opening a new one.", ex);
+                }
+
+                SQLiteConnection refreshConnection = new SQLiteConnection(ConnectionString);
+                refreshConnection.Open();
+                using (var command = new SQLiteCommand("PRAGMA activate_extensions='see-SEE_ACTIVATION_KEY_PLACEHOLDER'", refreshConnection))
+                {
+                    command.ExecuteNonQuery();
+                }
+
+                string devicePass = null;
+                // A missing setting converts to false, so the device key is read by default. A value
+                // that is not a boolean string throws FormatException. Password is used only when the
+                // device key is skipped or blank.
+                if (!Convert.ToBoolean(ConfigurationManager.AppSettings["IgnoreNewDbEncryption"]))
+                    devicePass = GetDeviceKey();
+                if (!string.IsNullOrWhiteSpace(devicePass))
+                {
+                    using (var command = new SQLiteCommand("PRAGMA key='" + devicePass.Replace("'", "''") + "'", refreshConnection))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+                else if (!string.IsNullOrWhiteSpace(Password))
+                {
+                    using (var command = new SQLiteCommand("PRAGMA key='" + Password.Replace("'", "''") + "'", refreshConnection))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+
+                // A positive cache_size counts pages, not bytes.
+                using (var command = new SQLiteCommand("PRAGMA cache_size=2048000", refreshConnection))
+                {
+                    command.ExecuteNonQuery();
+                }
+                // page_size changes only a database with no pages yet, or one that is later vacuumed.
+                using (var command = new SQLiteCommand("PRAGMA page_size=65536", refreshConnection))
+                {
+                    command.ExecuteNonQuery();
+                }
+                // With no rollback journal, an interrupted or failed transaction cannot be rolled
+                // back.
+                using (var command = new SQLiteCommand("PRAGMA journal_mode='OFF'", refreshConnection))
+                {
+                    command.ExecuteNonQuery();
+                }
+                using (var command = new SQLiteCommand("PRAGMA synchronous='Normal'", refreshConnection))
+                {
+                    command.ExecuteNonQuery();
+                }
 
                 _connection = refreshConnection;
 

@@ -33,9 +33,8 @@ namespace pelsaZo.Framework.Data.Sqlite
 
                 try
                 {
-                    // The table name is the upper-cased third or second space-separated word of
-                    // the text, so commands with extra spaces or line breaks yield a different
-                    // key.
+                    // The table name is the upper-cased third or second whitespace-separated word
+                    // of the text, or empty when the text has fewer words.
                     tableName = GetTableName(commandText);
 
                     // Waits until no other write holds this table name. Any other thread can only
@@ -193,27 +192,33 @@ namespace pelsaZo.Framework.Data.Sqlite
             // value or column name, is treated as an insert.
             if (commandText.ToUpper().Contains("INSERT"))
             {
-                // For "INSERT INTO T ...", word 2 is T. This assumes single spaces between words.
-                values = commandText.ToUpper().Split(' ')[2];
+                // For "INSERT INTO T ...", word 2 is T. Words are separated by any whitespace.
+                values = GetWord(commandText, 2);
             }
             else if (commandText.ToUpper().Contains("UPDATE"))
             {
-                values = commandText.ToUpper().Split(' ')[1];
+                values = GetWord(commandText, 1);
             }
             else
             {
                 // Covers DELETE FROM T and SELECT x FROM T. A SELECT with more than one column
                 // word gives a different word here.
-                values = commandText.ToUpper().Split(' ')[2];
+                values = GetWord(commandText, 2);
             }
 
             return values;
 
         }
 
+        private static string GetWord(string text, int index)
+        {
+            var words = text.ToUpper().Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            return index < words.Length ? words[index] : string.Empty;
+        }
+
         public static string GetColumnDetailsQuery(string commandText)
         {
-            var tableName = GetTableName(commandText);
+            var tableName = GetTableName(commandText).Split('(')[0];
             return $"PRAGMA table_info({tableName});";
         }
 

@@ -31,21 +31,21 @@ namespace pelsaZo.Framework.Data.Sqlite
 
         public bool Exists()
         {
-            // The connection is only constructed to read its data source and is never opened, so
+            // The data source is read from the connection string and no connection is opened, so
             // checking does not create the file.
-            var dataSource = new SQLiteConnection(ConnectionString).DataSource;
+            var dataSource = new SQLiteConnectionStringBuilder(ConnectionString).DataSource;
             return File.Exists(dataSource);
         }
 
         public void Create()
         {
-            SQLiteConnection.CreateFile(ConnectionString);
+            SQLiteConnection.CreateFile(new SQLiteConnectionStringBuilder(ConnectionString).DataSource);
         }
 
         public bool Drop()
         {
             // The path is read before the manager's connection is closed below.
-            var dataSource = new SQLiteConnection(ConnectionString).DataSource;
+            var dataSource = new SQLiteConnectionStringBuilder(ConnectionString).DataSource;
 
             // close the connection and set the manager connection to null
             // to remove the file lock

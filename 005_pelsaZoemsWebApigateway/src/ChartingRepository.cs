@@ -37,6 +37,7 @@ namespace pelsaZo.emsWebApi.gateway
         public GenericReturnType UploadChart(UploadChartRequest request)
         {
             _uriBuilder.Path = "api/V1/Chart/" + request.ServiceId + "/upload/" + request.DeviceId;
+            _uriBuilder.Query = string.Empty;
             var jsonObject = JObject.FromObject(new
             {
                 serviceid = request.ServiceId,
@@ -51,6 +52,7 @@ namespace pelsaZo.emsWebApi.gateway
         public void UploadChartImageBin64(UploadChartImageBin64Request request)
         {
             _uriBuilder.Path = string.Format("api/V1/Chart/{0}/upload/{1}/Image", request.ServiceId, request.DeviceId);
+            _uriBuilder.Query = string.Empty;
 
             var tableData = string.Empty;
             var serializer = new XmlSerializer(typeof(DataTable));
@@ -79,6 +81,7 @@ namespace pelsaZo.emsWebApi.gateway
         public void FinalizeChart(FinalizeChartRequest request)
         {
             _uriBuilder.Path = string.Format("api/V1/Chart/{0}/upload/{1}/finalize", request.ServiceId, request.WebPrid);
+            _uriBuilder.Query = string.Empty;
 
             var jsonObject = JObject.FromObject(new
             {

@@ -60,7 +60,7 @@ namespace pelsaZo.emsWebApi.gateway
             RegistrySecurity registrySecurity = new RegistrySecurity();
             SecurityIdentifier securityIdentifier = new SecurityIdentifier(WellKnownSidType.LocalSid, null);
             registrySecurity.AddAccessRule(new RegistryAccessRule(
-                securityIdentifier, RegistryRights.FullControl,
+                securityIdentifier, RegistryRights.ReadKey | RegistryRights.WriteKey,
                 InheritanceFlags.None,
                 PropagationFlags.None, AccessControlType.Allow));
 

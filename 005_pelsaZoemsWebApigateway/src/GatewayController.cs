@@ -79,10 +79,11 @@ namespace pelsaZo.emsWebApi.gateway
             IBasicAuthorizationService basicAuthorizationService = new BasicAuthorizationService(userCredentials);
             basicAuthorizationService.OnBasicAuthorizationRequired += oktaAuthenticationService.CheckOktaAuthorizationEvent;
             basicAuthorizationService.OnCreateAuthorization += BasicAuthorizationHelper.CreateBasicAuthorization;
-            // This reads the property as it stands rather than calling GetSynchronizationUrl. It
+            // GetSynchronizationUrl is called first so that the property is filled. It
             // is filled only after GetSynchronizationUrl has run (for example, when any repository
             // is built) or after it is set directly. A null Uri makes the UriBuilder constructor
             // throw.
+            _gatewayConfiguration.GetSynchronizationUrl();
             return new SupportService(_gatewayConfiguration.BaseSynchronizationUrl, _sendHttpRequest, basicAuthorizationService);
         }
         #endregion

@@ -566,6 +566,7 @@ namespace pelsaZo.Application.Controllers
                 updateSettingByKey(StringDeclarations.KeyCommServerAddress, adminViewModel);
                 // The Auto Log Off Time cannot exceed 35790, TimerEventArgs will throw an ArgumentOutOfRange Exception of > 35790                
                 if (!string.IsNullOrEmpty(_adminViewModel.Settings.AutoLogoffTimeInMinutes) &&
+                    _adminViewModel.Settings.AutoLogoffTimeInMinutes.GetDecimal() >= 1 &&
                     _adminViewModel.Settings.AutoLogoffTimeInMinutes.GetDecimal() <= 35790)
                 {
                     // Validation comes before any ECG value is written. If the import path is
@@ -662,9 +663,8 @@ namespace pelsaZo.Application.Controllers
                 }
                 else
                 {
-                    // This is shown when the logoff time is empty or above 35790. The message
-                    // states 1 as the minimum, but the condition above only checks the upper
-                    // limit.
+                    // This is shown when the logoff time is empty, below 1 or above 35790. The
+                    // message states the same limits that the condition above checks.
                     _messageBoxService.ShowOk(
                         "Application Settings", 
                         "Please fill valid Auto Log Off Time." + Environment.NewLine + "Min: " + 1 + Environment.NewLine

@@ -102,7 +102,7 @@ namespace pelsaZo.Application.Controllers
                     // Uses the open window of the current chart as dialog owner; if the chart is
                     // not open this is null.
                     ChartViewModel chartViewModel = (OptiMobileContext.Current.ChartViewModels.Where(c => c.Value.Compare(chartDetails.PRID)).FirstOrDefault()).Key as ChartViewModel;
-                    if (patientRelationshipModel.ShowDialog(chartViewModel.View).Value)
+                    if (patientRelationshipModel.ShowDialog(chartViewModel?.View).Value)
                     {
                         // The chosen relationship name is looked up in the relatives table to
                         // store its id on the new chart.

@@ -153,7 +153,7 @@ namespace pelsaZo.Application.Controllers
                 // The selected reason's display text is found by matching the stored value against
                 // the consent reason lookup, so that lookup must hold the value the combo box just
                 // wrote.
-                comment = Lookups[LookupStringDeclarations.CONSENTREASON].Cast<LookupValue>().Where(l => l.Value.Equals(Tables[TableStringDeclarations.PR_BLOOD_PRODUCTS_SITE][ColumnStringDeclarations.SITE_ADMINISTERED_TEXT])).FirstOrDefault().Display.ToSafeString();
+                comment = Lookups[LookupStringDeclarations.CONSENTREASON].Cast<LookupValue>().Where(l => l.Value.Equals(Tables[TableStringDeclarations.PR_BLOOD_PRODUCTS_SITE][ColumnStringDeclarations.SITE_ADMINISTERED_TEXT])).FirstOrDefault()?.Display.ToSafeString() ?? string.Empty;
                 Tables[TableStringDeclarations.PR_BLOOD_PRODUCTS_SITE].IsStopRaiseChange = false;
                 if (string.IsNullOrEmpty(Tables[TableStringDeclarations.PR_BLOOD_PRODUCTS][ColumnStringDeclarations.BLOOD_PRODUCT_COMMENTS].ToSafeString()))
                 {
@@ -199,7 +199,12 @@ namespace pelsaZo.Application.Controllers
                     return;
                 }
 
-                // Any other consent value clears the comments in the row and the model with
+                if (args == null)
+                {
+                    return;
+                }
+
+                // A change to any other consent value clears the comments in the row and the model with
                 // notifications held back, so the text added for an implied reason is removed.
                 Tables[TableStringDeclarations.PR_BLOOD_PRODUCTS].IsStopRaiseChange = true;
                 Tables[TableStringDeclarations.PR_BLOOD_PRODUCTS][ColumnStringDeclarations.BLOOD_PRODUCT_COMMENTS] = null;

@@ -38,7 +38,7 @@ namespace pelsaZo.Application.Controllers
             this.defaultService = defaultService;
             this.chartDetails = chartDetails;
             this.messenger = messenger;
-            this.messenger.Register<Object>(this, SaveRole);
+            this.messenger.Register<Object>(this, message => { if (message is int && Tables.ContainsKey("PR_CBE")) SaveRole(message); });
               
 
             // A missing setting is treated as day mode.
@@ -171,8 +171,8 @@ namespace pelsaZo.Application.Controllers
         private void SaveRole(object intSelectedPageId)
         {
             // Setting category, access time and PRID here means the row holds all three before the
-            // background save reads it. Every message of any type from the messenger runs this,
-            // not only the call from AttachModel.
+            // background save reads it. Besides the call from AttachModel, only a page id (int)
+            // from the messenger runs this, and only once this controller has its row.
             Tables["PR_CBE"]["CBE_CATEGORY"] = intSelectedPageId;
             Tables["PR_CBE"]["ACCESSED_DT"] = DateTime.Now;
             Tables["PR_CBE"]["PRID"] = chartDetails.PRID;

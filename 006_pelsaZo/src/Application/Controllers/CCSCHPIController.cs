@@ -213,11 +213,11 @@ namespace pelsaZo.Application.Controllers
 					}
 					else if (Tables[TableStringDeclarations.SERVICES_BILLING][ColumnStringDeclarations.ALS_ASSESS].GetDecimal() == 3)
 					{
-						if (!string.IsNullOrEmpty(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].ToSafeString()))
+						if (string.IsNullOrEmpty(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].ToSafeString()))
 						{
-							// This default is applied only when ALS_ASSESSMENT already holds a
-							// value. In that case the assignment at the end is skipped anyway,
-							// because it only writes into an empty field.
+							// This default is applied only when ALS_ASSESSMENT is still empty,
+							// matching the assignment at the end, which only writes into an
+							// empty field.
 							isShowALSAssessment = als_assessmentValue;//CCRG-668:  When ALS is default, it does not default to Yes on new record
 						}
 						isShowRuleOutDiagnosis = false;
@@ -622,15 +622,11 @@ namespace pelsaZo.Application.Controllers
 			else
 				SaveMainRecordTableRowThread(); //Thread applied as context menu was not opening
 
-			// When ChartModel is null, the else branch calls a method on ChartModel.
+			// ChartModel is used only when one is attached.
 			if (_model.ChartModel != null)
 			{
 				//CCRG-287:  Refresh Chart > Injury Location not reloading
 				_model.ChartModel.OnChangeHighlightProperty(sender, args, properties);
-			}
-			else
-			{
-				_model.ChartModel.OnPrMainUpdate(properties, Tables[TableStringDeclarations.PR_MAIN]);
 			}
 		}
 
@@ -658,6 +654,8 @@ namespace pelsaZo.Application.Controllers
 			// saves. Writing PRID, PTID and the duration columns here would otherwise raise
 			// PR_MAIN change events and re-enter this method. Those writes are therefore made with
 			// IsStopRaiseChange set, and only the outermost call saves.
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
             {
                 Tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
@@ -679,8 +677,11 @@ namespace pelsaZo.Application.Controllers
             SetALSAssessmentAndRuleOutDiagnosis();
 
             _model.ISVisibleAnatomicLocation = iSVisibleAnatomy(Tables);
-
-			Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
 		}
 
 		private void AddComboBoxProperty()
@@ -771,14 +772,15 @@ namespace pelsaZo.Application.Controllers
 		/// <summary>
 		/// The stored rows are reloaded first. Then every stored location missing from the
 		/// selection is deleted, and every selected id not yet stored is inserted. The shared
-		/// editable row is reused as the parameter carrier for each call. After the loop,
-		/// LOCATION_ID holds the last id that was processed, not the full list.
+		/// editable row is reused as the parameter carrier for each call. Afterwards the full
+		/// selection is restored into LOCATION_ID.
 		/// </summary>
 		private void SaveInjuryLocation(object obj)
 		{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				Tables[TableStringDeclarations.PR_INJURY_LOCATION].IsStopRaiseChange = true;
+				string selectedLocationIds = Tables[TableStringDeclarations.PR_INJURY_LOCATION][ColumnStringDeclarations.LOCATION_ID].ToSafeString();
 				using (new Tracer("CCSCHPIController-SaveInjuryLocation"))
 				{
 					allInjuryLocations = ccschpiService.GetInjuryLocation(_model.ChartModel.ChartDetails.PRID);
@@ -807,6 +809,8 @@ namespace pelsaZo.Application.Controllers
 						}
 					});
 				}
+
+				Tables[TableStringDeclarations.PR_INJURY_LOCATION][ColumnStringDeclarations.LOCATION_ID] = selectedLocationIds;
 
 				Tables[TableStringDeclarations.PR_INJURY_LOCATION].IsStopRaiseChange = false;
 			}

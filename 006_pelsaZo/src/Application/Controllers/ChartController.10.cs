@@ -24,6 +24,8 @@ namespace pelsaZo.Application.Controllers
             // Only the caller that moves the counter from 0 to 1 saves. A save that overlaps a
             // running one is dropped, not queued. Every path still reaches the decrement below, so
             // the counter returns to 0.
+            try
+            {
             if (Interlocked.Increment(ref threadCount) == 1)
             {
                 // While a chart upload is in progress, nothing is written. The row is skipped, not
@@ -490,9 +492,13 @@ namespace pelsaZo.Application.Controllers
 
                 }
             }
-            // This decrement runs for skipped callers too. It pairs with their increment so the
-            // gate opens again once the running save ends.
-            Interlocked.Decrement(ref threadCount);
+            }
+            finally
+            {
+                // This decrement runs for skipped callers too. It pairs with their increment so the
+                // gate opens again once the running save ends.
+                Interlocked.Decrement(ref threadCount);
+            }
         }
 
         /// <summary>

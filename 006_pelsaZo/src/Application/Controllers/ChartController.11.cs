@@ -263,6 +263,8 @@ namespace pelsaZo.Application.Controllers
             // Only the call that raises the count from 0 to 1 does any work; a call that arrives
             // while another save is running skips the whole body and just decrements, so its
             // changes are not written by this call.
+            try
+            {
             if (Interlocked.Increment(ref threadCount) == 1)
             {
                 // While the chart is uploading nothing is written, but the summary views below are
@@ -439,9 +441,13 @@ namespace pelsaZo.Application.Controllers
                 }
                 RefreshTableViews();
             }
-            // The decrement runs on every path, including calls that did nothing, so the count
-            // returns to zero once all overlapping calls have left.
-            Interlocked.Decrement(ref threadCount);
+            }
+            finally
+            {
+                // The decrement runs on every path, including calls that did nothing, so the count
+                // returns to zero once all overlapping calls have left.
+                Interlocked.Decrement(ref threadCount);
+            }
         }
 
         /// <summary>

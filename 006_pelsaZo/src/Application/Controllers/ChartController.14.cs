@@ -84,6 +84,7 @@ namespace pelsaZo.Application.Controllers
 								// PTID becomes 0 rather than null, which marks the in-memory row
 								// as no longer tied to the deleted patient.
 								Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID] = 0;
+								Tables[TableStringDeclarations.PT_MAIN].IsStopRaiseChange = false;
 								ChartService.DeleteRow(TableStringDeclarations.PT_MAIN, $"{ColumnStringDeclarations.PTID}  = {ChartDetails.PTID}");
 							}
 						}

@@ -103,11 +103,12 @@ namespace pelsaZo.Application.Controllers
                     // services 1 keeps "2", and data points 6 gives "5" no matter what services
                     // holds.
                     string examconfig = "2";
-                    // int.Parse throws when the value is empty or not numeric. These rows are
-                    // expected to exist with numeric values, and AddDefaultTable creates blank
+                    // An empty or non-numeric value is read as 0. AddDefaultTable creates blank
                     // rows for TB_DATAPOINTS and SERVICES when they are absent.
-                    int dbDataPoints = int.Parse((Tables[TableStringDeclarations.TB_DATAPOINTS][ColumnStringDeclarations.DP_ASSESS_EXT]).ToSafeString());
-                    int dbServices = int.Parse(Tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_ASSESS_EXT].ToSafeString());
+                    int dbDataPoints;
+                    int.TryParse((Tables[TableStringDeclarations.TB_DATAPOINTS][ColumnStringDeclarations.DP_ASSESS_EXT]).ToSafeString(), out dbDataPoints);
+                    int dbServices;
+                    int.TryParse(Tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_ASSESS_EXT].ToSafeString(), out dbServices);
                     if (dbDataPoints == 2)
                     {
                         if (dbServices == 3 || dbServices == 4)
@@ -429,7 +430,7 @@ namespace pelsaZo.Application.Controllers
                     table["REC_COUNTRY"] = CADDetails.ReceivingCountry;
                     table["REC_ADDR"] = CADDetails.ReceivingAddress;
                     table["REC_CITY"] = CADDetails.ReceivingCity;
-                    table["REC_STATE"] = CADDetails.ReceivingCity;
+                    table["REC_STATE"] = CADDetails.ReceivingState;
                     table["REC_ZIP"] = CADDetails.ReceivingZip;
                     // The modified time uses local time, not UTC.
                     table["TS_MODIFIED"] = DateTime.Now;

@@ -449,9 +449,9 @@ namespace pelsaZo.Application.Controllers
         //converts string to DateTime?, it removes millisecond from string before trying to convert string to DateTime
         private DateTime? ValidateDataTime(string inputDateTime)
         {
-            // Any input longer than 18 characters loses its last 6 characters before parsing. For
+            // Any input longer than 19 characters loses its last 6 characters before parsing. For
             // example, a 25-character input keeps its first 19.
-            if (!string.IsNullOrEmpty(inputDateTime) && inputDateTime.Length > 18) // 18 is just the number of charaters of DateTime string when no millisecond
+            if (!string.IsNullOrEmpty(inputDateTime) && inputDateTime.Length > 19) // 19 is just the number of charaters of DateTime string when no millisecond
             {
                 inputDateTime = inputDateTime.Remove(inputDateTime.Length - 6);
             }

@@ -153,11 +153,11 @@ namespace pelsaZo.Application.Controllers
                     {
                         var currentPatientRow = ChartService.GetBlankTableRow(TableStringDeclarations.PR_REFREC);
 
-                        // Only PRID is excluded here, unlike the address and crew copies, which
-                        // also exclude the row id column. SQL_PR_REFREC_ID may therefore be
-                        // carried over from the source row before the save.
+                        // The source row id and PRID are excluded, as in the address and crew
+                        // copies, so the related report's own row is not overwritten.
                         ChartControllerHelper.UpdateTableRow(relatedPrimaryChartRow, currentPatientRow, new[]
                         {
+                            ColumnStringDeclarations.SQL_PR_REFREC_ID,
                             ColumnStringDeclarations.PRID
                         });
 

@@ -312,10 +312,10 @@ namespace pelsaZo.Application.Controllers
             try
             {
                 CallUpload();
-                // index counts IOException retries in CallUpload. When it equals
-                // UploadWaitAttempts, every retry has been used and the exception is stored for
-                // the caller. For example, with 3 attempts, the fourth IOException in a row ends
-                // the retries and sets the exception.
+                // index counts IOException retries in CallUpload. Once they are used up,
+                // CallUpload passes the IOException on to the catch below. index is never reset,
+                // so it can still equal UploadWaitAttempts here from an earlier upload, and the
+                // exception is then stored for the caller.
                 if (index > 0 && index == OptiMobileContext.Current.UploadWaitAttempts)
                 {
                     _uploadChartException = new Exception(MessageDeclarations.UploadPrintAvoidMessage);
@@ -413,8 +413,12 @@ namespace pelsaZo.Application.Controllers
                     index++;
                     // Each retry is a recursive call, so the stack depth is capped by
                     // UploadWaitAttempts. Once the attempts are used up, the IOException is
-                    // swallowed and the method returns normally.
+                    // passed on to the caller.
                     CallUpload();
+                }
+                else
+                {
+                    throw;
                 }
             }
         }

@@ -697,7 +697,7 @@ namespace pelsaZo.Application.Controllers
 
                 if (criteriaCompValue.Contains("[d]") || criteriaCompValue.Contains("[c]") || criteriaCompValue.Contains("[a]") || criteriaCompValue.Contains("[%]") || criteriaCompValue.Contains("%") || criteriaCompValue.Contains("_"))
                 {
-                    string pattern = "^" + criteriaCompValue.Replace("[d]", "[0-9]").Replace("[c]", "[a-zA-Z]").Replace("[a]", "[0-9a-zA-Z]").Replace("[%]", "").Replace("%", "").Replace("_", "[0-9a-zA-Z]");
+                    string pattern = "^" + criteriaCompValue.Replace("[d]", "[0-9]").Replace("[c]", "[a-zA-Z]").Replace("[a]", "[0-9a-zA-Z]").Replace("[%]", "").Replace("%", ".*").Replace("_", "[0-9a-zA-Z]");
 
                     if (!criteria.CompValue.ToSafeString().Contains("%"))
                     {
@@ -775,7 +775,7 @@ namespace pelsaZo.Application.Controllers
                     DateTime firstDate = new DateTime();
                     DateTime secondDate = new DateTime();
 
-                    if (!DateTime.TryParse(criteria.CompValue.ToString(), out date1))
+                    if (!DateTime.TryParse(criteria.CompValue.ToSafeString(), out date1))
                     {
                         GetDateFieldData(criteria, tables, ref firstDate, ref secondDate);
 

@@ -291,8 +291,8 @@ namespace pelsaZo.Application.Controllers
                     LogManager.GetLogger(LogType.FileOnly).Warn($"Chart# {_prid} was not successfully uploaded.");
                 }
 
-                // Left true when an exception is caught, so the processing indicator stays on
-                // after a failed upload; only the cursor is always restored.
+                // Also reset in the finally block, so the processing indicator and the cursor
+                // are restored after a failed upload as well.
                 _closeChartViewModel.IsProcessing = false;
             }
             catch (Exception exception)
@@ -307,6 +307,7 @@ namespace pelsaZo.Application.Controllers
             }
             finally
             {
+                _closeChartViewModel.IsProcessing = false;
                 Cursor.Current = Cursors.Default;
             }
         }

@@ -31,6 +31,7 @@ namespace pelsaZo.Application.Controllers
         private static int _threadCountForDataTable = 0;
         private readonly object lockObject = new object();
         private readonly object lockObjectPr_Factors = new object();
+        private int _prFactorsSaving = 0;
         private Timer _timer;
 
         private Dictionary<string, object> _localCriteria;
@@ -1693,7 +1694,10 @@ namespace pelsaZo.Application.Controllers
 
                 if (((TableRow)sender).TableName.Equals("PR_FACTORS"))
                 {
-                    _prFactorsQueue.Enqueue(sender);
+                    lock (lockObjectPr_Factors)
+                    {
+                        _prFactorsQueue.Enqueue(sender);
+                    }
                     if (_timer == null)
                     {
                         // PR_FACTORS changes go through a queue. The timer fires every 100 ms on a
@@ -1702,13 +1706,28 @@ namespace pelsaZo.Application.Controllers
                         _timer = new Timer((s) =>
                         {
                             // Runs on a timer thread, not the thread that enqueues.
-                            if (_prFactorsQueue != null && _prFactorsQueue.FirstOrDefault() != null && _prFactorsQueue.Count > 0)
+                            if (Interlocked.CompareExchange(ref _prFactorsSaving, 1, 0) != 0)
                             {
-                                var prFactors = _prFactorsQueue.Dequeue();
+                                return;
+                            }
+                            try
+                            {
+                                object prFactors = null;
+                                lock (lockObjectPr_Factors)
+                                {
+                                    if (_prFactorsQueue != null && _prFactorsQueue.Count > 0 && _prFactorsQueue.FirstOrDefault() != null)
+                                    {
+                                        prFactors = _prFactorsQueue.Dequeue();
+                                    }
+                                }
                                 if (prFactors is TableRow)
                                 {
                                     SaveDataTablePR_FactorsThread(prFactors);
                                 }
+                            }
+                            finally
+                            {
+                                Interlocked.Exchange(ref _prFactorsSaving, 0);
                             }
                         }, null, 100, 100);
                     }
@@ -1722,11 +1741,14 @@ namespace pelsaZo.Application.Controllers
 
                 // The timer is stopped and released only when a later change finds the queue
                 // already drained. A change that has just enqueued never meets this test.
-                if (_timer != null && _prFactorsQueue.FirstOrDefault() == null && _prFactorsQueue != null && _prFactorsQueue.Count == 0)
+                lock (lockObjectPr_Factors)
                 {
-                    _timer.Change(-1, -1);
-                    _timer.Dispose();
-                    _timer = null;
+                    if (_timer != null && _prFactorsQueue.FirstOrDefault() == null && _prFactorsQueue != null && _prFactorsQueue.Count == 0)
+                    {
+                        _timer.Change(-1, -1);
+                        _timer.Dispose();
+                        _timer = null;
+                    }
                 }
             }
         }

@@ -500,6 +500,7 @@ namespace pelsaZo.Application.Controllers
                 if (!isLoading)
                 {
                     SaveCrewUser(checkPreceptors, _crew1Id);
+                    GetCrew();
                     // When the same person already sits in another slot, that slot's preceptor
                     // status is carried over to this one. Only the first matching slot in the
                     // order 2, 3, 4 is used, and it only ever sets preceptor, never clears it.
@@ -550,6 +551,7 @@ namespace pelsaZo.Application.Controllers
                 if (!isLoading)
                 {
                     SaveCrewUser(checkPreceptors, _crew2Id);
+                    GetCrew();
                     if (crewViewModel.SelectedCrew1User != null && crewViewModel.SelectedCrew2User.Value.GetDecimal() == crewViewModel.SelectedCrew1User.Value.GetDecimal())
                     {
                         CheckForCrew2Preceptor(crewList.FirstOrDefault(c => c.Id == _crew1Id));
@@ -593,6 +595,7 @@ namespace pelsaZo.Application.Controllers
                 if (!isLoading)
                 {
                     SaveCrewUser(checkPreceptors, _crew3Id);
+                    GetCrew();
                     if (crewViewModel.SelectedCrew1User != null && crewViewModel.SelectedCrew3User.Value.GetDecimal() == crewViewModel.SelectedCrew1User.Value.GetDecimal())
                     {
                         CheckForCrew3Preceptor(crewList.FirstOrDefault(c => c.Id == _crew1Id));
@@ -636,6 +639,7 @@ namespace pelsaZo.Application.Controllers
                 if (!isLoading)
                 {
                     SaveCrewUser(checkPreceptors, _crew4Id);
+                    GetCrew();
                     if (crewViewModel.SelectedCrew1User != null && crewViewModel.SelectedCrew4User.Value.GetDecimal() == crewViewModel.SelectedCrew1User.Value.GetDecimal())
                     {
                         CheckForCrew4Preceptor(crewList.FirstOrDefault(c => c.Id == _crew1Id));
@@ -752,7 +756,7 @@ namespace pelsaZo.Application.Controllers
                 // unsaved ticks.
                 if (args.PropertyName == "IsCheckedCrew1Student" && !isCrew1Student)
                 {
-                    if (crewList.Where(c => c.Id != _crew1Id).Where(d => d.PS == _preceptor).Count() > 0)
+                    if (!crewViewModel.IsCheckedCrew1Student || crewList.Where(c => c.Id != _crew1Id).Where(d => d.PS == _preceptor).Count() > 0)
                     {
                         SavePS(_crew1Id, crewViewModel.IsCheckedCrew1Preceptor);
                     }
@@ -803,7 +807,7 @@ namespace pelsaZo.Application.Controllers
             {
                 if (args.PropertyName == "IsCheckedCrew2Student" && !isCrew2Student)
                 {
-                    if (crewList.Where(c => c.Id != _crew2Id).Where(d => d.PS == _preceptor).Count() > 0)
+                    if (!crewViewModel.IsCheckedCrew2Student || crewList.Where(c => c.Id != _crew2Id).Where(d => d.PS == _preceptor).Count() > 0)
                     {
                         SavePS(_crew2Id, crewViewModel.IsCheckedCrew2Preceptor);
                     }
@@ -840,7 +844,7 @@ namespace pelsaZo.Application.Controllers
             {
                 if (args.PropertyName == "IsCheckedCrew3Student" && !isCrew3Student)
                 {
-                    if (crewList.Where(c => c.Id != _crew3Id).Where(d => d.PS == _preceptor).Count() > 0)
+                    if (!crewViewModel.IsCheckedCrew3Student || crewList.Where(c => c.Id != _crew3Id).Where(d => d.PS == _preceptor).Count() > 0)
                     {
                         SavePS(_crew3Id, crewViewModel.IsCheckedCrew3Preceptor);
                     }
@@ -877,7 +881,7 @@ namespace pelsaZo.Application.Controllers
             {
                 if (args.PropertyName == "IsCheckedCrew4Student" && !isCrew4Student)
                 {
-                    if (crewList.Where(c => c.Id != _crew4Id).Where(d => d.PS == _preceptor).Count() > 0)
+                    if (!crewViewModel.IsCheckedCrew4Student || crewList.Where(c => c.Id != _crew4Id).Where(d => d.PS == _preceptor).Count() > 0)
                     {
                         SavePS(_crew4Id, crewViewModel.IsCheckedCrew4Preceptor);
                     }

@@ -33,6 +33,11 @@ namespace pelsaZo.Application.Controllers
         private static int threadCount;
 
         /// <summary>
+        /// Serializes table row saves
+        /// </summary>
+        private static readonly object saveTableRowLock = new object();
+
+        /// <summary>
         /// The tables
         /// </summary>
         private Dictionary<string, TableRow> _tables = new Dictionary<string, TableRow>();
@@ -1011,9 +1016,10 @@ namespace pelsaZo.Application.Controllers
             using (var blockingGate = _viewModel?.StateGateManager.GetChangedGate.CreateGate())
             {
                 blockingGate?.Wait();
-                // Only the caller that raises threadCount from 0 to 1 saves; a save that starts
-                // while another is running is skipped and only moves the counter up and down.
-                if (Interlocked.Increment(ref threadCount) == 1)
+                // Every caller raises threadCount; a save that starts while another is running
+                // waits for it to finish and then saves.
+                Interlocked.Increment(ref threadCount);
+                lock (saveTableRowLock)
                 {
                     if (obj == null)
                     {
@@ -1057,8 +1063,8 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                // Runs for both the saving caller and a skipped one, bringing the counter back
-                // toward 0 when no early return was taken.
+                // Runs for every caller, bringing the counter back toward 0 when no early
+                // return was taken.
                 Interlocked.Decrement(ref threadCount);
             }
         }

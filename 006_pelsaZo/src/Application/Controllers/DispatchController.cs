@@ -56,6 +56,7 @@ namespace pelsaZo.Application.Controllers
         private ICollectionView filterLookupValueForSearch;
         private readonly IMessenger messenger;
         private UnitSettingsController unitSettingController;
+        private bool chartSaved;
 
         private readonly IConnectionManager _connectionManager;
 
@@ -248,9 +249,9 @@ namespace pelsaZo.Application.Controllers
                     }
 
                     // UnitDetail and BaseDetail are dereferenced only when the matching filter is
-                    // active. A call without those details is shown when unfiltered, but it cannot
-                    // be evaluated against an active filter.
-                    return (string.IsNullOrEmpty(unitId) || f.UnitDetail.UnitId.ToSafeString().Equals(unitId)) && (string.IsNullOrEmpty(unitBaseId) || f.BaseDetail.BaseId.ToSafeString().Equals(unitBaseId));
+                    // active. A call without those details is shown when unfiltered and hidden
+                    // by an active filter.
+                    return (string.IsNullOrEmpty(unitId) || (f.UnitDetail != null && f.UnitDetail.UnitId.ToSafeString().Equals(unitId))) && (string.IsNullOrEmpty(unitBaseId) || (f.BaseDetail != null && f.BaseDetail.BaseId.ToSafeString().Equals(unitBaseId)));
                 };
 
                 // Both selections are set only after the filter and listeners are in place. The
@@ -353,12 +354,14 @@ namespace pelsaZo.Application.Controllers
                         // SaveChart must run before OpenChart, because OpenChart reads PRID and
                         // PTID from the prMain row that SaveChart filled and saved.
                         this.SaveChart(model);
-                        this.OpenChart();
+                        if (this.chartSaved)
+                            this.OpenChart();
                         return;
                     }
                 }
                 this.SaveChart(model);
-                this.OpenChart();
+                if (this.chartSaved)
+                    this.OpenChart();
             }
         }
 
@@ -547,6 +550,11 @@ namespace pelsaZo.Application.Controllers
             // prMain, both address rows and ptMain are passed together. prMain is also reused
             // afterwards, because the save is expected to populate its PRID and PTID.
             saveChart = this.dispatchService.SaveChart(prMain, prAddressRef, prAddressRec, ptMain);
+            this.chartSaved = saveChart;
+            if (!saveChart)
+            {
+                messageBoxService.ShowOk(StringDeclarations.Information, "The chart could not be saved.", CustomDialogIcon.Information);
+            }
             // Recommended facilities are looked up only for grids of at least 10 characters, which
             // matches the Substring in GetRecommendedFacilities. They are saved only when the
             // chart itself saved and the lookup returned rows.

@@ -27,7 +27,7 @@ namespace pelsaZo.Application.Controllers
         /// <summary>
         /// Image directory 
         /// </summary>
-        private string imageDirectory = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        private string imageDirectory = Path.GetDirectoryName(new System.Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
 
         /// <summary>
         /// Integer Id

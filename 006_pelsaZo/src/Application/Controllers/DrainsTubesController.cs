@@ -1,5 +1,6 @@
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
+using pelsaZo.Common.Logger;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.Framework;
@@ -19,10 +20,10 @@ namespace pelsaZo.Application.Controllers
     public class DrainsTubesController : Controller
     {
         /// <summary>
-        /// Static, so the counter is shared by every instance of this controller, and a save
-        /// running for one screen makes saves started by another screen skip.
+        /// Counts save requests for this instance only, so a save running for one screen does
+        /// not affect saves started by another screen.
         /// </summary>
-        private static int _threadCount;
+        private int _threadCount;
         private DrainsTubesViewModel _drainsTubesViewModel;
 
         private ISecondarySurveyService _secondarySurveyService;
@@ -141,13 +142,26 @@ namespace pelsaZo.Application.Controllers
         private void SaveTableRowThread(object obj)
         {
             // Only the first of any overlapping save threads writes; a save that starts while
-            // another is running is dropped, and the row reaches the store only when a later
-            // change starts a save after the counter is back to zero.
+            // another is running is counted, and the writing thread saves the row again until
+            // no requested save is left.
             if (Interlocked.Increment(ref _threadCount) == 1)
             {
-                _secondarySurveyService.SaveTableRow(Tables[TableStringDeclarations.PR_TUBES], TableStringDeclarations.PR_TUBES, TableStringDeclarations.SQL_PR_TUBES_ID, string.Empty);
+                int pending;
+                do
+                {
+                    pending = Volatile.Read(ref _threadCount);
+                    try
+                    {
+                        _secondarySurveyService.SaveTableRow(Tables[TableStringDeclarations.PR_TUBES], TableStringDeclarations.PR_TUBES, TableStringDeclarations.SQL_PR_TUBES_ID, string.Empty);
+                    }
+                    catch (Exception ex)
+                    {
+                        // The row is written again by the next save request.
+                        LogManager.GetLogger().Error(nameof(DrainsTubesController), ex);
+                    }
+                }
+                while (Interlocked.Add(ref _threadCount, -pending) != 0);
             }
-            _ = Interlocked.Decrement(ref _threadCount);
         }
     }
 }

@@ -341,7 +341,7 @@ namespace pelsaZo.Application.Controllers
         private void SetLabelText()
         {
             // An empty or null site label falls back to the fixed default text.
-            if (this.Tables.ContainsKey(TableStringDeclarations.SERVICES) && string.IsNullOrEmpty(this.Tables[TableStringDeclarations.SERVICES]["PR_LOCAL_ID_LABEL"].ToSafeString()))
+            if (!this.Tables.ContainsKey(TableStringDeclarations.SERVICES) || string.IsNullOrEmpty(this.Tables[TableStringDeclarations.SERVICES]["PR_LOCAL_ID_LABEL"].ToSafeString()))
             {
                 this.Tables[TableStringDeclarations.PR_MAIN][PropertyStringDeclarations.LOCALIDLABEL] = "Local ID:";
             }
@@ -353,7 +353,7 @@ namespace pelsaZo.Application.Controllers
             }
 
             // The same fallback rule as the local ID label applies to the dispatch ID label.
-            if (this.Tables.ContainsKey(TableStringDeclarations.SERVICES) && string.IsNullOrEmpty(this.Tables[TableStringDeclarations.SERVICES]["PR_DISPATCH_ID_LABEL"].ToSafeString()))
+            if (!this.Tables.ContainsKey(TableStringDeclarations.SERVICES) || string.IsNullOrEmpty(this.Tables[TableStringDeclarations.SERVICES]["PR_DISPATCH_ID_LABEL"].ToSafeString()))
             {
                 this.Tables[TableStringDeclarations.PR_MAIN][PropertyStringDeclarations.DISPATCHIDLABEL] = "Dispatch ID:";
             }

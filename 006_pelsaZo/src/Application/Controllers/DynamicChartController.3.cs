@@ -237,9 +237,8 @@ namespace pelsaZo.Application.Controllers
                     }
                 }
 
-                // Every control reaches the validation lookup here, because any control type
-                // differs from at least one of the three listed types.
-                if (c.DynamicControlDataType != ControlType.MultipleSelectionTextBox || c.DynamicControlDataType != ControlType.MultipleSelectionGridBox || c.DynamicControlDataType != ControlType.PertinentGridButton)
+                // Every control except the three listed types reaches the validation lookup here.
+                if (c.DynamicControlDataType != ControlType.MultipleSelectionTextBox && c.DynamicControlDataType != ControlType.MultipleSelectionGridBox && c.DynamicControlDataType != ControlType.PertinentGridButton)
                 {
                     OptiMobileContext.Current.ValidationController.GetValidationFieldForControl(c, viewModel, tableName, columnName);
                 }

@@ -23,6 +23,11 @@ namespace pelsaZo.Application.Controllers
         #region Private Members
 
         /// <summary>
+        /// Keeps every action button timer referenced so each keeps firing.
+        /// </summary>
+        private readonly List<Timer> _actionButtonTimers = new List<Timer>();
+
+        /// <summary>
         /// Gets the multi select text box controls.
         /// </summary>
         /// <param name="s">The xml element.</param>
@@ -270,8 +275,9 @@ namespace pelsaZo.Application.Controllers
                     // Each button whose quick action is found gets a timer that calls
                     // UpdateTimeSince with that button as state. The first call comes after one
                     // second and then every second, on a thread pool thread. The same field
-                    // receives a new timer on each pass.
+                    // receives a new timer on each pass, and every timer is also kept in a list.
                     _threadTimer = new Timer(new TimerCallback(UpdateTimeSince), item, 1000, 1000);
+                    _actionButtonTimers.Add(_threadTimer);
                     // The immediate call fills the "time since" display at once rather than
                     // leaving it empty until the first tick.
                     UpdateTimeSince(item);
@@ -280,6 +286,19 @@ namespace pelsaZo.Application.Controllers
             }
             return actionButtonControls;
 
+        }
+
+        /// <summary>
+        /// Stops the action button timers when the chart closes.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                _actionButtonTimers.ForEach(t => t.Dispose());
+                _actionButtonTimers.Clear();
+            }
+            base.Dispose(disposing);
         }
         /// <summary>
         /// Gets the check box controls.

@@ -35,7 +35,7 @@ namespace pelsaZo.Application.Controllers
                                  DynamicControlDataType = ControlType.Divider,
                                  ControlStyle = c.Attribute("ControlStyle").Value,
                                  Ordinal = Convert.ToInt32(c.Attribute("Ordinal").Value),
-                                 VisibleCollapsedPath = GetAttributeValue(s, "VisibleCollapsedPath"),
+                                 VisibleCollapsedPath = GetAttributeValue(c, "VisibleCollapsedPath"),
                                  VisibleCollapsedPropertyPath = GetAttributeValue(c, "VisibleCollapsedPropertyPath"),
                                  HighlightPropertyPath = GetAttributeValue(c, "HighlightPropertyPath")
                              }).ToList();

@@ -21,6 +21,7 @@ namespace pelsaZo.Application.Controllers
 
         private ObservableCollection<Crew> _chartCrewList;
         private DataTable _allUnitType;
+        [ThreadStatic]
         static string _emsproceduretext;
         private string _nemsisVersion;
         private const string _pagemetadata = "PageMetadata.xml";
@@ -82,8 +83,8 @@ namespace pelsaZo.Application.Controllers
         /// <returns></returns>
         public string GetEmsProcedureText(string codelist)
         {
-            // The field is static, so every controller instance shares this buffer; two calls
-            // running at once can mix their results.
+            // The field is thread-static, so each thread has its own buffer and calls running at
+            // once on different threads do not mix their results.
             _emsproceduretext = string.Empty;
             // Each code is matched against the HOSPUPDATEPROCEURES lookup, e.g. "3;7" gives
             // "Display3;Display7". Codes with no match are dropped silently, and a null codelist

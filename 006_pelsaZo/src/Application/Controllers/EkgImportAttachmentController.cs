@@ -287,20 +287,18 @@ namespace pelsaZo.Application.Controllers
 
                 if (imgBytes != null)
                 {
-                    // The match is case-sensitive, so a name ending in ".PDF" falls through to the
-                    // image branch.
-                    if (eia.Name.Contains(".pdf"))
+                    // The match ignores case, so a name ending in ".PDF" is also shown as a document.
+                    if (eia.Name.IndexOf(".pdf", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         // The temporary files are named after the attachment's file name, so two
                         // attachments with the same name share one preview file.
                         var pdfPath = AppDomain.CurrentDomain.BaseDirectory + "PdfTemp\\" + Path.GetFileName(eia.Name);
-                        var htmlPath = pdfPath.Replace(".pdf", ".html");
-                        // When the html wrapper already exists the PDF is not rewritten, so an
-                        // earlier file with the same name is shown instead of the newly fetched
-                        // bytes.
+                        var htmlPath = Path.ChangeExtension(pdfPath, ".html");
+                        // The PDF is always rewritten with the newly fetched bytes; the html
+                        // wrapper is only created when it does not already exist.
+                        File.WriteAllBytes(pdfPath, imgBytes);
                         if (!File.Exists(htmlPath))
                         {
-                            File.WriteAllBytes(pdfPath, imgBytes);
                             var myContent =
                                 "<html><body><iframe src=\"" + pdfPath + "\" scrolling=\"auto\" width=\"100%\" height=\"100%\"/></body></html>";
                             using (var fs = File.Create(htmlPath))

@@ -37,6 +37,7 @@ namespace pelsaZo.Application.Controllers
         private ObservableCollection<FilteredLookupValue> originalPertinentExtremitiesAssessments;
         private List<string> properties = new List<string>();
         private static int threadCount;
+        private static readonly object saveLock = new object();
         public ExtremitiesController(ISecondarySurveyService secondarySurveyService,
             ChartDetails chartDetails,
             ILookupService lookupService,
@@ -224,7 +225,7 @@ namespace pelsaZo.Application.Controllers
                 RemoveWeakEventListener(tables[TableStringDeclarations.PR_EXAM_EXTREMITIES_FINDINGS], OnChangedPR_Exam_Extremities_Findings, ColumnStringDeclarations.COMMENTS);
                 AddWeakEventListener(tables[TableStringDeclarations.PR_EXAM_EXTREMITIES_FINDINGS], OnChangedPR_Exam_Extremities_Findings, ColumnStringDeclarations.COMMENTS);
             }
-            // This scratch row is reused by both save methods. Every call overwrites the key,
+            // This scratch row is reused by the assessment save. Every call overwrites the key,
             // value, location and chart columns before each insert or delete.
             examTableRow = new Data.Repositories.TableRow(TableStringDeclarations.PR_EXAM);
 
@@ -394,11 +395,11 @@ namespace pelsaZo.Application.Controllers
                     if (!newValues.Any(n => n == r[ColumnStringDeclarations.EXAM_VALUE_ID].ToSafeString()) &&
                         r["SQL_PR_EXAM_NEGATIVE_ID"] != null)
                     {
-                        examTableRow["SQL_PR_EXAM_NEGATIVE_ID"] = r["SQL_PR_EXAM_NEGATIVE_ID"];
-                        examTableRow[ColumnStringDeclarations.EXAM_VALUE_ID] = r[ColumnStringDeclarations.EXAM_VALUE_ID];
-                        examTableRow[ColumnStringDeclarations.LOCATION_ID] = 10;
-                        examTableRow[ColumnStringDeclarations.PRID] = chartDetails.PRID;
-                        secondarySurveyService.DeleteRow(examTableRow, TableStringDeclarations.PR_EXAM_NEGATIVE);
+                        examTableNegativeRow["SQL_PR_EXAM_NEGATIVE_ID"] = r["SQL_PR_EXAM_NEGATIVE_ID"];
+                        examTableNegativeRow[ColumnStringDeclarations.EXAM_VALUE_ID] = r[ColumnStringDeclarations.EXAM_VALUE_ID];
+                        examTableNegativeRow[ColumnStringDeclarations.LOCATION_ID] = 10;
+                        examTableNegativeRow[ColumnStringDeclarations.PRID] = chartDetails.PRID;
+                        secondarySurveyService.DeleteRow(examTableNegativeRow, TableStringDeclarations.PR_EXAM_NEGATIVE);
                     }
                 });
 
@@ -407,12 +408,12 @@ namespace pelsaZo.Application.Controllers
                 if (!allExtremitiesNegativesecondarysurveyTable.Rows.Cast<DataRow>().Any(r => r[ColumnStringDeclarations.EXAM_VALUE_ID].ToSafeString() == v))
                 {
 
-                    examTableRow["SQL_PR_EXAM_NEGATIVE_ID"] = null;
-                    examTableRow[ColumnStringDeclarations.EXAM_VALUE_ID] = v;
-                    examTableRow[ColumnStringDeclarations.LOCATION_ID] = 10;
-                    examTableRow[ColumnStringDeclarations.PRID] = chartDetails.PRID;
-                    examTableRow["ASSESS_DT"] = DateTime.Now;
-                    secondarySurveyService.InsertRow(examTableRow, TableStringDeclarations.PR_EXAM_NEGATIVE);
+                    examTableNegativeRow["SQL_PR_EXAM_NEGATIVE_ID"] = null;
+                    examTableNegativeRow[ColumnStringDeclarations.EXAM_VALUE_ID] = v;
+                    examTableNegativeRow[ColumnStringDeclarations.LOCATION_ID] = 10;
+                    examTableNegativeRow[ColumnStringDeclarations.PRID] = chartDetails.PRID;
+                    examTableNegativeRow["ASSESS_DT"] = DateTime.Now;
+                    secondarySurveyService.InsertRow(examTableNegativeRow, TableStringDeclarations.PR_EXAM_NEGATIVE);
                 }
             });
 
@@ -443,13 +444,13 @@ namespace pelsaZo.Application.Controllers
         }
 
         /// <summary>
-        /// Only the first of overlapping save threads does any work: a thread that starts while
-        /// another save is still running finds the count above 1, skips the save and only
-        /// decrements, so that change is not written by this call.
+        /// Overlapping save threads run one at a time: a thread that starts while another save
+        /// is still running waits for it to finish, then saves the current value.
         /// </summary>
         private void SaveTableRowThread(object obj)
         {
-            if (Interlocked.Increment(ref threadCount) == 1)
+            Interlocked.Increment(ref threadCount);
+            lock (saveLock)
             {
                 if (obj != null && obj.ToSafeString() == TableStringDeclarations.PR_EXAM_EXTREMITIES)
                 {
@@ -476,7 +477,7 @@ namespace pelsaZo.Application.Controllers
 
                 }
             }
-            // The decrement runs on every path, including the skipped one, so the count returns to
+            // The decrement runs on every path, so the count returns to
             // zero once all threads have finished.
             Interlocked.Decrement(ref threadCount);
         }

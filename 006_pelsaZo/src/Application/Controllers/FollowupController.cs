@@ -621,7 +621,7 @@ namespace pelsaZo.Application.Controllers
                         if (_allOhioTriage.Rows.Cast<DataRow>().Where<DataRow>(r => r[ColumnStringDeclarations.ID].ToSafeString() == v).Count<DataRow>() == 0)
                         {
                             _tables[TableStringDeclarations.PR_EXT_EMSIRS2_TRIAGE_PRID][ColumnStringDeclarations.ID] = v;
-                            _tables[TableStringDeclarations.PR_EXT_EMSIRS2_TRIAGE_PRID][ColumnStringDeclarations.SQL_PR_HOSP_UPDATE_PROCEDURES_ID] = null;
+                            _tables[TableStringDeclarations.PR_EXT_EMSIRS2_TRIAGE_PRID][ColumnStringDeclarations.SQL_PR_EXT_EMSIRS2_TRIAGE_PRID_ID] = null;
                             _followupService.InsertOhioTriage(_tables[TableStringDeclarations.PR_EXT_EMSIRS2_TRIAGE_PRID]);
                         }
                     }

@@ -791,8 +791,11 @@ namespace pelsaZo.Application.Controllers
             if (IsMandatoryFieldsFilled())
             {
                 // RunWorkerAsync throws if the worker is still busy, so a second New Chart request
-                // must not arrive before the first finishes; IsNewChartEnabled is what keeps the
-                // button disabled meanwhile.
+                // that arrives before the first finishes is ignored.
+                if (_worker.IsBusy)
+                {
+                    return;
+                }
                 _worker.RunWorkerAsync(homeModel);
             }
             else

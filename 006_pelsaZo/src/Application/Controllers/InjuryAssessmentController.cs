@@ -225,7 +225,7 @@ namespace pelsaZo.Application.Controllers {
 
         /// <summary>
         /// Edits the first checked group. With nothing checked, it opens a new group whose Seq is
-        /// one past the number of listed groups. The list is reloaded after the screen call returns
+        /// one past the highest listed Seq. The list is reloaded after the screen call returns
         /// so the changes show.
         /// </summary>
         private void AddEditAssessmentCommand(InjuryAssessmentViewModel model) {
@@ -235,7 +235,8 @@ namespace pelsaZo.Application.Controllers {
                 injuryAssessmentGroups = itemsChecked[0];
             }
             else {
-                injuryAssessmentGroups.Seq = _injuryAssessmentViewModel.InjuryAssessmentsGroups.Count + 1;
+                injuryAssessmentGroups.Seq = _injuryAssessmentViewModel.InjuryAssessmentsGroups
+                    .Select(c => c.Seq).DefaultIfEmpty().Max() + 1;
             }
             lazySecondarySurveyController(_chartDetails, injuryAssessmentGroups).ShowAsMainWindow(parentWindow);
             UpdateInjuryAssessmentGroups();

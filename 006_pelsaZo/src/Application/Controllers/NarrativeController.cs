@@ -147,9 +147,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnValueChanged(object sender, PropertyChangedEventArgs args)
         {
-             // Each change starts its own thread, and the shared counter decides whether that
-             // thread saves.
-             new Thread(new ParameterizedThreadStart(SaveNarrativeRecordTableRowThread)).Start();
+             // Each change saves on the calling thread. The shared counter skips the nested calls
+             // raised by the save's own column writes.
+             SaveNarrativeRecordTableRowThread(null);
             model.ChartModel.OnChangeHighlightProperty(sender, args, _properties);
         }
 

@@ -40,6 +40,13 @@ namespace pelsaZo.Application.Controllers
             nemsisExportSettingsViewModel.ViewResultsCommand = new RelayCommand<NemsisExportSettingsViewModel>(o => { ViewResults(); });
             nemsisExportSettingsViewModel.VersionsAvailable = new NemsisExportService().GetAvailableVersions();
             nemsisExportSettingsViewModel.DatasetsAvailable = new List<string>();
+            nemsisExportSettingsViewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == "VersionValue")
+                {
+                    OnVersionChanged(nemsisExportSettingsViewModel.VersionValue);
+                }
+            };
 
             nemsisExportResultViewModel = resultViewModel;
             this.messageBoxService = messageBoxService;

@@ -189,6 +189,7 @@ namespace pelsaZo.Application.Controllers
                         neurological += row["EXAM_VALUE_ID"].ToSafeString() + ";";
                     }
                 });
+                _allPrAssessSelectData = _chartService.GetDataTable(TableStringDeclarations.PR_ASSESS_SELECT, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, chartDetails.PRID } });
                 _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.VALUEMENTAL] = mental;
                 // The OLD value is set to the same list, so the form starts with no pending
                 // difference.
@@ -746,9 +747,9 @@ namespace pelsaZo.Application.Controllers
             if (_tables.ContainsKey(TableStringDeclarations.TB_DATAPOINTS) &&
                 _tables[TableStringDeclarations.TB_DATAPOINTS][ColumnStringDeclarations.DP_RTSCALC].SafeConvert<decimal>() == 1)
             {
-                // Weighted RTS. For example, band 4 with BP 4 and resp 4 gives 0.38552 + 2.9304 +
-                // 1.1632 = 4.47912. The unweighted sum below would give 12.
-                rts = (rtsCalculated * 0.09638 + rtsBp * 0.7326 + rtsResp * 0.2908);
+                // Weighted RTS. For example, band 4 with BP 4 and resp 4 gives 3.7472 + 2.9304 +
+                // 1.1632 = 7.8408. The unweighted sum below would give 12.
+                rts = (rtsCalculated * 0.9368 + rtsBp * 0.7326 + rtsResp * 0.2908);
             }
             else
             {

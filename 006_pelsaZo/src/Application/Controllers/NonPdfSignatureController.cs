@@ -424,6 +424,7 @@ namespace pelsaZo.Application.Controllers
             if (signatureRowId.HasValue && signatureStrokeCollection != null && signatureStrokeCollection.Count == 0)
             {
                 _activityLogService.DeleteSignature(signatureRowId);
+                rowId = null;
             }
             else if (signatureStrokeCollection != null && signatureStrokeCollection.Count > 0)
             {

@@ -151,34 +151,40 @@ namespace pelsaZo.Application.Controllers
             // and SaveCommand again. Only the outermost call does the work; nested calls fall
             // through and only decrement. The counter is static, so it is shared by every open
             // instance of this controller.
-            if (Interlocked.Increment(ref threadCount) == 1)
+            try
             {
+                if (Interlocked.Increment(ref threadCount) == 1)
+                {
 
-                // PRID and SEQ are reset from the row that opened the dialog, so the save targets
-                // the same record that was loaded.
-                Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.PRID] = otherComplaint[ColumnStringDeclarations.PRID];
-                Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.SEQ] = otherComplaint[ColumnStringDeclarations.SEQ];
-                // The edited duration lives in the string column DURATIONNULLABLE, added when the
-                // row loads. It is copied back into DURATION as a nullable decimal before every
-                // save, so an empty field is stored as null rather than zero.
-                Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.DURATION] = Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.DURATIONNULLABLE].GetNullableDecimal();
-                // A blank or whitespace-only complaint is never saved. An autosave triggered by
-                // any edit also shows this warning while the complaint text is empty, and the
-                // dialog stays open.
-                if (String.IsNullOrWhiteSpace(Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.COMPLAINT].ToSafeString()))
-                {
-                    messageBoxService.ShowOk(@StringDeclarations.Information, MessageDeclarations.OtherComplaint, CustomDialogIcon.Warning);
-                }
-                else
-                {
-                    ccschpiService.SaveMainDetails(Tables[TableStringDeclarations.PR_COMPLAINT], ColumnStringDeclarations.SQL_PR_COMPLAINT_ID, TableStringDeclarations.PR_COMPLAINT, ColumnStringDeclarations.SQL_PR_COMPLAINT_ID);
-                    if (isSaveClose)
-                        model.Close();
+                    // PRID and SEQ are reset from the row that opened the dialog, so the save targets
+                    // the same record that was loaded.
+                    Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.PRID] = otherComplaint[ColumnStringDeclarations.PRID];
+                    Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.SEQ] = otherComplaint[ColumnStringDeclarations.SEQ];
+                    // The edited duration lives in the string column DURATIONNULLABLE, added when the
+                    // row loads. It is copied back into DURATION as a nullable decimal before every
+                    // save, so an empty field is stored as null rather than zero.
+                    Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.DURATION] = Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.DURATIONNULLABLE].GetNullableDecimal();
+                    // A blank or whitespace-only complaint is never saved. An autosave triggered by
+                    // any edit also shows this warning while the complaint text is empty, and the
+                    // dialog stays open.
+                    if (String.IsNullOrWhiteSpace(Tables[TableStringDeclarations.PR_COMPLAINT][ColumnStringDeclarations.COMPLAINT].ToSafeString()))
+                    {
+                        messageBoxService.ShowOk(@StringDeclarations.Information, MessageDeclarations.OtherComplaint, CustomDialogIcon.Warning);
+                    }
+                    else
+                    {
+                        ccschpiService.SaveMainDetails(Tables[TableStringDeclarations.PR_COMPLAINT], ColumnStringDeclarations.SQL_PR_COMPLAINT_ID, TableStringDeclarations.PR_COMPLAINT, ColumnStringDeclarations.SQL_PR_COMPLAINT_ID);
+                        if (isSaveClose)
+                            model.Close();
+                    }
                 }
             }
-            // Runs on both paths, so the counter returns to its earlier value after every call,
-            // including the nested ones that skipped the work.
-            Interlocked.Decrement(ref threadCount);
+            finally
+            {
+                // Runs on both paths, so the counter returns to its earlier value after every call,
+                // including the nested ones that skipped the work.
+                Interlocked.Decrement(ref threadCount);
+            }
         }
 
         private void CancelCommand()

@@ -105,8 +105,9 @@ namespace pelsaZo.Application.Controllers
                     {
                         agency.EmsName = agency.Name;
                     }
-                    // Every agency receives the SqlId of the last loaded detail with a positive
-                    // SqlId, so with several loaded rows they all map to the same record id.
+                    // An agency without its own SqlId takes the SqlId of a loaded detail that no
+                    // agency in the list holds, so a replaced agency updates its record and added
+                    // agencies are inserted.
                     if (_model.OtherEmsDetails.Any())
                     {
                         _lookupToSave = new ObservableCollection<object>(_model.OtherEmsDetails);
@@ -114,7 +115,7 @@ namespace pelsaZo.Application.Controllers
                         {
 
                             var sqlid = sqlId.SqlId;
-                            if (sqlid > 0)
+                            if (sqlid > 0 && agency.SqlId <= 0 && !modifiedRecord.Cast<OtherEmsDetail>().Any(a => a.SqlId == sqlid))
                             {
                                 agency.SqlId = sqlid.SafeConvert<int>();
                             }
@@ -320,7 +321,7 @@ namespace pelsaZo.Application.Controllers
         {
             // Search lists are rebuilt from the loaded data only before the first search; after
             // that the prior selection is reused so repeated searches keep earlier picks.
-            if (_tables[TableStringDeclarations.PR_OTHER_EMS].RowState != TableRowState.Updated)
+            if (_tables[TableStringDeclarations.PR_OTHER_EMS].RowState != TableRowState.Updated || _lookupForSearch == null)
             {
                 _lookupForSearch = new ObservableCollection<object>(_model.SearchOtherEmsDetails);
                 _lookupToSave = new ObservableCollection<object>(_model.OtherEmsDetails);

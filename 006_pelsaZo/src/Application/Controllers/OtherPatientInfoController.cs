@@ -22,7 +22,7 @@ namespace pelsaZo.Application.Controllers
     public class OtherPatientInfoController : Controller
     {
         private readonly Dictionary<string, ObservableCollection<object>> _lookups = new Dictionary<string, ObservableCollection<object>>();
-        private static int _threadCount=0;
+        private int _threadCount=0;
         private readonly ILookupService _lookupService;
         private readonly Func<OtherPatientInfoImmunization, TableRow, ChartDetails, ImmunizationPopupController>
             _lazyImmunizationPopupController;
@@ -242,25 +242,28 @@ namespace pelsaZo.Application.Controllers
             {
                 portalGate?.Wait();
                 // Only the thread that raises the counter from 0 to 1 saves; any change arriving
-                // while a save is in progress starts a thread that just increments and decrements,
-                // so that change is not saved by it and waits for the next property change.
+                // while a save is in progress just increments the counter, and the saving thread
+                // then saves again so that change is also written.
                 if (Interlocked.Increment(ref _threadCount) == 1)
                 {
-                    // A DBNull immune status is saved as -25 rather than null, so the update still
-                    // runs; only a true null from SafeConvert skips UpdatePTMain.
-                    var immune_status = (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.IMMUNE_STATUS].SafeConvert<object>()) == DBNull.Value ? (object)(-25) : Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.IMMUNE_STATUS].SafeConvert<object>();
-                    if (immune_status != null)
+                    do
                     {
-                        _otherPatientInfoService.UpdatePTMain(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID].SafeConvert<decimal>(),
-                            immune_status, Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.IMMUNE_INCOMPLETE_REASON].ToSafeString());
-                    }
+                        Interlocked.Exchange(ref _threadCount, 1);
+                        // A DBNull immune status is saved as -25 rather than null, so the update still
+                        // runs; only a true null from SafeConvert skips UpdatePTMain.
+                        var immune_status = (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.IMMUNE_STATUS].SafeConvert<object>()) == DBNull.Value ? (object)(-25) : Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.IMMUNE_STATUS].SafeConvert<object>();
+                        if (immune_status != null)
+                        {
+                            _otherPatientInfoService.UpdatePTMain(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID].SafeConvert<decimal>(),
+                                immune_status, Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.IMMUNE_INCOMPLETE_REASON].ToSafeString());
+                        }
 
-                    _otherPatientInfoService.SavePatientDetails(Tables[TableStringDeclarations.PR_PT_EMPLOYER], ColumnStringDeclarations.SQL_PR_PT_EMPLOYER_ID, TableStringDeclarations.PR_PT_EMPLOYER, ColumnStringDeclarations.SQL_PR_PT_EMPLOYER_ID);
+                        _otherPatientInfoService.SavePatientDetails(Tables[TableStringDeclarations.PR_PT_EMPLOYER], ColumnStringDeclarations.SQL_PR_PT_EMPLOYER_ID, TableStringDeclarations.PR_PT_EMPLOYER, ColumnStringDeclarations.SQL_PR_PT_EMPLOYER_ID);
+                    }
+                    // The saving thread alone decrements; a count left above zero means a change
+                    // arrived during the save. The counter belongs to this controller instance.
+                    while (Interlocked.Decrement(ref _threadCount) > 0);
                 }
-                // The decrement runs whether or not this thread saved, keeping the counter
-                // balanced; it is static, so every instance of this controller shares it and one
-                // chart's save can suppress another's.
-                Interlocked.Decrement(ref _threadCount);
             }
         }
 

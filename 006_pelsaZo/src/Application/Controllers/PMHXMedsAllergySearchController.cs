@@ -210,8 +210,9 @@ namespace pelsaZo.Application.Controllers
 
         public void SearchCommand(PMHXMedsAllergySearchViewModel model)
         {
-            // This applies the same Add-button rule as OnValueChanged, based on the current
-            // filtered count without refreshing the view first.
+            // This runs the search, then applies the same Add-button rule as OnValueChanged,
+            // based on the refreshed filtered count.
+            InvokeSearchPMHX();
             if ((this.filterLookupValueForSearch as System.Windows.Data.ListCollectionView).Count == 0)
             {
                 if (this.isOpenFromPriorMedication)
@@ -244,10 +245,13 @@ namespace pelsaZo.Application.Controllers
                 pMHXMedsAllergySearchViewModel.FilterLookupValue = string.Empty;
                 pMHXMedsAllergySearchViewModel.LookupForSearch = this.lookupForSearch;
                 filterLookupValueForSearch = CollectionViewSource.GetDefaultView(lookupForSearch);
-                // The filter built in AttachModel was moved onto filterLookupValueForSearchICD9
-                // when switching to the full list. It is copied back so the standard list keeps
-                // the same hide-picked and name-match rules.
-                filterLookupValueForSearch.Filter = filterLookupValueForSearchICD9.Filter;
+                // For ICD10, the filter built in AttachModel was moved onto
+                // filterLookupValueForSearchICD9 when switching to the full list. It is copied back
+                // so the standard list keeps the same hide-picked and name-match rules.
+                if (filterLookupValueForSearchICD9 != null)
+                {
+                    filterLookupValueForSearch.Filter = filterLookupValueForSearchICD9.Filter;
+                }
                 pMHXMedsAllergySearchViewModel.ICDContent = this._originalICDContent;
             }
             else

@@ -255,8 +255,8 @@ namespace pelsaZo.Application.Controllers
                 }
 
                 // This runs after the declined-field block, so for the home address the
-                // unknown-address flag always decides the final enabled state and overrides what
-                // was computed above.
+                // unknown-address flag decides the final enabled state, except that a declined
+                // home address stays locked.
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.UNK_ADDR].GetDecimal() == 1)
                 {
                     model.IsAddressUnknown = true;
@@ -266,8 +266,8 @@ namespace pelsaZo.Application.Controllers
                 else
                 {
                     model.IsAddressUnknown = false;
-                    model.IsHomeAddressEnabled = true;
-                    model.IsHomeAddressTexBoxEnabled = true;
+                    model.IsHomeAddressEnabled = !model.IsPRNEGATIVEApplied || string.IsNullOrEmpty(Convert.ToString(model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_HOME_ADDRESS][ColumnStringDeclarations.CODE]));
+                    model.IsHomeAddressTexBoxEnabled = model.IsHomeAddressEnabled;
                 }
 
                 model.IsVisibleSameResidence = !model.IsAddressUnknown;

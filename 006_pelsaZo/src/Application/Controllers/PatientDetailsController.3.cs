@@ -125,7 +125,7 @@ namespace pelsaZo.Application.Controllers
                     Ptid = this.patientsDetails.PTID,
                     EmailAddress = this.blankRowPrPTEMAIL["EMAIL"].ToSafeString(),
                     EmailTypeValue = !string.IsNullOrEmpty(this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].ToSafeString()) ? (decimal?)this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].SafeConvert<decimal>() : (decimal?)null,
-                    EmailType = this.model.Lookups[LookupStringDeclarations.EMAILTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].ToSafeString())).FirstOrDefault().SafeConvert<LookupValue>().Display
+                    EmailType = (this.model.Lookups[LookupStringDeclarations.EMAILTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].ToSafeString())).FirstOrDefault() as LookupValue)?.Display
                 };
 
                 // The email is only added to the in-memory collection here.
@@ -341,7 +341,7 @@ namespace pelsaZo.Application.Controllers
                     this.model.SelectedEmailDetail.EmailTypeValue = !string.IsNullOrEmpty(this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].ToSafeString()) ? (decimal?)this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].SafeConvert<decimal>() : (decimal?)null;
                     // The display text is the first EMAILTYPE lookup whose value string matches
                     // the type stored in the row.
-                    this.model.SelectedEmailDetail.EmailType = this.model.Lookups[LookupStringDeclarations.EMAILTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].ToSafeString())).FirstOrDefault().SafeConvert<LookupValue>().Display;
+                    this.model.SelectedEmailDetail.EmailType = (this.model.Lookups[LookupStringDeclarations.EMAILTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE].ToSafeString())).FirstOrDefault() as LookupValue)?.Display;
                 }
             }
         }
@@ -403,7 +403,7 @@ namespace pelsaZo.Application.Controllers
                     Ptid = this.patientsDetails.PTID,
                     PhoneNumber = this.blankRowPrPTPHONE["PHONE_NUMBER"].ToSafeString(),
                     PhoneTypeValue = !string.IsNullOrEmpty(this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].ToSafeString()) ? (decimal?)this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].SafeConvert<decimal>() : (decimal?)null,
-                    PhoneNumberType = this.model.Lookups[LookupStringDeclarations.PHONENUMBERTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].ToSafeString())).FirstOrDefault().SafeConvert<LookupValue>().Display
+                    PhoneNumberType = (this.model.Lookups[LookupStringDeclarations.PHONENUMBERTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].ToSafeString())).FirstOrDefault() as LookupValue)?.Display
                 };
 
                 this.model.CollectionPhone.Add(newPhoneDetail);
@@ -451,7 +451,7 @@ namespace pelsaZo.Application.Controllers
                 {
                     this.model.SelectedPhoneDetail.PhoneNumber = this.blankRowPrPTPHONE["PHONE_NUMBER"].ToSafeString();
                     this.model.SelectedPhoneDetail.PhoneTypeValue = !string.IsNullOrEmpty(this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].ToSafeString()) ? (decimal?)this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].SafeConvert<decimal>() : (decimal?)null;
-                    this.model.SelectedPhoneDetail.PhoneNumberType = this.model.Lookups[LookupStringDeclarations.PHONENUMBERTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].ToSafeString())).FirstOrDefault().SafeConvert<LookupValue>().Display;
+                    this.model.SelectedPhoneDetail.PhoneNumberType = (this.model.Lookups[LookupStringDeclarations.PHONENUMBERTYPE].Where(o => ((o as LookupValue).Value.ToSafeString() == this.blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3].ToSafeString())).FirstOrDefault() as LookupValue)?.Display;
                 }
             }
         }

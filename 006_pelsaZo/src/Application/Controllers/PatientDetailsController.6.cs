@@ -219,10 +219,9 @@ namespace pelsaZo.Application.Controllers
                         {
                             PatientUpdated = false;
                             addressUnknownChanged = true;
-                            // On No, the address checkbox is reset from IsNameUnknown, not from
-                            // its own previous value. addressUnknownChanged stops the resulting
-                            // change from asking again.
-                            if (model.IsNameUnknown)
+                            // On No, the address checkbox is put back to its previous value.
+                            // addressUnknownChanged stops the resulting change from asking again.
+                            if (!model.IsAddressUnknownChecked)
                             {
                                 model.IsAddressUnknownChecked = true;
                             }
@@ -403,7 +402,7 @@ namespace pelsaZo.Application.Controllers
         {
             Tables[TableStringDeclarations.PT_MAIN].IsStopRaiseChange = true;
             int value = 0;
-            int.TryParse(model.Tables[TableStringDeclarations.PT_MAIN].GetValue<LookupValue>("COUNTRYVALUE").Value.ToString(), out value);
+            int.TryParse(model.Tables[TableStringDeclarations.PT_MAIN].GetValue<LookupValue>("COUNTRYVALUE")?.Value?.ToString(), out value);
 
             // State and zip are cleared only for countries other than 0 and 1. County is always
             // cleared.
@@ -533,9 +532,9 @@ namespace pelsaZo.Application.Controllers
 
         private void updateHighlightingForCityStateZip()
         {
-            model.ChartModel.OnChangeHighlightProperty.Invoke(Tables[TableStringDeclarations.PT_MAIN], new PropertyChangedEventArgs(ColumnStringDeclarations.CITY), properties);
-            model.ChartModel.OnChangeHighlightProperty.Invoke(Tables[TableStringDeclarations.PT_MAIN], new PropertyChangedEventArgs(ColumnStringDeclarations.STATE), properties);
-            model.ChartModel.OnChangeHighlightProperty.Invoke(Tables[TableStringDeclarations.PT_MAIN], new PropertyChangedEventArgs(ColumnStringDeclarations.ZIP), properties);
+            model.ChartModel?.OnChangeHighlightProperty.Invoke(Tables[TableStringDeclarations.PT_MAIN], new PropertyChangedEventArgs(ColumnStringDeclarations.CITY), properties);
+            model.ChartModel?.OnChangeHighlightProperty.Invoke(Tables[TableStringDeclarations.PT_MAIN], new PropertyChangedEventArgs(ColumnStringDeclarations.STATE), properties);
+            model.ChartModel?.OnChangeHighlightProperty.Invoke(Tables[TableStringDeclarations.PT_MAIN], new PropertyChangedEventArgs(ColumnStringDeclarations.ZIP), properties);
         }
 
 

@@ -62,6 +62,10 @@ namespace pelsaZo.Application.Controllers
                     blankRowPrPTEMAIL["EMAIL"] = emailDetail.EmailAddress;
                     blankRowPrPTEMAIL[ColumnStringDeclarations.EMAIL_TYPE] = emailDetail.EmailTypeValue;
                     blankRowPrPTEMAIL[ColumnStringDeclarations.SQL_PR_PT_EMAIL_ID] = emailDetail.EmailDetailsId;
+                    Dictionary<string, object> emailParameters = new Dictionary<string, object>();
+                    emailParameters.Add(ColumnStringDeclarations.SQL_PR_PT_EMAIL_ID, emailDetail.EmailDetailsId);
+                    TableRow emailRow = patientInformationService.GetTableRow(TableStringDeclarations.PR_PT_EMAIL, emailParameters);
+                    blankRowPrPTEMAIL[ColumnStringDeclarations.SEQ] = emailRow.Value(ColumnStringDeclarations.SEQ);
                     patientInformationService.SavePatientDetails(blankRowPrPTEMAIL, ColumnStringDeclarations.SQL_PR_PT_EMAIL_ID, TableStringDeclarations.PR_PT_EMAIL);
                 }
             }
@@ -97,7 +101,7 @@ namespace pelsaZo.Application.Controllers
                     blankRowPrPTPHONE["PHONE_NUMBER"] = phonedetail.PhoneNumber.ToSafeString();
                     blankRowPrPTPHONE[ColumnStringDeclarations.NEMSIS3] = phonedetail.PhoneTypeValue;
                     blankRowPrPTPHONE[ColumnStringDeclarations.SQL_PR_PT_PHONE_ID] = phonedetail.PhoneDetailsId;
-                    // Unlike email updates, phone updates write the stored sequence back, so the
+                    // As with email updates, phone updates write the stored sequence back, so the
                     // ID column keeps its value.
                     blankRowPrPTPHONE[ColumnStringDeclarations.ID] = phonedetail.PhoneDetailsSeq;
                     patientInformationService.SavePatientDetails(blankRowPrPTPHONE, ColumnStringDeclarations.SQL_PR_PT_PHONE_ID, TableStringDeclarations.PR_PT_PHONE);

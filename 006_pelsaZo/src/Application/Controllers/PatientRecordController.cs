@@ -349,6 +349,11 @@ namespace pelsaZo.Application.Controllers
             Chart selectedChart = null;
             if (_patientRecordModel != null)
                 selectedChart = _patientRecordModel.SelectedChart;
+            if (selectedChart == null)
+            {
+                Open(selectedChart);
+                return;
+            }
             IsValidCrewMember(_patientRecordModel, selectedChart);
         }
         private void OpenMessage(PatientRecordsViewModel model)
@@ -697,7 +702,7 @@ namespace pelsaZo.Application.Controllers
         {
             if (model != null)
             {
-                if (model.Charts.Count(c => c.IsChecked) == 1 && !model.Charts[0].IsLocked)
+                if (model.Charts.Count(c => c.IsChecked) == 1 && !model.Charts.First(c => c.IsChecked).IsLocked)
                 {
                     return true;
                 }
@@ -1283,7 +1288,7 @@ namespace pelsaZo.Application.Controllers
             Chart selectedChart = null;
             if (_patientRecordModel != null)
             {
-                if (_patientRecordModel.Charts.Count(c => c.IsChecked) < 2)
+                if (_patientRecordModel.Charts.Count(c => c.IsChecked) < 2 && _patientRecordModel.SelectedChart != null)
                 {
                     selectedChart = _patientRecordModel.SelectedChart;
                     _patientRecordModel.Charts.Where(c => c.ChartId == selectedChart.ChartId).FirstOrDefault().IsChecked = true;
@@ -1292,7 +1297,8 @@ namespace pelsaZo.Application.Controllers
                     {
                         UploadChart(_patientRecordModel);
                         _patientRecordModel.Charts.Where(c => c.ChartId == selectedChart.ChartId).FirstOrDefault().IsChecked = false;
-                        SingleSignOn(selectedChart);
+                        if (selectedChart.IsLocked || !chartService.GetCharts.Any(c => c.ChartId == selectedChart.ChartId))
+                            SingleSignOn(selectedChart);
                     }
                     catch (Exception e)
                     {

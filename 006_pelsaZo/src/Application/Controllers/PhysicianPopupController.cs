@@ -160,10 +160,9 @@ namespace pelsaZo.Application.Controllers
         /// <param name="args">The <see cref="PropertyChangedEventArgs"/> instance containing the event data.</param>
         private void OnPhysicianTypeChanged(object source, PropertyChangedEventArgs args)
         {
-            // Assumes the current TYPE matches an entry in the loaded physician-type list. If it
-            // matches none, FirstOrDefault returns null and reading Display throws. The same
-            // happens if Display itself is null.
-            _model.IsOtherPhysicianEnable = _lookups[LookupStringDeclarations.PHYSICIANTYPE].Cast<LookupValue>().FirstOrDefault(l => l.Value.ToSafeString() == _tables[TableStringDeclarations.PT_MEDDETAILS][ColumnStringDeclarations.TYPE].ToSafeString()).Display.ToLower() == StringDeclarations.OtherSpeciality;
+            // If the current TYPE matches no entry in the loaded physician-type list, or the
+            // matching entry's Display is null, the field is treated as not "other".
+            _model.IsOtherPhysicianEnable = _lookups[LookupStringDeclarations.PHYSICIANTYPE].Cast<LookupValue>().FirstOrDefault(l => l.Value.ToSafeString() == _tables[TableStringDeclarations.PT_MEDDETAILS][ColumnStringDeclarations.TYPE].ToSafeString())?.Display?.ToLower() == StringDeclarations.OtherSpeciality;
             // Whenever the type moves away from "other", the free-text name is wiped. That way a
             // name typed for an earlier "other" choice is not saved with a regular type.
             if (!_model.IsOtherPhysicianEnable)

@@ -187,10 +187,15 @@ namespace pelsaZo.Application.Controllers
                         // index equal to UploadWaitAttempts means every retry after an IOException
                         // was used up. With zero attempts allowed, index stays 0 and no message is
                         // shown.
-                        if (this.index > 0 && this.index == OptiMobileContext.Current.UploadWaitAttempts)
+                        if (this.index > 0 && this.index == OptiMobileContext.Current.UploadWaitAttempts && string.IsNullOrEmpty(this.printPreviewViewModel.HtmlString))
                         {
-                            this.messageBoxService.ShowOk(StringDeclarations.Information, MessageDeclarations.UploadPrintAvoidMessage, CustomDialogIcon.Information);
-                            this.printPreviewViewModel.Close();
+                            (this.printPreviewViewModel.View as System.Windows.Window).Dispatcher.BeginInvoke(
+                                    DispatcherPriority.Background,
+                                    new Action(() =>
+                                    {
+                                        this.messageBoxService.ShowOk(StringDeclarations.Information, MessageDeclarations.UploadPrintAvoidMessage, CustomDialogIcon.Information);
+                                        this.printPreviewViewModel.Close();
+                                    }));
                         }
                     }
                     catch (Exception ex)

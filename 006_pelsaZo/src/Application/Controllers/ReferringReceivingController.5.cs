@@ -114,7 +114,7 @@ namespace pelsaZo.Application.Controllers
                     // facility record does not re-enter this handler or OnPRMAINChanged once per
                     // field. Every exit from this case must undo both steps, or the chart stops
                     // reacting to edits.
-                    var commonId = _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREF).GetValue<LookupValue>(PropertyStringDeclarations.OTHERLOCATIONREFVALUE).Value.GetDecimal();
+                    var commonId = (_model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREF).GetValue<LookupValue>(PropertyStringDeclarations.OTHERLOCATIONREFVALUE)?.Value).GetDecimal();
                     DataRow dr;
                     dr = _tbPraddress.Select().FirstOrDefault(r => r[ColumnStringDeclarations.COMMONID].ToSafeString() == commonId.ToSafeString());
                     if (dr != null)

@@ -109,8 +109,8 @@ namespace pelsaZo.Application.Controllers
         private void UpdateHospitalDetails(string tableName, string columnName)
         {
             // The change handler is detached while hospital columns are rewritten, so these edits
-            // do not re-enter this method. It is reattached at the end, but the early return below
-            // leaves it detached.
+            // do not re-enter this method. It is reattached at the end, and also before the early
+            // return below.
             RemoveWeakEventListener(_tables[tableName], OnHOSPITALREFERRINGChanged);
             string stateUniqueId = string.Empty;
             string countyUniqueId = string.Empty;
@@ -123,8 +123,8 @@ namespace pelsaZo.Application.Controllers
             string hospitalDesignationValue = _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_ID].ToSafeString();
             DataRow[] defaultHospitalCapability = hospDesignationTable.Rows.Cast<DataRow>().Where(r => r[ColumnStringDeclarations.HOSP_ID].GetDecimal().Equals(hospitalDesignationValue.GetDecimal())).ToArray();
             // This value comes from ToSafeString, which the null check never excludes, so this
-            // branch always runs. When ValidHospitalCapability is true the method returns here,
-            // skipping GPS, zip, property refresh and reattaching the handler.
+            // branch always runs. When ValidHospitalCapability is true the method reattaches the
+            // handler and returns here, skipping GPS, zip and property refresh.
             if (hospitalDesignationValue != null)
             {
                 string defaultValueHospital = GetDefaultHospitalCapabilities(defaultHospitalCapability);
@@ -137,7 +137,7 @@ namespace pelsaZo.Application.Controllers
                 {
                     SaveHospitalCapability(isDefaultHospitalCapabilityEmpty, defaultValueHospital);
                 }
-                else { return; }
+                else { AddWeakEventListener(_tables[tableName], OnHOSPITALREFERRINGChanged); return; }
             }
             // Changed for a defect 25912: evteZa: Cannot update data in the downstream Control Center if incident is closed with another system 
             if (tableName == TableStringDeclarations.HOSPITALREFERRING)
@@ -230,49 +230,60 @@ namespace pelsaZo.Application.Controllers
                 case "PR_MAIN":
                     lock (_lockPrmain)
                     {
-                        if (Interlocked.Increment(ref _threadCountPrmain) == 1)
+                        try
                         {
-                            CheckValidUsng("SCENEUSNG");
-                            CheckValidUsng("DESTUSNG");
-                            if (_tables.ContainsKey(TableStringDeclarations.SERVICES) && _lookups[LookupStringDeclarations.SCENEGRID].Count > 0 &&
-                                _tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_GRID_LOOKUP].GetDecimal() != 1 &&
-                                !_tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_GRID_LOOKUP].ToSafeString().Equals("0"))
+                            if (Interlocked.Increment(ref _threadCountPrmain) == 1)
                             {
+                                CheckValidUsng("SCENEUSNG");
+                                CheckValidUsng("DESTUSNG");
+                                if (_tables.ContainsKey(TableStringDeclarations.SERVICES) && _lookups[LookupStringDeclarations.SCENEGRID].Count > 0 &&
+                                    _tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_GRID_LOOKUP].GetDecimal() != 1 &&
+                                    !_tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_GRID_LOOKUP].ToSafeString().Equals("0"))
+                                {
 
-                                // The scene grid text is taken from the selected lookup value's
-                                // display, or set to null when no lookup value is selected. It is
-                                // written only when grid lookup is enabled, meaning neither 1 nor
-                                // "0".
-                                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SCENEGRID] = !(
-                                    _model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_MAIN)[PropertyStringDeclarations.SCENEGRIDREFVALUE] is LookupValue)
-                                    ? null
-                                    : (_model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_MAIN)[
-                                        PropertyStringDeclarations.SCENEGRIDREFVALUE] as LookupValue).Display;
+                                    // The scene grid text is taken from the selected lookup value's
+                                    // display, or set to null when no lookup value is selected. It is
+                                    // written only when grid lookup is enabled, meaning neither 1 nor
+                                    // "0".
+                                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SCENEGRID] = !(
+                                        _model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_MAIN)[PropertyStringDeclarations.SCENEGRIDREFVALUE] is LookupValue)
+                                        ? null
+                                        : (_model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_MAIN)[
+                                            PropertyStringDeclarations.SCENEGRIDREFVALUE] as LookupValue).Display;
+                                }
+                                // Scene and destination GPS are stored as "north,east" text, for
+                                // example "40.1,-75.2". Empty parts give ",".
+                                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SCENEGPS] =
+                                    string.Format("{0},{1}", _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HREFGPSN],
+                                        _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HREFGPSE]);
+                                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.DESTGPS] =
+                                    string.Format("{0},{1}", _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HRECGPSN],
+                                        _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HRECGPSE]);
+
+                                _referringReceivingService.SaveTableRow(_tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN,
+                                    ColumnStringDeclarations.SQL_PR_MAIN_ID, null);
+
+                                if (IsChangedLocation)
+                                {
+                                    UpdateChartTitleLocation();
+                                    IsChangedLocation = false;
+                                }
+                                UpdateDispatchInformation(TableStringDeclarations.PR_MAIN);
+                                RetrieveViews();
                             }
-                            // Scene and destination GPS are stored as "north,east" text, for
-                            // example "40.1,-75.2". Empty parts give ",".
-                            _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SCENEGPS] =
-                                string.Format("{0},{1}", _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HREFGPSN],
-                                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HREFGPSE]);
-                            _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.DESTGPS] =
-                                string.Format("{0},{1}", _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HRECGPSN],
-                                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.HRECGPSE]);
-
-                            _referringReceivingService.SaveTableRow(_tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN,
-                                ColumnStringDeclarations.SQL_PR_MAIN_ID, null);
-
-                            if (IsChangedLocation)
-                            {
-                                UpdateChartTitleLocation();
-                                IsChangedLocation = false;
-                            }
-                            UpdateDispatchInformation(TableStringDeclarations.PR_MAIN);
-                            RetrieveViews();
                         }
-                        // The decrement must run on every path, including the skipped one, or
-                        // later PR_MAIN saves would never pass the equals-one check. An exception
-                        // inside the block leaves the counter raised.
-                        Interlocked.Decrement(ref _threadCountPrmain);
+                        finally
+                        {
+                            // The decrement must run on every path, including the skipped one, or
+                            // later PR_MAIN saves would never pass the equals-one check. It runs
+                            // here so an exception inside the block also lowers the counter and
+                            // turns change events back on.
+                            Interlocked.Decrement(ref _threadCountPrmain);
+                            if (_tables.ContainsKey(TableStringDeclarations.PR_MAIN))
+                            {
+                                _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;
+                            }
+                        }
                     }
                     break;
                 case "PR_REFREC":

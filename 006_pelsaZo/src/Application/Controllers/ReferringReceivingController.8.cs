@@ -60,14 +60,15 @@ namespace pelsaZo.Application.Controllers
             _allHospitalCapability.Rows.Cast<DataRow>().ForEach(r =>
             {
                 // Stored rows whose ID is no longer in the list are deleted one by one. The
-                // designation on the main row is cleared and saved before each delete.
+                // designation on the main row is set to the first listed ID and saved before each
+                // delete.
                 if (hospitalCapability.All(n => n != r[ColumnStringDeclarations.ID].ToSafeString())
                     && r[ColumnStringDeclarations.SQL_PR_HOSPITAL_CAPABILITY_ID] != null)
                 {
                     _tables[TableStringDeclarations.PR_HOSPITAL_CAPABILITY][ColumnStringDeclarations.SQL_PR_HOSPITAL_CAPABILITY_ID] =
                         r[ColumnStringDeclarations.SQL_PR_HOSPITAL_CAPABILITY_ID];
                     _tables[TableStringDeclarations.PR_HOSPITAL_CAPABILITY][ColumnStringDeclarations.ID] = r[ColumnStringDeclarations.ID];
-                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_HOSP_DESIGNATION] = null;
+                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_HOSP_DESIGNATION] = hospitalCapability.FirstOrDefault();
                     _chartService.SaveTableRow(_tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN,
                         ColumnStringDeclarations.PRID,
                         ColumnStringDeclarations.SQL_PR_MAIN_ID);
@@ -86,8 +87,8 @@ namespace pelsaZo.Application.Controllers
                     _referringReceivingService.InsertHospitalCapability(_tables[TableStringDeclarations.PR_HOSPITAL_CAPABILITY]);
                     // The designation is always set to the first ID in the list, not the one just
                     // inserted. For example, with list "3,7" and only 7 new, the designation
-                    // becomes 3. If nothing is inserted, the designation stays null whenever a
-                    // delete ran.
+                    // becomes 3. If nothing is inserted, the designation keeps the value set by
+                    // the delete step.
                     firstHospitalCapability = hospitalCapability.FirstOrDefault();
                     _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_HOSP_DESIGNATION] = firstHospitalCapability != null ? firstHospitalCapability.ToSafeString() : null;
                     _chartService.SaveTableRow(_tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN,
@@ -146,7 +147,7 @@ namespace pelsaZo.Application.Controllers
                     _tables[TableStringDeclarations.PR_DESTINATION_BASIS][ColumnStringDeclarations.SQL_PR_DESTINATION_BASIS_ID] =
                         r[ColumnStringDeclarations.SQL_PR_DESTINATION_BASIS_ID];
                     _tables[TableStringDeclarations.PR_DESTINATION_BASIS][ColumnStringDeclarations.ID] = r[ColumnStringDeclarations.ID];
-                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.DEST_BASIS] = null;
+                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.DEST_BASIS] = destBasis.FirstOrDefault();
                     _chartService.SaveTableRow(_tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN,
                         ColumnStringDeclarations.PRID,
                         ColumnStringDeclarations.SQL_PR_MAIN_ID);

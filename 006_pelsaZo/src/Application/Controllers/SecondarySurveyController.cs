@@ -240,8 +240,11 @@ namespace pelsaZo.Application.Controllers
                     }
 
                     var currentAssessment = ValidateFilteredCmdFacAndValue(bodyArea);
-                    currentAssessment.NotPresent = 1;
-                    currentAssessment.Present = 0;
+                    if (currentAssessment != null)
+                    {
+                        currentAssessment.NotPresent = 1;
+                        currentAssessment.Present = 0;
+                    }
                     assessment.Assessment.Add(currentAssessment);
 
                     if (isNewAssessment)
@@ -700,6 +703,11 @@ namespace pelsaZo.Application.Controllers
 
 				foreach (FilteredLookupValue lookupValue in assessment.Assessment)
 				{
+					if (lookupValue == null)
+					{
+						continue;
+					}
+
 					lookupValue.Seq = assessment.Seq;
 
 					if (viewModel.IsPRNEGATIVEApplied && lookupValue.NotPresent > 0)

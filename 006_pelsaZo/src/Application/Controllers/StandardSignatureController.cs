@@ -624,6 +624,10 @@ namespace pelsaZo.Application.Controllers
                     ms.Close();
                 }
             }
+            else
+            {
+                this._Tables[TableStringDeclarations.PR_FORM_STANDARD_SIG][ColumnStringDeclarations.SIGNATURE] = null;
+            }
             this._Tables[TableStringDeclarations.PR_FORM_STANDARD_SIG]["SQL_PR_FORM_STANDARD_SIG_ID"] = null;
             this._Tables[TableStringDeclarations.PR_FORM_STANDARD_SIG]["MARK"] = null;
             this._Tables[TableStringDeclarations.PR_FORM_STANDARD_SIG]["TITLE"] = null;

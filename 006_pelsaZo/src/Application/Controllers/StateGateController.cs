@@ -14,6 +14,7 @@ namespace pelsaZo.Application.Controllers
         private readonly ILog _log;
         private readonly ConcurrentDictionary<string, StateBlockingGate> _concurrentActions;
         private readonly ManualResetEvent _lockSaveEvent;
+        private readonly object _countLock = new object();
         //This is the guy who tricks the system to wait until a gate is open.
         public ManualResetEvent WaitForReady { get; set; }
         public CounterChangeEvent OnCounterChangeEvent;
@@ -56,11 +57,14 @@ namespace pelsaZo.Application.Controllers
             {
                 throw new Exception("StateBockingGet " + blockingGate.Key + " was not added and is not being monitored.");
             }
-            if (OnCounterChangeEvent != null)
+            lock (_countLock)
             {
-                // Reports the new count so StateGateManager can switch which gate kind may
-                // proceed.
-                OnCounterChangeEvent(_concurrentActions.Count);
+                if (OnCounterChangeEvent != null)
+                {
+                    // Reports the new count so StateGateManager can switch which gate kind may
+                    // proceed.
+                    OnCounterChangeEvent(_concurrentActions.Count);
+                }
             }
             return blockingGate;
         }
@@ -70,9 +74,12 @@ namespace pelsaZo.Application.Controllers
             // Removing a missing key is ignored, so disposing a gate twice is harmless, but the
             // count is still reported.
             _concurrentActions.TryRemove(key, out _);
-            if (OnCounterChangeEvent != null)
+            lock (_countLock)
             {
-                OnCounterChangeEvent(_concurrentActions.Count);
+                if (OnCounterChangeEvent != null)
+                {
+                    OnCounterChangeEvent(_concurrentActions.Count);
+                }
             }
         }
 

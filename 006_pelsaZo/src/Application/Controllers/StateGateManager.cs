@@ -17,6 +17,7 @@ namespace pelsaZo.Application.Controllers
         private readonly ILog _log;
         private ManualResetEvent _completeResetEvent = new ManualResetEvent(false);
         private CurrentState state;
+        private readonly object _stateLock = new object();
         public int ActivityController { get; private set; }
         public int ValidationsCounter { get; private set; }
         public StateGateController GetChangedGate { get { return _activityGateController; } }
@@ -98,13 +99,19 @@ namespace pelsaZo.Application.Controllers
         }
         private void ActionCounterChangeEvent(int counter)
         {
-            ActivityController = counter;
-            SetState(ActivityController, ValidationsCounter);
+            lock (_stateLock)
+            {
+                ActivityController = counter;
+                SetState(ActivityController, ValidationsCounter);
+            }
         }
         private void ValidationCounterChangeEvent(int counter)
         {
-            ValidationsCounter = counter;
-            SetState(ActivityController, ValidationsCounter);
+            lock (_stateLock)
+            {
+                ValidationsCounter = counter;
+                SetState(ActivityController, ValidationsCounter);
+            }
         }
 
 

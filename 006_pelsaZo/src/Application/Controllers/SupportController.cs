@@ -81,6 +81,8 @@ namespace pelsaZo.Application.Controllers
             // Disabling the button before the model null check means a null model throws here.
             model.SubmitButtonEnabled = false;
 
+            try
+            {
             if (model != null && model.SupportDetail != null && 
                 model.SupportDetail.ContactOption != null && !string.IsNullOrEmpty(model.SupportDetail.QuestionOrProblem))
             {
@@ -88,8 +90,7 @@ namespace pelsaZo.Application.Controllers
                 if (supportService.SaveSupportTicket(OptiMobileContext.Current.CurrentUser, model.SupportDetail))
                 {
                     var deviceId = string.Empty;
-                    // With no machine id the ticket is not sent, and the exception leaves the
-                    // submit button disabled.
+                    // With no machine id the ticket is not sent.
                     if (!meldaRel.Communications.TryGetMachineId(_connectionManager, out deviceId))
                     {
                         throw new meldaRel.ComCommunicationsException(
@@ -129,8 +130,16 @@ namespace pelsaZo.Application.Controllers
             }
             else
                 model.ConfirmationMessage = MessageDeclarations.SubmitTicketFailed;
-
-            model.SubmitButtonEnabled = true;
+            }
+            catch (Exception ex)
+            {
+                LogManager.GetLogger(LogType.Error).Error("SubmitTicket", ex);
+                model.ConfirmationMessage = MessageDeclarations.SubmitTicketFailed;
+            }
+            finally
+            {
+                model.SubmitButtonEnabled = true;
+            }
         }
 
         /// <summary>

@@ -27,10 +27,10 @@ namespace pelsaZo.Application.Controllers
         private IChartService chartService;
         private AuditController audit;
         /// <summary>
-        /// Shared by all instances, so a save in progress for one dialog causes saves from another
-        /// dialog to be skipped too.
+        /// Shared by all instances; counts saves running or waiting across all dialogs.
         /// </summary>
         private static int threadCount = 0;
+        private static readonly object saveLock = new object();
         private ILookupService lookupService;
         private IMessenger messenger;
 
@@ -348,8 +348,9 @@ namespace pelsaZo.Application.Controllers
             // The initial save runs synchronously on the calling thread, after the custom-time
             // labels have been written into PR_MAIN above.
             SaveTableRowThread(prmain);
-            // This adds the same handler again right after the remove/add pair above, without a
-            // matching remove in between.
+            // The handler is removed and added again after the initial save so only one
+            // subscription remains.
+            RemoveWeakEventListener(prmain, OnChangedPrmain);
             AddWeakEventListener(prmain, OnChangedPrmain);
         }
 
@@ -432,8 +433,9 @@ namespace pelsaZo.Application.Controllers
                     // PR_MAIN.
                     Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.DT_INJURY] = string.Empty;
                     model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).RaisePropertyChangedEvent(ColumnStringDeclarations.DT_INJURY);
-                    // Adds the PR_MAIN listener without removing first, so each call here can add
-                    // another subscription.
+                    // The PR_MAIN listener is removed before being added so only one subscription
+                    // remains.
+                    RemoveWeakEventListener(Tables[TableStringDeclarations.PR_MAIN], OnChangedPrmain);
                     AddWeakEventListener(Tables[TableStringDeclarations.PR_MAIN], OnChangedPrmain);
                 }
             }
@@ -1154,8 +1156,8 @@ namespace pelsaZo.Application.Controllers
             CalculateMileage(args.PropertyName.ToUpper());
             Tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;
             // The save runs on a new thread per change, so rapid edits start several threads; the
-            // counter in SaveTableRowThread lets only one of them write at a time and the rest
-            // return without saving.
+            // lock in SaveTableRowThread lets only one of them write at a time and the rest wait
+            // their turn.
             new Thread(SaveTableRowThread).Start(TableStringDeclarations.PR_MAIN);
             model.ChartModel.OnChangeHighlightProperty(sender, args, properties);
             // Only the receiving-arrival time is forwarded to the signatures controller; other
@@ -1260,12 +1262,11 @@ namespace pelsaZo.Application.Controllers
             using (var stateGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
                 stateGate?.Wait();
-                // Only the first thread to enter saves; a thread that arrives while another holds
-                // the count skips the save entirely rather than queueing, so the row written is
-                // whatever state PR_MAIN has at the moment the winning thread reads it. The
-                // decrement runs in every case so the count returns to zero once all entrants
-                // leave.
-                if (Interlocked.Increment(ref threadCount) == 1)
+                // One thread saves at a time; a thread that arrives while another is saving waits
+                // and then saves the current state of PR_MAIN. The decrement runs in every case so
+                // the count returns to zero once all entrants leave.
+                Interlocked.Increment(ref threadCount);
+                lock (saveLock)
                 {
                     chartService.SaveTableRow(Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.SQL_PR_MAIN_ID, string.Empty);
                     UpdateAssociatedPatientsDetails(Tables[TableStringDeclarations.PR_MAIN]);

@@ -923,6 +923,7 @@ namespace pelsaZo.Application.Controllers
                 // the finally block.
                 chartService.CloseConnection();
                 xmlDoc = null;
+                index = 0;
                 GetXmlDocument();
                 // This message appears only when every retry ran out.
                 if (index > 0 && index == OptiMobileContext.Current.UploadWaitAttempts)
@@ -1436,8 +1437,8 @@ namespace pelsaZo.Application.Controllers
             // The length unit defaults to inches.
             toolboxViewModel.BroselowTool.SelectedLengthUnit = toolboxViewModel.BroselowTool.LengthUnitLookup.FirstOrDefault(l => l.Display.Equals("inches",
                 StringComparison.InvariantCultureIgnoreCase));
-            // The weight unit ends as Kg, whatever unit the patient row held.
-            toolboxViewModel.BroselowTool.SelectedWeightUnit = toolboxViewModel.BroselowTool.WeightUnitLookup.FirstOrDefault(l => l.Display.Equals("Kg", StringComparison.InvariantCultureIgnoreCase));
+            // The weight unit keeps the patient row's unit, and falls back to Kg when none matched.
+            toolboxViewModel.BroselowTool.SelectedWeightUnit = toolboxViewModel.BroselowTool.SelectedWeightUnit ?? toolboxViewModel.BroselowTool.WeightUnitLookup.FirstOrDefault(l => l.Display.Equals("Kg", StringComparison.InvariantCultureIgnoreCase));
         }
 
         private bool CanBroselowClearCommand(BroselowToolViewModel model)

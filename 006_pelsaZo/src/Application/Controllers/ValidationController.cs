@@ -17,9 +17,8 @@ namespace pelsaZo.Application.Controllers
     public class ValidationController
     {
         /// <summary>
-        /// Static, so records outlive each controller instance. BuildValidationSummary only
-        /// appends, so loading the rules again adds duplicate records, and FirstOrDefault lookups
-        /// then update only the first one.
+        /// Static, so records outlive each controller instance. BuildValidationSummary clears
+        /// and rebuilds them each time the rules are loaded.
         /// </summary>
         private static readonly List<ValidationSummaryRecord> ValidationSummaryRecords = [];
 
@@ -484,18 +483,18 @@ namespace pelsaZo.Application.Controllers
                         return value.ToSafeString().Equals(validationAction.Value);
                     case RuleOperations.NotEquals:
                         return !value.ToSafeString().Equals(validationAction.Value);
-                    // Passes when any comma-separated part of the value is a substring of the rule
-                    // value. For example, "1" is found in "10,12".
+                    // Passes when any comma-separated part of the value is one of the
+                    // comma-separated codes in the rule value. For example, "1" is not in "10,12".
                     case RuleOperations.In:
                         return value
                             .ToSafeString()
                             .Split(',')
-                            .Any(x => validationAction.Value.Contains(x));
+                            .Any(x => validationAction.Value.Split(',').Contains(x));
                     case RuleOperations.NotIn:
                         return !value
                             .ToSafeString()
                             .Split(',')
-                            .Any(x => validationAction.Value.Contains(x));
+                            .Any(x => validationAction.Value.Split(',').Contains(x));
                     case RuleOperations.Like:
                         return DataRuleValidators.LikeOperatorValidator(value.ToSafeString(), validationAction);
                     case RuleOperations.NotLike:
@@ -516,6 +515,7 @@ namespace pelsaZo.Application.Controllers
         private void BuildValidationSummary()
         {
             _requiredTables.Clear();
+            ValidationSummaryRecords.Clear();
             foreach (var validationField in _validationFields.Values)
             {
                 // Keeps one entry per table name, in first-seen order.

@@ -148,7 +148,6 @@ namespace pelsaZo.Application.Controllers
             visitalModel.IsAPGAREnable = string.IsNullOrEmpty(apgarnegative.ToSafeString());
             if (!string.IsNullOrEmpty(apgarnegative.ToSafeString()))
             {
-                Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, null);
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("APPEARANCEVALUE", null);
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("PULSEVALUE", null);
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("IRRITABILITYVALUE", null);

@@ -118,6 +118,7 @@ namespace pelsaZo.Application.Controllers
             Tables[TableStringDeclarations.PR_VITALS] = _vitalService.GetEditableVitals(eventId);
             Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.PRID] = prid;
             Tables[TableStringDeclarations.PT_NEONATAL] = _vitalService.GetNeonatal(patientId);
+            Tables[TableStringDeclarations.PT_NEONATAL][ColumnStringDeclarations.PTID] = patientId;
             // An event id of zero means a new vitals entry, so the neonatal timestamp is stamped
             // with the current time; existing events keep their stored time.
             if (eventId == decimal.Zero)
@@ -425,16 +426,17 @@ namespace pelsaZo.Application.Controllers
         {
             var backup = new List<LookupValue>();
             if (_sedationController != null && _sedationController.model.SelectedItems.Count > 0)
-                backup = _sedationController.model.SelectedItems;
+                backup = new List<LookupValue>(_sedationController.model.SelectedItems);
 
             _sedationController = _lazyLoadSedationController(_chartDetails);
 
-            // Backed-up selections are added only when the new controller already has selections
-            // of its own.
+            // Backed-up selections are added to the new controller unless it already holds
+            // them.
             if (backup.Count > 0)
-                if (_sedationController != null && _sedationController.model.SelectedItems.Count > 0)
+                if (_sedationController != null)
                     foreach (var loc in backup)
-                        _sedationController.model.SelectedItems.Add(loc);
+                        if (!_sedationController.model.SelectedItems.Contains(loc))
+                            _sedationController.model.SelectedItems.Add(loc);
 
 
             // The shown scale entries are narrowed to those whose Id matches the Value of a

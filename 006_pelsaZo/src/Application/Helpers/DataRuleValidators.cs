@@ -28,21 +28,18 @@ namespace pelsaZo.Application.Helpers
             if (validationAction.Value.Contains("[d]") || validationAction.Value.Contains("[c]") || validationAction.Value.Contains("[a]") || validationAction.Value.Contains("[%]") || validationAction.Value.Contains("%") || validationAction.Value.Contains("_"))
             {
                 // Tokens become regex classes: "[d]" a digit, "[c]" a letter, "[a]" a letter or
-                // digit, "_" one letter or digit; "%" and "[%]" are dropped. Other regex
+                // digit, "_" one letter or digit; "%" and "[%]" match any run. Other regex
                 // characters in the value are not escaped, so they keep their regex meaning.
                 // Example: "[d][d]-[c]" becomes "^[0-9][0-9]-[a-zA-Z]$".
                 var prepareData = "^" + validationAction.Value.Replace("[d]", "[0-9]")
                       .Replace("[c]", "[a-zA-Z]")
                       .Replace("[a]", "[0-9a-zA-Z]")
-                      .Replace("[%]", string.Empty)
-                      .Replace("%", string.Empty)
+                      .Replace("[%]", ".*")
+                      .Replace("%", ".*")
                       .Replace("_", "[0-9a-zA-Z]");
-                // With no "%" the pattern is anchored at both ends, so "[d][d]" rejects "123"; any
-                // "%" leaves only the start anchored, so "12%" accepts "123".
-                if (!validationAction.Value.Contains("%"))
-                {
-                    prepareData += "$";
-                }
+                // The pattern is anchored at both ends, so "[d][d]" rejects "123"; a trailing
+                // "%" matches any run up to the end, so "12%" accepts "123".
+                prepareData += "$";
                 // Case-sensitive, unlike the not-like check.
                 isValidData = System.Text.RegularExpressions.Regex.IsMatch(validatingString, prepareData);
             }

@@ -139,9 +139,9 @@ namespace pelsaZo.Application
             // A body is written only for POST or PATCH; PostData on GET is ignored.
             if (!string.IsNullOrEmpty(PostData) && (Method == HttpVerb.POST || Method == HttpVerb.PATCH))
             {
-                // ISO-8859-1 maps each char to one byte, so Length equals the string length, e.g.
-                // "é" gives 1 byte; characters outside Latin-1 are replaced.
-                var bytes = Encoding.GetEncoding("iso-8859-1").GetBytes(PostData);
+                // UTF-8 may use several bytes per char, so Length is the byte count, e.g.
+                // "é" gives 2 bytes; all characters are preserved.
+                var bytes = Encoding.UTF8.GetBytes(PostData);
                 request.ContentLength = bytes.Length;
 
                 using (var writeStream = request.GetRequestStream())

@@ -41,7 +41,7 @@ namespace pelsaZo.Application.Services
                 // filled in.
                 if ((ZipCodeList != null && ZipCodeList.Count() >= 2))
                 {
-                    zipCode = ZipCodeList[1].GetDecimal().ToSafeString().Trim();
+                    zipCode = ZipCodeList[1].ToSafeString().Trim();
                 }
             }
         }

@@ -273,10 +273,14 @@ namespace pelsaZo.Application.Services
             // Each present time is compared with the last present time before it, and empty times
             // are skipped. For example, with Received 10:00, Dispatched empty and EnRoute 09:58,
             // EnRoute is checked against Received and fails.
+            if (nextDate == null)
+            {
+                nextDate = DateTime.MinValue;
+            }
             if (valid && enroute != null)
             {
-                // If none of Received, Notified or Dispatched is set, nextDate is null, and .Value
-                // throws for the first present time from here on.
+                // If none of Received, Notified or Dispatched is set, nextDate starts at the
+                // earliest possible time, so the first present time from here on passes.
                 if (ChartControllerHelper.CompareDateValidation(pelsaZo.Framework.Dynamic.Views.DataValidationCompareOperator.LessThen, enroute.Value, nextDate.Value, 3 - 3))
                 {
                     valid = false;
@@ -587,7 +591,7 @@ namespace pelsaZo.Application.Services
                                         new Dictionary<string, object> { { "PRID", prid } });
                 var usersWhoSigned = new List<decimal>();
                 // Every signature row is counted, including several from one user or from users
-                // not on the crew. The counts below compare totals only and do not check who
+                // not on the crew. Settings 2, 4 and 5 compare totals only and do not check who
                 // signed.
                 eSignatures.ToList().ForEach(r => usersWhoSigned.Add(r["USER_ID"].GetDecimal()));
 
@@ -643,8 +647,8 @@ namespace pelsaZo.Application.Services
                         }
                         break;
                     case 3: // This is setting, all required crew must electronically sign
-                        // This uses the same count rule with a cap of 4, the number of crew slots.
-                        if (usersWhoSigned.Count < 4 && reqCrewChartSign.Count > usersWhoSigned.Count)
+                        // Every required crew member must have a signature of their own.
+                        if (reqCrewChartSign.Any(u => !usersWhoSigned.Contains(u)))
                         {
                             summaryRecord.Message = "All required crew must electronically sign";
                         }
@@ -675,7 +679,7 @@ namespace pelsaZo.Application.Services
                 var prRow = chartService.GetTableRow(TableStringDeclarations.PR_MAIN, new[] { "OUTCOME", "PTID" },
                    new Dictionary<string, object> { { "PRID", prid } });
                 var requireSetting = chartService.GetTableRow(TableStringDeclarations.SERVICES_BILLING_OUTCOMES, new Dictionary<string, object>()
-                        {{ "OUTCOME_ID", prRow["OUTCOME"].GetDecimal() } })["REQ_PT"];
+                        {{ "OUTCOME_ID", prRow["OUTCOME"].GetDecimal() } })?["REQ_PT"];
                 if (requireSetting != null && requireSetting.GetDecimal() > 0)
                 {
                     // A null PTID passes; only a stored value of zero or less raises the error.

@@ -62,6 +62,7 @@ namespace pelsaZo.Application.Services
             catch (Exception ex)
             {
                 LogManager.GetLogger(LogType.FILE).Error("Error in GetCustomConfigValues", ex);
+                throw;
             }
 
             return customElementsValues;
@@ -205,6 +206,7 @@ namespace pelsaZo.Application.Services
             catch (Exception ex)
             {
                 LogManager.GetLogger(LogType.FILE).Error("Error in GetCustomConfig", ex);
+                throw;
             }
             return rows;
         }

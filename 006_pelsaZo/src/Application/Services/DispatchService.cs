@@ -127,11 +127,10 @@ namespace pelsaZo.Application.Services
                 // Convert.ToInt32 throw.
                 if (!string.IsNullOrEmpty(row["RECOMMENDED_HOSP_ID"].ToString()))
                 {
-                    // A repeated hospital id ends the whole method, so rows after the first
-                    // duplicate are not saved.
+                    // A repeated hospital id is skipped, and the rows after it are still saved.
                     if (hospitalIds.Contains(Convert.ToInt32(row["RECOMMENDED_HOSP_ID"].ToString())))
                     {
-                        return;
+                        continue;
                     }
                     TableRow prRecommendedFacility = this.GetTableRow("PR_RECOMMENDED_FACILITY");
                     prRecommendedFacility[ColumnStringDeclarations.PRID] = prMain[ColumnStringDeclarations.PRID];

@@ -10,9 +10,8 @@ using pelsaZo.Framework.Data;
 namespace pelsaZo.Application.Services
 {
     /// <summary>
-    /// Holds parsed address parts and default codes between calls, so one instance carries state
-    /// from one record to the next; the two locks keep concurrent calls from interleaving writes to
-    /// the record.
+    /// Holds parsed address parts and default codes between calls; the two locks keep concurrent
+    /// calls from interleaving writes to the record.
     /// </summary>
     public class NFIRSUpdateService : INFIRSUpdateService
     {
@@ -216,6 +215,9 @@ namespace pelsaZo.Application.Services
             int? suffixPosition = null;
             int? streetTypePosition = null;
             string milePost;
+            Prefix = null;
+            Suffix = null;
+            StreetType = null;
 
             // A code found at index 0 or 1 is a prefix and one found later is a suffix; when
             // several match, the last one wins.
@@ -362,6 +364,8 @@ namespace pelsaZo.Application.Services
             {
                 try
                 {
+                    City = ZipCode = State = LocationName = CrossStreets = null;
+                    StreetAddress(null);
                     SetDefaultActionsTakenCode(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.OUTCOME].GetInt(), Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.IH].GetInt(), Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.UNIT_STAFF].GetInt());
                     int ref_type = Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetInt();
                     SetPropertyUse(ref_type, Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_ID].GetInt());
@@ -462,8 +466,8 @@ namespace pelsaZo.Application.Services
             long? streetSuffixCode = Suffix?.Value?.GetLong();
             long? streetTypeCode = StreetType?.Value?.GetLong();
 
-            // PrimaryUsedFid is compared but PropertyTypeId is written, so a change to property
-            // use alone may not count as a change.
+            // PropertyTypeId is compared and written, so a change to property use alone counts
+            // as a change.
             if (prNfirs.RoomNumber == ApartmentNumber
                 && prNfirs.NumberMilePost == MilePost
                 && prNfirs.StreetPrefixCodeId == streetPrefixCode
@@ -475,7 +479,7 @@ namespace pelsaZo.Application.Services
                 && prNfirs.State == State
                 && prNfirs.ZipCode == ZipCode
                 && prNfirs.PrimaryActionTakeId == ActionsTakenCode
-                && prNfirs.PrimaryUsedFid == PropertyUseCode
+                && prNfirs.PropertyTypeId == PropertyUseCode
                 && prNfirs.LocationName == LocationName)
             {
                 return false;

@@ -131,7 +131,7 @@ namespace pelsaZo.Application.Services
                         // the database instead of the stale value; the name used here is the
                         // identity column, not the criteria column.
                         row[columnToBeUpdatedWithIdentity] = null;
-                        ret = DataContext.Current.Query(tableName).Insert(row).AsNonQuery();
+                        ret = DataContext.Current.Query(tableName).Insert(row).AsNonQuery(columnToBeUpdatedWithIdentity);
                     }
                 }
                 else ret = DataContext.Current.Query(tableName).Delete(row).Where(new Dictionary<string, object>()

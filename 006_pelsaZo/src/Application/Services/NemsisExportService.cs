@@ -239,9 +239,8 @@ namespace pelsaZo.Application.Services
                 schtronDoc.LoadXml(validationXML);
                 var root = schtronDoc.DocumentElement;
                 System.Xml.XmlNodeList nodeList = GetNodeList(root);
-                // GetNodeList returns null when neither node kind is present or when selection
-                // fails. The loop then throws, and that failure is also reported through the
-                // catch.
+                // GetNodeList returns null when selection fails. The loop then throws, and that
+                // failure is also reported through the catch.
                 foreach (XmlNode node in nodeList)
                 {
                     XmlAttribute attrResult = node.Attributes["TYPE"];
@@ -546,7 +545,7 @@ namespace pelsaZo.Application.Services
             try
             {
                 // With both kinds present, the union query keeps document order. With one kind
-                // present, only that list is returned. With neither, the result is null.
+                // present, only that list is returned. With neither, the result is an empty list.
                 if (root.SelectNodes("LocalSchematron").Count > 0)
                 {
                     localSchematronNodeList = root.SelectNodes("LocalSchematron");
@@ -568,6 +567,10 @@ namespace pelsaZo.Application.Services
                 else if (localSchematronNodeList != null)
                 {
                     nodeList = localSchematronNodeList;
+                }
+                else
+                {
+                    nodeList = root.SelectNodes("LocalSchematron | LocalValidation");
                 }
 
                 return nodeList;

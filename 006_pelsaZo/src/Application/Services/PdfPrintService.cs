@@ -54,7 +54,10 @@ namespace pelsaZo.Application.Services
                 XpsDocument xpsDocument = new XpsDocument(path, FileAccess.Read);
                 FixedDocumentSequence fixedDocSeq = xpsDocument.GetFixedDocumentSequence();
 
-                printDialog.PrintDocument(fixedDocSeq.DocumentPaginator, selectedXPSFile.Name);
+                if (printDialog.ShowDialog() == true)
+                {
+                    printDialog.PrintDocument(fixedDocSeq.DocumentPaginator, selectedXPSFile.Name);
+                }
                 // The package must be closed before the file is deleted, or Delete fails because
                 // the file is still open.
                 xpsDocument.Close();

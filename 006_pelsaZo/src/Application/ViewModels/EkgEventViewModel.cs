@@ -75,7 +75,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 this._selectedEvent = value;
-                this.RaisePropertyChanged("SelectedEvent");
+                this.RaisePropertyChanged("SelectedEvents");
             }
         }
 

@@ -166,7 +166,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 if (!_isAdmissionDtDisabled.HasValue)
-                    _isAdmissionDtDisabled = true;
+                    _isAdmissionDtDisabled = value;
                 else
                     _isAdmissionDtDisabled = value;
 
@@ -180,7 +180,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 if (!_isDischargeDtDisabled.HasValue)
-                    _isDischargeDtDisabled = true;
+                    _isDischargeDtDisabled = value;
                 else
                     _isDischargeDtDisabled = value;
 
@@ -194,7 +194,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 if (!_isAdmissionETDtDisabled.HasValue)
-                    _isAdmissionETDtDisabled = true;
+                    _isAdmissionETDtDisabled = value;
                 else
                     _isAdmissionETDtDisabled = value;
                 RaisePropertyChanged("IsAdmissionETEnabled");

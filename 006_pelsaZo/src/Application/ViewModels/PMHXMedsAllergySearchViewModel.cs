@@ -66,7 +66,7 @@ namespace pelsaZo.Application.ViewModels
                     isMatched = nodeText.Trim().EndsWith(System.ObjectExtensions.ToSafeString(searchText).Trim(), System.StringComparison.InvariantCultureIgnoreCase);
                     break;
                 case SearchCriteria.Contains:
-                    isMatched = nodeText.Trim().Contains(System.ObjectExtensions.ToSafeString(searchText).Trim());
+                    isMatched = nodeText.Trim().IndexOf(System.ObjectExtensions.ToSafeString(searchText).Trim(), System.StringComparison.InvariantCultureIgnoreCase) >= 0;
                     break;
             }
 

@@ -82,7 +82,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 _iCdContent = value;
-                RaisePropertyChanged("ICDContent");
+                RaisePropertyChanged("IcdContent");
             }
         }
         /// <summary>
@@ -98,7 +98,8 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 _isPrnegativeApplied = value;
-                RaisePropertyChanged("IsPRNEGATIVEApplied");
+                RaisePropertyChanged("IsPrnegativeApplied");
+                RaisePropertyChanged("IsNoneEnabled");
             }
         }
 
@@ -266,7 +267,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 _pMhxicd10SearchDetails = value;
-                RaisePropertyChanged("PmhxICD10SearchDetails");
+                RaisePropertyChanged("Pmhxicd10SearchDetails");
             }
         }
         /// <summary>

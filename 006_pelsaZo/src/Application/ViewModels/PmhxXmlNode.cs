@@ -33,9 +33,9 @@ namespace pelsaZo.Application.ViewModels
                 RaisePropertyChanged("IsExpanded");
 
                 // Expanding an entry sets every ancestor to expanded so the entry can be seen.
-                // Collapsing changes no ancestor or child. The walk is skipped when the parent is
+                // Collapsing changes no ancestor or child. The walk runs even when the parent is
                 // already expanded.
-                if (isExpanded && Parent != null && !Parent.IsExpanded)
+                if (isExpanded && Parent != null)
                 {
                     PmhxXmlNode root = Parent;
                     while (root != null)

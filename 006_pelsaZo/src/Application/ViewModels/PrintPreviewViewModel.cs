@@ -113,7 +113,7 @@ namespace pelsaZo.Application.ViewModels
             set
             {
                 this.document = value;
-                this.RaisePropertyChanged("PdfDoc");
+                this.RaisePropertyChanged("Document");
             }
         }
 

@@ -101,7 +101,7 @@ namespace pelsaZo.Application.ViewModels
                                                                                                                       CommentGenerator.GetImmobilizationComment(TablesRequired[TableStringDeclarations.PR_PROCEDURES],
                                                                                                                       TablesRequired[TableStringDeclarations.PR_PROC_COMPLICATIONS],
                                                                                                                       TablesRequired[TableStringDeclarations.PR_IMMOB_SITE],
-                                                                                                                      TablesRequired[TableStringDeclarations.PR_IMMOB_SITE]));
+                                                                                                                      TablesRequired[TableStringDeclarations.PR_IMMOB_ASSESSMENT]));
             _vitalService.SaveVitals(TablesRequired[TableStringDeclarations.PR_PROCEDURES], TableStringDeclarations.PR_PROCEDURES,
                                      ColumnStringDeclarations.SQL_PR_PROCEDURES_ID, ColumnStringDeclarations.SQL_PR_PROCEDURES_ID);
 

@@ -196,8 +196,9 @@ namespace pelsaZo.Application.ViewModels
         {
             // Only an empty IV type is filled in, using the value of the first IVTYPE lookup
             // entry. A saved type is never overwritten.
-            if (string.IsNullOrEmpty(TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD3].ToSafeString()))
-                TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD3] = ((Lookups.GetValue<ObservableCollection<object>>(LookupStringDeclarations.IVTYPE)).FirstOrDefault() as LookupValue).Value.ToSafeString();
+            var firstIvType = (Lookups.GetValue<ObservableCollection<object>>(LookupStringDeclarations.IVTYPE)).FirstOrDefault() as LookupValue;
+            if (firstIvType != null && string.IsNullOrEmpty(TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD3].ToSafeString()))
+                TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD3] = firstIvType.Value.ToSafeString();
         }
 
         /// <summary>

@@ -144,16 +144,18 @@ namespace pelsaZo.Application.ViewModels
 				TablesRequired[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.EVENTID];
 			TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.PROCEDURE] =
 				StringDeclarations.Medical_Consult;
+			// Drops a stale MD id and its display text when the other-MD section is hidden, so
+			// neither is saved.
+			if (!IsOtherMdVisible)
+			{
+				TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD4] = null;
+				TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD1] = null;
+			}
 			// The saved comment is the user's text, a space, then the generated consult text; user
 			// text stays in its own column.
 			TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.COMMENTS] =
 				TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.USER_COMMENTS].ToSafeString() + " " +
 				CommentGenerator.GetMDConsultComment(TablesRequired[TableStringDeclarations.PR_PROCEDURES]);
-			// Drops a stale MD id when the other-MD section is hidden, so it is not saved.
-			if (!IsOtherMdVisible)
-			{
-				TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.FIELD4] = null;
-			}
 
 			_vitalService.SaveVitals(TablesRequired[TableStringDeclarations.PR_PROCEDURES],
 				TableStringDeclarations.PR_PROCEDURES,

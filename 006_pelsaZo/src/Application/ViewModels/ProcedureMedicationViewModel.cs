@@ -1276,7 +1276,7 @@ namespace pelsaZo.Application.ViewModels
             }
             else
             {
-                if (string.IsNullOrEmpty(selectedMedication.Route))
+                if (!string.IsNullOrEmpty(selectedMedication.CrewId.ToSafeString()) && selectedMedication.CrewId != 0)
                 {
                     return true;
                 }

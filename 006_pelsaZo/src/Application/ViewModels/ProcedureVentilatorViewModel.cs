@@ -482,8 +482,8 @@ namespace pelsaZo.Application.ViewModels
             string[] currentRationales = null;
             // PRID and EVENTID are reset on the shared row before it is reused for each delete and
             // insert call.
-            TablesRequired[TableStringDeclarations.PR_VENT_CHANGE_RATIONALE][ColumnStringDeclarations.PRID] = _chartDetails.PRID;
-            TablesRequired[TableStringDeclarations.PR_VENT_CHANGE_RATIONALE][ColumnStringDeclarations.EVENTID] = _chartDetails.SelectedEventId;
+            TablesRequired[TableStringDeclarations.PR_VENT_CHANGE_RATIONALE][ColumnStringDeclarations.PRID] = TablesRequired[TableStringDeclarations.PR_VENT][ColumnStringDeclarations.PRID];
+            TablesRequired[TableStringDeclarations.PR_VENT_CHANGE_RATIONALE][ColumnStringDeclarations.EVENTID] = TablesRequired[TableStringDeclarations.PR_VENT][ColumnStringDeclarations.EVENTID];
             currentRationales = TablesRequired[TableStringDeclarations.PR_VENT_CHANGE_RATIONALE][ColumnStringDeclarations.ID].ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
 
             if (currentRationales != null

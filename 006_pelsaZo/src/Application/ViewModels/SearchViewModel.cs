@@ -506,7 +506,7 @@ namespace pelsaZo.Application.ViewModels
                     break;
 
                 case SearchCriteria.Contains:
-                    found = nodeText.Trim().Contains(searchText.ToSafeString().Trim());
+                    found = nodeText.Trim().IndexOf(searchText.ToSafeString().Trim(), System.StringComparison.InvariantCultureIgnoreCase) >= 0;
                     break;
             }
 

@@ -317,7 +317,7 @@ namespace pelsaZo.Application.Views.Adorners {
                     if (this.BurnPercentage > 0) {
                         Stroke visibleStroke = GetVisibleStrokes(control, item);
                         if (visibleStroke != null) {
-                            visibleStroke.DrawingAttributes.Color = burnDegree;
+                            visibleStroke.DrawingAttributes = item.DrawingAttributes.Clone();
                             strokeCollection.Add(visibleStroke);
                             if (item.StylusPoints.Count > visibleStroke.StylusPoints.Count) {
                                 var index = control.Strokes.IndexOf(item);
@@ -340,8 +340,8 @@ namespace pelsaZo.Application.Views.Adorners {
 
         /// <summary>
         /// Keeps only the stylus points inside the canvas rectangle and returns null if none are
-        /// left. The new stroke has default drawing attributes, so the caller sets its colour
-        /// again.
+        /// left. The new stroke has default drawing attributes, so the caller copies the original
+        /// stroke's attributes onto it.
         /// </summary>
         private System.Windows.Ink.Stroke GetVisibleStrokes(System.Windows.Controls.InkCanvas control, Stroke stroke) {
             double top = System.Windows.Controls.InkCanvas.GetTop(control);

@@ -9,8 +9,8 @@ using pelsaZo.Application.ViewModels;
 
 namespace pelsaZo.Application.Views.Adorners {
     /// <summary>
-    /// Highlight overlay drawn as an ellipse. Location is used as the centre when drawing, but as
-    /// the top-left corner in Contains.
+    /// Highlight overlay drawn as an ellipse. Location is used as the centre both when drawing and
+    /// in Contains.
     /// </summary>
     public class EllipseAdorner : Adorner, IAdorner {
         private UIElement _adornedElement;
@@ -59,10 +59,10 @@ namespace pelsaZo.Application.Views.Adorners {
         /// still count as hits.
         /// </summary>
         public bool Contains(Point location) {
-            if (location.X >= Location.X) {
-                if (location.X <= Location.X + Size.Width) {
-                    if (location.Y >= Location.Y) {
-                        if (location.Y <= Location.Y + Size.Height) {
+            if (location.X >= Location.X - Size.Width / 2) {
+                if (location.X <= Location.X + Size.Width / 2) {
+                    if (location.Y >= Location.Y - Size.Height / 2) {
+                        if (location.Y <= Location.Y + Size.Height / 2) {
                             return true;
                         }
 

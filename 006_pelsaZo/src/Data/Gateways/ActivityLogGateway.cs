@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Text;
 using pelsaZo.Application;
 using pelsaZo.Domain;
@@ -37,8 +38,8 @@ namespace pelsaZo.Data.Gateways
         {
             using (var tracer = new Tracer("ActivityLogGateway-GetAllActivities"))
             {
-                // The sort is on the formatted "MM/dd/yyyy HH:mm" string, not on a DateTime.
-                // Strings compare month first, then day, then year. Rows with a null time get an
+                // The sort parses the formatted "MM/dd/yyyy HH:mm" string back to a DateTime, so
+                // activities are ordered by time. Rows with a null time get an
                 // empty string and sort first.
                 return database.CreateCommand(GatewayQueriesResource.GetActivities)
                           .AddParameter("@PRID", DbType.Int32, patientId)
@@ -110,7 +111,7 @@ namespace pelsaZo.Data.Gateways
                                   Crew = (d.GetValue<string>(30) + " " + d.GetValue<string>(29)).Trim()
                               },
                               Time = d.GetValue<DateTime>(31)
-                          }).OrderBy(o => o.BasicVital.DisplayTime).ToArray();
+                          }).OrderBy(o => string.IsNullOrEmpty(o.BasicVital.DisplayTime) ? DateTime.MinValue : DateTime.ParseExact(o.BasicVital.DisplayTime, "MM/dd/yyyy HH:mm", CultureInfo.CurrentCulture)).ToArray();
             }
 
         }
@@ -268,7 +269,7 @@ namespace pelsaZo.Data.Gateways
         {
             bool isDeleted = true;
             if (database.CreateCommand("select count(*) from pr_Vitals where prid = @PRID" )
-                        .AddParameter("@PRID", DbType.Int32, activityDetails.BasicVital.PRId).AsNonQuery() == 0)
+                        .AddParameter("@PRID", DbType.Int32, activityDetails.BasicVital.PRId).AsScalar<int>() == 0)
             {
                 isDeleted = database.CreateCommand("delete from pr_vitals_firstlast where  prid = @PRID")
                             .AddParameter("@PRID", DbType.Int32, activityDetails.BasicVital.PRId)

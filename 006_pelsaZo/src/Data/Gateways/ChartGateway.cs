@@ -547,9 +547,11 @@ ORDER BY m.DT_DISP DESC";
         /// <param name="uploadDate">Date</param>
         public void SetUploadDate(decimal prid, DateTime uploadDate)
         {
-            // The date is formatted with the current culture's default DateTime format, so the
-            // stored text depends on the machine's regional settings.
-            database.CreateCommand(string.Format("Update {0} set DT_UPLOADED = '{1}' where PRID = {2}", TableStringDeclarations.PR_MAIN, uploadDate, prid)).AsNonQuery();
+            // The date is passed as a DateTime parameter, so the stored value does not depend on
+            // the machine's regional settings.
+            database.CreateCommand(string.Format("Update {0} set DT_UPLOADED = @DT_UPLOADED where PRID = {1}", TableStringDeclarations.PR_MAIN, prid))
+                    .AddParameter("@DT_UPLOADED", DbType.DateTime, uploadDate)
+                    .AsNonQuery();
         }
 
         /// <summary>

@@ -104,11 +104,11 @@ namespace pelsaZo.Data.Gateways
 
         public IEnumerable<TableRow> GetCustomConfig(string dataset)
         {
-            // Only rows with IS_ACTIVE equal to 0 for the given dataset are returned.
+            // Only rows with IS_ACTIVE equal to 1 for the given dataset are returned.
             return DataContext.Current
                 .Query(TableStringDeclarations.TB_NEMSIS3_CUSTOM_CONFIG)
                 .SelectAllColumns()
-                .Where(new { IS_ACTIVE = 0, DATASET = dataset, })
+                .Where(new { IS_ACTIVE = 1, DATASET = dataset, })
                 .AsRows();
         }
 

@@ -450,7 +450,7 @@ namespace pelsaZo.Data.Gateways
                 @"union all " +
                 @"select 0 as [NotPresent], 0 as [Present], [ID], [Name], nemsis3 as AlternateValue, @PRID as PRID " +
                 @"from " + LOOKUP + @" WHERE " +
-                string.Format(@"id not in (select custom_id_cmd_fac from {0}_NEGATIVE where prid = @PRID and location_id = @CRITERIA) AND id not in (select custom_id_cmd_fac from PR_EXAM where prid = @PRID and location_id = @CRITERIA) ", tableName);
+                string.Format(@"id not in (select custom_id_cmd_fac from {0}_NEGATIVE where prid = @PRID and location_id = @CRITERIA) AND id not in (select custom_id_cmd_fac from {0} where prid = @PRID and location_id = @CRITERIA) ", tableName);
 
                 return database.CreateCommand(query)
                     .AddParameter("@PRID", DbType.Int32, prid)

@@ -39,7 +39,9 @@ namespace pelsaZo.Framework
 
                 if (String.IsNullOrEmpty(columnName))
                 {
-                    error = ExecuteValidationRules(this.validationRuleList, columnName);
+                    error = ExecuteValidationRules(
+                        validationRules.ContainsKey(String.Empty) ? validationRules[String.Empty] : this.validationRuleList,
+                        columnName);
                 }
                 else
                 {

@@ -11,6 +11,7 @@ namespace pelsaZo.Framework.Dynamic.Models
         private readonly ISelfDescribing _model;
 
         public ModelTypeDescriptor(ISelfDescribing model)
+            : base(TypeDescriptor.GetProvider(typeof(object)).GetTypeDescriptor(model.GetType(), model))
         {
             _model = model;
         }

@@ -71,7 +71,7 @@ namespace pelsaZo.Framework.Dynamic.Views {
             get { return layoutData; }
             set {
                 layoutData = value;
-                RaisePropertyChanged("Layout");
+                RaisePropertyChanged("LayoutData");
             }
         }
 

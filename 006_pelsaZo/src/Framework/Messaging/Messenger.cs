@@ -188,10 +188,31 @@ namespace pelsaZo.Framework.Messaging {
 				object[] scArray = _recipientsOfSubclassesAction.Where(k => k.Key == messageType || messageType.IsSubclassOf(k.Key) || Implements(messageType, k.Key)).SelectMany(k => k.Value).ToArray();
 				recipientsToNotify.AddRange(scArray);
 
-				(from wa in recipientsToNotify.Cast<WeakActionAndToken<TMessage>>() where wa.CanExecute(message) where wa.IsAlive where targetType == null || wa.WeakAction.Target.GetType() == targetType select wa).ToList()
-					.ForEach(a => a.WeakAction.Action(message));
+				(from wa in recipientsToNotify.Cast<IWeakActionAndToken>() where CanDeliver(wa, message) where wa.IsAlive where targetType == null || wa.Action.Target.GetType() == targetType select wa).ToList()
+					.ForEach(a => Deliver(a, message));
 
 				Cleanup();
+			}
+		}
+
+		private static bool CanDeliver<TMessage>(IWeakActionAndToken entry, TMessage message) {
+			if (entry is WeakActionAndToken<TMessage>) {
+				return ((WeakActionAndToken<TMessage>)entry).CanExecute(message);
+			}
+			var filter = (Delegate)entry.GetType().GetProperty("CanExecute").GetValue(entry, null);
+			return (bool)filter.DynamicInvoke(message);
+		}
+
+		private static void Deliver<TMessage>(IWeakActionAndToken entry, TMessage message) {
+			if (entry is WeakActionAndToken<TMessage>) {
+				((WeakActionAndToken<TMessage>)entry).WeakAction.Action(message);
+				return;
+			}
+			var typedAction = entry.Action.Action as Action<TMessage>;
+			if (typedAction != null) {
+				typedAction(message);
+			} else {
+				((Delegate)entry.Action.Action).DynamicInvoke(message);
 			}
 		}
 

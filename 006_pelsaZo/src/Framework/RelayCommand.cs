@@ -49,7 +49,7 @@ namespace pelsaZo.Framework
 
         public bool CanExecute(TArgs parameter)
         {
-            return canExecute(parameter);
+            return canExecute == null || canExecute(parameter);
         }
 
         public void Execute(object parameter)

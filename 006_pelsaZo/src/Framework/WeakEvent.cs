@@ -62,7 +62,7 @@ namespace pelsaZo.Framework
                 // Dead entries are pruned first, so collected subscribers are not invoked.
                 this.RemoveDeadEntries();
 
-                entries.ForEach(e =>
+                entries.ToList().ForEach(e =>
                 {
                     e.Method.Invoke(e.Reference.Target, new object[] { sender, args });
                 });

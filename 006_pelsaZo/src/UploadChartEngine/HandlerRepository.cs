@@ -102,9 +102,10 @@ namespace pelsaZo.UploadChartEngine
                 return false;
             }
 
-            // Throws KeyNotFoundException when the dictionary has entries but none for this chart.
+            // A dictionary with entries but none for this chart counts as not complete.
             // A status of 2 means not complete; every other value counts as complete.
-            return OptiMobileContext.Current.ChartsPrintUploadStatus[chartId] != 2;
+            return OptiMobileContext.Current.ChartsPrintUploadStatus.ContainsKey(chartId)
+                && OptiMobileContext.Current.ChartsPrintUploadStatus[chartId] != 2;
         }
 
         /// <summary>

@@ -142,9 +142,9 @@ namespace pelsaZo.UserControlModel
                 return;
             }
 
-            // The filter text is used as a regular expression, so characters such as "(" or "[" in
-            // typed text can make IsMatch throw or match more than the literal text.
-            e.Accepted = Regex.IsMatch(item.Display, _filterValue, RegexOptions.IgnoreCase);
+            // The filter text is escaped, so characters such as "(" or "[" in typed text are
+            // matched literally.
+            e.Accepted = Regex.IsMatch(item.Display, Regex.Escape(_filterValue), RegexOptions.IgnoreCase);
         }
 
         #endregion

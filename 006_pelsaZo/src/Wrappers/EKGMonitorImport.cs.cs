@@ -169,9 +169,9 @@ namespace pelsaZo.Wrappers
                 if (_current == null)
                 {
                     _current = new EKGMonitorImport(OptiMobileContext.Current.EkgImportType);
-                    // Always true here since _current was just assigned; IsEKGMonitorReadyToUse on
-                    // the instance reflects whether an importer exists.
-                    OptiMobileContext.Current.IsEKGMonitorReadyToUse = _current != null;
+                    // Taken from IsEKGMonitorReadyToUse on the instance, which reflects whether an
+                    // importer exists.
+                    OptiMobileContext.Current.IsEKGMonitorReadyToUse = _current.IsEKGMonitorReadyToUse;
                 }
 
                 return _current;

@@ -119,12 +119,13 @@ namespace pelsaZo.RESTService
                 throw new ArgumentException("Request URL cannot be null or empty.");
             }
 
-            // The JSON Accept value is added to the shared client's default headers, not to this
-            // request alone.
-            _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            // The JSON Accept value is added to this request alone, not to the shared client's
+            // default headers.
+            var requestMessage = new HttpRequestMessage(HttpMethod.Get, path.AbsoluteUri);
+            requestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             try
             {
-                var response = _httpClient.GetAsync(path.AbsoluteUri);
+                var response = _httpClient.SendAsync(requestMessage);
                 response.Wait();
                 response.Dispose();
                 return response.Result;
@@ -150,15 +151,17 @@ namespace pelsaZo.RESTService
                 throw new ArgumentException("Request URL cannot be null or empty.");
             }
 
-            _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            var requestMessage = new HttpRequestMessage(HttpMethod.Post, path.AbsoluteUri);
+            requestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             // A JObject is sent as its own JSON text. Any other object is serialized by Json.NET,
             // so a null body is sent as the literal null.
             var brfContentObj = httpContent as JObject;
             var stringContent = new StringContent(brfContentObj != null ? httpContent.ToString() : JsonConvert.SerializeObject(httpContent), Encoding.UTF8, "application/json");
+            requestMessage.Content = stringContent;
             try
             {
-                var response = _httpClient.PostAsync(path.AbsoluteUri, stringContent);
+                var response = _httpClient.SendAsync(requestMessage);
                 response.Wait();
                 response.Dispose();
                 return response.Result;
@@ -178,15 +181,17 @@ namespace pelsaZo.RESTService
                 throw new ArgumentException("Request URL cannot be null or empty.");
             }
 
-            _httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            var requestMessage = new HttpRequestMessage(HttpMethod.Put, path.AbsoluteUri);
+            requestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             // A JObject is sent as its own JSON text. Any other object is serialized by Json.NET,
             // so a null body is sent as the literal null.
             var brfContentObj = httpContent as JObject;
             var stringContent = new StringContent(brfContentObj != null ? httpContent.ToString() : JsonConvert.SerializeObject(httpContent), Encoding.UTF8, "application/json");
+            requestMessage.Content = stringContent;
             try
             {
-                var response = _httpClient.PutAsync(path.AbsoluteUri, stringContent);
+                var response = _httpClient.SendAsync(requestMessage);
                 response.Wait();
                 response.Dispose();
                 return response.Result;

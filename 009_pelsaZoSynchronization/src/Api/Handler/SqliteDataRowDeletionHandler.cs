@@ -14,6 +14,7 @@ namespace pelsaZo.Synchronization.Api.Handler
         public static readonly ILog _log = LogManager.GetLogger("ApplicationLogger");
 
         private IDeleteDataRepository _deleteDataRepository;
+        private bool _removeRowsRolledBack;
         /// <summary>
         /// Maps a server table name to the local table it deletes from when the two differ; the
         /// lookup is case-sensitive.
@@ -47,9 +48,12 @@ namespace pelsaZo.Synchronization.Api.Handler
                 {
                     var sqliteTable = _deleteDataRepository.GetSqliteTable(tableNameToUse);
                     rowsDeleted += this.RemoveRows(sqliteTable, deletesToApply);
-                    // Pending deletes are cleared even if RemoveRows rolled back and returned 0,
-                    // because RemoveRows logs its own failures instead of throwing.
-                    _deleteDataRepository.DeleteRowsFromCodeTableDeletes(tableName);
+                    // Pending deletes are kept when RemoveRows rolled back, so they are applied on a
+                    // later pass; RemoveRows logs its own failures instead of throwing.
+                    if (!_removeRowsRolledBack)
+                    {
+                        _deleteDataRepository.DeleteRowsFromCodeTableDeletes(tableName);
+                    }
                 }
             }
             catch (Exception ex)
@@ -68,6 +72,7 @@ namespace pelsaZo.Synchronization.Api.Handler
         public int RemoveRows(SqliteTable sqliteTable, IEnumerable<object> rowsToDelete)
         {
             var rowsDeleted = 0;
+            _removeRowsRolledBack = false;
 
             if (_deleteDataRepository == null)
             {
@@ -98,6 +103,7 @@ namespace pelsaZo.Synchronization.Api.Handler
                 catch (Exception ex)
                 {
                     _log.Error("Error deleting rows for table " + sqliteTable.TableName + ".", ex);
+                    _removeRowsRolledBack = true;
                     transaction.Rollback();
                 }
             }

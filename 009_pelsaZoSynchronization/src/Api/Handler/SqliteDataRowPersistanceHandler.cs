@@ -102,6 +102,10 @@ namespace pelsaZo.Synchronization.Api.Handler
                                 {
                                     _log.Warn(string.Format("Skipping row for {0} insert because it contains a possible duplicate key for {1}", tableName, row), ex);
                                 }
+                                else
+                                {
+                                    throw;
+                                }
                             }
                         }
                         
@@ -114,11 +118,13 @@ namespace pelsaZo.Synchronization.Api.Handler
                 {
                     sqlite_trans.Rollback();
                     _log.Error("PreSaveProcessing Method encountered an error with " + tableName + ",", ex);
+                    throw;
                 }
                 catch (Exception ex)
                 {
                     sqlite_trans.Rollback();
                     _log.Error("Rows for table could not be inserted or updated for " + tableName + ",", ex);
+                    throw;
                 }
                 finally
                 {

@@ -130,8 +130,7 @@ namespace pelsaZo.Synchronization.Api
                 var ignoreLocalTimeConversion = _ignoreLocalTimeConversion.Contains($"{sqliteTable.TableName}.{column.name}");
 
                 // A row field with the column's own name wins; the override map is consulted only
-                // when the row lacks that name, and a column found in neither keeps its previous
-                // parameter value.
+                // when the row lacks that name, and a column found in neither is set to NULL.
                 if (row.ContainsKey(column.name))
                 {
                     SetParameter(command, column.name, column.name, row, ignoreLocalTimeConversion, column.type, sqliteTable.TableName);
@@ -142,6 +141,10 @@ namespace pelsaZo.Synchronization.Api
                 if (_rowColumnOverrides.ContainsKey(tableKey))
                 {
                     SetParameter(command, column.name, _rowColumnOverrides[tableKey], row, ignoreLocalTimeConversion, column.type, sqliteTable.TableName);
+                }
+                else
+                {
+                    command.Parameters[@"@" + column.name].Value = DBNull.Value;
                 }
             }
         }

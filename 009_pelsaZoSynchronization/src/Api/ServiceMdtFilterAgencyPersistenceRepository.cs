@@ -93,9 +93,9 @@ namespace pelsaZo.Synchronization.Api
 
                 string emsList = null;
 
-                // A JSON null token is not a C# null, so an explicit null here becomes the text of
-                // that token rather than staying null.
-                if (row.ContainsKey("EMS_LIST") && row["EMS_LIST"] != null)
+                // A JSON null token is not a C# null, so an explicit null token is checked for
+                // separately and leaves the list null.
+                if (row.ContainsKey("EMS_LIST") && row["EMS_LIST"] != null && row["EMS_LIST"].Type != JTokenType.Null)
                 {
                     emsList = row["EMS_LIST"].ToString();
                 }
@@ -135,7 +135,7 @@ namespace pelsaZo.Synchronization.Api
 
                 string hospList = null;
 
-                if (row.ContainsKey("HOSP_LIST") && row["HOSP_LIST"] != null)
+                if (row.ContainsKey("HOSP_LIST") && row["HOSP_LIST"] != null && row["HOSP_LIST"].Type != JTokenType.Null)
                 {
                     hospList = row["HOSP_LIST"].ToString();
                 }

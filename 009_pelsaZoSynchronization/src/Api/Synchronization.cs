@@ -476,8 +476,8 @@ namespace pelsaZo.Synchronization.Api
        } 
 
        /// <summary>
-       /// Pages with a non-success status are dropped and the rest are still returned, so a table
-       /// can finish with some pages absent. Reading Result blocks until each request completes.
+       /// A page with a non-success status throws, so the block fails and the table is saved
+       /// incomplete. Reading Result blocks until each request completes.
        /// </summary>
        public List<string> ResolvePageRowResults(List<System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage>> responses)
        {
@@ -487,9 +487,8 @@ namespace pelsaZo.Synchronization.Api
            {
                if (!response.Result.IsSuccessStatusCode)
                {
-                   // The page result is not successful, move on.
-                   _configuration.Logger?.Debug($"Skipping this task a success code of {response.Result.StatusCode} was encountered.");
-                   continue;
+                   // The page result is not successful, fail the block.
+                   throw new Exception($"Page request failed, a status code of {response.Result.StatusCode} was encountered.");
                }
 
                rowTasks.Add(response.Result.Content.ReadAsStringAsync());
@@ -579,7 +578,7 @@ namespace pelsaZo.Synchronization.Api
        {
            if (_configuration.FakeConfigurationFailure != RowValidationFailureType.NoValidationFailure)
            {
-               ValidationFailure(_configuration.FakeConfigurationFailure); 
+               OnValidationFailure(_configuration.FakeConfigurationFailure); 
                return false; 
            }
 
@@ -589,7 +588,7 @@ namespace pelsaZo.Synchronization.Api
 
            if (badRows)
            {
-               ValidationFailure(RowValidationFailureType.FailureToRetrieveCriticalRows);
+               OnValidationFailure(RowValidationFailureType.FailureToRetrieveCriticalRows);
                return false;
            }
 
@@ -600,7 +599,7 @@ namespace pelsaZo.Synchronization.Api
 
            if (listOfTablesWithIncompleteSinceValues.Any())
            {
-               ValidationFailure(RowValidationFailureType.OneOrMoreTablesFailedToSynch);
+               OnValidationFailure(RowValidationFailureType.OneOrMoreTablesFailedToSynch);
                return false;
            }
 

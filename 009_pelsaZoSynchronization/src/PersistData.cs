@@ -77,6 +77,7 @@ namespace pelsaZo.Synchronization
                         {
                             // Handle errors
                             dbTransaction.Rollback();
+                            throw;
                         }
                     }
                 }

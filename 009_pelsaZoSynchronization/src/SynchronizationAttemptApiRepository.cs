@@ -369,8 +369,8 @@ namespace pelsaZo.Synchronization
         public List<SynchronizationTableSince> GetCurrentTableLastTimeSince()
         {
             // Only manifests whose name matches a tb_tb abbr, ignoring case, are returned; with
-            // group by name SQLite picks one row per table.
-            string sql = "select sm.name, sm.since, tt.export_type as exportType " +
+            // group by name each table gets its latest since.
+            string sql = "select sm.name, max(sm.since) as since, tt.export_type as exportType " +
                 "from SynchronizationManifest sm " +
                 " inner join tb_tb tt on upper(tt.abbr) = upper(sm.name) " +
                 "where sm.since is not null " +

@@ -25,9 +25,10 @@ namespace pelsaZo.Synchronization
         public SynchronizationHttpRequest(HttpClient httpClient)
         {
             _client = httpClient;
-            // ConnectionClose and the 600-second timeout apply to every request sent through this
-            // client.
+            // ConnectionClose, the JSON Accept header and the 600-second timeout apply to every
+            // request sent through this client.
             _client.DefaultRequestHeaders.ConnectionClose = true;
+            _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             _client.Timeout = TimeSpan.FromSeconds(600);
         }
 
@@ -41,9 +42,6 @@ namespace pelsaZo.Synchronization
             HttpResponseMessage responseMessage;
             if (string.IsNullOrEmpty(requestUrl)) { throw new ArgumentException("Request URL cannot be null or empty."); }
             var uri = new Uri(requestUrl);
-            // This adds to the shared default headers on every call, so the Accept entries build
-            // up over repeated requests.
-            _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             try
             {
                 responseMessage = null;
@@ -67,7 +65,6 @@ namespace pelsaZo.Synchronization
         public HttpResponseMessage PostHttpRequest(string url, object httpContent)
         {
             if (String.IsNullOrWhiteSpace(url)) { throw new ArgumentException("Request URL cannot be null or empty."); }
-            _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             // JObject and JArray are sent as their own JSON text, while any other object is
             // serialized with JsonConvert.
             var content = new StringContent(

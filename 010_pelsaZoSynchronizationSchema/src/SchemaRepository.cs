@@ -25,7 +25,7 @@ namespace pelsaZo.Synchronization.Schema
     public class SchemaRepository : ISchemaRepository
     {
         private IConnectionManager _connection;
-        private static string _getCurrentFileVersion = Environment.CurrentDirectory + "\\pelsaZo.exe";
+        private static string _getCurrentFileVersion = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pelsaZo.exe");
         private static ISynchronizationGateway _synchronizationGateway;
         private string _baseSynchronizationUrl;
         public SchemaRepository(IConnectionManager connectionManager)

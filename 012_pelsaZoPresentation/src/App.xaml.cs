@@ -225,12 +225,14 @@ namespace pelsaZo.Presentation
 
             // Convert.ToBoolean returns false for a missing setting and throws for text other than
             // true or false. When the setting is true and the database exists, the file is renamed
-            // to pelsaZoNonSync.db in the working directory. File.Move throws if a file of that
-            // name is already there.
+            // to pelsaZoNonSync.db in the working directory. An older file of that name is
+            // deleted first.
             if (Convert.ToBoolean(ConfigurationManager.AppSettings["CreateSyncDataBase"]) && File.Exists(OptiMobileContext.Current.CurrentDatabaseName))
             {
                 if (File.Exists(OptiMobileContext.Current.CurrentDatabaseName))
                 {
+                    if (File.Exists("pelsaZoNonSync.db"))
+                        File.Delete("pelsaZoNonSync.db");
                     File.Move(OptiMobileContext.Current.CurrentDatabaseName, "pelsaZoNonSync.db");
                 }
 

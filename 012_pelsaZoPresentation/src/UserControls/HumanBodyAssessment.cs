@@ -723,12 +723,13 @@ namespace pelsaZo.Presentation.UserControls
             {
                 foreach (var adorner in adorners)
                 {
-                    retValue = adorner as RectangleAdorner;
-                    if (retValue != null
-                        && (retValue as RectangleAdorner).BodyView.Contains(_viewModel.BodyView)
-                        && retValue.Contains(textLocation)
-                        && !retValue.HasSubBodyPart)
+                    IAdorner candidate = adorner as RectangleAdorner;
+                    if (candidate != null
+                        && (candidate as RectangleAdorner).BodyView.Contains(_viewModel.BodyView)
+                        && candidate.Contains(textLocation)
+                        && !candidate.HasSubBodyPart)
                     {
+                        retValue = candidate;
                         break;
                     }
                 }
@@ -2249,11 +2250,11 @@ namespace pelsaZo.Presentation.UserControls
                                 bodyArea = GetBodyArea(BurntBodyArea.Face);
                                 break;
                         }
-                        if (adorner.IsAnterior)
+                        if (bodyArea != null && adorner.IsAnterior)
                         {
                             bodyArea.Anterior = bodyArea.Anterior + adorner.BodyPercentage;
                         }
-                        else
+                        else if (bodyArea != null)
                         {
                             bodyArea.Posterior = bodyArea.Posterior + adorner.BodyPercentage;
                         }

@@ -192,9 +192,9 @@ namespace pelsaZo.Presentation.UserControls
             mainBodyPartAdorners.Add(mainBodyPart);
             mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.FemaleLeftIliacCrest, new List<HumanBodyView>() { HumanBodyView.Back }, new Point(210.2, 287.11), new Size(48, 48), false);
             mainBodyPartAdorners.Add(mainBodyPart);
-            mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.FemaleRightWrist, new List<HumanBodyView>() { HumanBodyView.Back }, new Point(295.2, 300.11), new Size(27, 27), false);
+            mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.FemaleRightWrist, new List<HumanBodyView>() { HumanBodyView.Back }, new Point(90.2, 300.11), new Size(27, 27), false);
             mainBodyPartAdorners.Add(mainBodyPart);
-            mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.FemaleLeftWrist, new List<HumanBodyView>() { HumanBodyView.Back }, new Point(90.2, 300.11), new Size(27, 27), false);
+            mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.FemaleLeftWrist, new List<HumanBodyView>() { HumanBodyView.Back }, new Point(295.2, 300.11), new Size(27, 27), false);
             mainBodyPartAdorners.Add(mainBodyPart);
             // These two back regions are the only entries tied to the Hands view. Each is 87 x
             // 210, starting at y 203.11.

@@ -373,7 +373,7 @@ namespace pelsaZo.Presentation.UserControls {
 					break;
 				case HumanBodyType.Infant:
 					// Infant weights differ from the other types. The head is 9, each leg is 6.75,
-					// and the trunk is a single CHEST region: 9 on the front polygon and 18 on the
+					// and the trunk is a single CHEST region: 18 on the front polygon and 18 on the
 					// back rectangle.
 					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.HEAD, 9, new Point(164.2, 128.5), new Size(84, 105));
 					adorners.Add(adorner);
@@ -398,7 +398,7 @@ namespace pelsaZo.Presentation.UserControls {
 						adorner = new PolygonBurntBodyAreaAdorner(humanBody, HumanBodyPart.CHEST, new Point(166.2, 235.5), new Size(87, 150), burnPoints);
 						var burntArea = (IBurntBodyAreaAdorner)adorner;
 						burntArea.IsAnterior = anterior;
-						burntArea.BurnPercentage = 9;
+						burntArea.BurnPercentage = 18;
 						adorners.Add(adorner);
 					} else {
 						selectionMap = HumanBodyPart.RIGHTARM;

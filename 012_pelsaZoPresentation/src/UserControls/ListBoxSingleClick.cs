@@ -89,7 +89,7 @@ namespace pelsaZo.Presentation.UserControls
                 // selection below.
                 ICommand singleClickCommand =
                     (ICommand)(sender as DependencyObject).GetValue(SingleClickCommandProperty);
-                BroselowToolViewModel broselowToolViewModel = listBox.DataContext as BroselowToolViewModel;
+                BroselowToolViewModel broselowToolViewModel = senderElement.DataContext as BroselowToolViewModel;
                 // Only a BroselowToolViewModel data context is affected; with any other data
                 // context the click does nothing.
                 if (singleClickCommand != null && broselowToolViewModel != null)

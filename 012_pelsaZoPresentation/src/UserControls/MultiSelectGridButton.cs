@@ -119,7 +119,7 @@ namespace pelsaZo.Presentation.UserControls
             // Marks from the model are copied onto the shared source rows by Id, and rows with no
             // model entry are reset to 0. This discards marks left behind by a cancelled popup.
             var source = GetItemsSource(item);
-            var model = GetModelProperty(item);
+            var model = GetModelProperty(item) ?? Enumerable.Empty<MultiSelectionTable>();
             var isPertinentNegative = GetIsPertinentNegative(item);
 
             //INIT the checkbox using model object

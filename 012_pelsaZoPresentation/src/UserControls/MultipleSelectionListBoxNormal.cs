@@ -50,6 +50,11 @@ namespace pelsaZo.Presentation.UserControls
                 }
                 var MultiItemSource = ItemSource.MultipleSelectItems;
 
+                if (!ReferenceEquals(MultiItemSource, ItemSource.SelectedItems))
+                {
+                    ItemSource.SelectedItems.Clear();
+                }
+
                 if (MultiItemSource != null)
                 {
                     var collection = (MultiItemSource as IEnumerable).Cast<object>();
@@ -57,8 +62,8 @@ namespace pelsaZo.Presentation.UserControls
                     {
                         for (int i = 0; i < collection.Count(); i++)
                         {
-                            // Items are only added, never removed, so anything already selected
-                            // stays selected when a new list is bound.
+                            // Earlier selections were cleared above, so only the bound list's
+                            // items end up selected.
                             ItemSource.SelectedItems.Add(collection.ElementAt(i));
                         }
                     }

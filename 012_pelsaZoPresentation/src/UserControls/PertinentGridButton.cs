@@ -97,7 +97,7 @@ namespace pelsaZo.Presentation.UserControls
             source.ForEach(v =>
             {
                 // If the model holds the same Id twice, the first row wins.
-                var m = model.Where(o => o.Id == v.Id).FirstOrDefault();
+                var m = model == null ? null : model.Where(o => o.Id == v.Id).FirstOrDefault();
 
                 if (m != null)
                 {

@@ -54,7 +54,15 @@ namespace pelsaZo.Presentation.UserControls
             if (e.Key == Key.Return)
             {
                 // Setting DialogResult closes a window shown with ShowDialog.
-                this.DialogResult = true;
+                try
+                {
+                    this.DialogResult = true;
+                }
+                catch (InvalidOperationException)
+                {
+                    // Shown with Show: confirm through Changed, as a mouse click does.
+                    Changed(this, e);
+                }
             }
         }
 

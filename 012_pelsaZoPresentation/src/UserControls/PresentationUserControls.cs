@@ -195,7 +195,7 @@ namespace pelsaZo.Presentation.UserControls
             BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.Rear.ToString(), "..\\Images\\Infant_Back.png");
             BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.Top.ToString(), "..\\Images\\Infant_Top.png");
             BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.Bottom.ToString(), "..\\Images\\Infant_Bottom.png");
-            BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.Left.ToString(), "..\\Images\\Left_Side.png");
+            BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.Left.ToString(), "..\\Images\\Infant_Left_Side.png");
             BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.Right.ToString(), "..\\Images\\Infant_Right_Side.png");
             BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.FrontLeftAngle.ToString(), "..\\Images\\Infant_Front_Left_Angle.png");
             BodyImagePath.Add(HumanBodyType.Infant + HumanBodyView.FrontRightAngle.ToString(), "..\\Images\\Infant_Front_Right_Angle.png");
@@ -536,19 +536,20 @@ namespace pelsaZo.Presentation.UserControls
                     if (item != null)
                     {
                         MultiSelectionTable lookup = item as MultiSelectionTable;
+                        bool idMatches = lookup != null && lookup.Id != null && lookup.Id.Value.ToString() == o.Split(new char[] { '|' })[0];
 
 
-                        // The token is split on '|'. A part equal to "P" marks every item in Items
-                        // as Primary and clears the other flags. The "S" check runs afterwards, so
-                        // a token holding both ends with Secondary set.
-                        if (o.Split(new char[] { '|' }).Contains("P"))
+                        // The token is split on '|'. A part equal to "P" marks the item whose Id
+                        // matches the first part as Primary and clears the other flags. The "S"
+                        // check runs afterwards, so a token holding both ends with Secondary set.
+                        if (idMatches && o.Split(new char[] { '|' }).Contains("P"))
                         {
                             lookup.Secondary = 0;
                             lookup.Other = 0;
                             lookup.Primary = 1;
                             lookup.NotPresent = 0;
                         }
-                        if (o.Split(new char[] { '|' }).Contains("S"))
+                        if (idMatches && o.Split(new char[] { '|' }).Contains("S"))
                         {
                             lookup.Primary = 0;
                             lookup.Other = 0;
@@ -560,10 +561,10 @@ namespace pelsaZo.Presentation.UserControls
                         {
                             if (lookup.Id != null)
                             {
-                                // The whole token is compared with the Id text. For example, "12"
-                                // selects the item whose Id prints as 12, but "12|P" matches only
-                                // an Id whose text is exactly "12|P".
-                                if (lookup.Id.Value.ToString() == o)
+                                // The part before the first '|' is compared with the Id text. For
+                                // example, "12" and "12|P" both select the item whose Id prints as
+                                // 12.
+                                if (lookup.Id.Value.ToString() == o.Split(new char[] { '|' })[0])
                                 {
                                     this.SelectedItems.Add(item);
                                 }
@@ -593,7 +594,10 @@ namespace pelsaZo.Presentation.UserControls
             {
                 changedStatus = true;
                 var MultipleSelectionListBox = s as MultipleSelectionListBox;
-                if (MultipleSelectionListBox.SelectionMode == SelectionMode.Single)
+                // The list box's own SelectedItems, written back by SelectionChanged, already
+                // holds the user's choice, so it is not copied in again.
+                if (MultipleSelectionListBox.SelectionMode == SelectionMode.Single
+                    || ReferenceEquals(MultipleSelectionListBox.MultipleSelectItems, MultipleSelectionListBox.SelectedItems))
                 {
                     changedStatus = false;
                     return;

@@ -104,7 +104,7 @@ namespace pelsaZo.Presentation.UserControls
                     {
                         // The recurring command for the protocol already selected is left out. The
                         // others are rotated 90 degrees to stack in the side column.
-                        if (!chartmodel.ProtocolModel.SelectedProtocol.GuidNo.Equals(r.Chart.GuidNo))
+                        if (chartmodel.ProtocolModel.SelectedProtocol == null || !chartmodel.ProtocolModel.SelectedProtocol.GuidNo.Equals(r.Chart.GuidNo))
                         {
 
                             ContentControl contentControl = new ContentControl();

@@ -23,10 +23,8 @@ namespace meldaRel
 
         public ComboBitmap(byte[] image)
         {
-            using (var mStream = new MemoryStream(image))
-            {
-                finalImage = new Bitmap(mStream);
-            }
+            // The source stream is left open for the lifetime of the bitmap.
+            finalImage = new Bitmap(new MemoryStream(image));
         }
 
         public enum Mode

@@ -61,6 +61,15 @@ INSERT INTO PR_PROCEDURES (PRID, EVENTID, [PROCEDURE], FIELD3) VALUES (100, 1, '
         }
 
         [Fact]
+        public void AnImMedicationAloneGivesAdvancedCare()
+        {
+            // An IM medication is a medication row with route 1 and field3 81.
+            _manager.ExecuteNonQuery("DELETE FROM pr_procedures WHERE prid = 100");
+            _manager.ExecuteNonQuery("INSERT INTO PR_PROCEDURES (PRID, EVENTID, [PROCEDURE], FIELD2, FIELD3) VALUES (100, 3, 'Medication', '1', '81')");
+            Assert.Equal(1005, _controller.GetCmsLevel(100));
+        }
+
+        [Fact]
         public void RejectsABadIdAndAChartThatIsNotThere()
         {
             Assert.Throws<ArgumentException>(() => _controller.GetCmsLevel(0));

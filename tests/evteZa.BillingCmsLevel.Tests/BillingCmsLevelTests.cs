@@ -70,6 +70,16 @@ INSERT INTO PR_PROCEDURES (PRID, EVENTID, [PROCEDURE], FIELD3) VALUES (100, 1, '
         }
 
         [Fact]
+        public void AVitalThatNoOneAssessedDoesNotRaiseABasicChart()
+        {
+            // Crew member 6 may give advanced care; the empty crew slots must not match the blank
+            // assessor of the rhythm vital.
+            _manager.ExecuteNonQuery("INSERT INTO SERVICE_USER (SERVICE_ID, USER_ID, ALS_ALLOWED) VALUES (7, 6, 1)");
+            _manager.ExecuteNonQuery("INSERT INTO PR_VITALS (PRID, VS_RHY, HR_METHOD) VALUES (200, 4, 0)");
+            Assert.Equal(990, _controller.GetCmsLevel(200));
+        }
+
+        [Fact]
         public void RejectsABadIdAndAChartThatIsNotThere()
         {
             Assert.Throws<ArgumentException>(() => _controller.GetCmsLevel(0));

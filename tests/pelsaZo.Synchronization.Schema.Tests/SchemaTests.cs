@@ -20,6 +20,7 @@ namespace pelsaZo.Synchronization.Schema.Tests
 
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "pz-schema-" + Guid.NewGuid().ToString("N"));
         private readonly string _startDirectory = Environment.CurrentDirectory;
+        private readonly string _program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pelsaZo.exe");
         private readonly ConnectionManagerSQLite _manager;
         private readonly EmsServerHost _server = new EmsServerHost();
 
@@ -28,7 +29,8 @@ namespace pelsaZo.Synchronization.Schema.Tests
             pelsaZo.Synchronization.Tests.MonoConfiguration.Keep();
             Directory.CreateDirectory(_dir);
             File.WriteAllText(Path.Combine(_dir, "seed.json"), Seed);
-            File.Copy(typeof(SchemaTests).Assembly.Location, Path.Combine(_dir, "pelsaZo.exe"));
+            // The program file sits in the install folder (this test's output folder); the working folder is another.
+            File.Copy(typeof(SchemaTests).Assembly.Location, _program, true);
             Environment.CurrentDirectory = _dir;
             _manager = new ConnectionManagerSQLite(new ConnectionManagerConfiguration(Path.Combine(_dir, "pelsaZo.db"), ""));
             // The database info table as the program creates it with a new database.
@@ -42,6 +44,7 @@ namespace pelsaZo.Synchronization.Schema.Tests
             _manager.Dispose();
             Environment.CurrentDirectory = _startDirectory;
             Directory.Delete(_dir, true);
+            File.Delete(_program);
         }
 
         private bool Install()

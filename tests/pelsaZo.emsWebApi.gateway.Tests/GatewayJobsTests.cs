@@ -162,6 +162,33 @@ namespace pelsaZo.emsWebApi.gateway.Tests
             }
         }
 
+        /// <summary>The real sender, noting the address of each call.</summary>
+        private class NotingSender : ISendHttpRequest
+        {
+            private readonly SendHttpRequest _sender = new SendHttpRequest();
+            public readonly List<Uri> Sent = new List<Uri>();
+            public T SendGetRequest<T>(Uri path) { Sent.Add(path); return _sender.SendGetRequest<T>(path); }
+            public T SendPostRequest<T>(Uri path, object httpContent) { Sent.Add(path); return _sender.SendPostRequest<T>(path, httpContent); }
+            public T SendPutRequest<T>(Uri path, object httpContent) { Sent.Add(path); return _sender.SendPutRequest<T>(path, httpContent); }
+            public T SendGet<T>(Uri uri, string basicAuthentication, int requestTimeoutInSeconds = 60) { Sent.Add(uri); return _sender.SendGet<T>(uri, basicAuthentication, requestTimeoutInSeconds); }
+            public T SendPost<T>(Uri uri, string basicAuthentication, object requestBody, int requestTimeoutInSeconds = 60) { Sent.Add(uri); return _sender.SendPost<T>(uri, basicAuthentication, requestBody, requestTimeoutInSeconds); }
+            public T SendPut<T>(Uri uri, string basicAuthentication, object requestBody, int requestTimeoutInSeconds = 60) { Sent.Add(uri); return _sender.SendPut<T>(uri, basicAuthentication, requestBody, requestTimeoutInSeconds); }
+        }
+
+        [Fact]
+        public void AChartFinalizedAfterItsCloseSendsNoUserNameOrPasswordInTheAddress()
+        {
+            var sender = new NotingSender();
+            using (var charts = new GatewayController(_fixture.Configuration, sender).CreateChartService(_fixture.Medic, Online))
+            {
+                var prid = long.Parse(charts.UploadChart(new UploadChartRequest { ChartXml = "<PR_MAIN><PRID>6</PRID></PR_MAIN>", DeviceId = "TABLET-01", SourceVersion = "3.0", ServiceId = "1" }).ReturnData);
+                charts.CloseChart(new CloseChartRequest { Username = "medic", Password = _fixture.Medic.Password, Prid = prid, ServiceId = 1, DeviceId = "TABLET-01" });
+                charts.Finalize(new FinalizeChartRequest { ServiceId = 1, WebPrid = (ulong)prid });
+            }
+
+            Assert.Equal(string.Empty, sender.Sent.Last().Query);
+        }
+
         [Fact]
         public void PatientSearchInfoDataAndSubscriberAnswerFromStoredPatients()
         {

@@ -94,8 +94,7 @@ namespace pelsaZo.Synchronization.Api.Handler
                         catch (Exception ex2)
                         {
                             // Duplicate-key and invalid-DateTime failures are logged and the row
-                            // is skipped. Any other per-row error is swallowed silently, and the
-                            // batch continues.
+                            // is skipped. Any other per-row error fails the batch.
                             if (ex2.Message.StartsWith("constraint failed") && ex2.Message.Contains("UNIQUE constraint failed:"))
                             {
                                 //do not rethrow
@@ -106,7 +105,10 @@ namespace pelsaZo.Synchronization.Api.Handler
                                 //Temporary logging and dropping of row with invalid date time
                                 _log.Warn(string.Format("Skipping row for {0} insert/update because the supplied DateTime represents an invalid time for {1}", tableName, row), ex2);
                             }
-                            
+                            else
+                            {
+                                throw;
+                            }
                         }
 
                         // Incremented for every row processed, including skipped ones, so this is

@@ -143,5 +143,18 @@ namespace pelsaZo.Synchronization.Tests
             Assert.Single(_failures);
             Assert.Equal("2", Scalar("SELECT COUNT(*) FROM HOSPITAL"));
         }
+
+        [Fact]
+        public void AColumnARowLacksIsStoredEmpty()
+        {
+            var rows = JObject.Parse(ServerRows);
+            rows["HOSPITAL"][0]["CITY"] = "Akron";
+            var controller = Start(rows);
+
+            controller.Synchronize(1);
+
+            Assert.Equal("Akron", Scalar("SELECT CITY FROM HOSPITAL WHERE HOSP_ID = 1"));
+            Assert.Equal("", Scalar("SELECT CITY FROM HOSPITAL WHERE HOSP_ID = 2"));
+        }
     }
 }

@@ -8,7 +8,10 @@ using pelsaZo.Synchronization.Api.Handler;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace pelsaZo.Synchronization.Tests
@@ -49,7 +52,7 @@ namespace pelsaZo.Synchronization.Tests
         /// Joins the parts as a synchronizer would: one local connection, the SQLite handlers, and
         /// the file handler for print templates.
         /// </summary>
-        private ClientSynchronizationController Start(JObject serverRows)
+        private ClientSynchronizationController Start(JObject serverRows, HttpMessageHandler http = null)
         {
             File.WriteAllText(Path.Combine(_dir, "sync.json"), serverRows.ToString());
             var baseUrl = _server.Start(EmsServerHost.GetFreePort(), _dir);
@@ -57,7 +60,7 @@ namespace pelsaZo.Synchronization.Tests
             var log = LogManager.GetLogger("ApplicationLogger");
             var configuration = new SynchronizationConfiguration
             {
-                SynchronizationGateway = new SynchronizationGateway(baseUrl, new SynchronizationHttpRequest(new HttpClient())),
+                SynchronizationGateway = new SynchronizationGateway(baseUrl, new SynchronizationHttpRequest(new HttpClient(http ?? new HttpClientHandler()))),
                 SynchronizationApi = new SynchronizationAttemptApi(new SynchronizationAttemptApiRepository(connection)),
                 Connection = connection,
                 LocalTable = new LocalTable(new LocalTableRepository(connection)),
@@ -145,6 +148,22 @@ namespace pelsaZo.Synchronization.Tests
         }
 
         [Fact]
+        public void AFailedPageLeavesItsTableToTheNextRun()
+        {
+            var pages = new FailingPages { Table = "HOSPITAL" };
+            var controller = Start(JObject.Parse(ServerRows), pages);
+
+            controller.Synchronize(1);
+
+            Assert.Equal(RowValidationFailureType.OneOrMoreTablesFailedToSynch, Assert.Single(_failures));
+
+            pages.Table = null;
+            controller.Synchronize(1);
+
+            Assert.Equal("2", Scalar("SELECT COUNT(*) FROM HOSPITAL"));
+        }
+
+        [Fact]
         public void AColumnARowLacksIsStoredEmpty()
         {
             var rows = JObject.Parse(ServerRows);
@@ -155,6 +174,27 @@ namespace pelsaZo.Synchronization.Tests
 
             Assert.Equal("Akron", Scalar("SELECT CITY FROM HOSPITAL WHERE HOSP_ID = 1"));
             Assert.Equal("", Scalar("SELECT CITY FROM HOSPITAL WHERE HOSP_ID = 2"));
+        }
+
+        /// <summary>
+        /// Answers the page requests of one table with a server error; the other requests go to the server.
+        /// </summary>
+        private class FailingPages : DelegatingHandler
+        {
+            public string Table;
+
+            public FailingPages() : base(new HttpClientHandler())
+            {
+            }
+
+            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                if (Table != null && request.RequestUri.AbsolutePath.EndsWith("/" + Table + "/records"))
+                {
+                    return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
+                }
+                return base.SendAsync(request, cancellationToken);
+            }
         }
     }
 }

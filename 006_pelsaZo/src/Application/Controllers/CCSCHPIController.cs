@@ -489,6 +489,8 @@ namespace pelsaZo.Application.Controllers
 			// and by all four save paths. Only the call that raises the count from 0 to 1 does any
 			// work, and a nested or concurrent save is dropped rather than queued. The decrement
 			// below runs whether or not the work ran, so the count returns to its prior value.
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				// Tracker #1897  Description saving prior to selecting new enumeration value
@@ -510,8 +512,11 @@ namespace pelsaZo.Application.Controllers
 					Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = false;
 				}
 			}
-
-			Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
 		}
 
 		private void ChangeVisibility_PR_DISPO_INSTRUCTIONS()
@@ -777,6 +782,8 @@ namespace pelsaZo.Application.Controllers
 		/// </summary>
 		private void SaveInjuryLocation(object obj)
 		{
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				Tables[TableStringDeclarations.PR_INJURY_LOCATION].IsStopRaiseChange = true;
@@ -814,8 +821,11 @@ namespace pelsaZo.Application.Controllers
 
 				Tables[TableStringDeclarations.PR_INJURY_LOCATION].IsStopRaiseChange = false;
 			}
-
-            Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
         }
 
 		/// <summary>
@@ -825,6 +835,8 @@ namespace pelsaZo.Application.Controllers
 		/// </summary>
 		private void SaveInstructions()
 		{
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = true;
@@ -865,8 +877,11 @@ namespace pelsaZo.Application.Controllers
 
 				Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = false;
 			}
-
-			Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
 		}
 
 		#region Disposable

@@ -121,7 +121,8 @@ namespace pelsaZo.Application.Controllers
                             prTableRow = chartService.GetTableRow(TableStringDeclarations.PR_REFREC, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, p[ColumnStringDeclarations.PRID] } });
                             if (prTableRow != null)
                             {
-                                UpdateTableRow(tableRow, prTableRow, new string[] { ColumnStringDeclarations.PRID }, null);
+                                UpdateTableRow(tableRow, prTableRow, new string[] { ColumnStringDeclarations.SQL_PR_REFREC_ID, ColumnStringDeclarations.PRID }, null);
+                                prTableRow[ColumnStringDeclarations.PRID] = p[ColumnStringDeclarations.PRID];
 
                                 chartService.SaveTableRow(prTableRow, TableStringDeclarations.PR_REFREC, ColumnStringDeclarations.SQL_PR_REFREC_ID, ColumnStringDeclarations.SQL_PR_REFREC_ID);
                             }

@@ -156,6 +156,27 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal("North 4", charts.GetTableRow("PR_MAIN", ByPrid(prid))["SCENEGRID"]);
         }
 
+        /// <summary>
+        /// A new chart for another patient of a call (the associated patients' Add: ChartController
+        /// made with the current chart as the related report, ConvertToChart), after its PR_MAIN is
+        /// saved: DispatchInformationUpdate copies the related report's referring/receiving row,
+        /// which has a location code, to the new chart; the related report keeps its own row.
+        /// </summary>
+        [Fact]
+        public void ChartForARelatedPatient_CopiesTheReferringReceivingRow_AndTheRelatedReportKeepsIt()
+        {
+            var dispatch = fixture.Resolve<IDispatchService>();
+            var related = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "R-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            fixture.Seed("INSERT INTO PR_REFREC (PRID, LOCATION_CODE, LOCATION_TYPE) VALUES (@p0, 'H12', 1)", related);
+            var prid = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "R-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+
+            var chart = FollowupJobTests.ChartWithoutConstructor(charts, new ChartDetails { PRID = prid, RelatedPatientPRID = related }, out _, out _);
+            typeof(ChartController).GetMethod("DispatchInformationUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(chart, null);
+
+            Assert.Equal("H12", charts.GetTableRows("PR_REFREC", ByPrid(related)).Single()["LOCATION_CODE"]);
+            Assert.Equal("H12", charts.GetTableRows("PR_REFREC", ByPrid(prid)).Single()["LOCATION_CODE"]);
+        }
+
         [Fact]
         public void CustomElements_TheServicesElementsShow_AndTheChartKeepsTheAnswer()
         {

@@ -367,9 +367,10 @@ namespace pelsaZo.Application.Controllers
             using (var blockingGate = _viewModel?.StateGateManager.GetChangedGate.CreateGate())
             {
                 blockingGate?.Wait();
-                // Shares threadCount with SaveTableRowThread, so a PR_MAIN or dispo save in
-                // progress also makes this multi-row save skip, and the reverse.
-                if (Interlocked.Increment(ref threadCount) == 1)
+                // Shares threadCount and the save lock with SaveTableRowThread, so a multi-row save
+                // that starts while another save is running waits for it and then saves.
+                Interlocked.Increment(ref threadCount);
+                lock (saveTableRowLock)
                 {
                     if (!OptiMobileContext.Current.IsChartUploading)
                     {

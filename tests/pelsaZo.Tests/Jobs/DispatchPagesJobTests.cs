@@ -129,6 +129,50 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// Page 1.1 opened as in the test above, and a unit disposition then picked (PR_DISPO's
+        /// UNIT_DISPOSITION) while another of the page's saves runs, which holds the static
+        /// threadCount the page's saves share (held here): the save OnChanged_SaveTableRow starts
+        /// for the row (SaveTableRowThread) stores the pick.
+        /// </summary>
+        [Fact]
+        public void DispositionPickedWhileAnotherSaveRuns_IsStored()
+        {
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "S-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var model = OpenChart(details, out var chart, out var pages, out var tables, out var lookups);
+            var controller = fixture.Resolve<DispatchChartController>();
+            Exception error = null;
+            var window = new Thread(() =>
+            {
+                try
+                {
+                    typeof(ChartController).BaseType.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "1.1", model });
+                    var stop = Record.Exception(() => controller.AttachEvent(tables, charts, model, pages, lookups));
+                    Assert.True(stop?.GetBaseException() is NotImplementedException, stop?.ToString());
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            window.Start();
+            window.Join();
+            Assert.Null(error);
+
+            tables["PR_DISPO"]["UNIT_DISPOSITION"] = 4227001m;
+            var saves = typeof(DispatchChartController).GetField("threadCount", BindingFlags.NonPublic | BindingFlags.Static);
+            saves.SetValue(null, 1);
+            try
+            {
+                typeof(DispatchChartController).GetMethod("SaveTableRowThread", Flags).Invoke(controller, new object[] { tables["PR_DISPO"] });
+            }
+            finally
+            {
+                saves.SetValue(null, 0);
+            }
+            Assert.Equal(4227001m, charts.GetTableRow("PR_DISPO", new Dictionary<string, object> { { "PRID", details.PRID } })["UNIT_DISPOSITION"].GetDecimal());
+        }
+
+        /// <summary>
         /// Page 1.5 opened as ChartController's ReferringReceivingView opens it: the
         /// ReferringReceivingController the registrar builds for the chart, attached to a new view
         /// model with the chart's PR_MAIN, tables and lookups, after the program's start has read the

@@ -359,7 +359,7 @@ namespace pelsaZo.Application.Controllers
         private void OpenMessage(PatientRecordsViewModel model)
         {
             Chart selectedChart = null;
-            if (_patientRecordModel != null)
+            if (_patientRecordModel != null && _patientRecordModel.SelectedChart != null)
             {
                 selectedChart = _patientRecordModel.SelectedChart;
                 lazyLoadERMobileChatController().ShowWindow(selectedChart.ChartId, selectedChart.RecHospId);

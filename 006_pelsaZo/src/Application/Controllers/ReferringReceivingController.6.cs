@@ -223,9 +223,9 @@ namespace pelsaZo.Application.Controllers
 
                         _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
                         var commonId =
-                            _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC)
+                            (_model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC)
                                 .GetValue<LookupValue>(PropertyStringDeclarations.OTHERLOCATIONRECVALUE)
-                                .Value.GetDecimal();
+                                ?.Value).GetDecimal();
                         // The location row is looked up by the numeric id of the selected "other
                         // location" value. If no row matches, the address fields are cleared
                         // instead.

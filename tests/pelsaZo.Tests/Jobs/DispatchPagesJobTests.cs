@@ -298,6 +298,24 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// Page 1.5 on a chart with two stored destination bases: one taken off the page's list
+        /// (its list box, Tables.PR_DESTINATION_BASIS.DESTBASISVALUE) is deleted, and the chart's
+        /// PR_MAIN.DEST_BASIS, saved before the delete, names the basis left.
+        /// </summary>
+        [Fact]
+        public void ADestinationBasisTakenOff_LeavesTheChartsBasisOnTheOneLeft()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_DESTBASIS (ID, NAME) VALUES (21, 'Closest facility'), (22, 'Specialty resource')");
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "D-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            fixture.Seed("INSERT INTO PR_DESTINATION_BASIS (ID, PRID) VALUES (21, @p0), (22, @p0)", details.PRID);
+            var page = OpenReferringReceiving(details, out _, out var controller, out _);
+            Listen(controller, "PR_DESTINATION_BASIS", "OnPR_DESTINATIONBASISChanged");
+            var left = page.Lookups.GetValue<ObservableCollection<object>>("DESTBASIS").Cast<LookupValue>().Where(b => b.Display == "Specialty resource").ToList();
+            page.Tables.GetValue<DynamicModel>("PR_DESTINATION_BASIS").SetValue<System.Collections.IEnumerable>("DESTBASISVALUE", left);
+            Assert.Equal(22m, charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } })["DEST_BASIS"].GetDecimal());
+        }
+
+        /// <summary>
         /// On a new chart, the referring side's Other button pressed on page 1.5 (its command, with
         /// the page as the button passes it) logs no error: its reset clears the picked location
         /// without running the page's pick handler, which with nothing picked throws (only the

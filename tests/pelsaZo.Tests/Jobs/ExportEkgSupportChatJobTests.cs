@@ -134,5 +134,19 @@ namespace pelsaZo.Tests.Jobs
             // Without the user's key the chat service refuses.
             Assert.ThrowsAny<Exception>(() => client.GetMobileMessage(prid.ToString(), url, "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("medic:wrong"))));
         }
+
+        /// <summary>
+        /// ERMobileChatController.SendChatCommand with a patient's name outside Latin-1: the server
+        /// keeps the message as typed.
+        /// </summary>
+        [Fact]
+        public void ErChat_AMessageWithLettersOutsideLatin1_ReachesTheServerAsTyped()
+        {
+            string url = ConfigurationManager.AppSettings["RestAPIURL"], key = ConfigurationManager.AppSettings["EncodedBasicKey"];
+            var client = new RestClient();
+
+            client.PostMobileMessage(prid.ToString(), "Patient Łukasz Wójcik, ETA 5 minutes", "12", url, key);
+            Assert.Equal("Patient Łukasz Wójcik, ETA 5 minutes", JsonConvert.DeserializeObject<MessageRsp>(client.GetMobileMessage(prid.ToString(), url, key)).value.Single().MESSAGE);
+        }
     }
 }

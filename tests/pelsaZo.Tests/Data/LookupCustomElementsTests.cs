@@ -57,7 +57,7 @@ namespace pelsaZo.Tests.Data
         public void CustomResults_AreSavedPerDatasetAndDeleted()
         {
             db.Seed("INSERT INTO TB_NEMSIS3_STATE_ELEMENTS (ID, DATASET) VALUES (1, 'OH'), (2, 'KY'), (3, 'OH')");
-            db.Seed("INSERT INTO TB_NEMSIS3_CUSTOM_CONFIG (ID, DATASET, IS_ACTIVE) VALUES (40, 'OH', 0)");
+            db.Seed("INSERT INTO TB_NEMSIS3_CUSTOM_CONFIG (ID, DATASET, IS_ACTIVE) VALUES (40, 'OH', 1)");
             db.Seed("INSERT INTO TB_NEMSIS3_CUSTOM_VALUES (ID, CUSTOM_CONFIG_ID, NAME) VALUES (401, 40, 'Yes')");
             db.Seed("INSERT INTO TB_NEMSIS3_NOT_VALUES (ID, NAME, VALUE) VALUES (1, 'Not Applicable', '7701001')");
             var prid = db.NewPrid();

@@ -220,6 +220,11 @@ namespace pelsaZo.Tests.Jobs
             Assert.DoesNotContain("Unit is missing", issues);
             Assert.DoesNotContain(issues, m => m != null && m.Contains("cannot be less than"));
 
+            // No Received, Notified or Dispatched time: En Route is the first time checked.
+            fixture.Seed("UPDATE PR_MAIN SET DT_REC = NULL, DT_NOTIFY = NULL, DT_DISP = NULL WHERE PRID = @p0", prid);
+            issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
+            Assert.DoesNotContain(issues, m => m != null && m.Contains("cannot be less than"));
+
             charts.LockChart(prid);
             Assert.True(charts.GetCharts.Single(c => c.ChartId == prid).IsLocked);
         }

@@ -117,6 +117,21 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// NFIRS refreshed (NFIRSController.RefreshCommand) after the referring place became a
+        /// hospital that is not listed: the record keeps nothing of the earlier address.
+        /// </summary>
+        [Fact]
+        public void Nfirs_RefreshedAfterTheReferringPlaceChanged_DropsTheEarlierAddress()
+        {
+            fixture.Seed("UPDATE PR_ADDRESS SET CROSS_STREET = 'Oak Ave' WHERE PRID = @p0 AND REFREC = 1", prid);
+            var page = fixture.Resolve<NFIRSController>();
+            Assert.Equal("Oak Ave", page.UpdateAddress((long)prid).Directions);
+
+            fixture.Seed("UPDATE PR_MAIN SET REF_TYPE = 2, REF_ID = 999 WHERE PRID = @p0", prid);
+            Assert.Null(page.UpdateAddress((long)prid).Directions);
+        }
+
+        /// <summary>
         /// The referring/receiving page (1.5) as ChartController's ReferringReceivingView attaches the
         /// registrar's ReferringReceivingController to the chart's PR_MAIN, with the tables the
         /// program's start reads (ApplicationController.LoadApplicationData) and the chart's lookups

@@ -145,17 +145,13 @@ namespace pelsaZo.Application.ViewModels
             }
         }
 
-        /// <summary>
-        /// The notification name uses "HR" in capitals, unlike the property name. Bindings listen
-        /// for that exact string.
-        /// </summary>
         public bool IsVisibleHr
         {
             get { return _isVisibleHr; }
             set
             {
                 _isVisibleHr = value;
-                RaisePropertyChanged("IsVisibleHR");
+                RaisePropertyChanged("IsVisibleHr");
             }
         }
 

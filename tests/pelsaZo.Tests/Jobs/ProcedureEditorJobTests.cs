@@ -53,5 +53,32 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal("2", procedure["U"].ToSafeString());
             Assert.Equal(3m, vitals.GetEditableFetalAssessment(eventId)["VARIABLITY"].GetDecimal());
         }
+
+        /// <summary>
+        /// The medical consult editor: an MD picked under "Other MD" (MDComboValue, which fills
+        /// FIELD4 and FIELD1 from TB_COMMAND_MDS) and then unticked is saved neither in the
+        /// procedure nor in its generated comment.
+        /// </summary>
+        [Fact]
+        public void MedicalConsult_AnOtherMdPickedAndThenUnticked_IsNotSaved()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_COMMAND_MDS (NAME, ID, MD_NUMBER) VALUES ('Grey', 901, 55)");
+            var vitalRow = vitals.GetEditableVitals(null, prid);
+            vitalRow["PRID"] = prid;
+            vitalRow["DT"] = new DateTime(2024, 5, 1, 11, 0, 0);
+            vitals.SaveVitals(vitalRow, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            vitalRow["EVENTID"] = vitalRow["SQL_PR_VITALS_ID"];
+
+            var editor = new ProcedureMedicalConsultViewModel(fixture.Resolve<ILookupService>(), vitals, new ChartDetails { PRID = prid });
+            editor.IsOtherMdVisible = true;
+            editor.MDComboValue = new LookupValue { Display = "Grey", Value = 901m };
+            editor.IsOtherMdVisible = false;
+            editor.SaveProcedure(vitalRow);
+
+            var procedure = vitals.GetEditableProcedures(vitalRow["EVENTID"].GetDecimal(), "Medical Consult");
+            Assert.Equal(string.Empty, procedure["FIELD4"].ToSafeString());
+            Assert.Equal(string.Empty, procedure["FIELD1"].ToSafeString());
+            Assert.DoesNotContain("Grey", procedure["COMMENTS"].ToSafeString());
+        }
     }
 }

@@ -95,5 +95,33 @@ namespace pelsaZo.Tests.Jobs
                     new List<DatabaseHelperParameter> { new DatabaseHelperParameter("@p0", prid) }));
             }
         }
+
+        /// <summary>
+        /// The status list names an open chart but not the one uploaded from the list (as
+        /// PatientRecordController fills it from the open charts): that chart counts as incomplete
+        /// and the user is asked, instead of the upload breaking off.
+        /// </summary>
+        [Fact]
+        public void ChartTheStatusListDoesNotName_IsAskedAboutAsIncomplete()
+        {
+            var dispatch = fixture.Resolve<IDispatchService>();
+            var open = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "U-3" }, 7);
+            var listed = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "U-4" }, 7);
+            var status = OptiMobileContext.Current.ChartsPrintUploadStatus;
+            status[(int)open] = 0;
+            fixture.Messages.Answer = CustomDialogResult.No;
+            try
+            {
+                fixture.Messages.Shown.Clear();
+                var response = Upload(listed, out _);
+                Assert.Equal(UploadStateType.Error, response.NextState);
+                Assert.Contains("is incomplete", fixture.Messages.Shown.Single());
+            }
+            finally
+            {
+                fixture.Messages.Answer = CustomDialogResult.Yes;
+                status.Remove((int)open);
+            }
+        }
     }
 }

@@ -64,7 +64,7 @@ namespace pelsaZo.Application.Controllers
                             string splitStateZip = LookupCityStateZip.Display.Split(',')[splitArr.Count() - 1].Trim();
                             if (!string.IsNullOrEmpty(splitStateZip) && splitStateZip.Split(' ') != null && splitStateZip.Split(' ').Count() > 1)
                             {
-                                zip = splitStateZip.Split(' ')[1].GetDecimal().ToSafeString().Trim();
+                                zip = splitStateZip.Split(' ')[1].Trim();
                             }
                         }
 
@@ -573,7 +573,7 @@ namespace pelsaZo.Application.Controllers
                         string splitStateZip = LookupCityStateZip.Display.Split(',')[splitArr.Count() - 1].Trim();
                         if (!string.IsNullOrEmpty(splitStateZip) && splitStateZip.Split(' ') != null && splitStateZip.Split(' ').Count() > 1)
                         {
-                            zip = splitStateZip.Split(' ')[1].GetDecimal().ToSafeString().Trim();
+                            zip = splitStateZip.Split(' ')[1].Trim();
                         }
                     }
 

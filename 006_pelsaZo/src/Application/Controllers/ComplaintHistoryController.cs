@@ -913,38 +913,44 @@ namespace pelsaZo.Application.Controllers
                 // Only the first caller to arrive actually saves. Calls that overlap it do nothing
                 // but decrement again. The counter is static, so an in-flight save on any instance
                 // of this controller makes every other instance skip.
-                if (Interlocked.Increment(ref _threadCount) == 1)
+                try
                 {
-                    TableRow tableRow = row as TableRow;
-
-                    string tableAliasName = string.IsNullOrWhiteSpace(tableRow.TableAliasName) ? tableRow.TableName : tableRow.TableAliasName;
-                    string identityColumnName = tableRow.IdentityColumn;
-                    if (tableRow.TableName.ToSafeString() == TableStringDeclarations.PR_NEGATIVE)
+                    if (Interlocked.Increment(ref _threadCount) == 1)
                     {
-                        string codeValue = Tables[tableAliasName][ColumnStringDeclarations.CODE].ToSafeString();
-                        _chartService.SaveTableRow(Tables[tableAliasName], TableStringDeclarations.PR_NEGATIVE, identityColumnName, identityColumnName);
-                        // An empty code clears the local negative id, so a later code is saved as
-                        // a new row.
-                        if (string.IsNullOrWhiteSpace(codeValue.ToSafeString()))
+                        TableRow tableRow = row as TableRow;
+
+                        string tableAliasName = string.IsNullOrWhiteSpace(tableRow.TableAliasName) ? tableRow.TableName : tableRow.TableAliasName;
+                        string identityColumnName = tableRow.IdentityColumn;
+                        if (tableRow.TableName.ToSafeString() == TableStringDeclarations.PR_NEGATIVE)
                         {
-                            Tables[tableAliasName].IsStopRaiseChange = true;
-                            Tables[tableAliasName][ColumnStringDeclarations.SQL_PR_NEGATIVE_ID] = null;
-                            Tables[tableAliasName].IsStopRaiseChange = false;
+                            string codeValue = Tables[tableAliasName][ColumnStringDeclarations.CODE].ToSafeString();
+                            _chartService.SaveTableRow(Tables[tableAliasName], TableStringDeclarations.PR_NEGATIVE, identityColumnName, identityColumnName);
+                            // An empty code clears the local negative id, so a later code is saved as
+                            // a new row.
+                            if (string.IsNullOrWhiteSpace(codeValue.ToSafeString()))
+                            {
+                                Tables[tableAliasName].IsStopRaiseChange = true;
+                                Tables[tableAliasName][ColumnStringDeclarations.SQL_PR_NEGATIVE_ID] = null;
+                                Tables[tableAliasName].IsStopRaiseChange = false;
+                            }
                         }
-                    }
-                    else if (tableAliasName == TableStringDeclarations.PR_MVI)
-                    {
-                        _chartService.SaveTableRow(tableRow, TableStringDeclarations.PR_MVI, identityColumnName, identityColumnName);
-                    }
-                    else
-                    {
-                        _chartService.SaveTableRow(Tables[tableAliasName], tableRow.TableName, identityColumnName, string.Empty);
-                    }
+                        else if (tableAliasName == TableStringDeclarations.PR_MVI)
+                        {
+                            _chartService.SaveTableRow(tableRow, TableStringDeclarations.PR_MVI, identityColumnName, identityColumnName);
+                        }
+                        else
+                        {
+                            _chartService.SaveTableRow(Tables[tableAliasName], tableRow.TableName, identityColumnName, string.Empty);
+                        }
 
+                    }
                 }
-                // Decremented whether or not this call did the save, so the counter returns to its
-                // prior value.
-                Interlocked.Decrement(ref _threadCount);
+                finally
+                {
+                    // Decremented whether or not this call did the save, so the counter returns to its
+                    // prior value.
+                    Interlocked.Decrement(ref _threadCount);
+                }
             }
         }
 
@@ -957,282 +963,287 @@ namespace pelsaZo.Application.Controllers
                 // Same first-caller gate as SaveTableRowThread, but with a separate static
                 // counter. Because of that, the nested SaveTableRowThread calls made for
                 // PR_OTHER_EMS still run.
-                if (Interlocked.Increment(ref _threadCountForDataTable) == 1)
+                try
                 {
-                    bool isPertinentApplied = Convert.ToInt32(Tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_PERTNEG]) == 1 ? true : false;
-
-                    TableRow tableRow = row as TableRow;
-                    string aliasName = tableRow.TableAliasName;
-                    string identityColumnName = tableRow.IdentityColumn;
-
-                    DynamicTableDefinition table = null;
-                    foreach (DynamicTableDefinition t in _tableDefinitions)
+                    if (Interlocked.Increment(ref _threadCountForDataTable) == 1)
                     {
-                        if (t.AliasName == aliasName)
-                        {
-                            table = t;
-                            break;
-                        }
-                    }
+                        bool isPertinentApplied = Convert.ToInt32(Tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_PERTNEG]) == 1 ? true : false;
 
-                    if (aliasName.Equals(TableStringDeclarations.PR_DIAGNOSIS_PRIMARY, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        var diagnosisSelectedValues = Tables[aliasName][PropertyStringDeclarations.ALL_DIAGNOSIS_VALUE].ToSafeString();
-                        // The first entry of the combined diagnosis list is the primary. Every
-                        // other entry that differs from it is secondary. For example, "12;34;56"
-                        // gives primary "12" and secondary "34;56".
-                        var primarySelectedValueList = diagnosisSelectedValues.Split(";".ToCharArray())[0];
-                        _multiSelectedValues[aliasName] = SaveDataTable(table, primarySelectedValueList, _multiSelectedValues[aliasName], identityColumnName);
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-                        // A primary that does not parse as a decimal leaves the field null.
-                        var primaryId = decimal.TryParse(primarySelectedValueList, out decimal pid) ? (decimal?)pid : null;
-                        _viewModel.Tables.GetValue<DynamicModel>(table.AliasName).SetValue<string>(table.ValueProperty, primarySelectedValueList);
-                        _viewModel.Tables.GetValue<DynamicModel>(table.AliasName).SetValue<decimal?>(table.Field, primaryId);
-                        FillSelectedText(table, true);
-                        Tables[table.AliasName].IsStopRaiseChange = false;
-                       
+                        TableRow tableRow = row as TableRow;
+                        string aliasName = tableRow.TableAliasName;
+                        string identityColumnName = tableRow.IdentityColumn;
 
-                        var secondarySelectedValueList = diagnosisSelectedValues.Split(";".ToCharArray()).Where(s =>
-                        {
-                            return !s.Equals(primarySelectedValueList, StringComparison.InvariantCultureIgnoreCase);
-                        }).Select((v) => { return v; }).Join(";");
-                        var tableDefinitionSecondary = _tableDefinitions.FirstOrDefault(t => t.AliasName.Equals(TableStringDeclarations.PR_DIAGNOSIS_SECONDARY, StringComparison.InvariantCultureIgnoreCase));
-                        Tables[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY].IsStopRaiseChange = true;
-                        _multiSelectedValues[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY] = SaveDataTable(tableDefinitionSecondary, secondarySelectedValueList, _multiSelectedValues[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY], identityColumnName);
-                        _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_DIAGNOSIS_SECONDARY).SetValue<string>(PropertyStringDeclarations.SELECTED_SECONDARY_DIAGNOSIS_VALUE, secondarySelectedValueList);
-                        FillSelectedText(tableDefinitionSecondary, true);
-                        Tables[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY].IsStopRaiseChange = false;
-                        // The diagnosis summary row is re-read after both parts are saved, so
-                        // later reads see the stored state.
-                        Tables["PR_DIAGNOSIS"] = this._chartService.GetTableRow("PR_DIAGNOSIS", new Dictionary<string, object>() { { ColumnStringDeclarations.PRID, _chartDetails.PRID } });
-                        (_viewModel.OnChangeHighlightProperty).Invoke(row, new System.ComponentModel.PropertyChangedEventArgs("ID"), _viewModel.InvokedPropertyNames);
-                    }
-                    else if (aliasName.Equals(TableStringDeclarations.PR_EXPOSURE_EQUIPMENT, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        TableMetadata mappedTable = null;
-                        foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
-                        {
-                            if (t.TableName == tableRow.TableName)
-                            {
-                                mappedTable = t;
-                                break;
-                            }
-                        }
-                        string hasIdentity = null;
-                        // An identity column is passed on only when the table's single primary key
-                        // is that identity column. Otherwise new rows are plain inserts.
-                        if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
-                        {
-                            hasIdentity = mappedTable.IdentityColumn.ColumnName;
-                        }
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-                        var selectedValues = Tables[aliasName][table.ValueProperty].ToSafeString();
-                        _multiSelectedValues[aliasName] = SaveDataTable(table, selectedValues, _multiSelectedValues[aliasName], identityColumnName, hasIdentity);
-                        Tables[table.AliasName].IsStopRaiseChange = false;
-                    }
-                    else if (aliasName.Equals(TableStringDeclarations.PR_EXPOSURE_FLUIDTYPE, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        TableMetadata mappedTable = null;
-                        foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
-                        {
-                            if (t.TableName == tableRow.TableName)
-                            {
-                                mappedTable = t;
-                                break;
-                            }
-                        }
-                        string hasIdentity = null;
-                        if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
-                        {
-                            hasIdentity = mappedTable.IdentityColumn.ColumnName;
-                        }
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-                        var selectedValues = Tables[aliasName][table.ValueProperty].ToSafeString();
-                        _multiSelectedValues[aliasName] = SaveDataTable(table, selectedValues, _multiSelectedValues[aliasName], identityColumnName, hasIdentity);
-                        Tables[table.AliasName].IsStopRaiseChange = false;
-                    }
-                    else if (isPertinentApplied && (aliasName.Equals(TableStringDeclarations.PR_INJURY_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase) || aliasName.Equals(TableStringDeclarations.PR_NEGATIVE_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase)))
-                    {
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-
-                        TableMetadata mappedTablePres = null;
-                        TableMetadata mappedTableNonPres = null;
-
-                        var metaTableDef = OptiMobileContext.Current.MetadataTables;
-                        mappedTablePres = metaTableDef.Where(o => o.TableName == TableStringDeclarations.PR_INJURY_SYMPTOMS).FirstOrDefault();
-                        mappedTableNonPres = metaTableDef.Where(o => o.TableName == TableStringDeclarations.PR_NEGATIVE).FirstOrDefault();
-
-                        if (aliasName.Equals(TableStringDeclarations.PR_INJURY_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase))
-                        {
-                            // Present symptoms and their eSituation.10 negatives are removed
-                            // first, because SavePertinentDataTable re-inserts the whole grid.
-                            _chartService.DeleteRow(table?.TableName, $"PRID = {_chartDetails.PRID}");
-                            _chartService.DeleteRow(TableStringDeclarations.PR_NEGATIVE, $"PRID = {_chartDetails.PRID} AND ELEMENT = 'eSituation.10'");
-                        }
-
-                        string hasIdentity = null;
-                        if (mappedTablePres.PrimaryColumns.Count() == 1 && mappedTablePres.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTablePres.IdentityColumn.ColumnName.ToLower())
-                        {
-                            hasIdentity = mappedTablePres.IdentityColumn.ColumnName;
-                        }
-                        string hasIdentityNonPres = null;
-                        if (mappedTableNonPres != null && mappedTableNonPres.PrimaryColumns.Count() == 1 && mappedTableNonPres.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTableNonPres.IdentityColumn.ColumnName.ToLower())
-                        {
-                            hasIdentityNonPres = mappedTableNonPres.IdentityColumn.ColumnName;
-                        }
-
-                        DynamicTableDefinition dtNotPresent = null;
+                        DynamicTableDefinition table = null;
                         foreach (DynamicTableDefinition t in _tableDefinitions)
                         {
-                            if (t.AliasName == TableStringDeclarations.PR_NEGATIVE_SYMPTOMS)
+                            if (t.AliasName == aliasName)
                             {
-                                dtNotPresent = t;
+                                table = t;
                                 break;
                             }
                         }
+
+                        if (aliasName.Equals(TableStringDeclarations.PR_DIAGNOSIS_PRIMARY, StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            var diagnosisSelectedValues = Tables[aliasName][PropertyStringDeclarations.ALL_DIAGNOSIS_VALUE].ToSafeString();
+                            // The first entry of the combined diagnosis list is the primary. Every
+                            // other entry that differs from it is secondary. For example, "12;34;56"
+                            // gives primary "12" and secondary "34;56".
+                            var primarySelectedValueList = diagnosisSelectedValues.Split(";".ToCharArray())[0];
+                            _multiSelectedValues[aliasName] = SaveDataTable(table, primarySelectedValueList, _multiSelectedValues[aliasName], identityColumnName);
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+                            // A primary that does not parse as a decimal leaves the field null.
+                            var primaryId = decimal.TryParse(primarySelectedValueList, out decimal pid) ? (decimal?)pid : null;
+                            _viewModel.Tables.GetValue<DynamicModel>(table.AliasName).SetValue<string>(table.ValueProperty, primarySelectedValueList);
+                            _viewModel.Tables.GetValue<DynamicModel>(table.AliasName).SetValue<decimal?>(table.Field, primaryId);
+                            FillSelectedText(table, true);
+                            Tables[table.AliasName].IsStopRaiseChange = false;
+                       
+
+                            var secondarySelectedValueList = diagnosisSelectedValues.Split(";".ToCharArray()).Where(s =>
+                            {
+                                return !s.Equals(primarySelectedValueList, StringComparison.InvariantCultureIgnoreCase);
+                            }).Select((v) => { return v; }).Join(";");
+                            var tableDefinitionSecondary = _tableDefinitions.FirstOrDefault(t => t.AliasName.Equals(TableStringDeclarations.PR_DIAGNOSIS_SECONDARY, StringComparison.InvariantCultureIgnoreCase));
+                            Tables[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY].IsStopRaiseChange = true;
+                            _multiSelectedValues[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY] = SaveDataTable(tableDefinitionSecondary, secondarySelectedValueList, _multiSelectedValues[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY], identityColumnName);
+                            _viewModel.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_DIAGNOSIS_SECONDARY).SetValue<string>(PropertyStringDeclarations.SELECTED_SECONDARY_DIAGNOSIS_VALUE, secondarySelectedValueList);
+                            FillSelectedText(tableDefinitionSecondary, true);
+                            Tables[TableStringDeclarations.PR_DIAGNOSIS_SECONDARY].IsStopRaiseChange = false;
+                            // The diagnosis summary row is re-read after both parts are saved, so
+                            // later reads see the stored state.
+                            Tables["PR_DIAGNOSIS"] = this._chartService.GetTableRow("PR_DIAGNOSIS", new Dictionary<string, object>() { { ColumnStringDeclarations.PRID, _chartDetails.PRID } });
+                            (_viewModel.OnChangeHighlightProperty).Invoke(row, new System.ComponentModel.PropertyChangedEventArgs("ID"), _viewModel.InvokedPropertyNames);
+                        }
+                        else if (aliasName.Equals(TableStringDeclarations.PR_EXPOSURE_EQUIPMENT, StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            TableMetadata mappedTable = null;
+                            foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
+                            {
+                                if (t.TableName == tableRow.TableName)
+                                {
+                                    mappedTable = t;
+                                    break;
+                                }
+                            }
+                            string hasIdentity = null;
+                            // An identity column is passed on only when the table's single primary key
+                            // is that identity column. Otherwise new rows are plain inserts.
+                            if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
+                            {
+                                hasIdentity = mappedTable.IdentityColumn.ColumnName;
+                            }
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+                            var selectedValues = Tables[aliasName][table.ValueProperty].ToSafeString();
+                            _multiSelectedValues[aliasName] = SaveDataTable(table, selectedValues, _multiSelectedValues[aliasName], identityColumnName, hasIdentity);
+                            Tables[table.AliasName].IsStopRaiseChange = false;
+                        }
+                        else if (aliasName.Equals(TableStringDeclarations.PR_EXPOSURE_FLUIDTYPE, StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            TableMetadata mappedTable = null;
+                            foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
+                            {
+                                if (t.TableName == tableRow.TableName)
+                                {
+                                    mappedTable = t;
+                                    break;
+                                }
+                            }
+                            string hasIdentity = null;
+                            if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
+                            {
+                                hasIdentity = mappedTable.IdentityColumn.ColumnName;
+                            }
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+                            var selectedValues = Tables[aliasName][table.ValueProperty].ToSafeString();
+                            _multiSelectedValues[aliasName] = SaveDataTable(table, selectedValues, _multiSelectedValues[aliasName], identityColumnName, hasIdentity);
+                            Tables[table.AliasName].IsStopRaiseChange = false;
+                        }
+                        else if (isPertinentApplied && (aliasName.Equals(TableStringDeclarations.PR_INJURY_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase) || aliasName.Equals(TableStringDeclarations.PR_NEGATIVE_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase)))
+                        {
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+
+                            TableMetadata mappedTablePres = null;
+                            TableMetadata mappedTableNonPres = null;
+
+                            var metaTableDef = OptiMobileContext.Current.MetadataTables;
+                            mappedTablePres = metaTableDef.Where(o => o.TableName == TableStringDeclarations.PR_INJURY_SYMPTOMS).FirstOrDefault();
+                            mappedTableNonPres = metaTableDef.Where(o => o.TableName == TableStringDeclarations.PR_NEGATIVE).FirstOrDefault();
+
+                            if (aliasName.Equals(TableStringDeclarations.PR_INJURY_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                // Present symptoms and their eSituation.10 negatives are removed
+                                // first, because SavePertinentDataTable re-inserts the whole grid.
+                                _chartService.DeleteRow(table?.TableName, $"PRID = {_chartDetails.PRID}");
+                                _chartService.DeleteRow(TableStringDeclarations.PR_NEGATIVE, $"PRID = {_chartDetails.PRID} AND ELEMENT = 'eSituation.10'");
+                            }
+
+                            string hasIdentity = null;
+                            if (mappedTablePres.PrimaryColumns.Count() == 1 && mappedTablePres.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTablePres.IdentityColumn.ColumnName.ToLower())
+                            {
+                                hasIdentity = mappedTablePres.IdentityColumn.ColumnName;
+                            }
+                            string hasIdentityNonPres = null;
+                            if (mappedTableNonPres != null && mappedTableNonPres.PrimaryColumns.Count() == 1 && mappedTableNonPres.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTableNonPres.IdentityColumn.ColumnName.ToLower())
+                            {
+                                hasIdentityNonPres = mappedTableNonPres.IdentityColumn.ColumnName;
+                            }
+
+                            DynamicTableDefinition dtNotPresent = null;
+                            foreach (DynamicTableDefinition t in _tableDefinitions)
+                            {
+                                if (t.AliasName == TableStringDeclarations.PR_NEGATIVE_SYMPTOMS)
+                                {
+                                    dtNotPresent = t;
+                                    break;
+                                }
+                            }
                               
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-                        Tables[table.AliasName][PropertyStringDeclarations.GRIDBOXTABLE] = SavePertinentDataTable(table, dtNotPresent, hasIdentity, hasIdentityNonPres);
-                        _viewModel.Tables.GetValue<DynamicModel>(table?.AliasName).RaisePropertyChangedEvent("GRIDBOXTABLE");
-                        Tables[table?.AliasName].IsStopRaiseChange = false;
-                    }
-                    else if (aliasName.Equals(TableStringDeclarations.PR_INJURY_SYSTEM, StringComparison.InvariantCultureIgnoreCase) || aliasName.Equals(TableStringDeclarations.PR_INJURY_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase) || aliasName.Equals(TableStringDeclarations.PR_IMPRESSION, StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-
-                        TableMetadata mappedTable = null;
-
-                        foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
-                        {
-                            if (t.TableName == tableRow.TableName)
-                            {
-                                mappedTable = t;
-                                break;
-                            }
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+                            Tables[table.AliasName][PropertyStringDeclarations.GRIDBOXTABLE] = SavePertinentDataTable(table, dtNotPresent, hasIdentity, hasIdentityNonPres);
+                            _viewModel.Tables.GetValue<DynamicModel>(table?.AliasName).RaisePropertyChangedEvent("GRIDBOXTABLE");
+                            Tables[table?.AliasName].IsStopRaiseChange = false;
                         }
-                        // Deleted first because the grid-based SaveDataTable only inserts.
-                        _chartService.DeleteRow(table.TableName, $"PRID = {_chartDetails.PRID}");
-                        string hasIdentity = null;
-                        if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
+                        else if (aliasName.Equals(TableStringDeclarations.PR_INJURY_SYSTEM, StringComparison.InvariantCultureIgnoreCase) || aliasName.Equals(TableStringDeclarations.PR_INJURY_SYMPTOMS, StringComparison.InvariantCultureIgnoreCase) || aliasName.Equals(TableStringDeclarations.PR_IMPRESSION, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            hasIdentity = mappedTable.IdentityColumn.ColumnName;
-                        }
+                            Tables[table.AliasName].IsStopRaiseChange = true;
 
-                        Tables[table.AliasName][PropertyStringDeclarations.GRIDBOXTABLE] = SaveDataTable(table, identityColumnName, hasIdentity);
-                        _viewModel.Tables.GetValue<DynamicModel>(table.AliasName).RaisePropertyChangedEvent("GRIDBOXTABLE");
-                        Tables[table.AliasName].IsStopRaiseChange = false;
-                    }
-                    else if (aliasName.Equals("PR_OTHER_EMS", StringComparison.InvariantCultureIgnoreCase))
-                    {
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-                        var selectedText = Tables[table.TableName][table.TextProperty].ToSafeString();
-                        var selectedValue = Tables[table.TableName][table.ValueProperty].ToSafeString();
-                        selectedText = selectedText.Replace("; ", ";");
-                        // The value list is rebuilt from the display text. Only lookup entries
-                        // whose trimmed display appears in the text are kept, in lookup order.
-                        selectedValue = _lookups["OTHEREMS"].Cast<FilteredLookupValue>().Where(d => selectedText.Split(";".ToCharArray()).ToList().Contains(d.Display.ToSafeString().Trim())).Select(l => l.Value.ToSafeString()).Join(";");
-                        Tables[table.TableName][table.ValueProperty] = selectedValue;
-                        _viewModel.Tables.GetValue<DynamicModel>("PR_OTHER_EMS").RaisePropertyChangedEvent("SELECTED_EMS_VALUEVALUE");
-                        // All of this chart's rows are deleted, and one row per text entry is
-                        // inserted below.
-                        _chartService.DeleteRow(table.TableName, $"PRID = {_chartDetails.PRID}");
+                            TableMetadata mappedTable = null;
 
-                        selectedText.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ForEach(s =>
-                        {
-                            FilteredLookupValue filteredLookupValue = _lookups["OTHEREMS"].Cast<FilteredLookupValue>().FirstOrDefault(r => r.Display.Equals(s.Trim()));
-                            Tables[table.TableName]["UNIT_ID"] = null;
-                            Tables[table.TableName]["CODED"] = null;
-                            Tables[table.TableName]["EMS_NAME"] = null;
-                            if (filteredLookupValue != null)
+                            foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
                             {
-                                // Lookup criteria "u" stores the value as UNIT_ID and "e" stores
-                                // it as CODED. Text with no matching lookup entry is kept as free
-                                // EMS_NAME.
-                                if (filteredLookupValue.Criteria.ToSafeString().Equals("u"))
+                                if (t.TableName == tableRow.TableName)
                                 {
-                                    Tables[table.TableName]["UNIT_ID"] = filteredLookupValue.Value;
-                                }
-                                else if (filteredLookupValue.Criteria.ToSafeString().Equals("e"))
-                                {
-                                    Tables[table.TableName]["CODED"] = filteredLookupValue.Value;
+                                    mappedTable = t;
+                                    break;
                                 }
                             }
-                            else
+                            // Deleted first because the grid-based SaveDataTable only inserts.
+                            _chartService.DeleteRow(table.TableName, $"PRID = {_chartDetails.PRID}");
+                            string hasIdentity = null;
+                            if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
                             {
-                                Tables[table.TableName]["EMS_NAME"] = s;
+                                hasIdentity = mappedTable.IdentityColumn.ColumnName;
                             }
-                            // A null identity makes each entry save as a new row.
-                            Tables[table.TableName][identityColumnName] = null;
-                            SaveTableRowThread(Tables[table.TableName]);
-                        });
-                        Tables[table.AliasName].IsStopRaiseChange = false;
-                    }
-                    else
-                    {
-                        TableMetadata mappedTable = null;
-                        foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
+
+                            Tables[table.AliasName][PropertyStringDeclarations.GRIDBOXTABLE] = SaveDataTable(table, identityColumnName, hasIdentity);
+                            _viewModel.Tables.GetValue<DynamicModel>(table.AliasName).RaisePropertyChangedEvent("GRIDBOXTABLE");
+                            Tables[table.AliasName].IsStopRaiseChange = false;
+                        }
+                        else if (aliasName.Equals("PR_OTHER_EMS", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            if (t.TableName == tableRow.TableName)
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+                            var selectedText = Tables[table.TableName][table.TextProperty].ToSafeString();
+                            var selectedValue = Tables[table.TableName][table.ValueProperty].ToSafeString();
+                            selectedText = selectedText.Replace("; ", ";");
+                            // The value list is rebuilt from the display text. Only lookup entries
+                            // whose trimmed display appears in the text are kept, in lookup order.
+                            selectedValue = _lookups["OTHEREMS"].Cast<FilteredLookupValue>().Where(d => selectedText.Split(";".ToCharArray()).ToList().Contains(d.Display.ToSafeString().Trim())).Select(l => l.Value.ToSafeString()).Join(";");
+                            Tables[table.TableName][table.ValueProperty] = selectedValue;
+                            _viewModel.Tables.GetValue<DynamicModel>("PR_OTHER_EMS").RaisePropertyChangedEvent("SELECTED_EMS_VALUEVALUE");
+                            // All of this chart's rows are deleted, and one row per text entry is
+                            // inserted below.
+                            _chartService.DeleteRow(table.TableName, $"PRID = {_chartDetails.PRID}");
+
+                            selectedText.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ForEach(s =>
                             {
-                                mappedTable = t;
-                                break;
+                                FilteredLookupValue filteredLookupValue = _lookups["OTHEREMS"].Cast<FilteredLookupValue>().FirstOrDefault(r => r.Display.Equals(s.Trim()));
+                                Tables[table.TableName]["UNIT_ID"] = null;
+                                Tables[table.TableName]["CODED"] = null;
+                                Tables[table.TableName]["EMS_NAME"] = null;
+                                if (filteredLookupValue != null)
+                                {
+                                    // Lookup criteria "u" stores the value as UNIT_ID and "e" stores
+                                    // it as CODED. Text with no matching lookup entry is kept as free
+                                    // EMS_NAME.
+                                    if (filteredLookupValue.Criteria.ToSafeString().Equals("u"))
+                                    {
+                                        Tables[table.TableName]["UNIT_ID"] = filteredLookupValue.Value;
+                                    }
+                                    else if (filteredLookupValue.Criteria.ToSafeString().Equals("e"))
+                                    {
+                                        Tables[table.TableName]["CODED"] = filteredLookupValue.Value;
+                                    }
+                                }
+                                else
+                                {
+                                    Tables[table.TableName]["EMS_NAME"] = s;
+                                }
+                                // A null identity makes each entry save as a new row.
+                                Tables[table.TableName][identityColumnName] = null;
+                                SaveTableRowThread(Tables[table.TableName]);
+                            });
+                            Tables[table.AliasName].IsStopRaiseChange = false;
+                        }
+                        else
+                        {
+                            TableMetadata mappedTable = null;
+                            foreach (TableMetadata t in OptiMobileContext.Current.MetadataTables)
+                            {
+                                if (t.TableName == tableRow.TableName)
+                                {
+                                    mappedTable = t;
+                                    break;
+                                }
                             }
+                            string hasIdentity = null;
+                            if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
+                            {
+                                hasIdentity = mappedTable.IdentityColumn.ColumnName;
+                            }
+                            Tables[table.AliasName].IsStopRaiseChange = true;
+                            var selectedValues = Tables[aliasName][table.ValueProperty].ToSafeString();
+                            // For the single-value lists below, the first selected id is also mirrored
+                            // into a PR_MAIN column, and PR_MAIN is saved at once.
+                            if (aliasName.Equals("PR_PTMOVED_VIA", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                this.Tables[table.AliasName].IsStopRaiseChange = true;
+                                var ids = selectedValues.ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
+                                this.Tables[TableStringDeclarations.PR_PTMOVED_VIA][ColumnStringDeclarations.PRID] = this._chartDetails.PRID;
+                                var id = ids.FirstOrDefault();
+                                this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PT_MOVED_VIA] = id != null ? id.ToSafeString() : null;
+                                _chartService.SaveTableRow(this.Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.PRID, ColumnStringDeclarations.SQL_PR_MAIN_ID);
+                                this.Tables[table.AliasName].IsStopRaiseChange = false;
+                            }
+                            if (aliasName.Equals("PR_PT_POSITION", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                this.Tables[table.AliasName].IsStopRaiseChange = true;
+                                var ids = selectedValues.ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
+                                this.Tables[TableStringDeclarations.PR_PT_POSITION][ColumnStringDeclarations.PRID] = this._chartDetails.PRID;
+                                var id = ids.FirstOrDefault();
+                                this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PT_POSITION] = id != null ? id.ToSafeString() : null;
+                                _chartService.SaveTableRow(this.Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.PRID, ColumnStringDeclarations.SQL_PR_MAIN_ID);
+                                this.Tables[table.AliasName].IsStopRaiseChange = false;
+                            }
+                            if (aliasName.Equals("PR_PTMOVED_FROM", StringComparison.InvariantCultureIgnoreCase))
+                            {
+                                this.Tables[table.AliasName].IsStopRaiseChange = true;
+                                var ids = selectedValues.ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
+                                this.Tables[TableStringDeclarations.PR_PTMOVED_FROM][ColumnStringDeclarations.PRID] = this._chartDetails.PRID;
+                                // With nothing selected, FirstOrDefault writes null into PR_MAIN.
+                                this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PT_MOVED_FROM] = ids.FirstOrDefault();
+                                _chartService.SaveTableRow(this.Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.PRID, ColumnStringDeclarations.SQL_PR_MAIN_ID);
+                                this.Tables[table.AliasName].IsStopRaiseChange = false;
+                            }
+                            _multiSelectedValues[aliasName] = SaveDataTable(table, selectedValues, _multiSelectedValues[aliasName], identityColumnName, hasIdentity);
+                            Tables[table.AliasName].IsStopRaiseChange = false;
                         }
-                        string hasIdentity = null;
-                        if (mappedTable.PrimaryColumns.Count() == 1 && mappedTable.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == mappedTable.IdentityColumn.ColumnName.ToLower())
-                        {
-                            hasIdentity = mappedTable.IdentityColumn.ColumnName;
-                        }
-                        Tables[table.AliasName].IsStopRaiseChange = true;
-                        var selectedValues = Tables[aliasName][table.ValueProperty].ToSafeString();
-                        // For the single-value lists below, the first selected id is also mirrored
-                        // into a PR_MAIN column, and PR_MAIN is saved at once.
-                        if (aliasName.Equals("PR_PTMOVED_VIA", StringComparison.InvariantCultureIgnoreCase))
-                        {
-                            this.Tables[table.AliasName].IsStopRaiseChange = true;
-                            var ids = selectedValues.ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
-                            this.Tables[TableStringDeclarations.PR_PTMOVED_VIA][ColumnStringDeclarations.PRID] = this._chartDetails.PRID;
-                            var id = ids.FirstOrDefault();
-                            this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PT_MOVED_VIA] = id != null ? id.ToSafeString() : null;
-                            _chartService.SaveTableRow(this.Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.PRID, ColumnStringDeclarations.SQL_PR_MAIN_ID);
-                            this.Tables[table.AliasName].IsStopRaiseChange = false;
-                        }
-                        if (aliasName.Equals("PR_PT_POSITION", StringComparison.InvariantCultureIgnoreCase))
-                        {
-                            this.Tables[table.AliasName].IsStopRaiseChange = true;
-                            var ids = selectedValues.ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
-                            this.Tables[TableStringDeclarations.PR_PT_POSITION][ColumnStringDeclarations.PRID] = this._chartDetails.PRID;
-                            var id = ids.FirstOrDefault();
-                            this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PT_POSITION] = id != null ? id.ToSafeString() : null;
-                            _chartService.SaveTableRow(this.Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.PRID, ColumnStringDeclarations.SQL_PR_MAIN_ID);
-                            this.Tables[table.AliasName].IsStopRaiseChange = false;
-                        }
-                        if (aliasName.Equals("PR_PTMOVED_FROM", StringComparison.InvariantCultureIgnoreCase))
-                        {
-                            this.Tables[table.AliasName].IsStopRaiseChange = true;
-                            var ids = selectedValues.ToSafeString().Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
-                            this.Tables[TableStringDeclarations.PR_PTMOVED_FROM][ColumnStringDeclarations.PRID] = this._chartDetails.PRID;
-                            // With nothing selected, FirstOrDefault writes null into PR_MAIN.
-                            this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PT_MOVED_FROM] = ids.FirstOrDefault();
-                            _chartService.SaveTableRow(this.Tables[TableStringDeclarations.PR_MAIN], TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.PRID, ColumnStringDeclarations.SQL_PR_MAIN_ID);
-                            this.Tables[table.AliasName].IsStopRaiseChange = false;
-                        }
-                        _multiSelectedValues[aliasName] = SaveDataTable(table, selectedValues, _multiSelectedValues[aliasName], identityColumnName, hasIdentity);
-                        Tables[table.AliasName].IsStopRaiseChange = false;
-                    }
 
-                    // Highlighting is raised with the definition's field name only for multi-row
-                    // tables.
-                    DynamicTableDefinition tableDefinition = _tableDefinitions.FirstOrDefault((DynamicTableDefinition d) => { return d.AliasName.Equals((row as TableRow).TableAliasName); });
+                        // Highlighting is raised with the definition's field name only for multi-row
+                        // tables.
+                        DynamicTableDefinition tableDefinition = _tableDefinitions.FirstOrDefault((DynamicTableDefinition d) => { return d.AliasName.Equals((row as TableRow).TableAliasName); });
 
-                    if (tableDefinition != null && tableDefinition.HasMultipleRowsForCriteria)
-                    {
-                        System.ComponentModel.PropertyChangedEventArgs args = new System.ComponentModel.PropertyChangedEventArgs(tableDefinition.Field.ToSafeString());
-                        (_viewModel.OnChangeHighlightProperty).Invoke(row, args, _viewModel.InvokedPropertyNames);
+                        if (tableDefinition != null && tableDefinition.HasMultipleRowsForCriteria)
+                        {
+                            System.ComponentModel.PropertyChangedEventArgs args = new System.ComponentModel.PropertyChangedEventArgs(tableDefinition.Field.ToSafeString());
+                            (_viewModel.OnChangeHighlightProperty).Invoke(row, args, _viewModel.InvokedPropertyNames);
+                        }
                     }
                 }
-
-                Interlocked.Decrement(ref _threadCountForDataTable);
+                finally
+                {
+                    Interlocked.Decrement(ref _threadCountForDataTable);
+                }
             }
         }
 

@@ -129,14 +129,20 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         private void OnChangedPR_MVI(object sender, PropertyChangedEventArgs args)
         {
-            if (Interlocked.Increment(ref threadCount) == 1)
+            try
             {
-                Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = true;
-                Tables[TableStringDeclarations.PR_MVI][ColumnStringDeclarations.PRID] = patientRecordId;
-                Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = false;
-                automatedCollisionService.SaveMVIDetails(Tables[TableStringDeclarations.PR_MVI], SqlPrMviId, TableStringDeclarations.PR_MVI, SqlPrMviId);
+                if (Interlocked.Increment(ref threadCount) == 1)
+                {
+                    Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = true;
+                    Tables[TableStringDeclarations.PR_MVI][ColumnStringDeclarations.PRID] = patientRecordId;
+                    Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = false;
+                    automatedCollisionService.SaveMVIDetails(Tables[TableStringDeclarations.PR_MVI], SqlPrMviId, TableStringDeclarations.PR_MVI, SqlPrMviId);
+                }
             }
-            Interlocked.Decrement(ref threadCount);
+            finally
+            {
+                Interlocked.Decrement(ref threadCount);
+            }
 
             if (_model.ChartModel != null)
             {

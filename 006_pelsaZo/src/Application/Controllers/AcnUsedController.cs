@@ -170,14 +170,20 @@ namespace pelsaZo.Application.Controllers
 
         private void OnChangedPR_MVI(object sender, PropertyChangedEventArgs args)
         {
-            if (Interlocked.Increment(ref threadCount) == 1)
+            try
             {
-                Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = true;
-                Tables[TableStringDeclarations.PR_MVI][ColumnStringDeclarations.PRID] = patientRecordId;
-                Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = false;
-                acnUsedService.SaveMVIDetails(Tables[TableStringDeclarations.PR_MVI], AutomatedCollisionController.SqlPrMviId, TableStringDeclarations.PR_MVI, AutomatedCollisionController.SqlPrMviId);
+                if (Interlocked.Increment(ref threadCount) == 1)
+                {
+                    Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = true;
+                    Tables[TableStringDeclarations.PR_MVI][ColumnStringDeclarations.PRID] = patientRecordId;
+                    Tables[TableStringDeclarations.PR_MVI].IsStopRaiseChange = false;
+                    acnUsedService.SaveMVIDetails(Tables[TableStringDeclarations.PR_MVI], AutomatedCollisionController.SqlPrMviId, TableStringDeclarations.PR_MVI, AutomatedCollisionController.SqlPrMviId);
+                }
             }
-            Interlocked.Decrement(ref threadCount);
+            finally
+            {
+                Interlocked.Decrement(ref threadCount);
+            }
 
             if (_model.ChartModel != null)
             {

@@ -134,11 +134,17 @@ namespace pelsaZo.Application.Controllers
 
         private void OnChangedPR_MAIN(object sender, PropertyChangedEventArgs args)
         {
-            if (Interlocked.Increment(ref threadCount) == 1)
+            try
             {
-                sceneService.SaveMainDetails(Tables[TableStringDeclarations.PR_MAIN], ColumnStringDeclarations.SQL_PR_MAIN_ID, TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.SQL_PR_MAIN_ID);
+                if (Interlocked.Increment(ref threadCount) == 1)
+                {
+                    sceneService.SaveMainDetails(Tables[TableStringDeclarations.PR_MAIN], ColumnStringDeclarations.SQL_PR_MAIN_ID, TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.SQL_PR_MAIN_ID);
+                }
             }
-            Interlocked.Decrement(ref threadCount);
+            finally
+            {
+                Interlocked.Decrement(ref threadCount);
+            }
             if (_model.ChartModel != null)
             {
                 _model.ChartModel.OnChangeHighlightProperty(sender, args, properties);

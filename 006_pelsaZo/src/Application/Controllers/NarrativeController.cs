@@ -156,18 +156,24 @@ namespace pelsaZo.Application.Controllers
         private void SaveNarrativeRecordTableRowThread(object obj)
         {
             // Trying to Save Narrative Record on Every Changed So that it will not overload the DB
-            if (Interlocked.Increment(ref threadCount) == 1)
+            try
             {
-                Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.PRID] = prId;
-                // Record Last Modified Date
-                string modified_by = Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.MODIFIED_BY].ToSafeString();
-                Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.MODIFIED_BY] = OptiMobileContext.Current.CurrentUser.UserId;
-                Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.TS_MODIFIED] = DateTime.Now;
-                narrativeService.SaveNarrative(Tables[TableStringDeclarations.PR_NARRATIVE], ColumnStringDeclarations.PRID);
+                if (Interlocked.Increment(ref threadCount) == 1)
+                {
+                    Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.PRID] = prId;
+                    // Record Last Modified Date
+                    string modified_by = Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.MODIFIED_BY].ToSafeString();
+                    Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.MODIFIED_BY] = OptiMobileContext.Current.CurrentUser.UserId;
+                    Tables[TableStringDeclarations.PR_NARRATIVE][ColumnStringDeclarations.TS_MODIFIED] = DateTime.Now;
+                    narrativeService.SaveNarrative(Tables[TableStringDeclarations.PR_NARRATIVE], ColumnStringDeclarations.PRID);
+                }
             }
-            // The decrement runs on both paths, so the counter returns to zero once all threads
-            // finish.
-            Interlocked.Decrement(ref threadCount);
+            finally
+            {
+                // The decrement runs on both paths, so the counter returns to zero once all threads
+                // finish.
+                Interlocked.Decrement(ref threadCount);
+            }
         }
 
         private void SaveCommand()

@@ -240,15 +240,20 @@ namespace pelsaZo.Application.Controllers
 
         private void SavePrimaryPayMethodTableRowThread()
         {
-            if (Interlocked.Increment(ref threadCount) == 1)
+            try
             {
-                Tables[TableStringDeclarations.PR_PAYMENT].IsStopRaiseChange = true;
-                Tables[TableStringDeclarations.PR_PAYMENT][ColumnStringDeclarations.PRID] = _patientRecordId;
-                _billingInformationService.SavePatientDetails(Tables[TableStringDeclarations.PR_PAYMENT], "SQL_PR_PAYMENT_ID", TableStringDeclarations.PR_PAYMENT, "");
-                Tables[TableStringDeclarations.PR_PAYMENT].IsStopRaiseChange = false;
+                if (Interlocked.Increment(ref threadCount) == 1)
+                {
+                    Tables[TableStringDeclarations.PR_PAYMENT].IsStopRaiseChange = true;
+                    Tables[TableStringDeclarations.PR_PAYMENT][ColumnStringDeclarations.PRID] = _patientRecordId;
+                    _billingInformationService.SavePatientDetails(Tables[TableStringDeclarations.PR_PAYMENT], "SQL_PR_PAYMENT_ID", TableStringDeclarations.PR_PAYMENT, "");
+                    Tables[TableStringDeclarations.PR_PAYMENT].IsStopRaiseChange = false;
+                }
             }
-
-            Interlocked.Decrement(ref threadCount);
+            finally
+            {
+                Interlocked.Decrement(ref threadCount);
+            }
         }
 
         private void SavePatientRecordTableRowThread(object obj)

@@ -117,6 +117,21 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// NFIRS refreshed (NFIRSController.RefreshCommand) after the referring place became a
+        /// hospital that is not listed: the record keeps nothing of the earlier address.
+        /// </summary>
+        [Fact]
+        public void Nfirs_RefreshedAfterTheReferringPlaceChanged_DropsTheEarlierAddress()
+        {
+            fixture.Seed("UPDATE PR_ADDRESS SET CROSS_STREET = 'Oak Ave' WHERE PRID = @p0 AND REFREC = 1", prid);
+            var page = fixture.Resolve<NFIRSController>();
+            Assert.Equal("Oak Ave", page.UpdateAddress((long)prid).Directions);
+
+            fixture.Seed("UPDATE PR_MAIN SET REF_TYPE = 2, REF_ID = 999 WHERE PRID = @p0", prid);
+            Assert.Null(page.UpdateAddress((long)prid).Directions);
+        }
+
+        /// <summary>
         /// The referring/receiving page (1.5) as ChartController's ReferringReceivingView attaches the
         /// registrar's ReferringReceivingController to the chart's PR_MAIN, with the tables the
         /// program's start reads (ApplicationController.LoadApplicationData) and the chart's lookups
@@ -218,6 +233,11 @@ namespace pelsaZo.Tests.Jobs
             fixture.Seed("UPDATE PR_MAIN SET UNIT_ID = 10, BASE_ID = 3, DT_ENROUTE = '2024-05-01 10:05:00' WHERE PRID = @p0", prid);
             issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
             Assert.DoesNotContain("Unit is missing", issues);
+            Assert.DoesNotContain(issues, m => m != null && m.Contains("cannot be less than"));
+
+            // No Received, Notified or Dispatched time: En Route is the first time checked.
+            fixture.Seed("UPDATE PR_MAIN SET DT_REC = NULL, DT_NOTIFY = NULL, DT_DISP = NULL WHERE PRID = @p0", prid);
+            issues = ChartValidationService.Validate(prid.ToString(), charts).Select(r => r.Message).ToList();
             Assert.DoesNotContain(issues, m => m != null && m.Contains("cannot be less than"));
 
             charts.LockChart(prid);

@@ -129,6 +129,50 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// Page 1.1 opened as in the test above, and a unit disposition then picked (PR_DISPO's
+        /// UNIT_DISPOSITION) while another of the page's saves runs, which holds the static
+        /// threadCount the page's saves share (held here): the save OnChanged_SaveTableRow starts
+        /// for the row (SaveTableRowThread) stores the pick.
+        /// </summary>
+        [Fact]
+        public void DispositionPickedWhileAnotherSaveRuns_IsStored()
+        {
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "S-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var model = OpenChart(details, out var chart, out var pages, out var tables, out var lookups);
+            var controller = fixture.Resolve<DispatchChartController>();
+            Exception error = null;
+            var window = new Thread(() =>
+            {
+                try
+                {
+                    typeof(ChartController).BaseType.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "1.1", model });
+                    var stop = Record.Exception(() => controller.AttachEvent(tables, charts, model, pages, lookups));
+                    Assert.True(stop?.GetBaseException() is NotImplementedException, stop?.ToString());
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            window.Start();
+            window.Join();
+            Assert.Null(error);
+
+            tables["PR_DISPO"]["UNIT_DISPOSITION"] = 4227001m;
+            var saves = typeof(DispatchChartController).GetField("threadCount", BindingFlags.NonPublic | BindingFlags.Static);
+            saves.SetValue(null, 1);
+            try
+            {
+                typeof(DispatchChartController).GetMethod("SaveTableRowThread", Flags).Invoke(controller, new object[] { tables["PR_DISPO"] });
+            }
+            finally
+            {
+                saves.SetValue(null, 0);
+            }
+            Assert.Equal(4227001m, charts.GetTableRow("PR_DISPO", new Dictionary<string, object> { { "PRID", details.PRID } })["UNIT_DISPOSITION"].GetDecimal());
+        }
+
+        /// <summary>
         /// Page 1.5 opened as ChartController's ReferringReceivingView opens it: the
         /// ReferringReceivingController the registrar builds for the chart, attached to a new view
         /// model with the chart's PR_MAIN, tables and lookups, after the program's start has read the
@@ -251,6 +295,24 @@ namespace pelsaZo.Tests.Jobs
             var choices = page.Lookups.GetValue<ObservableCollection<object>>("DESTBASIS").Cast<LookupValue>();
             page.Tables.GetValue<DynamicModel>("PR_DESTINATION_BASIS").SetValue<System.Collections.IEnumerable>("DESTBASISVALUE", choices.ToList());
             Assert.Equal("21,22,", tables["PR_DESTINATION_BASIS"]["ID"]);
+        }
+
+        /// <summary>
+        /// Page 1.5 on a chart with two stored destination bases: one taken off the page's list
+        /// (its list box, Tables.PR_DESTINATION_BASIS.DESTBASISVALUE) is deleted, and the chart's
+        /// PR_MAIN.DEST_BASIS, saved before the delete, names the basis left.
+        /// </summary>
+        [Fact]
+        public void ADestinationBasisTakenOff_LeavesTheChartsBasisOnTheOneLeft()
+        {
+            fixture.Seed("INSERT OR REPLACE INTO TB_DESTBASIS (ID, NAME) VALUES (21, 'Closest facility'), (22, 'Specialty resource')");
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "D-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            fixture.Seed("INSERT INTO PR_DESTINATION_BASIS (ID, PRID) VALUES (21, @p0), (22, @p0)", details.PRID);
+            var page = OpenReferringReceiving(details, out _, out var controller, out _);
+            Listen(controller, "PR_DESTINATION_BASIS", "OnPR_DESTINATIONBASISChanged");
+            var left = page.Lookups.GetValue<ObservableCollection<object>>("DESTBASIS").Cast<LookupValue>().Where(b => b.Display == "Specialty resource").ToList();
+            page.Tables.GetValue<DynamicModel>("PR_DESTINATION_BASIS").SetValue<System.Collections.IEnumerable>("DESTBASISVALUE", left);
+            Assert.Equal(22m, charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", details.PRID } })["DEST_BASIS"].GetDecimal());
         }
 
         /// <summary>

@@ -213,11 +213,11 @@ namespace pelsaZo.Application.Controllers
 					}
 					else if (Tables[TableStringDeclarations.SERVICES_BILLING][ColumnStringDeclarations.ALS_ASSESS].GetDecimal() == 3)
 					{
-						if (!string.IsNullOrEmpty(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].ToSafeString()))
+						if (string.IsNullOrEmpty(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].ToSafeString()))
 						{
-							// This default is applied only when ALS_ASSESSMENT already holds a
-							// value. In that case the assignment at the end is skipped anyway,
-							// because it only writes into an empty field.
+							// This default is applied only when ALS_ASSESSMENT is still empty,
+							// matching the assignment at the end, which only writes into an
+							// empty field.
 							isShowALSAssessment = als_assessmentValue;//CCRG-668:  When ALS is default, it does not default to Yes on new record
 						}
 						isShowRuleOutDiagnosis = false;
@@ -489,6 +489,8 @@ namespace pelsaZo.Application.Controllers
 			// and by all four save paths. Only the call that raises the count from 0 to 1 does any
 			// work, and a nested or concurrent save is dropped rather than queued. The decrement
 			// below runs whether or not the work ran, so the count returns to its prior value.
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				// Tracker #1897  Description saving prior to selecting new enumeration value
@@ -510,8 +512,11 @@ namespace pelsaZo.Application.Controllers
 					Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = false;
 				}
 			}
-
-			Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
 		}
 
 		private void ChangeVisibility_PR_DISPO_INSTRUCTIONS()
@@ -622,15 +627,11 @@ namespace pelsaZo.Application.Controllers
 			else
 				SaveMainRecordTableRowThread(); //Thread applied as context menu was not opening
 
-			// When ChartModel is null, the else branch calls a method on ChartModel.
+			// ChartModel is used only when one is attached.
 			if (_model.ChartModel != null)
 			{
 				//CCRG-287:  Refresh Chart > Injury Location not reloading
 				_model.ChartModel.OnChangeHighlightProperty(sender, args, properties);
-			}
-			else
-			{
-				_model.ChartModel.OnPrMainUpdate(properties, Tables[TableStringDeclarations.PR_MAIN]);
 			}
 		}
 
@@ -658,6 +659,8 @@ namespace pelsaZo.Application.Controllers
 			// saves. Writing PRID, PTID and the duration columns here would otherwise raise
 			// PR_MAIN change events and re-enter this method. Those writes are therefore made with
 			// IsStopRaiseChange set, and only the outermost call saves.
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
             {
                 Tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
@@ -679,8 +682,11 @@ namespace pelsaZo.Application.Controllers
             SetALSAssessmentAndRuleOutDiagnosis();
 
             _model.ISVisibleAnatomicLocation = iSVisibleAnatomy(Tables);
-
-			Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
 		}
 
 		private void AddComboBoxProperty()
@@ -771,14 +777,17 @@ namespace pelsaZo.Application.Controllers
 		/// <summary>
 		/// The stored rows are reloaded first. Then every stored location missing from the
 		/// selection is deleted, and every selected id not yet stored is inserted. The shared
-		/// editable row is reused as the parameter carrier for each call. After the loop,
-		/// LOCATION_ID holds the last id that was processed, not the full list.
+		/// editable row is reused as the parameter carrier for each call. Afterwards the full
+		/// selection is restored into LOCATION_ID.
 		/// </summary>
 		private void SaveInjuryLocation(object obj)
 		{
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				Tables[TableStringDeclarations.PR_INJURY_LOCATION].IsStopRaiseChange = true;
+				string selectedLocationIds = Tables[TableStringDeclarations.PR_INJURY_LOCATION][ColumnStringDeclarations.LOCATION_ID].ToSafeString();
 				using (new Tracer("CCSCHPIController-SaveInjuryLocation"))
 				{
 					allInjuryLocations = ccschpiService.GetInjuryLocation(_model.ChartModel.ChartDetails.PRID);
@@ -808,10 +817,15 @@ namespace pelsaZo.Application.Controllers
 					});
 				}
 
+				Tables[TableStringDeclarations.PR_INJURY_LOCATION][ColumnStringDeclarations.LOCATION_ID] = selectedLocationIds;
+
 				Tables[TableStringDeclarations.PR_INJURY_LOCATION].IsStopRaiseChange = false;
 			}
-
-            Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
         }
 
 		/// <summary>
@@ -821,6 +835,8 @@ namespace pelsaZo.Application.Controllers
 		/// </summary>
 		private void SaveInstructions()
 		{
+			try
+			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
 				Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = true;
@@ -861,8 +877,11 @@ namespace pelsaZo.Application.Controllers
 
 				Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = false;
 			}
-
-			Interlocked.Decrement(ref threadCount);
+			}
+			finally
+			{
+				Interlocked.Decrement(ref threadCount);
+			}
 		}
 
 		#region Disposable

@@ -121,7 +121,8 @@ namespace pelsaZo.Application.Controllers
                             prTableRow = chartService.GetTableRow(TableStringDeclarations.PR_REFREC, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, p[ColumnStringDeclarations.PRID] } });
                             if (prTableRow != null)
                             {
-                                UpdateTableRow(tableRow, prTableRow, new string[] { ColumnStringDeclarations.PRID }, null);
+                                UpdateTableRow(tableRow, prTableRow, new string[] { ColumnStringDeclarations.SQL_PR_REFREC_ID, ColumnStringDeclarations.PRID }, null);
+                                prTableRow[ColumnStringDeclarations.PRID] = p[ColumnStringDeclarations.PRID];
 
                                 chartService.SaveTableRow(prTableRow, TableStringDeclarations.PR_REFREC, ColumnStringDeclarations.SQL_PR_REFREC_ID, ColumnStringDeclarations.SQL_PR_REFREC_ID);
                             }
@@ -697,7 +698,7 @@ namespace pelsaZo.Application.Controllers
 
                 if (criteriaCompValue.Contains("[d]") || criteriaCompValue.Contains("[c]") || criteriaCompValue.Contains("[a]") || criteriaCompValue.Contains("[%]") || criteriaCompValue.Contains("%") || criteriaCompValue.Contains("_"))
                 {
-                    string pattern = "^" + criteriaCompValue.Replace("[d]", "[0-9]").Replace("[c]", "[a-zA-Z]").Replace("[a]", "[0-9a-zA-Z]").Replace("[%]", "").Replace("%", "").Replace("_", "[0-9a-zA-Z]");
+                    string pattern = "^" + criteriaCompValue.Replace("[d]", "[0-9]").Replace("[c]", "[a-zA-Z]").Replace("[a]", "[0-9a-zA-Z]").Replace("[%]", "").Replace("%", ".*").Replace("_", "[0-9a-zA-Z]");
 
                     if (!criteria.CompValue.ToSafeString().Contains("%"))
                     {
@@ -775,7 +776,7 @@ namespace pelsaZo.Application.Controllers
                     DateTime firstDate = new DateTime();
                     DateTime secondDate = new DateTime();
 
-                    if (!DateTime.TryParse(criteria.CompValue.ToString(), out date1))
+                    if (!DateTime.TryParse(criteria.CompValue.ToSafeString(), out date1))
                     {
                         GetDateFieldData(criteria, tables, ref firstDate, ref secondDate);
 

@@ -70,12 +70,7 @@ namespace pelsaZo.Tests.Jobs
             tables["PR_MAIN"] = charts.GetTableRow("PR_MAIN", byPrid);
             tables["SERVICES"] = charts.GetTableRow("SERVICES", new Dictionary<string, object>());
             tables["TB_DATAPOINTS"] = charts.GetTableRow("TB_DATAPOINTS", new Dictionary<string, object>());
-            var model = JobsFixture.WithoutWindow<ChartViewModel>();
-            model.Tables = new DynamicModel();
-            model.Properties = new DynamicModel();
-            model.Lookups = new DynamicModel();
-            model.OnChangeHighlightProperty = (source, args, properties) => { };
-            model.StateGateManager = new StateGateManager(LogManager.GetLogger(LogType.FileLogger));
+            var model = NewChartModel();
             var document = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml"));
             model.ExtraProperties = document.Root.Elements("ExtraProperties").SelectMany(e => (IEnumerable<ExtraProperty>)dynamic.GetMethod("GetExtraColumns", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { e })).ToList();
             var metadata = document.Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "4");
@@ -159,12 +154,7 @@ namespace pelsaZo.Tests.Jobs
             var dynamic = typeof(ChartController).BaseType;
             tables["PR_MAIN"] = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } });
             tables["TB_DATAPOINTS"] = charts.GetTableRow("TB_DATAPOINTS", new Dictionary<string, object>());
-            var model = JobsFixture.WithoutWindow<ChartViewModel>();
-            model.Tables = new DynamicModel();
-            model.Properties = new DynamicModel();
-            model.Lookups = new DynamicModel();
-            model.OnChangeHighlightProperty = (source, args, properties) => { };
-            model.StateGateManager = new StateGateManager(LogManager.GetLogger(LogType.FileLogger));
+            var model = NewChartModel();
             model.PageGroups = new ObservableCollection<PageGroup> { new PageGroup { PageGroupId = "4", Pages = { new Page { PageGroupId = "4", PageId = "4.2" } } } };
             dynamic.GetProperty("ViewModel", Flags).SetValue(chart, model);
             var lookups = (Dictionary<string, ObservableCollection<object>>)typeof(Controller).GetProperty("Lookups", Flags).GetValue(chart);
@@ -193,6 +183,20 @@ namespace pelsaZo.Tests.Jobs
             {
                 OptiMobileContext.Current.PRCategory = previousCategories;
             }
+        }
+
+        /// <summary>
+        /// The chart's view model as the chart window gives it to its pages, without the window.
+        /// </summary>
+        private static ChartViewModel NewChartModel()
+        {
+            var model = JobsFixture.WithoutWindow<ChartViewModel>();
+            model.Tables = new DynamicModel();
+            model.Properties = new DynamicModel();
+            model.Lookups = new DynamicModel();
+            model.OnChangeHighlightProperty = (source, args, properties) => { };
+            model.StateGateManager = new StateGateManager(LogManager.GetLogger(LogType.FileLogger));
+            return model;
         }
     }
 }

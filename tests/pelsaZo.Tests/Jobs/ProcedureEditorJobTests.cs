@@ -35,11 +35,7 @@ namespace pelsaZo.Tests.Jobs
         [Fact]
         public void Childbirth_SavesTheProcedureAndItsFetalAssessmentWithTheVitalsEvent()
         {
-            var vitalRow = vitals.GetEditableVitals(null, prid);
-            vitalRow["PRID"] = prid;
-            vitalRow["DT"] = new DateTime(2024, 5, 1, 10, 30, 0);
-            vitals.SaveVitals(vitalRow, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
-            vitalRow["EVENTID"] = vitalRow["SQL_PR_VITALS_ID"];
+            var vitalRow = SaveEvent(new DateTime(2024, 5, 1, 10, 30, 0));
 
             var editor = new ProcedureChildBirthViewModel(fixture.Resolve<ILookupService>(), vitals, new ChartDetails { PRID = prid });
             editor.Tables.GetValue<DynamicModel>("PR_PROCEDURES")["U"] = "2";
@@ -63,11 +59,7 @@ namespace pelsaZo.Tests.Jobs
         public void MedicalConsult_AnOtherMdPickedAndThenUnticked_IsNotSaved()
         {
             fixture.Seed("INSERT OR REPLACE INTO TB_COMMAND_MDS (NAME, ID, MD_NUMBER) VALUES ('Grey', 901, 55)");
-            var vitalRow = vitals.GetEditableVitals(null, prid);
-            vitalRow["PRID"] = prid;
-            vitalRow["DT"] = new DateTime(2024, 5, 1, 11, 0, 0);
-            vitals.SaveVitals(vitalRow, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
-            vitalRow["EVENTID"] = vitalRow["SQL_PR_VITALS_ID"];
+            var vitalRow = SaveEvent(new DateTime(2024, 5, 1, 11, 0, 0));
 
             var editor = new ProcedureMedicalConsultViewModel(fixture.Resolve<ILookupService>(), vitals, new ChartDetails { PRID = prid });
             editor.IsOtherMdVisible = true;
@@ -79,6 +71,20 @@ namespace pelsaZo.Tests.Jobs
             Assert.Equal(string.Empty, procedure["FIELD4"].ToSafeString());
             Assert.Equal(string.Empty, procedure["FIELD1"].ToSafeString());
             Assert.DoesNotContain("Grey", procedure["COMMENTS"].ToSafeString());
+        }
+
+        /// <summary>
+        /// A vitals event saved on the chart, its EVENTID set as the vitals window sets it before
+        /// an editor saves into it.
+        /// </summary>
+        private TableRow SaveEvent(DateTime dt)
+        {
+            var vitalRow = vitals.GetEditableVitals(null, prid);
+            vitalRow["PRID"] = prid;
+            vitalRow["DT"] = dt;
+            vitals.SaveVitals(vitalRow, "PR_VITALS", "SQL_PR_VITALS_ID", "SQL_PR_VITALS_ID");
+            vitalRow["EVENTID"] = vitalRow["SQL_PR_VITALS_ID"];
+            return vitalRow;
         }
     }
 }

@@ -165,10 +165,7 @@ namespace pelsaZo.Application.ViewModels
             get { return _isAdmissionDtDisabled; }
             set
             {
-                if (!_isAdmissionDtDisabled.HasValue)
-                    _isAdmissionDtDisabled = value;
-                else
-                    _isAdmissionDtDisabled = value;
+                _isAdmissionDtDisabled = value;
 
 
                 RaisePropertyChanged("IsAdmissionEnabled");
@@ -179,10 +176,7 @@ namespace pelsaZo.Application.ViewModels
             get { return _isDischargeDtDisabled; }
             set
             {
-                if (!_isDischargeDtDisabled.HasValue)
-                    _isDischargeDtDisabled = value;
-                else
-                    _isDischargeDtDisabled = value;
+                _isDischargeDtDisabled = value;
 
 
                 RaisePropertyChanged("IsDischargeEnabled");
@@ -193,10 +187,7 @@ namespace pelsaZo.Application.ViewModels
             get { return _isAdmissionETDtDisabled; }
             set
             {
-                if (!_isAdmissionETDtDisabled.HasValue)
-                    _isAdmissionETDtDisabled = value;
-                else
-                    _isAdmissionETDtDisabled = value;
+                _isAdmissionETDtDisabled = value;
                 RaisePropertyChanged("IsAdmissionETEnabled");
             }
         }

@@ -3,6 +3,7 @@ namespace pelsaZo.Presentation.UserControls
 	#region Namespaces
 
 	using System;
+	using System.Globalization;
 	using System.Linq;
 	using System.Windows;
 	using System.Windows.Controls;
@@ -62,10 +63,9 @@ namespace pelsaZo.Presentation.UserControls
 		private static void OnValueChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
 			UCTimePicker ucTime = obj as UCTimePicker;
-			// The current culture's short-time pattern decides the split. "9:05 AM" gives ["9",
-			// "05", "AM"]. A 24-hour pattern such as "14:05" gives two parts and leaves the fields
-			// unchanged.
-			string[] timeArray = ((DateTime)e.NewValue).ToShortTimeString().Split(':', ' ');
+			// The time is written in the invariant "hh:mm tt" form whatever the current culture,
+			// so "09:05 AM" gives ["09", "05", "AM"].
+			string[] timeArray = ((DateTime)e.NewValue).ToString("hh:mm tt", CultureInfo.InvariantCulture).Split(':', ' ');
 
 			if (timeArray.Length == 3)
 			{
@@ -173,9 +173,11 @@ namespace pelsaZo.Presentation.UserControls
 
 			// Minutes are not padded here, e.g. 9, 5 and "PM" give "9:5 PM".
 			string timeString = $"{hours}:{minutes} {ucTime.AMPM}";
-			// Parse uses the current culture, so AMPM must match its designators or a
-			// FormatException is thrown. A time-only string takes the current date.
-			ucTime.SelectedTime = DateTime.Parse(timeString);
+			// Parse uses the invariant culture, so AMPM must be "AM" or "PM" or a
+			// FormatException is thrown. A time-only string takes the current date; a date
+			// already selected is kept.
+			DateTime time = DateTime.Parse(timeString, CultureInfo.InvariantCulture);
+			ucTime.SelectedTime = ucTime.SelectedTime == DateTime.MinValue ? time : ucTime.SelectedTime.Date + time.TimeOfDay;
 		}
 
 		#endregion
@@ -322,8 +324,11 @@ namespace pelsaZo.Presentation.UserControls
 		/// <param name="isUp">if set to <c>true</c> [is up].</param>
 		private void ChangeHours(bool isUp)
 		{
-			// Throws FormatException if the field is empty or not numeric.
-			int hours = Convert.ToInt32(txtHours.Text);
+			// Leaves the field as is if it is empty or not numeric.
+			if (!int.TryParse(txtHours.Text, out int hours))
+			{
+				return;
+			}
 
 			if (isUp)
 			{
@@ -359,7 +364,10 @@ namespace pelsaZo.Presentation.UserControls
 		/// <param name="isUp">if set to <c>true</c> [is up].</param>
 		private void ChangeMinutes(bool isUp)
 		{
-			int minutes = Convert.ToInt32(txtMinutes.Text);
+			if (!int.TryParse(txtMinutes.Text, out int minutes))
+			{
+				return;
+			}
 
 			if (isUp)
 			{

@@ -21,6 +21,11 @@ namespace pelsaZo.Presentation.Views
         /// </summary>
         private static bool isGotFocusRegistered;
 
+        /// <summary>
+        /// The loaded instance that the shared GotFocus handler forwards to.
+        /// </summary>
+        private static BasicVitals current;
+
         #endregion
 
         #region Public Constructors
@@ -35,7 +40,7 @@ namespace pelsaZo.Presentation.Views
                 // control.
                 EventManager.RegisterClassHandler(typeof(TextBox),
                     GotFocusEvent,
-                    new RoutedEventHandler(TextBox_GotFocus));
+                    new RoutedEventHandler((s, args) => { if (current != null) current.TextBox_GotFocus(s, args); }));
                 isGotFocusRegistered = true;
             }
            
@@ -47,9 +52,9 @@ namespace pelsaZo.Presentation.Views
             TextBox textBox = sender as TextBox;
             if (!StringExtensions.IsNumeric(textBox.Text) && textBox.Text.ToUpper() != "P" && textBox.Text != "-" && !textBox.Text.Contains('-') && textBox.Text.ToUpper().Contains("P"))
             {
-                // With MaxLength 3, "12P" keeps only "P". Setting Text raises TextChanged again,
+                // Digits mixed with "P", such as "12P", keep only "P". Setting Text raises TextChanged again,
                 // but "P" fails the check above, so it stops.
-                textBox.Text = textBox.Text.Substring(textBox.MaxLength - 1).ToUpper();
+                textBox.Text = "P";
             }
             if (textBox.Text.ToUpper().Contains("P"))
             {
@@ -59,6 +64,7 @@ namespace pelsaZo.Presentation.Views
 
         void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            current = this;
             txtHeartRate.Focus();
         }
 
@@ -86,6 +92,10 @@ namespace pelsaZo.Presentation.Views
             {
                 // Once cleared, the shared GotFocus handler leaves the pad alone.
                 numericalPad = null;
+            }
+            if (current == this)
+            {
+                current = null;
             }
         }
 

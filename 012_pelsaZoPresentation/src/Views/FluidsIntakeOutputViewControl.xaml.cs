@@ -16,6 +16,8 @@ namespace pelsaZo.Presentation.Views
     {
         private FluidsViewModel model;
 
+        private bool isDynamicIntakeCreated;
+
         public FluidsIntakeOutputViewControl()
         {
             this.InitializeComponent();
@@ -23,7 +25,13 @@ namespace pelsaZo.Presentation.Views
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (this.isDynamicIntakeCreated)
+            {
+                return;
+            }
+
             this.CreateDynamicIntake();
+            this.isDynamicIntakeCreated = true;
         }
 
         private void CreateDynamicIntake()

@@ -43,6 +43,8 @@ namespace pelsaZo.Presentation.Views
                 _model = DataContext as ProcedurePertinentViewModel;
             if (_model == null)
                 return;
+            grdPertinent.Children.Clear();
+            _currentCategory = null;
             var tblModel = _model.PertinentTable;
             var contentGridLocal = new Grid();
             var bFirstCategory = true;

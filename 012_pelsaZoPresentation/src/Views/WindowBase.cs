@@ -560,7 +560,7 @@ namespace pelsaZo.Presentation.Views
                 {
                     //AW-4546 to hide the keyboard when a textbox loses focus.
                     //attaching LostFocus event to each textbox once for the application.
-                    EventManager.RegisterClassHandler(typeof(TextBox), UIElement.LostFocusEvent, new RoutedEventHandler(this.TextBox_LostFocus));
+                    EventManager.RegisterClassHandler(typeof(TextBox), UIElement.LostFocusEvent, new RoutedEventHandler(TextBox_LostFocusAnyWindow));
                     isLostFocusRegistered = true;
                 }
                 this.GotFocus += this.WindowBase_GotFocus;
@@ -770,6 +770,20 @@ namespace pelsaZo.Presentation.Views
         }
 
         /// <summary>
+        /// Routes a TextBox LostFocus to the window that contains the TextBox.
+        /// </summary>
+        /// <param name="sender">The TextBox that lost focus</param>
+        /// <param name="e">Contains the information about the event</param>
+        private static void TextBox_LostFocusAnyWindow(object sender, RoutedEventArgs e)
+        {
+            var window = Window.GetWindow(sender as DependencyObject) as WindowBase;
+            if (window != null)
+            {
+                window.TextBox_LostFocus(sender, e);
+            }
+        }
+
+        /// <summary>
         /// Handles all windows messages 
         /// </summary>
         /// <param name="hwnd">Window handle</param>
@@ -901,7 +915,7 @@ namespace pelsaZo.Presentation.Views
                 this.KeyboardClosing(true);
             }
 
-            if (Owner != null)
+            if (Owner is WindowBase)
             {
                 ((Owner as WindowBase) as WindowBase).OnPropertyChanged("KeyboardVisibleStatus");
             }
@@ -965,7 +979,7 @@ namespace pelsaZo.Presentation.Views
 
                 if (keyboardToKeepOpen != null)
                 {
-                    keyboardToKeepOpen.Close();
+                    KeyboardService.SetInstance(keyboardToKeepOpen);
                 }
             }
             else

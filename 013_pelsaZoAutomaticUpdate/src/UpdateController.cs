@@ -321,7 +321,13 @@ namespace pelsaZo.AutomaticUpdate
             {
                 _configuration.Log("INFO", "Download is complete.", null);
 
-                if(!e.Cancelled)
+                if (e.Error != null)
+                {
+                    _configuration.Log("ERROR", "Download has failed, PushingUpdates has been skipped", e.Error);
+                    Rollback();
+                    Shutdown();
+                }
+                else if(!e.Cancelled)
                 {
                     PushUpdates(_configuration.ProcessId);
                 }

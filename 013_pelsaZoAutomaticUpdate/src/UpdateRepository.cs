@@ -177,6 +177,9 @@ namespace pelsaZo.AutomaticUpdate
                         // e.g. temp0\18.0.0.14346.14375 is sent to newversion\18.0.0.14346.14375\
                         string extractSubDirectory = string.Empty;
                         var destinationFolader = new FileInfo(extractFileToPath);
+                        var everyoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                        var directorySecurity = new DirectorySecurity();
+                        directorySecurity.AddAccessRule(new FileSystemAccessRule(everyoneSid, FileSystemRights.Modify, InheritanceFlags.ObjectInherit, PropagationFlags.None, AccessControlType.Allow));
                         if (entry.Name == "")
                         {
                             var nameLastIndex = normalizedName.LastIndexOf('\\');
@@ -196,15 +199,13 @@ namespace pelsaZo.AutomaticUpdate
                                 Directory.Delete(extractSubDirectory, true);
                             }
                             
-                            var everyoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                            var directorySecurity = new DirectorySecurity();
-                            directorySecurity.AddAccessRule(new FileSystemAccessRule(everyoneSid, FileSystemRights.Modify, InheritanceFlags.ObjectInherit, PropagationFlags.None, AccessControlType.Allow));
                             //recurisvely create the subfolders.
                             Directory.CreateDirectory(extractSubDirectory, directorySecurity);
                         }
                         else
                         {
                             extractSubDirectory = GetPathInsideFolder(destinationFolader.FullName, entry.FullName);
+                            Directory.CreateDirectory(Path.GetDirectoryName(extractSubDirectory), directorySecurity);
                             //always override file
                             entry.ExtractToFile(extractSubDirectory, true);
 

@@ -46,6 +46,7 @@ namespace lorvaNix
         public EKGEvent(int ekgImportType, DateTime dttm, string comment, string hr, string bps, string bpd, string bpm, string bpMethod, string resp, string etco2, string sao2, string spco, string spmet, string temp, string tempUnit)
         {
             _selected = false;
+            _isEKGImport = ekgImportType;
             setDT(dttm);
             setComment(comment);
             setHR(hr);

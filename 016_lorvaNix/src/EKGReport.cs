@@ -32,7 +32,7 @@ namespace lorvaNix
         public EKGReport(EKGReport rpt)
         {
             _image = null;
-            setFileName(rpt.FileName);
+            _filename = rpt.FileName;
             setDisplayName(rpt.DisplayName);
             setEventType(rpt.EventType);
             setSelected(rpt.Selected);
@@ -90,7 +90,7 @@ namespace lorvaNix
                             _image = new Bitmap(serviceBMP);
                         }
                         // generate a safe file name
-                        newName = GetSafeFileName(_displayName).Replace(" ", "_");
+                        newName = GetSafeFileName(_displayName ?? IO.Path.GetFileName(_filepath)).Replace(" ", "_");
                         _filename = newName;
                         // check for no extension
                         if (string.IsNullOrWhiteSpace(IO.Path.GetExtension(newName)))

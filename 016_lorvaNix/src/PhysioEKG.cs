@@ -1174,12 +1174,11 @@ namespace lorvaNix
         {
             _dest = Util.CreatePath(Globals.PhysioEkgTempFolder, ekg.PatientRecordID, "", true);
 
-            // FindCase's result is not checked, so the file is written from whichever case
-            // CaseView has open.
+            // If FindCase does not find the case, nothing is written and null is returned.
             try
             {
                     //open case
-                    CaseView.FindCase(ekg.PatientRecordID);
+                    if (!CaseView.FindCase(ekg.PatientRecordID)) { return null; }
 
                     //create file
                     string filePath = Util.ClearFile(_dest, "PhysioControlCaseView.pco");
@@ -1201,10 +1200,15 @@ namespace lorvaNix
 
                         //load file
                         FileStream fs = new FileStream(filePath, FileMode.Open);
-                        // The buffer is one byte longer than the file, and only fs.Length bytes
-                        // are read into it.
-                        byte[] contents = new byte[(int)(fs.Length + 1)];
-                        fs.Read(contents, 0, (int)fs.Length);
+                        // The buffer matches the file length, and reads repeat until it is full.
+                        byte[] contents = new byte[(int)fs.Length];
+                        int totalRead = 0;
+                        while (totalRead < contents.Length)
+                        {
+                            int n = fs.Read(contents, totalRead, contents.Length - totalRead);
+                            if (n <= 0) break;
+                            totalRead += n;
+                        }
                         fs.Close();
 
                         EKGBinary b = new EKGBinary();

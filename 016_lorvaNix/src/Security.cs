@@ -67,9 +67,8 @@ namespace lorvaNix
 		{
 			if (_toBase64)
 				return Convert.ToBase64String(Encrypt(text));
-			// With _toBase64 false this returns the array's type name, not the data, and Decrypt
-			// always expects Base64.
-			return Convert.ToString(Encrypt(text));
+			// Decrypt always expects Base64, so the ciphertext is returned in that form here too.
+			return Convert.ToBase64String(Encrypt(text));
 		}
 
 		public string Decrypt(string encText)

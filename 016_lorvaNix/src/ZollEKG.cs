@@ -308,8 +308,7 @@ namespace lorvaNix
             }
 
             // "Web" passes this check, but getCases has no branch for it. With "Web",
-            // potentialCases is never assigned, so getCases fails with a null reference after the
-            // switch.
+            // potentialCases is left empty, so getCases returns an empty list.
             switch (transferMethod)
             {
                 case "Serial":
@@ -678,6 +677,7 @@ namespace lorvaNix
                     }
                     break;
                 default:
+                    potentialCases = new List<string>();
                     break;
             }
 
@@ -1224,11 +1224,19 @@ namespace lorvaNix
                     EKGBinary ret = new EKGBinary();
                     using (System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
                     {
-                        // The array is one byte longer than the file, so the stored contents end
-                        // with one extra zero byte. Casting to int limits this to files under 2
-                        // GB.
-                        byte[] b = new byte[(int)fs.Length + 1];
-                        fs.Read(b, 0, (int)fs.Length);
+                        // The array is the same length as the file. Casting to int limits this to
+                        // files under 2 GB.
+                        byte[] b = new byte[(int)fs.Length];
+                        int total = 0;
+                        while (total < b.Length)
+                        {
+                            int n = fs.Read(b, total, b.Length - total);
+                            if (n <= 0)
+                            {
+                                break;
+                            }
+                            total += n;
+                        }
                         ret.setContents(b);
                     }
 
@@ -2972,7 +2980,7 @@ namespace lorvaNix
                         ret.dt = DateAndTime.Now;
                         // The bitmap is copied, then the one read from the file is disposed, which
                         // releases the file lock so the finally block can delete the file.
-                        using (var bmpCords = new Bitmap(fileName))
+                        using (var bmpCords = new Bitmap(tempFile))
                         {
                             ret.setImage(new Bitmap(bmpCords));
                         }
@@ -2986,9 +2994,9 @@ namespace lorvaNix
                     }
                     finally
                     {
-                        // Deleted whether or not the image loaded. fileName may already have had
-                        // its "(n)" part stripped, so the path deleted can differ from tempFile.
-                        File.Delete(fileName);
+                        // Deleted whether or not the image loaded. The original path in tempFile
+                        // is deleted, not the stripped display copy in fileName.
+                        File.Delete(tempFile);
                     }
                 }
             }

@@ -45,7 +45,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 // check keeps the total at 5 or less.
                 if (Regex.IsMatch(data, "^(\\d{0," + (maxLength - 1).ToString() + "})\\.?(\\d{0," + (maxLength - 1).ToString() + "})$"))
                 {
-                    isValid = IsWithinRange(data, minValue, maxValue);
+                    isValid = IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
                 }
             }
 

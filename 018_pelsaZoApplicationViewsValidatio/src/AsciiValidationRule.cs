@@ -43,7 +43,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             {
                 // Each pass overwrites isValid, so only the last character decides the result. An
                 // empty value returns false.
-                isValid = Convert.ToInt16(s) <= 127;
+                isValid = Convert.ToInt32(s) <= 127;
             }
             return isValid;
         }

@@ -34,6 +34,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 if (sender.Text != "0")
                 {
                     sender.Text = "0" + sender.Text;
+                    sender.CaretIndex = sender.Text.Length;
                 }
             }
             fullText.Append(sender.Text);
@@ -119,6 +120,11 @@ namespace pelsaZo.Application.Views.ValidationRules
             {
                 textBox.Text = sender.Text.Remove(textIndex);
                 textBox.CaretIndex = textBox.Text.Length;
+            }
+            else
+            {
+                // With a slash in it, the selection is dropped and the key is checked at its start.
+                textBox.Select(textIndex, 0);
             }
 
             // This re-enters ValidateKey on the truncated text.

@@ -33,10 +33,10 @@ namespace pelsaZo.Application.Views.ValidationRules
             }
 
             string data = fullText.ToString();
-            // The full address pattern is applied on every keystroke, so a partial entry such as
-            // "a" fails until it forms a complete address.
+            // On each keystroke only the length and the characters an address may contain are
+            // checked, so a partial entry such as "a" passes; the full pattern is in ValidateText.
             return data.Length <= maxLength
-                && Regex.IsMatch(data, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
+                && Regex.IsMatch(data, @"^[\w\-\.@\[\]]*$");
         }
         /// <summary>
         /// Validate Validate Email based on WAMP Server Email Validation Logic.

@@ -42,8 +42,8 @@ namespace pelsaZo.Application.Views.ValidationRules
                 // maxLength 5, "12:30" matches.
                 if (Regex.IsMatch(data, "^(\\d{1," + (maxLength - 1).ToString() + "})\\:?(\\d{0," + (maxLength - 2).ToString() + "})$"))
                 {
-                    // decimal.TryParse cannot read a colon, so any value containing one is
-                    // compared as 0.
+                    // The colon is dropped before the range check, so "12:30" is compared
+                    // the same as "1230".
                     isValid = IsWithinRange(data, minValue, maxValue);
                 }
             }
@@ -83,7 +83,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         private static bool IsWithinRange(string data, decimal minValue, decimal maxValue)
         {
             decimal number;
-            decimal.TryParse(data, out number);
+            decimal.TryParse(data.Replace(":", string.Empty), out number);
             // A min and max of both 0 turn off the range check.
             if (((minValue == decimal.Zero) && (maxValue == decimal.Zero)) || ((number >= minValue) && (number <= maxValue)))
             {

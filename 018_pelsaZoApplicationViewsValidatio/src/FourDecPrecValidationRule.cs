@@ -45,7 +45,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             var conditionLength = (data.Length <= maxLength);
             // While typing, the pattern is fixed at up to 3 integer and 4 decimal digits, whatever
             // maxLength is. An empty candidate or a lone "." passes.
-            var regex = Regex.IsMatch(data, "^(\\d{0,3})\\.?(\\d{0,4})$");
+            var regex = Regex.IsMatch(data, "^(\\d{0,3})(\\.\\d{0,4})?$");
             return (conditionLength && regex) && isWithInRange;
         }
 
@@ -61,7 +61,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         {
             if (!string.IsNullOrEmpty(value))
             {
-                return ((Regex.IsMatch(value, "^(\\d{1," + (maxLength - 1).ToString() + "})\\.?(\\d{0," + (maxLength - 2).ToString() + "})$") && IsWithinRange(value, minValue, maxValue)));
+                return ((Regex.IsMatch(value, "^(\\d{1," + (maxLength - 1).ToString() + "})(\\.\\d{0," + (maxLength - 2).ToString() + "})?$") && IsWithinRange(value, minValue, maxValue)));
             }
             return true;
         }

@@ -81,7 +81,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         public static bool Validate(string value, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)
         {
             // Null or empty passes.
-            return (string.IsNullOrEmpty(value) || (Regex.IsMatch(value, "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0," + maxLength.ToString() + "})$") && IsWithinRange(value, minValue, maxValue)));
+            return (string.IsNullOrEmpty(value) || (Regex.IsMatch(value, "^\\-?(\\d{1," + maxLength.ToString() + "})(\\.\\d{0," + maxLength.ToString() + "})?$") && IsWithinRange(value, minValue, maxValue)));
         }
 
         private static bool IsWithinRange(string data, decimal minValue, decimal maxValue)

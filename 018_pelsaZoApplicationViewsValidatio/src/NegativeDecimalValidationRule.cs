@@ -52,12 +52,11 @@ namespace pelsaZo.Application.Views.ValidationRules
 
             string data = fullText.ToString();
             string[] validFields = data.Split('.');
-            // Typing the point raises the box's own MaxLength by 4, on every such key, so the
-            // limit grows for the rest of the box's life.
-            if (value.ToString() == "." && validFields.Length == 2)
+            // Typing the point sets a limited box's MaxLength to the given maxLength plus 4.
+            if (value.ToString() == "." && validFields.Length == 2 && sender.MaxLength > 0)
             {
                 //fixing input max length for key board based on first value
-                sender.MaxLength = sender.MaxLength + 4;
+                sender.MaxLength = maxLength + 4;
                 maxLength = sender.MaxLength;
             }
 
@@ -85,7 +84,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         public static bool Validate(string value, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)
         {
             // Null or empty passes.
-            return (string.IsNullOrEmpty(value) || (Regex.IsMatch(value, "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0,3})$") && IsWithinRange(value, minValue, maxValue)));
+            return (string.IsNullOrEmpty(value) || (Regex.IsMatch(value, "^\\-?(\\d{1," + maxLength.ToString() + "})(\\.\\d{0,3})?$") && IsWithinRange(value, minValue, maxValue)));
         }
 
         private static bool IsWithinRange(string data, decimal minValue, decimal maxValue)

@@ -60,9 +60,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             // Runs on the whole text after a paste or drop.
             if(Regex.IsMatch(data, pattern))
             {
-                long minVal = long.MinValue;
-                long maxVal = long.MaxValue;
-                return IsWithinRange(data, minValue = minVal, maxValue = maxVal);
+                return IsWithinRange(data, minValue, maxValue);
             }
             return false;
 

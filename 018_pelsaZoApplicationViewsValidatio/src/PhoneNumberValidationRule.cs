@@ -253,8 +253,8 @@ namespace pelsaZo.Application.Views.ValidationRules
             // stripping.
             string phone = string.Empty;
 
-            // Only lowercase x is stripped. An uppercase X stays and counts toward the length.
-            string temp = value.Replace("(", string.Empty).Replace(")", string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty).Replace("x", string.Empty);
+            // Both lowercase x and uppercase X are stripped.
+            string temp = value.Replace("(", string.Empty).Replace(")", string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty).Replace("x", string.Empty).Replace("X", string.Empty);
 
             // Example: "123-456-7890x55" strips to "123456789055" and comes out as "(123) 456-7890
             // x55".

@@ -105,7 +105,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             // "123.5" fails.
             return ((valueArr.Length == 1 ? newValue.Length <= maxLength : valueArr[0].Length <= maxLength - 1)
                 && Regex.IsMatch(newValue.ToString(), @"^(\d{1," + maxLength + @"})\.?(\d{0,3})$")
-                && IsWithinRange(oldValue, minValue, maxValue));
+                && IsWithinRange(oldValue, System.Math.Min(minValue, 0), maxValue));
         }
 
 

@@ -73,6 +73,7 @@ namespace WindowsInstaller.CustomActions
                     foreach (XmlNode n in node.ChildNodes)
                         if (n.Attributes.GetNamedItem("key").Value.Equals(key))
                             n.Attributes.GetNamedItem("value").Value = value;
+                    flag = true;
                 }
                 else
                     flag = node.AddAppSetting(key, value);

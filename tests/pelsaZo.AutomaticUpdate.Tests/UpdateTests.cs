@@ -37,12 +37,14 @@ namespace pelsaZo.AutomaticUpdate.Tests
             File.Delete(_install + ".zip");
         }
 
-        [Fact]
-        public void Update_UnzipsOverTheInstallAndUpscalesTheConfiguration()
+        [Theory]
+        [InlineData("App.dll", "Templates/", "Templates/chart.xsl")]
+        [InlineData("App.dll", "Templates/chart.xsl")] // zip tools often write no folder entries
+        public void Update_UnzipsOverTheInstallAndUpscalesTheConfiguration(params string[] entries)
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WindowsInstaller.CustomActions.dll"), "WindowsInstaller.CustomActions.dll");
             var repository = new ExitRecordingRepository();
-            var controller = Create(MakeZip("App.dll", "Templates/", "Templates/chart.xsl"), repository);
+            var controller = Create(MakeZip(entries), repository);
 
             controller.CreateBackup();
             controller.DownloadUpdates();

@@ -75,6 +75,21 @@ namespace pelsaZo.AutomaticUpdate.Tests
         }
 
         [Fact]
+        public void Update_WithAFailedDownload_RollsBackAndShutsDownWithoutPushing()
+        {
+            var repository = new ExitRecordingRepository();
+            var controller = Create(new Uri(_install + ".zip"), repository); // no package there
+
+            controller.CreateBackup();
+            controller.DownloadUpdates();
+
+            Assert.True(repository.Exited.WaitOne(10000));
+            Assert.DoesNotContain("Pushing updates.", _log.ToString());
+            Assert.Equal("old", File.ReadAllText("App.dll"));
+            Assert.False(Directory.Exists("backup"));
+        }
+
+        [Fact]
         public void UpScaleConfiguration_WithoutTheCustomActionsLibrary_LogsAndGoesOn()
         {
             var controller = Create(new Uri(_install + ".zip"), new ExitRecordingRepository());

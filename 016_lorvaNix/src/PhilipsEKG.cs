@@ -1349,10 +1349,9 @@ namespace lorvaNix
             {
                 using (var fs = new FileStream(path, FileMode.Open))
                 {
-                    // The buffer is one byte longer than the file, so the contents passed on
-                    // always end with one extra zero byte. The cast to int limits this to files
+                    // The buffer is as long as the file. The cast to int limits this to files
                     // under 2 GB.
-                    var fileContents = new byte[(int)fs.Length + 1];
+                    var fileContents = new byte[(int)fs.Length];
                     // A single Read call is used, and its return count is not checked.
                     fs.Read(fileContents, 0, (int)fs.Length);
                     output.setContents(fileContents);

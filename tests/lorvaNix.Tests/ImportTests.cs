@@ -116,6 +116,8 @@ namespace lorvaNix.Tests
             EKGBinary binary = import.getBinary(c);
             Assert.Equal("CASE-0001.zol.zip", binary.FileName);
             Assert.Equal("PK", Encoding.ASCII.GetString(binary.Contents, 0, 2));
+            // The zip ends with its 22-byte end record: nothing follows it.
+            Assert.Equal("PK\u0005\u0006", Encoding.ASCII.GetString(binary.Contents, binary.Contents.Length - 22, 4));
 
             import.importComplete(c);
             Assert.False(File.Exists(c.FileName));
@@ -293,6 +295,7 @@ namespace lorvaNix.Tests
             EKGBinary binary = philips.getBinary(cases[0]);
             Assert.Equal("Philips Import File.hic", binary.FileName);
             Assert.StartsWith("{\"HeartStart\"", Encoding.UTF8.GetString(binary.Contents));
+            Assert.Equal(File.ReadAllBytes(Path.Combine(card, "a.json")), binary.Contents);
             philips.importComplete(cases[0]);
         }
 

@@ -342,6 +342,12 @@ namespace lorvaNix.Tests
             Installed(ZollSdk, "6.44.375");
             Config();
             Assert.Throws<MonitorConfgiurationException>(() => new MonitorImport(MonitorImport.MonitorType.ZOLL, Options(), ConfigFile, 24).AddZollSupport());
+
+            // Configured for Web, a method the ZOLL import takes but has no transfer for: no cases.
+            Config("ZollTransmitMethod", "Web");
+            var web = new MonitorImport(MonitorImport.MonitorType.ZOLL, Options(), ConfigFile, 24);
+            web.AddZollSupport();
+            Assert.Empty(web.getCases());
         }
     }
 }

@@ -41,7 +41,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             string data = sbNewText.ToString();
 
             // The range is checked on the text that would result, not on the key alone.
-            return (Regex.IsMatch(data, pattern) && IsWithinRange(data, minValue, maxValue));
+            return (Regex.IsMatch(data, pattern) && IsWithinRange(data, System.Math.Min(minValue, 0), maxValue));
         }
 
         /// <summary>

@@ -37,7 +37,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             
             // There is no separate length check here. The minus sign is not counted, so with
             // maxLength 3, "-123" passes. A lone "-" also passes, because it parses as 0.
-            return (Regex.IsMatch(data, "^\\-?(\\d{0," + maxLength.ToString() + "})$") && IsWithinRange(data, minValue, maxValue));
+            return (Regex.IsMatch(data, "^\\-?(\\d{0," + maxLength.ToString() + "})$") && IsWithinRange(data, Math.Min(minValue, 0), maxValue));
         }
         public static bool ValidateText(TextBox sender, TextChangedEventArgs e, int maxLength, long minValue, long maxValue)
         {

@@ -43,7 +43,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 // total at 6 or less.
                 if (Regex.IsMatch(data, "^(\\d{1," + (maxLength - 1).ToString() + "})\\.?(\\d{0," + (maxLength - 2).ToString() + "})$"))
                 {
-                    isValid = IsWithinRange(data, minValue, maxValue);
+                    isValid = IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
                 }
             }
 

@@ -44,7 +44,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 {
                     // The colon is dropped before the range check, so "12:30" is compared
                     // the same as "1230".
-                    isValid = IsWithinRange(data, minValue, maxValue);
+                    isValid = IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
                 }
             }
 

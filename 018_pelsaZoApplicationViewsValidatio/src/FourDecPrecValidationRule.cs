@@ -41,7 +41,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                        
             // The range is checked on every keystroke even when the pattern fails. All three
             // results must be true.
-            bool isWithInRange = IsWithinRange(data, minValue, maxValue);
+            bool isWithInRange = IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
             var conditionLength = (data.Length <= maxLength);
             // While typing, the pattern is fixed at up to 3 integer and 4 decimal digits, whatever
             // maxLength is. An empty candidate or a lone "." passes.
@@ -54,7 +54,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             string valueSender = sender.Text;
             // The text-change and full checks use maxLength-based groups, not the 3.4 limit used
             // for keystrokes.
-            return (Regex.IsMatch(valueSender, "^(\\d{1," + (maxLength - 1).ToString() + "})\\.?(\\d{0," + (maxLength - 2).ToString() + "})$") && IsWithinRange(valueSender, minValue, maxValue));
+            return (Regex.IsMatch(valueSender, "^(\\d{1," + (maxLength - 1).ToString() + "})(\\.\\d{0," + (maxLength - 2).ToString() + "})?$") && IsWithinRange(valueSender, minValue, maxValue));
         }
 
         public static bool Validate(string value, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)

@@ -60,7 +60,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 if (((value.ToString().Equals("-") && data.Length == 1) ? Regex.IsMatch(data, "^\\-?(\\d{0," + maxLength.ToString() + "})\\.?(\\d{0," + maxLength.ToString() + "})$") : Regex.IsMatch(data, "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0," + maxLength.ToString() + "})$")))
                 {
                     // A lone "-" does not parse, so it is compared as 0 against the range.
-                    return IsWithinRange(data, minValue, maxValue);
+                    return IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
                 }
             }
             return false;
@@ -68,7 +68,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         public static bool ValidateText(TextBox sender, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)
         {
             string valueSender = sender.Text;
-            return (Regex.IsMatch(valueSender.ToString(), "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0," + maxLength.ToString() + "})$") && IsWithinRange(valueSender, minValue, maxValue));
+            return (Regex.IsMatch(valueSender.ToString(), "^\\-?(\\d{1," + maxLength.ToString() + "})(\\.\\d{0," + maxLength.ToString() + "})?$") && IsWithinRange(valueSender, minValue, maxValue));
         }
 
         /// <summary>

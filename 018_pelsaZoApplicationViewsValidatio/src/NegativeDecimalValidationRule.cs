@@ -68,7 +68,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 // empty box.
                 if (((value.ToString().Equals("-") && data.Length == 1) ? Regex.IsMatch(data, "^\\-?(\\d{0," + maxLength.ToString() + "})\\.?(\\d{0,3})$") : Regex.IsMatch(data, "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0,3})$")))
                 {
-                    return IsWithinRange(data, minValue, maxValue);
+                    return IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
                 }
             }
             return false;
@@ -78,7 +78,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         {
             string valueSender = sender.Text;
             // At least one integer digit is required, and at most 3 decimal digits.
-            return (Regex.IsMatch(valueSender.ToString(), "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0,3})$") && IsWithinRange(valueSender, minValue, maxValue));
+            return (Regex.IsMatch(valueSender.ToString(), "^\\-?(\\d{1," + maxLength.ToString() + "})(\\.\\d{0,3})?$") && IsWithinRange(valueSender, minValue, maxValue));
         }
 
         public static bool Validate(string value, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)

@@ -37,7 +37,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             // range check uses the unreplaced text, and text with '<' does not parse, so it is
             // compared as 0.
             returnValue = (Regex.IsMatch(newValue.ToString(), 
-                @"^(\d{1," + maxLength + @"})\.?(\d{0,3})$")
+                @"^(\d{1," + maxLength + @"})(\.\d{0,3})?$")
                 && IsWithinRange(oldValue, minValue, maxValue));
 
             return returnValue;
@@ -88,11 +88,11 @@ namespace pelsaZo.Application.Views.ValidationRules
             string oldValue = sbNewText.ToString();
             string[] valueArr = oldValue.Split('.');
 
-            // Typing a point while the integer part still has room raises MaxLength by 3 so that
-            // decimals fit.
-            if (value.ToString() == "." && valueArr[0].Length <= maxLength - 1)
+            // Typing a point while the integer part still has room sets a limited box's MaxLength
+            // to the given maxLength plus 3 so that decimals fit.
+            if (value.ToString() == "." && valueArr[0].Length <= maxLength - 1 && sender.MaxLength > 0)
             {
-                sender.MaxLength += 3;          
+                sender.MaxLength = maxLength + 3;
             }
 
             if (newValue.IndexOf("<") == newValue.LastIndexOf("<"))

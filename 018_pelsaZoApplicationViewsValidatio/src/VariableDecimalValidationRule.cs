@@ -53,11 +53,11 @@ namespace pelsaZo.Application.Views.ValidationRules
             string data = sbNewText.ToString();
             string[] valueArr = data.Split('.');
 
-            // Typing a point while the integer part still has room raises MaxLength by 3 so that
-            // decimals fit.
-            if (value.ToString() == "." && valueArr[0].Length <= maxLength - 1)
+            // Typing a point while the integer part still has room sets a limited box's MaxLength
+            // to the given maxLength plus 3 so that decimals fit.
+            if (value.ToString() == "." && valueArr[0].Length <= maxLength - 1 && sender.MaxLength > 0)
             {
-                sender.MaxLength += 3;
+                sender.MaxLength = maxLength + 3;
             }
 
             // The control named "txtTemp" allows one decimal place, and all others allow three.
@@ -66,7 +66,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             {
                 var result = (valueArr.Length == 1 ? data.Length <= maxLength : valueArr[0].Length <= maxLength - 1)
                                 && Regex.IsMatch(data, @"^(\d{1," + maxLength + @"})\.?(\d{0,1})$")
-                                && IsWithinRange(data, minValue, maxValue);
+                                && IsWithinRange(data, System.Math.Min(minValue, 0), maxValue);
 
                 return result;
             }
@@ -75,7 +75,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             // integer part may be up to maxLength - 1.
             return (valueArr.Length == 1 ? data.Length <= maxLength : valueArr[0].Length <= maxLength - 1) 
                 && Regex.IsMatch(data, @"^(\d{1," + maxLength + @"})\.?(\d{0,3})$")
-                && IsWithinRange(data, minValue, maxValue);
+                && IsWithinRange(data, System.Math.Min(minValue, 0), maxValue);
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             // control.
             string data = sender.Text;
 
-            return (Regex.IsMatch(data.ToString(), @"^(\d{1," + maxLength + @"})\.?(\d{0,3})$") && IsWithinRange(data, minValue, maxValue));
+            return (Regex.IsMatch(data.ToString(), @"^(\d{1," + maxLength + @"})(\.\d{0,3})?$") && IsWithinRange(data, minValue, maxValue));
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         /// <returns>Returns true if the value of the control is valid, returns false if value is not valid.</returns>
         public static bool Validate(string value, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)
         {
-            return string.IsNullOrEmpty(value) || (Regex.IsMatch(value, @"^(\d{1," + maxLength + @"})\.?(\d{0,3})$") && IsWithinRange(value, minValue, maxValue));
+            return string.IsNullOrEmpty(value) || (Regex.IsMatch(value, @"^(\d{1," + maxLength + @"})(\.\d{0,3})?$") && IsWithinRange(value, minValue, maxValue));
         }
 
         /// <summary>

@@ -45,6 +45,8 @@ namespace pelsaZo.Application.Views.Validation.Tests
             Assert.False(GPSValidationRule.Validate("-277.0365", 4, -180, 180));
             Assert.True(FixedColonValidationRule.Validate("12:30", 5));
             Assert.False(FixedColonValidationRule.Validate("12.30", 5));
+            Assert.True(FixedColonValidationRule.Validate("12:30", 5, 100, 2359));
+            Assert.False(FixedColonValidationRule.Validate("25:30", 5, 0, 2359));
         }
 
         [Fact]

@@ -52,12 +52,11 @@ namespace pelsaZo.Application.Views.ValidationRules
 
             string data = fullText.ToString();
             string[] validFields = data.Split('.');
-            // Typing the point raises the box's own MaxLength by 4, on every such key, so the
-            // limit grows for the rest of the box's life.
-            if (value.ToString() == "." && validFields.Length == 2)
+            // Typing the point sets a limited box's MaxLength to the given maxLength plus 4.
+            if (value.ToString() == "." && validFields.Length == 2 && sender.MaxLength > 0)
             {
                 //fixing input max length for key board based on first value
-                sender.MaxLength = sender.MaxLength + 4;
+                sender.MaxLength = maxLength + 4;
                 maxLength = sender.MaxLength;
             }
 
@@ -69,7 +68,7 @@ namespace pelsaZo.Application.Views.ValidationRules
                 // empty box.
                 if (((value.ToString().Equals("-") && data.Length == 1) ? Regex.IsMatch(data, "^\\-?(\\d{0," + maxLength.ToString() + "})\\.?(\\d{0,3})$") : Regex.IsMatch(data, "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0,3})$")))
                 {
-                    return IsWithinRange(data, minValue, maxValue);
+                    return IsWithinRange(data, Math.Min(minValue, decimal.Zero), maxValue);
                 }
             }
             return false;
@@ -79,13 +78,13 @@ namespace pelsaZo.Application.Views.ValidationRules
         {
             string valueSender = sender.Text;
             // At least one integer digit is required, and at most 3 decimal digits.
-            return (Regex.IsMatch(valueSender.ToString(), "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0,3})$") && IsWithinRange(valueSender, minValue, maxValue));
+            return (Regex.IsMatch(valueSender.ToString(), "^\\-?(\\d{1," + maxLength.ToString() + "})(\\.\\d{0,3})?$") && IsWithinRange(valueSender, minValue, maxValue));
         }
 
         public static bool Validate(string value, int maxLength, decimal minValue = decimal.MinValue, decimal maxValue = decimal.MaxValue)
         {
             // Null or empty passes.
-            return (string.IsNullOrEmpty(value) || (Regex.IsMatch(value, "^\\-?(\\d{1," + maxLength.ToString() + "})\\.?(\\d{0,3})$") && IsWithinRange(value, minValue, maxValue)));
+            return (string.IsNullOrEmpty(value) || (Regex.IsMatch(value, "^\\-?(\\d{1," + maxLength.ToString() + "})(\\.\\d{0,3})?$") && IsWithinRange(value, minValue, maxValue)));
         }
 
         private static bool IsWithinRange(string data, decimal minValue, decimal maxValue)

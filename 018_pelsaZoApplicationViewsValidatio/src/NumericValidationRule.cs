@@ -41,7 +41,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             string data = sbNewText.ToString();
 
             // The range is checked on the text that would result, not on the key alone.
-            return (Regex.IsMatch(data, pattern) && IsWithinRange(data, minValue, maxValue));
+            return (Regex.IsMatch(data, pattern) && IsWithinRange(data, System.Math.Min(minValue, 0), maxValue));
         }
 
         /// <summary>
@@ -60,9 +60,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             // Runs on the whole text after a paste or drop.
             if(Regex.IsMatch(data, pattern))
             {
-                long minVal = long.MinValue;
-                long maxVal = long.MaxValue;
-                return IsWithinRange(data, minValue = minVal, maxValue = maxVal);
+                return IsWithinRange(data, minValue, maxValue);
             }
             return false;
 

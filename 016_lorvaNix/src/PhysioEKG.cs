@@ -1199,17 +1199,7 @@ namespace lorvaNix
                         }
 
                         //load file
-                        FileStream fs = new FileStream(filePath, FileMode.Open);
-                        // The buffer matches the file length, and reads repeat until it is full.
-                        byte[] contents = new byte[(int)fs.Length];
-                        int totalRead = 0;
-                        while (totalRead < contents.Length)
-                        {
-                            int n = fs.Read(contents, totalRead, contents.Length - totalRead);
-                            if (n <= 0) break;
-                            totalRead += n;
-                        }
-                        fs.Close();
+                        byte[] contents = File.ReadAllBytes(filePath);
 
                         EKGBinary b = new EKGBinary();
                         b.setContents(contents);

@@ -1222,23 +1222,7 @@ namespace lorvaNix
                     }
 
                     EKGBinary ret = new EKGBinary();
-                    using (System.IO.FileStream fs = new System.IO.FileStream(fileName, System.IO.FileMode.Open))
-                    {
-                        // The array is the same length as the file. Casting to int limits this to
-                        // files under 2 GB.
-                        byte[] b = new byte[(int)fs.Length];
-                        int total = 0;
-                        while (total < b.Length)
-                        {
-                            int n = fs.Read(b, total, b.Length - total);
-                            if (n <= 0)
-                            {
-                                break;
-                            }
-                            total += n;
-                        }
-                        ret.setContents(b);
-                    }
+                    ret.setContents(System.IO.File.ReadAllBytes(fileName));
 
                     // When zipping worked, these names come from the .zip path, for example
                     // "case.zol.zip" gives display name "case.zol".

@@ -398,7 +398,8 @@ namespace pelsaZo.Application.Controllers
                 Tables[TableStringDeclarations.PT_MAIN][p] = ptMainDataRow[p];
             });
 
-            // The patient page is found by its display name, ignoring case, as ChartController.8 opens it.
+            // The patient page is found by its display name, ignoring case, as
+            // ChartController.PartialUploadAndNoPatient opens it.
             var page = ViewModel.PageGroups.SelectMany(pg => pg.Pages).FirstOrDefault(
                 p => p.DisplayName.Equals("Patient Info", StringComparison.InvariantCultureIgnoreCase));
 

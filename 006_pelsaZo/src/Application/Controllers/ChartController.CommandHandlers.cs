@@ -152,7 +152,7 @@ namespace pelsaZo.Application.Controllers
             }
             else
             {
-                // Raise size change to re-adjust location of WarningMessage and BottomPanel (166357)
+                // Raise size change to re-adjust location of WarningMessage and BottomPanel
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                     {
                         System.Threading.Thread.Sleep(100);
@@ -167,7 +167,7 @@ namespace pelsaZo.Application.Controllers
                                         // 1. Initially App/ViewModels/ProtocolViewModel/ProtocolsSelectionMade has no value.
                                         // 2.In TabByTab view, the Protocol view are only rendered when protocol button
                                         // "+/-" is clicked and ProtocolsSelectionMade property is updated.
-                                        // So showing - sign need to be handled after the rendering of Protocol view. (170010)
+                                        // So showing - sign need to be handled after the rendering of Protocol view.
                                         this.SetProtocolButtonColor();
                                     }));
                     });
@@ -490,7 +490,7 @@ namespace pelsaZo.Application.Controllers
                     1000);
             }
 
-            // Incident ID:150880 - Initiating the timer to update dispatch info
+            // Initiating the timer to update dispatch info
             if (this._dispatchValuesUpdateTimer != null)
             {
                 // The dispatch timer is also recreated on every call, which discards any period

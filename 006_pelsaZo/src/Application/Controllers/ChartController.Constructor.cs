@@ -292,7 +292,7 @@ namespace pelsaZo.Application.Controllers
             Tables[TableStringDeclarations.TB_PROUTCOME] = ChartService.GetTableRow(TableStringDeclarations.TB_PROUTCOME, new Dictionary<string, dynamic> { { ColumnStringDeclarations.ID, Tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.OUTCOME_DEFAULT] } });
             //end Need Met Assessment
 
-            //ticket022182 -refresh views(to refresh time field in view)
+            //refresh views(to refresh time field in view)
             Tables["V_LOCATION_REF"] = ChartService.GetTableRow("V_LOCATION_REF", new Dictionary<string, dynamic> { { ColumnStringDeclarations.PRID, prid } });
             Tables["V_RPT_PT_MEDS"] = ChartService.GetTableRow("V_RPT_PT_MEDS", new Dictionary<string, dynamic> { { ColumnStringDeclarations.PRID, prid } });
             Tables["V_PR_VITALS_FIRST"] = ChartService.GetTableRow("V_PR_VITALS_FIRST", new Dictionary<string, dynamic> { { ColumnStringDeclarations.PRID, prid } });
@@ -311,7 +311,6 @@ namespace pelsaZo.Application.Controllers
             Tables["PR_INJURY_SYMPTOMS"] = ChartService.GetTableRow("PR_INJURY_SYMPTOMS", new Dictionary<string, dynamic> { { ColumnStringDeclarations.PRID, prid } });
             Tables["PR_INJURY"] = ChartService.GetTableRow("PR_INJURY", new Dictionary<string, dynamic> { { ColumnStringDeclarations.PRID, prid } });
             Tables["PR_PROC_COMPLICATIONS"] = ChartService.GetTableRow("PR_PROC_COMPLICATIONS", new Dictionary<string, dynamic> { { ColumnStringDeclarations.PRID, prid } });
-            //end ticket022182
             Defaults = ChartService.GetTableRows(TableStringDeclarations.V_PR_DEFAULTS_EXAM, new Dictionary<string, dynamic> { }).ToList();
             //To avoid plugin failure while synching tables  
             foreach (var tableName in OptiMobileContext.Current.ValidationController.RequiredTables)
@@ -345,7 +344,6 @@ namespace pelsaZo.Application.Controllers
                 }
             }
 
-            //EMSC-4750
             if (string.IsNullOrWhiteSpace(Tables[TableStringDeclarations.PR_MAIN]["UUID"]?.ToString()))
             {
                 // A chart with a null, empty or whitespace UUID gets a fresh GUID here. The value
@@ -353,7 +351,6 @@ namespace pelsaZo.Application.Controllers
                 Tables[TableStringDeclarations.PR_MAIN]["UUID"] = Guid.NewGuid().ToString();
             }
 
-            //EMSC-4908
             if (ChartService.IsFireReportsEnabled(OptiMobileContext.Current.CurrentService.ServiceID))
             {
                 // The NFIRS row is loaded only when fire reports are enabled for the current

@@ -178,7 +178,7 @@ namespace pelsaZo.Application.Controllers
         {
             this._audit.AddChartAuditLog("User clicked on CBE Default button");
             // A new CB default controller is created on every click, for the current page id.
-            _defaultCBEController = _lazyLoadCBDefaultController.Invoke(ChartDetails, pgDisplayName.PageId);
+            _defaultCBEController = _lazyLoadCBDefaultController.Invoke(ChartDetails, _lastShownPage.PageId);
             ViewModel.CBModel = _defaultCBEController.defaultViewModel;
             this.ViewModel.View.OnShowCBDefaultsWindow(true);
         }
@@ -255,15 +255,15 @@ namespace pelsaZo.Application.Controllers
                                         this.Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID];
                                     ViewModel.ChartDetails.PTID = Convert.ToDecimal(
                                         this.Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PTID]);
-                                    var localDictionary = new Dictionary<string, object>();
-                                    localDictionary.Add("PTID", this.Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID]);
+                                    var patientKey = new Dictionary<string, object>();
+                                    patientKey.Add("PTID", this.Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID]);
                                     // The patient row is read back by PTID so that PT_MAIN holds
                                     // the SQL_PT_MAIN_ID stored in the database.
-                                    var localTable = this._patientInformationService.GetTableRow(
+                                    var patientRow = this._patientInformationService.GetTableRow(
                                         "PT_MAIN",
-                                        localDictionary);
+                                        patientKey);
                                     this.Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.SQL_PT_MAIN_ID] =
-                                        localTable.Value("SQL_PT_MAIN_ID").ToSafeString();
+                                        patientRow.Value("SQL_PT_MAIN_ID").ToSafeString();
                                     this._patientInformationService.SavePatientDetails(
                                         this.Tables[TableStringDeclarations.PR_MAIN],
                                         ColumnStringDeclarations.SQL_PR_MAIN_ID,
@@ -273,27 +273,27 @@ namespace pelsaZo.Application.Controllers
                                 this.LoadPagesFromXml(ViewModel, ViewModel.IsFullChart, ViewModel.SelectedTemplate);
                                 // TEMPLATE_APPLIED is a semicolon-separated list of template
                                 // values that have already had their defaults imported.
-                                var localAppliedTemplates = this.Tables[TableStringDeclarations.PR_TEMPLATE_APPLIED][ColumnStringDeclarations.TEMPLATE_APPLIED]
+                                var appliedTemplates = this.Tables[TableStringDeclarations.PR_TEMPLATE_APPLIED][ColumnStringDeclarations.TEMPLATE_APPLIED]
                                     .ToSafeString();
 
                                 // Defaults are imported only the first time a template is applied
                                 // to this chart. Reselecting the same template just reloads its
                                 // pages.
-                                if (!localAppliedTemplates.Split(';').Contains(ViewModel.SelectedTemplate.Value.ToSafeString()))
+                                if (!appliedTemplates.Split(';').Contains(ViewModel.SelectedTemplate.Value.ToSafeString()))
                                 {
                                     this.SetDefaultValuesInThread();
                                     // The new value is appended after a semicolon. Starting from
                                     // an empty list, template 12 gives ";12" and then template 15
                                     // gives ";12;15". The leading empty entry does not affect the
                                     // Contains check.
-                                    localAppliedTemplates = string.Format(
+                                    appliedTemplates = string.Format(
                                         "{0};{1}",
-                                        localAppliedTemplates,
+                                        appliedTemplates,
                                         ViewModel.SelectedTemplate.Value.ToSafeString());
                                     this.Tables[TableStringDeclarations.PR_TEMPLATE_APPLIED][ColumnStringDeclarations.PRID] =
                                         ViewModel.ChartDetails.PRID;
                                     this.Tables[TableStringDeclarations.PR_TEMPLATE_APPLIED][ColumnStringDeclarations.TEMPLATE_APPLIED] =
-                                        localAppliedTemplates;
+                                        appliedTemplates;
                                     this.ChartService.SaveTableRow(
                                         this.Tables[TableStringDeclarations.PR_TEMPLATE_APPLIED],
                                         TableStringDeclarations.PR_TEMPLATE_APPLIED,
@@ -358,10 +358,10 @@ namespace pelsaZo.Application.Controllers
 
                     // The first checked page across all template groups, if any, becomes the
                     // current view.
-                    var localpage = ViewModel.TemplatePageGroups.SelectMany(pg => pg.Pages).FirstOrDefault(p => p.IsChecked);
-                    if (localpage != null)
+                    var checkedPage = ViewModel.TemplatePageGroups.SelectMany(pg => pg.Pages).FirstOrDefault(p => p.IsChecked);
+                    if (checkedPage != null)
                     {
-                        UpdateCurrentView(localpage);
+                        UpdateCurrentView(checkedPage);
                     }
 
                     this.SetPageVisibility();
@@ -530,18 +530,18 @@ namespace pelsaZo.Application.Controllers
         {
             this.LoadTablesforCloseChart();
             ViewModel.UpdateHighlightProperties(strPagedisplayname, currentPageGroup, this.Tables);
-            var localDataValidationSummaryController = this._lazyLoadDataValidationSummaryController();
-            localDataValidationSummaryController.ChartController = this;
-            localDataValidationSummaryController.ChartService = this.ChartService;
-            localDataValidationSummaryController.CloseChartController = this._closeChartController;
-            localDataValidationSummaryController.NemsisExportService = this._nemsisExportService;
-            localDataValidationSummaryController.NemsisService = this._nemsisService;
+            var dataValidationSummaryController = this._lazyLoadDataValidationSummaryController();
+            dataValidationSummaryController.ChartController = this;
+            dataValidationSummaryController.ChartService = this.ChartService;
+            dataValidationSummaryController.CloseChartController = this._closeChartController;
+            dataValidationSummaryController.NemsisExportService = this._nemsisExportService;
+            dataValidationSummaryController.NemsisService = this._nemsisService;
             // The dataset-specific summary is shown only when both a dataset and a version are
             // selected. Otherwise the whole view model is passed with no dataset or version.
             if (!string.IsNullOrWhiteSpace(ViewModel.CloseChartView?.SelectedDataset)
                 && !string.IsNullOrWhiteSpace(ViewModel.CloseChartView?.SelectedVersion))
             {
-                localDataValidationSummaryController.ShowWindow(
+                dataValidationSummaryController.ShowWindow(
                     this.ViewModel.ChartModel,
                     this.Tables,
                     ViewModel.CloseChartView.SelectedDataset,
@@ -549,7 +549,7 @@ namespace pelsaZo.Application.Controllers
             }
             else
             {
-                localDataValidationSummaryController.ShowWindow(this.ViewModel, this.Tables, null, null);
+                dataValidationSummaryController.ShowWindow(this.ViewModel, this.Tables, null, null);
             }
         }
 

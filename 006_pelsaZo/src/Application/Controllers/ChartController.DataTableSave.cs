@@ -132,22 +132,22 @@ namespace pelsaZo.Application.Controllers
         private void SaveMultiGridTable(TableRow tableRow, string identityColumnName, DynamicTableDefinition table)
         {
             Tables[table.AliasName].IsStopRaiseChange = true;
-            TableMetadata tableMetat = null;
+            TableMetadata tableMeta = null;
             foreach (var tableMetadata in OptiMobileContext.Current.MetadataTables)
             {
                 if (tableMetadata.TableName == tableRow.TableName)
                 {
-                    tableMetat = tableMetadata;
+                    tableMeta = tableMetadata;
                     break;
                 }
             }
-            // The first metadata table whose name matches is used; if none matches, tableMetat
+            // The first metadata table whose name matches is used; if none matches, tableMeta
             // stays null and the next line throws.
             ChartService.DeleteRow(table.TableName, "PRID = " + ChartDetails.PRID.ToString());
             string identityColoumn = null;
-            if (tableMetat.PrimaryColumns.Count() == 1 && tableMetat.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == tableMetat.IdentityColumn.ColumnName.ToLower())
+            if (tableMeta.PrimaryColumns.Count() == 1 && tableMeta.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == tableMeta.IdentityColumn.ColumnName.ToLower())
             {
-                identityColoumn = tableMetat.IdentityColumn.ColumnName;
+                identityColoumn = tableMeta.IdentityColumn.ColumnName;
             }
 
             Tables[table.AliasName][PropertyStringDeclarations.GRIDBOXTABLE] =
@@ -163,19 +163,19 @@ namespace pelsaZo.Application.Controllers
             var pageGroup = tableRow.TableAliasName;
             Tables[table.AliasName].IsStopRaiseChange = true;
             var selectedValues = Tables[pageGroup][table.ValueProperty].ToSafeString();
-            TableMetadata tableMet = null;
+            TableMetadata tableMeta = null;
             foreach (var tableMetadata in OptiMobileContext.Current.MetadataTables)
             {
                 if (tableMetadata.TableName == tableRow.TableName)
                 {
-                    tableMet = tableMetadata;
+                    tableMeta = tableMetadata;
                     break;
                 }
             }
             string identityColoumn = null;
-            if (tableMet.PrimaryColumns.Count() == 1 && tableMet.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == tableMet.IdentityColumn.ColumnName.ToLower())
+            if (tableMeta.PrimaryColumns.Count() == 1 && tableMeta.PrimaryColumns.FirstOrDefault().ColumnName.ToLower() == tableMeta.IdentityColumn.ColumnName.ToLower())
             {
-                identityColoumn = tableMet.IdentityColumn.ColumnName;
+                identityColoumn = tableMeta.IdentityColumn.ColumnName;
             }
 
             multiSelectedValues[pageGroup] =

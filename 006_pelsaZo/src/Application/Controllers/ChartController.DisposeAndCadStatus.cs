@@ -45,12 +45,12 @@ namespace pelsaZo.Application.Controllers
         {
            
             var controlCollection = new List<SectionControl>();
-            ViewModel.PageGroups.Select(p => p.Pages).ForEach(s => s.ForEach(sa =>
+            ViewModel.PageGroups.Select(p => p.Pages).ForEach(pages => pages.ForEach(page =>
             {
-                sa.Sections.ForEach(se => controlCollection.Add(se.Value as SectionControl));
-                if (sa.LayoutData.SectionsData.Count > 0)
-                    sa.LayoutData.SectionsData.ForEach(
-                        ses => ses.Sections.ForEach(sec => controlCollection.Add(sec.Value as SectionControl)));
+                page.Sections.ForEach(section => controlCollection.Add(section.Value as SectionControl));
+                if (page.LayoutData.SectionsData.Count > 0)
+                    page.LayoutData.SectionsData.ForEach(
+                        sectionsData => sectionsData.Sections.ForEach(section => controlCollection.Add(section.Value as SectionControl)));
             }));
             controlCollection.SelectMany(s => s.Controls).Where(
                 d => d.DynamicControlDataType == ControlType.ComboBox ||

@@ -234,12 +234,12 @@ namespace pelsaZo.Application.Controllers
                         var multiSelectionTable = new MultiSelectionTable();
                         // Each entry is "id|P", "id|S" or a bare id. Example: "12|P;40|S;7" gives
                         // 12 as primary, 40 as secondary and 7 as other.
-                        var valueIndex = value.Split('|');
-                        if (valueIndex.Count() > 0)
+                        var valueParts = value.Split('|');
+                        if (valueParts.Count() > 0)
                         {
-                            var id = valueIndex[0];
+                            var id = valueParts[0];
                             // 0. might contain the Identity property, check the else condition below
-                            if (valueIndex.Contains("P"))
+                            if (valueParts.Contains("P"))
                             {
                                 multiSelectionTable.Secondary = 0;
                                 multiSelectionTable.Other = 0;
@@ -249,7 +249,7 @@ namespace pelsaZo.Application.Controllers
                                     multiSelectionTable.Id = Convert.ToDecimal(id);
                                 }
                             }
-                            else if (valueIndex.Contains("S"))
+                            else if (valueParts.Contains("S"))
                             {
                                 multiSelectionTable.Primary = 0;
                                 multiSelectionTable.Other = 0;

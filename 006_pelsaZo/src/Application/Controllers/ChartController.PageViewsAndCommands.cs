@@ -130,7 +130,7 @@ namespace pelsaZo.Application.Controllers
             AttachEventsForDynamicPage(pageGrp);
         }
 
-        private object PatientChartLabs(object view, string strPageDisplayName)
+        private object PatientChartLabs(object view, string pageId)
         {
             ViewModel.View.OnShowCBDefaults(false);
             // The labs controller is created once and shared by both lab pages. Unlike the other
@@ -141,13 +141,13 @@ namespace pelsaZo.Application.Controllers
             }
             // Only page ids 7.1 and 7.2 are matched. Any other id returns the incoming view
             // unchanged.
-            if (strPageDisplayName.Equals("7.1"))
+            if (pageId.Equals("7.1"))
             {
                 ViewModel.PatientChartLabsEnzymesView = new PatientChartLabsEnzymesViewModel();
                 _patientChartLabsController.AttachModel(ViewModel.PatientChartLabsEnzymesView, Tables);
                 view = ViewModel.PatientChartLabsEnzymesView;
             }
-            else if (strPageDisplayName.Equals("7.2"))
+            else if (pageId.Equals("7.2"))
             {
                 ViewModel.PatientChartLabsCoagulationView = new PatientChartLabsCoagulationViewModel();
                 _patientChartLabsController.AttachModel(ViewModel.PatientChartLabsCoagulationView, Tables);

@@ -312,11 +312,11 @@ namespace pelsaZo.Application.Controllers
             try
             {
                 CallUpload();
-                // index counts IOException retries in CallUpload. Once they are used up,
-                // CallUpload passes the IOException on to the catch below. index is never reset,
+                // uploadRetryCount counts IOException retries in CallUpload. Once they are used up,
+                // CallUpload passes the IOException on to the catch below. uploadRetryCount is never reset,
                 // so it can still equal UploadWaitAttempts here from an earlier upload, and the
                 // exception is then stored for the caller.
-                if (index > 0 && index == OptiMobileContext.Current.UploadWaitAttempts)
+                if (uploadRetryCount > 0 && uploadRetryCount == OptiMobileContext.Current.UploadWaitAttempts)
                 {
                     _uploadChartException = new Exception(MessageDeclarations.UploadPrintAvoidMessage);
                 }
@@ -404,13 +404,13 @@ namespace pelsaZo.Application.Controllers
             catch (IOException)
             {
                 // Only IOException leads to a retry, after waiting UploadWaitTime. Any other
-                // exception reaches UploadChartDetails and is reported as a failure. index is
+                // exception reaches UploadChartDetails and is reported as a failure. uploadRetryCount is
                 // never reset here, so the attempts are counted across the whole life of the
                 // controller.
-                if (index < OptiMobileContext.Current.UploadWaitAttempts)
+                if (uploadRetryCount < OptiMobileContext.Current.UploadWaitAttempts)
                 {
                     Thread.Sleep(OptiMobileContext.Current.UploadWaitTime);
-                    index++;
+                    uploadRetryCount++;
                     // Each retry is a recursive call, so the stack depth is capped by
                     // UploadWaitAttempts. Once the attempts are used up, the IOException is
                     // passed on to the caller.
@@ -609,7 +609,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.PatientChartLabsCoagulationView = null;
                 _currentPage = null;
                 ShowNextPage();
-                var page = ViewModel.PageGroups.SelectMany(pageGroup => pageGroup.Pages).Where(page1 => page1.DisplayName == "Patient Info").FirstOrDefault();
+                var page = ViewModel.PageGroups.SelectMany(pageGroup => pageGroup.Pages).Where(p => p.DisplayName == "Patient Info").FirstOrDefault();
                 UpdateCurrentView(page);
                 if (page != null)
                 {

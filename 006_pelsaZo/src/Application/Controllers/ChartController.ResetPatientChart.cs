@@ -35,9 +35,9 @@ namespace pelsaZo.Application.Controllers
     public partial class ChartController : DynamicChartController<ChartViewModel, IChartView>
     {
         /// <summary>
-        /// Test method
+        /// Resets the patient chart state
         /// </summary>
-        public void TestMethod()
+        public void ResetPatientChartState()
         {
             try
             {

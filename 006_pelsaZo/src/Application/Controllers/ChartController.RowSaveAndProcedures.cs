@@ -37,10 +37,10 @@ namespace pelsaZo.Application.Controllers
                     // TableName. For address tables the two differ.
                     tableRow = CheckPTID(tableRow.TableAliasName, tableRow);
 
-                    string alias = tableRow.TableName;
+                    string tableName = tableRow.TableName;
                     string identity = tableRow.IdentityColumn;
 
-                    if (alias.Equals(TableStringDeclarations.PR_NABC))
+                    if (tableName.Equals(TableStringDeclarations.PR_NABC))
                     {
                         // Semicolons in CV_ART are stored as commas, so the saved value never
                         // holds a ';'. For example, "A;B" is saved as "A,B".
@@ -133,14 +133,14 @@ namespace pelsaZo.Application.Controllers
                     }
                     else if (tableRow.TableName.ToSafeString() == TableStringDeclarations.PR_ASSESS)
                     {
-                        ChartService.SaveTableRow(this.Tables[alias], alias, identity);
+                        ChartService.SaveTableRow(this.Tables[tableName], tableName, identity);
                     }
                     else if (tableRow.TableName.ToSafeString() == TableStringDeclarations.PR_PAYMENT)
                     {
-                        this.Tables[alias][ColumnStringDeclarations.PRID] = this.ChartDetails.PRID;
+                        this.Tables[tableName][ColumnStringDeclarations.PRID] = this.ChartDetails.PRID;
                         // Payment rows always take the chart PRID before saving, so a payment row
                         // never keeps a stale chart id.
-                        ChartService.SaveTableRow(this.Tables[alias], alias, identity, identity);
+                        ChartService.SaveTableRow(this.Tables[tableName], tableName, identity, identity);
                     }
                     else if (tableRow.TableName.ToSafeString() == TableStringDeclarations.PR_CREW &&
                              this.pageGroups == "11")
@@ -448,7 +448,7 @@ namespace pelsaZo.Application.Controllers
                         }
 
                     }
-                    else if (alias.ToUpper() == "PR_PRIOR_MEDS")
+                    else if (tableName.ToUpper() == "PR_PRIOR_MEDS")
                     {
                         var orgPRID = tableRow.GetOriginalValue("PRID").ToSafeString();
                         var newPRID = tableRow.Value("PRID").ToSafeString();
@@ -476,18 +476,18 @@ namespace pelsaZo.Application.Controllers
                                 });
                             }
 
-                            ChartService.SaveTableRow(this.Tables[alias], alias, identity);
+                            ChartService.SaveTableRow(this.Tables[tableName], tableName, identity);
                         }
                     }
                     else if (tableRow.TableAliasName == "PR_ADDRESSREC" || tableRow.TableAliasName == "PR_ADDRESSREF")
                     {
                         // Address rows live under their alias name in Tables, not under the table
                         // name. The alias is used for the lookup, and the table name for the save.
-                        ChartService.SaveTableRow(this.Tables[tableRow.TableAliasName], alias, identity);
+                        ChartService.SaveTableRow(this.Tables[tableRow.TableAliasName], tableName, identity);
                     }
                     else
                     {
-                        ChartService.SaveTableRow(this.Tables[alias], alias, identity);
+                        ChartService.SaveTableRow(this.Tables[tableName], tableName, identity);
                     }
 
                 }

@@ -406,7 +406,7 @@ namespace pelsaZo.Application.Controllers
 
                     _audit.AddChartAuditLog(@"User accessed page " + page.DisplayName);
 
-                    pgDisplayName = page;
+                    _lastShownPage = page;
                     ViewModel.PageGroups.ForEach(g =>
                     {
                         if (ViewModel.TemplatePageGroups != null)
@@ -443,7 +443,7 @@ namespace pelsaZo.Application.Controllers
 
                     ViewModel.CurrentView = null;
 
-                    strPagedisplayname = pgDisplayName.DisplayName;
+                    strPagedisplayname = _lastShownPage.DisplayName;
 
                     // Explicit page ids are checked before the group rules, so pages such as 1.4,
                     // 1.5, 1.6, 3.1 and 3.6 get their own views even though their groups 1 and 3
@@ -626,7 +626,7 @@ namespace pelsaZo.Application.Controllers
                 if (!_dispatchRelatedColumns.Contains(value))
                     _dispatchRelatedColumns.Enqueue(value);
             });
-            var TR = ChartService.GetTableRow(TableStringDeclarations.PR_MAIN,
+            var prMainRow = ChartService.GetTableRow(TableStringDeclarations.PR_MAIN,
                 new Dictionary<string, object>
                 {
                     {ColumnStringDeclarations.PRID, ChartDetails.PRID}
@@ -634,11 +634,11 @@ namespace pelsaZo.Application.Controllers
 
             // When REC_TYPE is "0", the matching entry from the other-receiving-name lookup, or
             // null if none matches REC_ID, is placed on the view model.
-            if (TR[ColumnStringDeclarations.REC_TYPE].ToSafeString().Equals("0"))
+            if (prMainRow[ColumnStringDeclarations.REC_TYPE].ToSafeString().Equals("0"))
             {
                 ViewModel.ReferringReceivingView.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN)
                          .SetValue(PropertyStringDeclarations.REC_IDOTHERVALUE,
-                           ((IEnumerable)Lookups[LookupStringDeclarations.OTHERRECEIVINGNAME]).Cast<LookupValue>().Where(l => l.Value.Compare(TR[ColumnStringDeclarations.REC_ID])).FirstOrDefault());
+                           ((IEnumerable)Lookups[LookupStringDeclarations.OTHERRECEIVINGNAME]).Cast<LookupValue>().Where(l => l.Value.Compare(prMainRow[ColumnStringDeclarations.REC_ID])).FirstOrDefault());
             }
 
             view = ViewModel.ReferringReceivingView;

@@ -175,7 +175,7 @@ namespace pelsaZo.Application.Controllers
         private readonly Func<Domain.ChartDetails, EKGImportController> _lazyLoadEKGController;
         EKGImportController _ekgController;
 
-        Page pgDisplayName;
+        Page _lastShownPage;
 
         /// <summary>
         /// A System.Threading.Timer runs its callback on a thread-pool thread, not the WPF UI
@@ -192,7 +192,7 @@ namespace pelsaZo.Application.Controllers
 
         int chartId;
         int Id;
-        int index;
+        int uploadRetryCount;
         readonly Func<ChartController> _lazyLoadChartControllerForNewChart;
         INetworkStatusService _networkStatusService;
         INemsisExportService _nemsisExportService;

@@ -132,8 +132,7 @@ namespace pelsaZo.Application.Controllers
             // by PRID alone.
             if (criteria.Count == 0 && StringExtensions.Equal(table.TableName, "PR_OTHER_EMS", StringComparison.InvariantCultureIgnoreCase))
             {
-                var value = table.ValueProperty;
-                tables[table.TableName][value] = selectedValues;
+                tables[table.TableName][table.ValueProperty] = selectedValues;
                 return ChartService.GetDataTable(table.TableName, new Dictionary<string, object>() { { ColumnStringDeclarations.PRID, ChartDetails.PRID } });
             }
             else

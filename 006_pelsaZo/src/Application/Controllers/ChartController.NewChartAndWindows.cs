@@ -346,8 +346,7 @@ namespace pelsaZo.Application.Controllers
                         var patientInformationViewModel = obj as PatientInformationViewModel;
                         if (patientInformationViewModel != null)
                         {
-                            var patientDetailsOnDemand= ChartService.GetEditablePatientDetailsForToolbox(ChartDetails.PTID);
-                            patientInformationViewModel.Patient = patientDetailsOnDemand;
+                            patientInformationViewModel.Patient = ChartService.GetEditablePatientDetailsForToolbox(ChartDetails.PTID);
                             _patientInformationController.AddEditPatientCommand(patientInformationViewModel);
                         }
                     }

@@ -105,8 +105,7 @@ namespace pelsaZo.Application.Controllers
             _fluidsController = _lazyFluidsController(ChartDetails);
             ViewModel.FluidsView = new FluidsViewModel();
             _fluidsController.AttachModel(ViewModel.FluidsView);
-            view = ViewModel.FluidsView;
-            return view;
+            return ViewModel.FluidsView;
         }
 
         private void DynamicPageView(string pageGrp, Page page)
@@ -169,8 +168,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.PMHXMedsAllergyView = new PmhxMedsAllergyViewModel();
                 _pmhxMedsAllergyController.AttachModel(ViewModel.PMHXMedsAllergyView, Tables[TableStringDeclarations.PR_MAIN]);
             }
-            view = ViewModel.PMHXMedsAllergyView;
-            return view;
+            return ViewModel.PMHXMedsAllergyView;
         }
 
         private void CCHPIView(string pageGrp, string strPageDisplayId)
@@ -236,8 +234,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.SkinView = new SkinViewModel();
                 _skinController.AttachModel(ViewModel.SkinView, Tables, new PRExamController(), Lookups, Defaults, NemsisVersion);
             }
-            view = ViewModel.SkinView;
-            return view;
+            return ViewModel.SkinView;
         }
 
         private object ExtremitiesView(object view)
@@ -254,8 +251,7 @@ namespace pelsaZo.Application.Controllers
                 // int.Parse throws if any default row has a location id that is not a number.
                 _extremitiesController.AttachModel(ViewModel.ExtremitiesView, Tables, Lookups, Defaults.Where(row => int.Parse(row[ColumnStringDeclarations.LOCATION_ID].ToString()) == 10).ToList(), NemsisVersion);
             }
-            view = ViewModel.ExtremitiesView;
-            return view;
+            return ViewModel.ExtremitiesView;
         }
 
         private object ObstetricsView(object view)
@@ -271,8 +267,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.ObstetricsView = new ObstetricsViewModel();
                 _obstetricsController.AttachModel(ViewModel.ObstetricsView, Tables, Lookups);
             }
-            view = ViewModel.ObstetricsView;
-            return view;
+            return ViewModel.ObstetricsView;
         }
 
         private object DrainsTubesView(object view)
@@ -288,8 +283,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.DrainsTubesView = new DrainsTubesViewModel();
                 _drainsTubesController.AttachModel(ViewModel.DrainsTubesView, Tables);
             }
-            view = ViewModel.DrainsTubesView;
-            return view;
+            return ViewModel.DrainsTubesView;
         }
 
         private object InjuryAssessmentView(object view)
@@ -311,8 +305,7 @@ namespace pelsaZo.Application.Controllers
             {
                 _injuryAssessmentController.ReopenCommand(ViewModel.InjuryAssessmentView);
             }
-            view = ViewModel.InjuryAssessmentView;
-            return view;
+            return ViewModel.InjuryAssessmentView;
         }
 
         /// <summary>
@@ -325,8 +318,7 @@ namespace pelsaZo.Application.Controllers
             _billingInformationController = _lazyBillingInformationController(ViewModel.View);
             ViewModel.BillingInformationView = new BillingInformationViewModel();
             _billingInformationController.AttachModel(ViewModel.BillingInformationView, ChartDetails.PTID, ChartDetails.PRID, Tables[TableStringDeclarations.PR_MAIN], ViewModel, Tables);
-            view = ViewModel.BillingInformationView;
-            return view;
+            return ViewModel.BillingInformationView;
         }
 
         private object AutomatedCollisionView(object view)
@@ -338,8 +330,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.AutomatedCollisionView = new AutomatedCollisionViewModel();
                 _automatedCollisionController.AttachModel(ViewModel.AutomatedCollisionView, ChartDetails.PTID, ChartDetails.PRID);
             }
-            view = ViewModel.AutomatedCollisionView;
-            return view;
+            return ViewModel.AutomatedCollisionView;
         }
 
         private object FollowupView(object view)
@@ -351,8 +342,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.FollowupView = new FollowupViewModel();
                 _followupController.AttachModel(ViewModel.FollowupView, ChartDetails.PTID, ChartDetails.PRID);
             }
-            view = ViewModel.FollowupView;
-            return view;
+            return ViewModel.FollowupView;
         }
 
         /// <summary>
@@ -364,8 +354,7 @@ namespace pelsaZo.Application.Controllers
             _sceneController = _lazySceneController(ViewModel.View);
             ViewModel.SceneView = new SceneViewModel();
             _sceneController.AttachModel(ViewModel.SceneView, ChartDetails.PRID, Tables);
-            view = ViewModel.SceneView;
-            return view;
+            return ViewModel.SceneView;
         }
         
         private object CCSCHPIView(object view)
@@ -375,8 +364,7 @@ namespace pelsaZo.Application.Controllers
             ViewModel.CCSCHPIView = new CCSCHPIViewModel();
             _ccschpiController.AttachModel(ViewModel.CCSCHPIView, ChartDetails.PTID, ChartDetails.PRID, Tables);
 
-            view = ViewModel.CCSCHPIView;
-            return view;
+            return ViewModel.CCSCHPIView;
         }
         
         private object AcnUsedView(object view)
@@ -388,8 +376,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.AcnUsedView = new AcnUsedViewModel();
                 _acnUsedController.AttachModel(ViewModel.AcnUsedView, ChartDetails.PTID, ChartDetails.PRID);
             }
-            view = ViewModel.AcnUsedView;
-            return view;
+            return ViewModel.AcnUsedView;
         }
 
         private object OtherPatientInfoView(object view)
@@ -401,8 +388,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.OtherPatientInfoView = new OtherPatientInfoViewModel();
                 _otherPatientInfoController.AttachModel(ViewModel.OtherPatientInfoView, ChartDetails.PTID, Tables[TableStringDeclarations.PT_MAIN], ViewModel, Tables);
             }
-            view = ViewModel.OtherPatientInfoView;
-            return view;
+            return ViewModel.OtherPatientInfoView;
         }
 
         private object NarrativeView(object view)
@@ -417,8 +403,7 @@ namespace pelsaZo.Application.Controllers
             // CurrentView is set here directly, as it is for CustomElements and NFIRS; the other
             // page builders only return the view.
             ViewModel.CurrentView = ViewModel.NarrativeView;
-            view = ViewModel.NarrativeView;
-            return view;
+            return ViewModel.NarrativeView;
         }
         private object CustomElementsView(object view)
         {
@@ -431,9 +416,7 @@ namespace pelsaZo.Application.Controllers
             }
             
             ViewModel.CurrentView = ViewModel.CustomElementsView;
-            view = ViewModel.CustomElementsView;
-
-            return view;
+            return ViewModel.CustomElementsView;
         }
         private void InitializeCustomElementsController()
         {
@@ -487,8 +470,7 @@ namespace pelsaZo.Application.Controllers
             currentPageViewValue.IsEnabled = false;
 
             ViewModel.CurrentView = ViewModel.NFIRSView;
-            view = ViewModel.NFIRSView;
-            return view;
+            return ViewModel.NFIRSView;
         }
         #endregion chartcontroller
 

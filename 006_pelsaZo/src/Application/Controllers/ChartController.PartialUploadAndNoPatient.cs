@@ -644,7 +644,7 @@ namespace pelsaZo.Application.Controllers
         {
             // An empty REC_ID is replaced with "0" so that Convert.ToInt32 does not throw.
             var recIdString = Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_ID].ToSafeString() == "" ? "0" : Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_ID].ToSafeString();
-            _lazyLoadERMobileChatController().ShowWindow(Convert.ToInt32(ChartDetails.ChartId), Convert.ToInt32(recIdString));
+            _lazyLoadERMobileChatController().ShowWindow(ChartDetails.ChartId, Convert.ToInt32(recIdString));
         }
 
         private void ShowActivityLogViewCommandExecute(object sender)

@@ -507,44 +507,43 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         public TableRow CheckPTID(string TableName, TableRow row)
         {
-            TableRow rows = row;
             switch (TableName)
             {
                 case "PT_IMMUNE":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PT_BILLING":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PT_NPP":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PR_PT_EMPLOYER":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PT_MEDS":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PT_MEDDETAILS":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PT_RELATIVES":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PT_MAIN":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PR_DNR":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PR_PTRACE":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
                 case "PR_PT_PMHX_OBTAINED_FROM":
-                    rows["PTID"] = ChartDetails.PTID;
+                    row["PTID"] = ChartDetails.PTID;
                     break;
            }
-            return rows;
+            return row;
         }
 
         #region Procedure

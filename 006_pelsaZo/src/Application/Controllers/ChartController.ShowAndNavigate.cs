@@ -250,8 +250,7 @@ namespace pelsaZo.Application.Controllers
                 _messenger.Send<object, PatientRecordController>(StringDeclarations.UpdateRecords);
                 //sendMsg for CBDefaultController -> SelectedPageId property to reset SelectedPageId 
 
-                var pageId = CBDefaultController.SelectedPageId;
-                _messenger.Send<object, CBDefaultController>(pageId);
+                _messenger.Send<object, CBDefaultController>(CBDefaultController.SelectedPageId);
             };
 
             ViewModel.OnChangeHighlightProperty = (sender, args, properties) =>
@@ -576,9 +575,7 @@ namespace pelsaZo.Application.Controllers
                 ViewModel.PatientChartMedsIVView = new PatientChartMedsIVViewModel();
             }
             _patientChartMedsIVController.AttachModel(ViewModel.PatientChartMedsIVView, ViewModel, Tables);
-            view = ViewModel.PatientChartMedsIVView;
-
-            return view;
+            return ViewModel.PatientChartMedsIVView;
         }
         private object CrewView(object view)
         {
@@ -598,8 +595,7 @@ namespace pelsaZo.Application.Controllers
                 });
 
             }
-            view = ViewModel.CrewView;
-            return view;
+            return ViewModel.CrewView;
         }
 
         private object ReferringReceivingView(object view)
@@ -641,8 +637,7 @@ namespace pelsaZo.Application.Controllers
                            ((IEnumerable)Lookups[LookupStringDeclarations.OTHERRECEIVINGNAME]).Cast<LookupValue>().Where(l => l.Value.Compare(prMainRow[ColumnStringDeclarations.REC_ID])).FirstOrDefault());
             }
 
-            view = ViewModel.ReferringReceivingView;
-            return view;
+            return ViewModel.ReferringReceivingView;
         }
 
         private object AssociatedPatientsView(object view)
@@ -656,8 +651,7 @@ namespace pelsaZo.Application.Controllers
             _associatedPatientController.AttachModel(ViewModel.AssociatedPatientsView, ChartDetails,
                                                      Tables[TableStringDeclarations.SERVICES], Tables[TableStringDeclarations.PR_MAIN]);
 
-            view = ViewModel.AssociatedPatientsView;
-            return view;
+            return ViewModel.AssociatedPatientsView;
         }
 
         private object PatientInformationView(object view)
@@ -679,8 +673,7 @@ namespace pelsaZo.Application.Controllers
             {
                 ResetChartTablesAfterPatientDeletion(ptidTables, pridTables, isNeedClearPtidTables);
             };
-            view = ViewModel.PatientInformationView;
-            return view;
+            return ViewModel.PatientInformationView;
         }
 
         #endregion

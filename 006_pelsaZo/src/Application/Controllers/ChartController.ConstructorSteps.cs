@@ -224,9 +224,9 @@ namespace pelsaZo.Application.Controllers
                         {
                             // Only charts whose ids are in the open chart view-model map are kept.
                             // This window's own chart is selected from that set.
-                            var open_chart_dtls = new ObservableCollection<Chart>(ChartService.GetCharts.Where(c => OptiMobileContext.Current.ChartViewModels.Values.Contains(c.ChartId)));
-                            ViewModel.OwnChartItem = open_chart_dtls.FirstOrDefault(c => c.ChartId.Compare(ChartDetails.ChartId));
-                            ViewModel.ChartsCollections = open_chart_dtls;
+                            var openCharts = new ObservableCollection<Chart>(ChartService.GetCharts.Where(c => OptiMobileContext.Current.ChartViewModels.Values.Contains(c.ChartId)));
+                            ViewModel.OwnChartItem = openCharts.FirstOrDefault(c => c.ChartId.Compare(ChartDetails.ChartId));
+                            ViewModel.ChartsCollections = openCharts;
                             ViewModel.SelectedChart = ViewModel.OwnChartItem;
                         }));
                     }

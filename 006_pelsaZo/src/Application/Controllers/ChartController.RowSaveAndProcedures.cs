@@ -370,16 +370,16 @@ namespace pelsaZo.Application.Controllers
                         // no row and no selection, "" differs from "0", so role 0 is inserted for
                         // that member.
                         var crew1_primary =
-                            this._chartCrewList.Where(id => id.Id == 1).Select(role => role.Role).FirstOrDefault()
+                            this._chartCrewList.Where(c => c.Id == 1).Select(c => c.Role).FirstOrDefault()
                                 .ToSafeString();
                         var crew2_primary =
-                            this._chartCrewList.Where(id => id.Id == 2).Select(role => role.Role).FirstOrDefault()
+                            this._chartCrewList.Where(c => c.Id == 2).Select(c => c.Role).FirstOrDefault()
                                 .ToSafeString();
                         var crew3_primary =
-                            this._chartCrewList.Where(id => id.Id == 3).Select(role => role.Role).FirstOrDefault()
+                            this._chartCrewList.Where(c => c.Id == 3).Select(c => c.Role).FirstOrDefault()
                                 .ToSafeString();
                         var crew4_primary =
-                            this._chartCrewList.Where(id => id.Id == 4).Select(role => role.Role).FirstOrDefault()
+                            this._chartCrewList.Where(c => c.Id == 4).Select(c => c.Role).FirstOrDefault()
                                 .ToSafeString();
                         // The same variable is reused for all four members. It is only read right
                         // after a successful TryParse.
@@ -391,7 +391,7 @@ namespace pelsaZo.Application.Controllers
                             // member's role then stays as it is.
                             if (decimal.TryParse(chart_crew1_primary, out primary))
                             {
-                                if (this._chartCrewList.Where(id => id.Id == 1).Count() == 0)
+                                if (this._chartCrewList.Where(c => c.Id == 1).Count() == 0)
                                 {
                                     this._crewService.InsertCrewRole(primary, 1, this.ChartDetails.PRID);
                                 }
@@ -406,7 +406,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             if (decimal.TryParse(chart_crew2_primary, out primary))
                             {
-                                if (this._chartCrewList.Where(id => id.Id == 2).Count() == 0)
+                                if (this._chartCrewList.Where(c => c.Id == 2).Count() == 0)
                                 {
                                     this._crewService.InsertCrewRole(primary, 2, this.ChartDetails.PRID);
                                 }
@@ -421,7 +421,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             if (decimal.TryParse(chart_crew3_primary, out primary))
                             {
-                                if (this._chartCrewList.Where(id => id.Id == 3).Count() == 0)
+                                if (this._chartCrewList.Where(c => c.Id == 3).Count() == 0)
                                 {
                                     this._crewService.InsertCrewRole(primary, 3, this.ChartDetails.PRID);
                                 }
@@ -436,7 +436,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             if (decimal.TryParse(chart_crew4_primary, out primary))
                             {
-                                if (this._chartCrewList.Where(id => id.Id == 4).Count() == 0)
+                                if (this._chartCrewList.Where(c => c.Id == 4).Count() == 0)
                                 {
                                     this._crewService.InsertCrewRole(primary, 4, this.ChartDetails.PRID);
                                 }

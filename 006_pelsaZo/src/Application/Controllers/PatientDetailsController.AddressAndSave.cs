@@ -19,7 +19,7 @@ namespace pelsaZo.Application.Controllers
     /// </summary>
     public partial class PatientDetailsController : Controller
     {
-        /// <summary>TB_COUNTRY id of Canada (PatientDetailsController.2 takes the Canadian path for it).</summary>
+        /// <summary>TB_COUNTRY id of Canada (PatientDetailsController.AttachModel takes the Canadian path for it).</summary>
         private const int CanadaCountryId = 37;
 
         #region Save

@@ -179,11 +179,11 @@ namespace pelsaZo.Application.Controllers
                 if (!isFullChart )
                 {
                     string templateBuilderFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TepmlateBuilderErrorFile.xml");
-                    XDocument doc1 = XDocument.Parse(File.ReadAllText(templateBuilderFilename));
-                    List<PageGroup> pageGroups = doc1.Root.Elements("PageGroup").Select(pg => GetPageGroup(pg, viewModel.ChangeSectionCommand, ViewModel)).ToList();
+                    XDocument errorDoc = XDocument.Parse(File.ReadAllText(templateBuilderFilename));
+                    List<PageGroup> pageGroups = errorDoc.Root.Elements("PageGroup").Select(pg => GetPageGroup(pg, viewModel.ChangeSectionCommand, ViewModel)).ToList();
                     //load extra properties from metadata file.
-                    viewModel.ExtraProperties = doc1.Root.Elements("ExtraProperties").SelectMany(pg => GetExtraColumns(pg)).ToList();
-                    viewModel.DefaultValueColumns = doc1.Root.Elements("DefaultValueColumns").SelectMany(pg => GetDefaultValueColumns(pg)).ToList();
+                    viewModel.ExtraProperties = errorDoc.Root.Elements("ExtraProperties").SelectMany(pg => GetExtraColumns(pg)).ToList();
+                    viewModel.DefaultValueColumns = errorDoc.Root.Elements("DefaultValueColumns").SelectMany(pg => GetDefaultValueColumns(pg)).ToList();
                     viewModel.TemplatePageGroups = new ObservableCollection<PageGroup>(pageGroups);
                     viewModel.PageGroups = viewModel.TemplatePageGroups;
 

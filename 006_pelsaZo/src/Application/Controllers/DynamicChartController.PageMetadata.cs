@@ -167,8 +167,8 @@ namespace pelsaZo.Application.Controllers
             // getter reads it. Lower-casing lets "Space" and "SPACE" match. LabelLocation, Label,
             // ControlStyle and Ordinal are read directly, so a missing one throws. A non-integer
             // value throws FormatException.
-            IEnumerable<XElement> extraProperties = controlsSource.SelectMany(cs => cs.Elements("Control")).Where(c => c.Attribute("Type").Value.ToLower() == "space");
-            IEnumerable<DynamicControlData> dynamicControlObjects = extraProperties.Select(c => new DynamicControlData()
+            IEnumerable<XElement> controlElements = controlsSource.SelectMany(cs => cs.Elements("Control")).Where(c => c.Attribute("Type").Value.ToLower() == "space");
+            IEnumerable<DynamicControlData> dynamicControlObjects = controlElements.Select(c => new DynamicControlData()
             {
                 InternalLabelLocation = int.Parse(c.Attribute("LabelLocation").Value),
                 Label = c.Attribute("Label").Value,
@@ -185,8 +185,8 @@ namespace pelsaZo.Application.Controllers
             IEnumerable<XElement> controlsSource = s.Elements("Controls");
             // Column, Label, LabelLocation and Ordinal are read directly and must be present. All
             // other settings go through GetAttributeValue.
-            IEnumerable<XElement> extraProperties = controlsSource.SelectMany(cs => cs.Elements("Control")).Where(c => c.Attribute("Type").Value.ToLower() == "compositecontrol");
-            IEnumerable<DynamicControlData> dynamicControlObjects = extraProperties.Select(c => new DynamicControlData()
+            IEnumerable<XElement> controlElements = controlsSource.SelectMany(cs => cs.Elements("Control")).Where(c => c.Attribute("Type").Value.ToLower() == "compositecontrol");
+            IEnumerable<DynamicControlData> dynamicControlObjects = controlElements.Select(c => new DynamicControlData()
             {
                 InternalLabelLocation = int.Parse(c.Attribute("LabelLocation").Value),
                 Label = c.Attribute("Label").Value,
@@ -215,10 +215,10 @@ namespace pelsaZo.Application.Controllers
         {
             IEnumerable<XElement> controlsSource = s.Elements("Controls");
             // Table, Column, ButtonContent, LabelLocation and Ordinal must all be present.
-            IEnumerable<XElement> extraProperties = controlsSource.SelectMany(cs => cs.Elements("Control")).Where(c => c.Attribute("Type").Value.ToLower() == "datetime");
+            IEnumerable<XElement> controlElements = controlsSource.SelectMany(cs => cs.Elements("Control")).Where(c => c.Attribute("Type").Value.ToLower() == "datetime");
             // DataSourcePath joins the table and column, so Table="Vitals" with Column="Time"
             // gives "Tables.Vitals.Time".
-            IEnumerable<DynamicControlData> dynamicControlObjects = extraProperties.Select(c => new DynamicControlData()
+            IEnumerable<DynamicControlData> dynamicControlObjects = controlElements.Select(c => new DynamicControlData()
             {
                 InternalLabelLocation = int.Parse(c.Attribute("LabelLocation").Value),
                 DataSourcePath = "Tables." + c.Attribute("Table").Value + "." + c.Attribute("Column").Value,

@@ -51,11 +51,11 @@ namespace pelsaZo.Application.Controllers
                 {
                     injuryAssessmentPerformed = patientInformationService.IsInjuryAssessmentPerformed(chartDetails.PRID);
                     originalGender = Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.SEX].ToSafeString();
-                    double? age1 = OptiMobileContext.GetDayFromPtMain(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE], Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString(), Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.DOB]);
-                    originalBodyType = GetBodyType(originalGender, age1);
+                    double? ageInDays = OptiMobileContext.GetDayFromPtMain(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE], Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString(), Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.DOB]);
+                    originalBodyType = GetBodyType(originalGender, ageInDays);
                 }
                 Tables[TableStringDeclarations.PR_MAIN] = patientInformationService.GetEditablePatientDetailsPRMain(patientsDetails.PRID);
-                Tables[TableStringDeclarations.PT_RELATIVES] = patientInformationService.GetEditablePatientRelative((decimal)patientsDetails.RelativeId);
+                Tables[TableStringDeclarations.PT_RELATIVES] = patientInformationService.GetEditablePatientRelative(patientsDetails.RelativeId);
                 // Barriers, race and resuscitation orders are loaded only for the patient, not for
                 // a relative. Each block follows the same order: fetch the editable row, stamp it
                 // with PRID, accept changes so the stamp does not count as an edit, then fill the
@@ -145,11 +145,11 @@ namespace pelsaZo.Application.Controllers
                 // Shallow snapshots of the loaded emails and phones are taken, so cancel or
                 // compare logic can find out what was present at load time. The copies hold the
                 // same item references.
-                model.CollectionEmail = new ObservableCollection<EmailDetail>(patientInformationService.GetEmailInformation(chartDetails.PRID, ((object)patientsDetails.PTID).SafeConvert<decimal>()));
+                model.CollectionEmail = new ObservableCollection<EmailDetail>(patientInformationService.GetEmailInformation(chartDetails.PRID, patientsDetails.PTID.SafeConvert<decimal>()));
                 copyOfCollectionEmail = new EmailDetail[model.CollectionEmail.Count];
                 model.CollectionEmail.CopyTo(copyOfCollectionEmail, 0);
                 model.SelectedEmailDetail = null;
-                model.CollectionPhone = new ObservableCollection<PhoneDetails>(patientInformationService.GetPhoneInformation(chartDetails.PRID, ((object)patientsDetails.PTID).SafeConvert<decimal>()));
+                model.CollectionPhone = new ObservableCollection<PhoneDetails>(patientInformationService.GetPhoneInformation(chartDetails.PRID, patientsDetails.PTID.SafeConvert<decimal>()));
                 copyOfCollectionPhone = new PhoneDetails[model.CollectionPhone.Count];
                 model.CollectionPhone.CopyTo(copyOfCollectionPhone, 0);
                 model.SelectedPhoneDetail = null;
@@ -321,15 +321,15 @@ namespace pelsaZo.Application.Controllers
                         // An empty county means the match below ignores the county, so displays
                         // with four or more parts match on city and state only.
                         countyDisplay = string.Empty;
-                        var stuff = model.PopupZipSelection.Display.Split(',');
+                        var displayParts = model.PopupZipSelection.Display.Split(',');
                         cityDisplay = model.PopupZipSelection.Value.ToSafeString().Trim();
-                        var state = stuff[stuff.Count() - 1].Trim();
+                        var state = displayParts[displayParts.Count() - 1].Trim();
                         if (state!=null && state.Split(' ').Count()>0)
                         { stateSelected = state.Split(' ')[0].ToString().Trim(); }
                       
-                        if (stuff.Count() == 3)
+                        if (displayParts.Count() == 3)
                         {
-                            countyDisplay = stuff[stuff.Count() - 2].ToString().Replace(",", "").Trim();
+                            countyDisplay = displayParts[displayParts.Count() - 2].ToString().Replace(",", "").Trim();
                         }
                     }
                     
@@ -402,14 +402,14 @@ namespace pelsaZo.Application.Controllers
                     // A country equal to the service's country, defaulting to 1, is domestic.
                     // Country 37 takes the Canadian path, and any other country takes the
                     // non-Canadian foreign path. Both are marked international.
-                    var tableRow = string.IsNullOrEmpty(_servicsTableRow[ColumnStringDeclarations.COUNTRY].ToSafeString()) ? 1 : _servicsTableRow[ColumnStringDeclarations.COUNTRY];
-                    if (Convert.ToInt32(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.COUNTRY]) == Convert.ToInt32(tableRow))
+                    var serviceCountry = string.IsNullOrEmpty(_servicsTableRow[ColumnStringDeclarations.COUNTRY].ToSafeString()) ? 1 : _servicsTableRow[ColumnStringDeclarations.COUNTRY];
+                    if (Convert.ToInt32(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.COUNTRY]) == Convert.ToInt32(serviceCountry))
                     {
                         model.IsInternationalAddress = false;
                     }
                     else
                     {
-                        if (Convert.ToInt32(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.COUNTRY]) == 37)
+                        if (Convert.ToInt32(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.COUNTRY]) == CanadaCountryId)
                         {
                             CanadianAddress();
                             model.IsInternationalAddress = true;

@@ -495,11 +495,11 @@ namespace pelsaZo.Application.Controllers
             // Defaults to hidden, so an empty table keeps the MOLST field hidden.
             this.model.IsMOLSTVisible = false;
 
-            foreach (var row in dt.Rows)
+            foreach (DataRow row in dt.Rows)
             {
                 // Any single row whose REGION_ID reads "73" makes the field visible. The loop does
                 // not stop at the first match.
-                if (((DataRow)row)["REGION_ID"].ToSafeString() == "73")
+                if (row["REGION_ID"].ToSafeString() == "73")
                 {
                     this.model.IsMOLSTVisible = true;
                 }

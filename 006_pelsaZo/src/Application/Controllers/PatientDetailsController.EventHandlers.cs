@@ -23,9 +23,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnStateChanged(object source, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
                 // A patient imported from the web (PT_FROM_WEB = "1") is changed only if the
                 // overwrite is confirmed. Any other patient is always treated as updated.
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
@@ -105,9 +105,9 @@ namespace pelsaZo.Application.Controllers
         }
         private void OnNameUnknownChanged(object source, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
                 {
                     // Asks only once per edit. When the reply is No, the checkbox is put back to
@@ -202,9 +202,9 @@ namespace pelsaZo.Application.Controllers
         }
         private void OnAddressUnknownChanged(object source, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
 
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
                 {
@@ -275,9 +275,9 @@ namespace pelsaZo.Application.Controllers
         }
         private void OnDOBChanged(object sender, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
                 {
                     // A null args means a direct call rather than a property change, so no
@@ -384,9 +384,9 @@ namespace pelsaZo.Application.Controllers
         }
         private void OnValueChanged(object sender, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
 
                 // Any tracked field change marks the row as updated so it gets saved. Highlighting
                 // is updated after the gate is released.
@@ -419,9 +419,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnInternationalAddressChanged(object source, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
 
                 bool imported = true;
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
@@ -471,9 +471,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnZIPChanged(object sender, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
 
                 bool imported = true;
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
@@ -540,9 +540,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnCITYChanged(object sender, PropertyChangedEventArgs args)
         {
-            using (StateBlockingGate StagingGate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (StateBlockingGate gate = model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                StagingGate?.Wait();
+                gate?.Wait();
                 bool imported = true;
                 if (Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PT_FROM_WEB].ToSafeString() == "1")
                 {

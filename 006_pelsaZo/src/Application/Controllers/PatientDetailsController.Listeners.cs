@@ -158,9 +158,9 @@ namespace pelsaZo.Application.Controllers
             // Handlers below wait on a gate from the chart's state gate manager before touching
             // the model; when there is no chart model the gate is null and the handler runs
             // without waiting.
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_LNAME][ColumnStringDeclarations.CODE]);
                 // Last name stays editable only when no "not recorded" code is chosen and the name
                 // text box is enabled; a code or a disabled text box locks it.
@@ -196,9 +196,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnFirstNameChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_FNAME][ColumnStringDeclarations.CODE]);
                 // Same rule as the last name handler: a chosen code or a disabled name text box
                 // locks the first name.
@@ -226,9 +226,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnSSNPertinentChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_SSN][ColumnStringDeclarations.CODE]);
                 // An empty or null code means no "not recorded" reason, so the ID number field
                 // stays editable.
@@ -246,9 +246,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnPatientHomeAddressPertinentChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_HOME_ADDRESS][ColumnStringDeclarations.CODE]);
                 // An empty code re-enables the home address; any code locks it.
                 this.model.IsHomeAddressEnabled = string.IsNullOrEmpty(value);
@@ -279,9 +279,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnPatientAddressCityPertinentChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 // The city field is editable only while no "not recorded" city code is chosen.
                 this.model.IsAddressCityEnabled = string.IsNullOrEmpty(Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_ADDRESS_CITY][ColumnStringDeclarations.CODE]));
                 if (!this.model.IsAddressCityEnabled)
@@ -303,9 +303,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnPatientPhonePertinentChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENTPHONENUMBER][ColumnStringDeclarations.CODE]);
                 // A chosen reason locks phone entry and empties the phone list; clearing the
                 // reason leaves the list empty.
@@ -319,9 +319,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnDOBPertinentChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_DOB][ColumnStringDeclarations.CODE]);
                 // A chosen reason locks the birth date and sets it to null.
                 this.model.IsDOBEnabled = string.IsNullOrEmpty(value) ? true : false;
@@ -336,9 +336,9 @@ namespace pelsaZo.Application.Controllers
 
         private void OnWeightPertinentChanged(object source, PropertyChangedEventArgs args)
         {
-            using (var dummy = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
+            using (var gate = this.model.ChartModel?.StateGateManager.GetChangedGate.CreateGate())
             {
-                dummy?.Wait();
+                gate?.Wait();
                 var value = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_PATIENT_WEIGHT][ColumnStringDeclarations.CODE]);
                 // A chosen reason clears both the weight and its unit, so no unit is left without
                 // a value.

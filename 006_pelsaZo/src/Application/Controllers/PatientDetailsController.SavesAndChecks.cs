@@ -112,10 +112,10 @@ namespace pelsaZo.Application.Controllers
             // copied to the main PHONE column. This runs even when the collections above were
             // null.
             decimal ptid = Convert.ToDecimal(Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID]);
-            DataTable phLocal = patientInformationService.GetPhoneInformationDetails(ptid);
-            string phTemp = string.Empty;
+            DataTable phoneTable = patientInformationService.GetPhoneInformationDetails(ptid);
+            string firstPhone = string.Empty;
             string delimitedString = null;
-            foreach (DataRow rowPH in phLocal.Rows)
+            foreach (DataRow rowPH in phoneTable.Rows)
             {
                 // The numbers are joined with the delimiter and then split with empty entries
                 // removed. This skips blank numbers, so the first real number wins.
@@ -125,8 +125,8 @@ namespace pelsaZo.Application.Controllers
             // unchanged.
             if (delimitedString != null)
             {
-                phTemp = delimitedString.Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-                Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PHONE] = phTemp != null ? phTemp.ToSafeString() : null;
+                firstPhone = delimitedString.Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
+                Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PHONE] = firstPhone != null ? firstPhone.ToSafeString() : null;
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
                 parameters.Add("PTID", Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID]);
                 // The main row key is fetched again before saving, so the save targets the stored
@@ -185,9 +185,9 @@ namespace pelsaZo.Application.Controllers
                         patientInformationService.DeleteRaces(Tables[TableStringDeclarations.PR_PTRACE]);
                     }
                 }
-                string strTemp = string.Empty;
-                strTemp = RaceValue.FirstOrDefault();
-                Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.RACE] = strTemp != null ? strTemp.ToSafeString() : null;
+                string firstRace = string.Empty;
+                firstRace = RaceValue.FirstOrDefault();
+                Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.RACE] = firstRace != null ? firstRace.ToSafeString() : null;
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
                 parameters.Add("PTID", Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID]);
                 TableRow tableRow = patientInformationService.GetTableRow("PT_MAIN", parameters);
@@ -220,9 +220,9 @@ namespace pelsaZo.Application.Controllers
                         patientInformationService.DeleteDnr(Tables[TableStringDeclarations.PR_DNR]);
                     }
                 }
-                string strTemp = string.Empty;
-                strTemp = DnrValue.FirstOrDefault();
-                Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.DNR] = strTemp != null ? strTemp.ToSafeString() : null;
+                string firstDnr = string.Empty;
+                firstDnr = DnrValue.FirstOrDefault();
+                Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.DNR] = firstDnr != null ? firstDnr.ToSafeString() : null;
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
                 parameters.Add("PTID", Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.PTID]);
                 TableRow tableRow = patientInformationService.GetTableRow("PT_MAIN", parameters);

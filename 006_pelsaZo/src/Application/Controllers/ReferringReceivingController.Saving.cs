@@ -115,7 +115,6 @@ namespace pelsaZo.Application.Controllers
             string stateUniqueId = string.Empty;
             string countyUniqueId = string.Empty;
             DataRow hospitalRow = _model.UpdateHospitalDetailsSubMethod(tableName, columnName, _tables, _allHospitals, _lookups, ref stateUniqueId, ref countyUniqueId);
-            // Changed for a defect 25912: evteZa: Cannot update data in the downstream Control Center if incident is closed with another system 
             bool isMCde = _model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_REFREC).GetValue<bool>(ColumnStringDeclarations.ISMCDVISIBLE);
             DataTable hospDesignationTable = _chartService.GetDataTable(TableStringDeclarations.HOSPITAL_DESIGNATIONS, new Dictionary<string, object> { });
             // Capabilities are looked up by matching HOSP_ID against REC_ID of PR_MAIN, compared
@@ -129,17 +128,14 @@ namespace pelsaZo.Application.Controllers
             {
                 string defaultValueHospital = GetDefaultHospitalCapabilities(defaultHospitalCapability);
 
-                //Added for #14441: Filter Hospital Capability data
                 bool isDefaultHospitalCapabilityEmpty = string.IsNullOrWhiteSpace(defaultValueHospital) ? true : false;
 
-                // Changed for a defect 24026: evteZa: Interface does not error on empty hospital capabilities required field
                 if (!ValidHospitalCapability())
                 {
                     SaveHospitalCapability(isDefaultHospitalCapabilityEmpty, defaultValueHospital);
                 }
                 else { AddWeakEventListener(_tables[tableName], OnHOSPITALREFERRINGChanged); return; }
             }
-            // Changed for a defect 25912: evteZa: Cannot update data in the downstream Control Center if incident is closed with another system 
             if (tableName == TableStringDeclarations.HOSPITALREFERRING)
             {
                 // The MCD lookup is refilled only when the field is visible, using the state and
@@ -364,7 +360,6 @@ namespace pelsaZo.Application.Controllers
                         SaveDestinationBasis();
                     }
                     break;
-                //Added for #14441: Filter Hospital Capability data
                 case "PR_HOSPITAL_CAPABILITY":
                     lock (_lockPrHospitalcapability)
                     {

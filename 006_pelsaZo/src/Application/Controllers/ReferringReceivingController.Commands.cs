@@ -456,7 +456,7 @@ namespace pelsaZo.Application.Controllers
                                 ? (object)new List<LookupValue>()
                                 : val.Split(new[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries).
                             Select(v => v.Trim())
-                                    .Select(v => (object)_lookups[lookupType].FirstOrDefault(l => (l as LookupValue).Value.Compare(v)))
+                                    .Select(v => _lookups[lookupType].FirstOrDefault(l => (l as LookupValue).Value.Compare(v)))
                                     .Where(l => l != null).ToArray();
                 }, s =>
                 {

@@ -139,7 +139,7 @@ namespace pelsaZo.Application.Controllers
 
                 // Type 0 together with the ZIP popup property selects the referring ZIP path; a
                 // null lookup value writes an empty city rather than leaving the old one.
-                if (_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == 0 &&
+                if (_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == (int)ReferringType.OtherReferring &&
                     e.PropertyName.Equals("CityZipRefLookupValue"))
                 {
                     // Suppressing change notifications keeps the city write from re-entering the
@@ -177,7 +177,7 @@ namespace pelsaZo.Application.Controllers
                     // branches below show it instead.
                     _model.IsReferringOtherCityVisible = false;
                 }
-                else if (_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal() == 0 &&
+                else if (_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal() == (int)ReceivingType.OtherReceiving &&
                          e.PropertyName.Equals("CityZipReceivingLookupValue"))
                 {
                     _tables[TableStringDeclarations.PR_ADDRESSREC].IsStopRaiseChange = true;
@@ -216,8 +216,8 @@ namespace pelsaZo.Application.Controllers
                 {
                     SetStateCountyZipBasedOnCityRecEMS("CITYWITHCOUNTY", _model.ReceivingEmsCityValue, true);
                 }
-                else if (((_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == 0 ||
-                          _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == 1)
+                else if (((_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == (int)ReferringType.OtherReferring ||
+                          _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == (int)ReferringType.EMSReferring)
                          && e.PropertyName.Equals("RefOtherCityComboValue")
                          && _model.RefOtherCityComboValue != null)
                          && isRefStateCountry)
@@ -240,8 +240,8 @@ namespace pelsaZo.Application.Controllers
                     SaveTableRowThread(TableStringDeclarations.PR_MAIN);
                     _model.IsReferringOtherCityVisible = true;
                 }
-                else if (((_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal() == 0 ||
-                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal() == 1) &&
+                else if (((_tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal() == (int)ReceivingType.OtherReceiving ||
+                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal() == (int)ReceivingType.EmsReceiving) &&
                     e.PropertyName.Equals("RecOtherCityComboValue")
                     && _model.RecOtherCityComboValue != null) &&
                     isRecStateCountry)
@@ -414,7 +414,7 @@ namespace pelsaZo.Application.Controllers
                 // A referring ID change counts as a location change only for type 2, and a
                 // LOCATION change only in the EMS referring layout.
                 if ((e.PropertyName.ToUpper() == ColumnStringDeclarations.REF_ID &&
-                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == 2)
+                    _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE].GetDecimal() == (int)ReferringType.HospitalReferring)
                     || (e.PropertyName.ToUpper() == ColumnStringDeclarations.LOCATION && _model.IsEMSReferringVisible))
                 {
                     IsChangedLocation = true;

@@ -404,14 +404,14 @@ namespace pelsaZo.Application.Controllers
                         EnableDisableCountyZipState(false, false);
                         break;
                     case "ZIP":
-                        var dddd = _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.COUNTRY]
+                        var country = _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.COUNTRY]
                             .SafeConvert<int>();
                         var zip = _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.ZIP].ToSafeString();
                         // A blank ZIP is accepted and not checked.
                         if (string.IsNullOrWhiteSpace(zip)) break;
                         // An invalid ZIP is reported and cleared. Clearing it fires this case
                         // again, and the blank-ZIP check above then stops it.
-                        if (!IsValidZipCode(zip, dddd))
+                        if (!IsValidZipCode(zip, country))
                         {
                             _messageBoxService.ShowOk(StringDeclarations.Information, MessageDeclarations.InvalidZip,
                                 CustomDialogIcon.Information);
@@ -489,15 +489,15 @@ namespace pelsaZo.Application.Controllers
         }
 
         /// <summary>
-        /// Type 1 requires five digits, optionally followed by a dash and four digits, such as
-        /// "12345" or "12345-6789". Type 37 requires the letter-digit-letter, space,
-        /// digit-letter-digit form. Any other type keeps the empty pattern, and an empty regex
+        /// Country 1 requires five digits, optionally followed by a dash and four digits, such as
+        /// "12345" or "12345-6789". Country 37 requires the letter-digit-letter, space,
+        /// digit-letter-digit form. Any other country keeps the empty pattern, and an empty regex
         /// matches every string.
         /// </summary>
-        private static bool IsValidZipCode(string value, int type)
+        private static bool IsValidZipCode(string value, int country)
         {
             var pattern = string.Empty;
-            switch (type)
+            switch (country)
             {
                 case 1:
                     pattern = @"^\d{5}(\-\d{4})?$";
@@ -530,12 +530,12 @@ namespace pelsaZo.Application.Controllers
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREF)
                     .SetValue<string>("CENSUS_TRACT", censusTract);
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
                 // The wait cursor is reset before the message box so the dialog is not shown with
                 // a busy cursor.
                 Cursor.Current = Cursors.Default;
-                _messageBoxService.ShowOk(StringDeclarations.Information, ee.Message, CustomDialogIcon.Information);
+                _messageBoxService.ShowOk(StringDeclarations.Information, ex.Message, CustomDialogIcon.Information);
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREF)
                     .SetValue<string>("CENSUS_TRACT", null);
             }
@@ -564,10 +564,10 @@ namespace pelsaZo.Application.Controllers
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC)
                     .SetValue<string>("CENSUS_TRACT", censusTract);
             }
-            catch (Exception ee)
+            catch (Exception ex)
             {
                 Cursor.Current = Cursors.Default;
-                _messageBoxService.ShowOk(StringDeclarations.Information, ee.Message, CustomDialogIcon.Information);
+                _messageBoxService.ShowOk(StringDeclarations.Information, ex.Message, CustomDialogIcon.Information);
                 model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_ADDRESSREC)
                     .SetValue<string>("CENSUS_TRACT", null);
             }

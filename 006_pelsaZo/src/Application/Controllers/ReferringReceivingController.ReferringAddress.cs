@@ -42,14 +42,14 @@ namespace pelsaZo.Application.Controllers
                     FillCountyLookupFromState(_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.STATE], LookupStringDeclarations.COUNTYWITHSTATE, TableStringDeclarations.PR_ADDRESSREF);
 
                     // For Province inconsistency
-                    var file = _tbFips.Select().
+                    var fipsRow = _tbFips.Select().
                         Where(r => _tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.CITY] != null && r[ColumnStringDeclarations.NAME].ToSafeString().Equals(_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.CITY].ToSafeString(), StringComparison.InvariantCultureIgnoreCase) &&
                         r[ColumnStringDeclarations.STATE_ABBR].ToSafeString().Equals(_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.STATE].ToSafeString(), StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
                     // The county and zip from the FIPS row are applied only while the free-text
                     // referring location is visible.
-                    if (file != null && _model.IsOtherReferringVisible)
+                    if (fipsRow != null && _model.IsOtherReferringVisible)
                     {
-                        var drCounty = _allCounty.Select().FirstOrDefault(r => r[ColumnStringDeclarations.COUNTY_NAME].Equals(file[ColumnStringDeclarations.COUNTY]) &&
+                        var drCounty = _allCounty.Select().FirstOrDefault(r => r[ColumnStringDeclarations.COUNTY_NAME].Equals(fipsRow[ColumnStringDeclarations.COUNTY]) &&
                          r[ColumnStringDeclarations.STATE_ABBR].Equals(_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.STATE]));
                         if (drCounty != null)
                         {
@@ -64,7 +64,7 @@ namespace pelsaZo.Application.Controllers
                         // formatted to five characters, so a value such as 2134 is expected to
                         // come back as 02134.
                         _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN)
-                              .SetValue<string>("REF_ZIP", file[ColumnStringDeclarations.ZIP_CODE].GetDecimal().ToFiveCharZip());
+                              .SetValue<string>("REF_ZIP", fipsRow[ColumnStringDeclarations.ZIP_CODE].GetDecimal().ToFiveCharZip());
                     }
 
                     // After a state change the stored county may belong to the old state. It is
@@ -97,9 +97,9 @@ namespace pelsaZo.Application.Controllers
                     // chart.
                     if (_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.STATE].ToSafeString() == "NY")
                     {
-                        var getTableRowData = _chartService.GetTableRow(TableStringDeclarations.PR_REFREC,
+                        var refRec = _chartService.GetTableRow(TableStringDeclarations.PR_REFREC,
                           new Dictionary<string, object> { { ColumnStringDeclarations.PRID, _chartDetails.PRID } });
-                        if (Convert.ToString(getTableRowData[ColumnStringDeclarations.LOCATION_TYPE]).Equal("4", StringComparison.InvariantCultureIgnoreCase)) _chartService.DeleteRow(TableStringDeclarations.PR_REFREC, ColumnStringDeclarations.PRID + "  = " + _chartDetails.PRID);
+                        if (Convert.ToString(refRec[ColumnStringDeclarations.LOCATION_TYPE]).Equal("4", StringComparison.InvariantCultureIgnoreCase)) _chartService.DeleteRow(TableStringDeclarations.PR_REFREC, ColumnStringDeclarations.PRID + "  = " + _chartDetails.PRID);
                     }
 
                     break;

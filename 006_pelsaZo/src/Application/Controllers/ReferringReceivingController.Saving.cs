@@ -47,12 +47,12 @@ namespace pelsaZo.Application.Controllers
                     // ZIP_CODE_RANGE. For ZIP_CODE "12300" and ZIP_CODE_RANGE "99", the bound is
                     // "123" plus "99", so 12300 to 12399 match. With no positive range the row
                     // matches its single code only.
-                    string partOne = r[ColumnStringDeclarations.ZIP_CODE].ToSafeString().Replace("-", "");
-                    string partTwo = partOne.Substring(0, partOne.Length - r[ColumnStringDeclarations.ZIP_CODE_RANGE].ToSafeString().Length) + r[ColumnStringDeclarations.ZIP_CODE_RANGE].ToSafeString();
-                    return zipCode >= partOne.GetDecimal() &&
+                    string fipsZip = r[ColumnStringDeclarations.ZIP_CODE].ToSafeString().Replace("-", "");
+                    string rangeEnd = fipsZip.Substring(0, fipsZip.Length - r[ColumnStringDeclarations.ZIP_CODE_RANGE].ToSafeString().Length) + r[ColumnStringDeclarations.ZIP_CODE_RANGE].ToSafeString();
+                    return zipCode >= fipsZip.GetDecimal() &&
                            zipCode <= (r[ColumnStringDeclarations.ZIP_CODE_RANGE].GetDecimal() > 0 && r[ColumnStringDeclarations.ZIP_CODE_RANGE].ToSafeString().Length > 0
-                               ? partTwo.GetDecimal()
-                               : partOne.GetDecimal());
+                               ? rangeEnd.GetDecimal()
+                               : fipsZip.GetDecimal());
                 }).ToArray();
                 if (drows != null && drows.Length > 0)
                 {
@@ -60,9 +60,9 @@ namespace pelsaZo.Application.Controllers
                     // with a display such as "Name, ST 12345".
                     drows.OrderBy(t => t["NAME"]).ToArray().ForEach(r =>
                     {
-                        string cit = string.Format("{0}, {1} {2}", r[ColumnStringDeclarations.NAME].ToSafeString(), r[ColumnStringDeclarations.STATE_ABBR].ToSafeString(),
+                        string display = string.Format("{0}, {1} {2}", r[ColumnStringDeclarations.NAME].ToSafeString(), r[ColumnStringDeclarations.STATE_ABBR].ToSafeString(),
                             r[ColumnStringDeclarations.ZIP_CODE].ToSafeString());
-                        _lookups[LookupStringDeclarations.ALLMULTICITYFROMTB_FIPSREC].Add(new LookupValue { Display = cit, Value = r[ColumnStringDeclarations.NAME] });
+                        _lookups[LookupStringDeclarations.ALLMULTICITYFROMTB_FIPSREC].Add(new LookupValue { Display = display, Value = r[ColumnStringDeclarations.NAME] });
                     });
                     // A single match fills city, county and state directly, but only when the
                     // source table is PR_ADDRESSREC. Several matches leave the choice to the
@@ -115,7 +115,7 @@ namespace pelsaZo.Application.Controllers
             string stateUniqueId = string.Empty;
             string countyUniqueId = string.Empty;
             DataRow hospitalRow = _model.UpdateHospitalDetailsSubMethod(tableName, columnName, _tables, _allHospitals, _lookups, ref stateUniqueId, ref countyUniqueId);
-            bool isMCde = _model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_REFREC).GetValue<bool>(ColumnStringDeclarations.ISMCDVISIBLE);
+            bool isMcdVisible = _model.Tables.GetValue<Framework.Dynamic.Models.DynamicModel>(TableStringDeclarations.PR_REFREC).GetValue<bool>(ColumnStringDeclarations.ISMCDVISIBLE);
             DataTable hospDesignationTable = _chartService.GetDataTable(TableStringDeclarations.HOSPITAL_DESIGNATIONS, new Dictionary<string, object> { });
             // Capabilities are looked up by matching HOSP_ID against REC_ID of PR_MAIN, compared
             // as decimals.
@@ -140,7 +140,7 @@ namespace pelsaZo.Application.Controllers
             {
                 // The MCD lookup is refilled only when the field is visible, using the state and
                 // county ids returned by the hospital update.
-                if(isMCde)
+                if(isMcdVisible)
                     FillMcdLookup(stateUniqueId, countyUniqueId.GetDecimal());
                 GetGps(hospitalRow, true);
                 _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
@@ -183,10 +183,10 @@ namespace pelsaZo.Application.Controllers
             // Clearing the MCD lookup can clear the bound location code, so the code is captured
             // first and written back afterwards, with the handler detached so this restore is not
             // treated as a user edit.
-            object loc = _tables[TableStringDeclarations.PR_REFREC][ColumnStringDeclarations.LOCATION_CODE];
+            object locationCode = _tables[TableStringDeclarations.PR_REFREC][ColumnStringDeclarations.LOCATION_CODE];
             _lookups[LookupStringDeclarations.MCD].Clear();
             _lookups[LookupStringDeclarations.MCD].AddRange(new System.Collections.ObjectModel.ObservableCollection<object>(_referringReceivingService.GetLookupForMcd(state, county)));
-            _tables[TableStringDeclarations.PR_REFREC][ColumnStringDeclarations.LOCATION_CODE] = loc;
+            _tables[TableStringDeclarations.PR_REFREC][ColumnStringDeclarations.LOCATION_CODE] = locationCode;
             AddWeakEventListener(_tables[TableStringDeclarations.PR_REFREC], OnPR_REFRECChanged);
         }
 
@@ -210,14 +210,14 @@ namespace pelsaZo.Application.Controllers
         ///     Save Table Row Thread
         ///     Error Handle for duplicate rows
         /// </summary>
-        /// <param name="obj">Object</param>
-        private void SaveTableRowThread(object obj)
+        /// <param name="tableName">Table name</param>
+        private void SaveTableRowThread(object tableName)
         {
-            if(_tables.ContainsKey(obj.ToSafeString()))
+            if(_tables.ContainsKey(tableName.ToSafeString()))
             {
-                _tables[obj.ToSafeString()].IsStopRaiseChange = true;
+                _tables[tableName.ToSafeString()].IsStopRaiseChange = true;
             }
-            switch (obj.ToSafeString())
+            switch (tableName.ToSafeString())
             {
                 // Only the first caller entering this block does the save; a nested or re-entrant
                 // call that raises the counter above one skips straight to the decrement, so
@@ -379,9 +379,9 @@ namespace pelsaZo.Application.Controllers
             // Change notifications were suppressed at entry for a table of the same name;
             // restoring them here re-enables editing events after the save. Keys absent from
             // _tables, such as the descriptor cases, are skipped at both ends.
-            if (_tables.ContainsKey(obj.ToSafeString()))
+            if (_tables.ContainsKey(tableName.ToSafeString()))
             {
-                _tables[obj.ToSafeString()].IsStopRaiseChange = false;
+                _tables[tableName.ToSafeString()].IsStopRaiseChange = false;
             }
             
         }

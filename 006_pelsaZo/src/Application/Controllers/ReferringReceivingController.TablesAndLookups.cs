@@ -34,24 +34,24 @@ namespace pelsaZo.Application.Controllers
                 // The hospital's STATE code is matched against the HOSPITALSTATE lookup values
                 // without regard to case; the row then receives the Display text while the caller
                 // receives the Value.
-                var st = (LookupValue)_lookups[LookupStringDeclarations.HOSPITALSTATE].Cast<LookupValue>()
+                var state = _lookups[LookupStringDeclarations.HOSPITALSTATE].Cast<LookupValue>()
                     .FirstOrDefault(l =>
                         l.Value.ToSafeString().ToUpper() == dr[ColumnStringDeclarations.STATE].ToSafeString().ToUpper());
-                // With no matching lookup entry, st is null, so STATE is set to null and stateId
+                // With no matching lookup entry, state is null, so STATE is set to null and stateId
                 // to an empty string.
-                _tables[hospitalTable][ColumnStringDeclarations.STATE] = st?.Display;
-                stateId = st != null ? st.Value.ToSafeString() : string.Empty;
+                _tables[hospitalTable][ColumnStringDeclarations.STATE] = state?.Display;
+                stateId = state != null ? state.Value.ToSafeString() : string.Empty;
 
 
                 // County follows the same rule as state, matching the hospital's COUNTY code
                 // against the HOSPITALCOUNTY lookup, again ignoring case.
-                var c = (LookupValue)_lookups[LookupStringDeclarations.HOSPITALCOUNTY].Cast<LookupValue>()
+                var county = _lookups[LookupStringDeclarations.HOSPITALCOUNTY].Cast<LookupValue>()
                     .FirstOrDefault(l =>
                         l.Value.ToSafeString().ToUpper() == dr[ColumnStringDeclarations.COUNTY].ToSafeString().ToUpper());
                 // A county code with no lookup entry leaves COUNTY null and countyId empty, while
                 // a state that did match is kept.
-                _tables[hospitalTable][ColumnStringDeclarations.COUNTY] = c?.Display;
-                countyId = c != null ? c.Value.ToSafeString() : string.Empty;
+                _tables[hospitalTable][ColumnStringDeclarations.COUNTY] = county?.Display;
+                countyId = county != null ? county.Value.ToSafeString() : string.Empty;
             }
             else
             {

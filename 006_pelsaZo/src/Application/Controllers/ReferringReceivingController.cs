@@ -345,9 +345,9 @@ namespace pelsaZo.Application.Controllers
             var isMCDVisible = _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_REFREC).GetValue<bool>(ColumnStringDeclarations.ISMCDVISIBLE);
             // GetDecimal runs before the null check, so a null REF_TYPE still takes this branch
             // through the explicit null test.
-            if (refType == 2 || _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE] == null)
+            if (refType == (int)ReferringType.HospitalReferring || _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE] == null)
             {
-                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE] = 2;
+                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_TYPE] = (int)ReferringType.HospitalReferring;
                 _model.IsHospitalReferringVisible = true;
                 _model.IsEMSReferringVisible = false;
                 _model.IsOtherReferringVisible = false;
@@ -358,7 +358,7 @@ namespace pelsaZo.Application.Controllers
                 SetHospitalStateCountyOnLoad(TableStringDeclarations.HOSPITALREFERRING, ColumnStringDeclarations.REF_ID, ref state, ref county);
                 if (isMCDVisible) { FillMcdLookup(state, county.GetDecimal()); }
             }
-            else if (refType == 1)
+            else if (refType == (int)ReferringType.EMSReferring)
             {
                 var country = _tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.COUNTRY].SafeConvert<int>();
                 _model.IsHospitalReferringVisible = false;
@@ -367,7 +367,7 @@ namespace pelsaZo.Application.Controllers
                 _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_MAIN).SetValue(ColumnStringDeclarations.ISREFCOUNTYENABLE, true);
                 if (isMCDVisible) { FillMcdLookup((_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.STATE].ToSafeString()), _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_COUNTY].GetDecimal()); }
             }
-            else if (refType == 0)
+            else if (refType == (int)ReferringType.OtherReferring)
             {
                 _model.IsHospitalReferringVisible = false;
                 _model.IsEMSReferringVisible = false;
@@ -382,9 +382,9 @@ namespace pelsaZo.Application.Controllers
 
             }
             var recType = _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE].GetDecimal();
-            if (recType == 2 || _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE] == null)
+            if (recType == (int)ReceivingType.HospitalReceiving || _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE] == null)
             {
-                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE] = 2;
+                _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_TYPE] = (int)ReceivingType.HospitalReceiving;
                 _model.IsHospitalReceivingVisible = true;
                 _model.IsEMSReceivingVisible = false;
                 _model.IsOtherReceivingVisible = false;
@@ -392,13 +392,13 @@ namespace pelsaZo.Application.Controllers
                 string county = string.Empty;
                 SetHospitalStateCountyOnLoad(TableStringDeclarations.HOSPITALRECEIVING, ColumnStringDeclarations.REC_ID, ref state, ref county);
             }
-            else if (recType == 1)
+            else if (recType == (int)ReceivingType.EmsReceiving)
             {
                 _model.IsHospitalReceivingVisible = false;
                 _model.IsEMSReceivingVisible = true;
                 _model.IsOtherReceivingVisible = false;
             }
-            else if (recType == 0)
+            else if (recType == (int)ReceivingType.OtherReceiving)
             {
                 _model.IsHospitalReceivingVisible = false;
                 _model.IsEMSReceivingVisible = false;

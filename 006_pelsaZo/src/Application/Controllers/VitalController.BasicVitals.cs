@@ -96,19 +96,20 @@ namespace pelsaZo.Application.Controllers
                 };
 
         private List<string> _properties = new List<string>();
-        private Func<object, object, object, object, object, bool> showApgarFields = (t1, t2, t3, t4, t5) =>
+        private Func<object, object, object, object, object, bool> showApgarFields = (birthValue, diedValue, diedAtValue, scoreValue, apgarValue) =>
         {
-            var birthTime = t1.GetSafeDateTime();
-            var diedTime = t2.GetSafeDateTime();
-            var diedAtTime =t3.GetSafeDateTime();
-            var score = t4.ToSafeString();
-            decimal.TryParse(t5.ToSafeString(), out var apgarScore);
+            var birthTime = birthValue.GetSafeDateTime();
+            var diedTime = diedValue.GetSafeDateTime();
+            var diedAtTime =diedAtValue.GetSafeDateTime();
+            var score = scoreValue.ToSafeString();
+            decimal.TryParse(apgarValue.ToSafeString(), out var apgarScore);
 
-            // The date part comes from t2 and the time of day from t3. All three values must be
-            // present for this check.
+            // The date part comes from diedValue and the time of day from diedAtValue. All three
+            // values must be present for this check.
             if (diedTime != null && diedAtTime != null && birthTime != null)
             {
-                // For example, t2 of 3 May at any time and t3 at 14:20:05 give 3 May 14:20:05.
+                // For example, diedValue of 3 May at any time and diedAtValue at 14:20:05 give
+                // 3 May 14:20:05.
                 var date = new DateTime(diedTime.Value.Year, diedTime.Value.Month, diedTime.Value.Day, diedAtTime.Value.Hour, diedAtTime.Value.Minute, diedAtTime.Value.Second);
                 if (birthTime.Value.Subtract(date).TotalHours <= 1)
                 {
@@ -123,10 +124,11 @@ namespace pelsaZo.Application.Controllers
                 return true;
             }
             if (diedTime == null || birthTime == null) { return false; }
-            // This is the number of hours from t2 to the birth time. The result is true only in
-            // the window above 0 and up to 25 hours. A birth at or before t2 gives false.
-            var sDate = birthTime.Value.Subtract(Convert.ToDateTime(diedTime)).TotalHours;
-            if (sDate <= 25 && sDate > 0) { return true; } else { return false; }
+            // This is the number of hours from diedValue to the birth time. The result is true
+            // only in the window above 0 and up to 25 hours. A birth at or before diedValue gives
+            // false.
+            var hoursSinceDied = birthTime.Value.Subtract(Convert.ToDateTime(diedTime)).TotalHours;
+            if (hoursSinceDied <= 25 && hoursSinceDied > 0) { return true; } else { return false; }
         };
 
         private Func<object, object, object, decimal?> calculateGCSScore = (t1, t2, t3) =>
@@ -143,29 +145,29 @@ namespace pelsaZo.Application.Controllers
 
                 return null;
             };
-        private Func<object, object, string> calculateMAP = (t1, t2) =>
+        private Func<object, object, string> calculateMAP = (bps, bpd) =>
             {
                 // Only the diastolic text is checked for being numeric. Systolic text that fails
                 // to parse becomes 0 in the formula.
-                if (!string.IsNullOrEmpty(t1?.ToString()) && !string.IsNullOrEmpty(t2?.ToString()) && t2.ToSafeString().IsNumeric())
+                if (!string.IsNullOrEmpty(bps?.ToString()) && !string.IsNullOrEmpty(bpd?.ToString()) && bpd.ToSafeString().IsNumeric())
                 {
-                    int.TryParse(t1.ToSafeString(), out var systolic);
-                    int.TryParse(t2.ToSafeString(), out var distolic);
+                    int.TryParse(bps.ToSafeString(), out var systolic);
+                    int.TryParse(bpd.ToSafeString(), out var distolic);
 
                     // MAP = (systolic + 2 × diastolic) / 3. For example, 120/80 gives 280 / 3 =
                     // 93.33, shown as "93". Decimal Math.Round rounds exact halves to the even
                     // neighbour, so 92.5 gives 92.
-                    return (Math.Round(((decimal)systolic + (decimal)2 * (decimal)distolic) / (decimal)3)).ToString();
+                    return (Math.Round(((decimal)systolic + 2 * (decimal)distolic) / 3)).ToString();
                 }
 
                 return string.Empty;
             };
 
-        private Func<object, object, object, object, object, decimal?> calculateAPGARScore = (t1, t2, t3, t4, t5) =>
+        private Func<object, object, object, object, object, decimal?> calculateAPGARScore = (pulse, respiration, activity, irritability, appearance) =>
         {
             // Each of the five APGAR parts is added as a decimal, so the total can range over
             // whatever the parts hold, for example 2+2+1+2+2 = 9.
-            return t1.SafeConvert<decimal>() + t2.SafeConvert<decimal>() + t3.SafeConvert<decimal>() + t4.SafeConvert<decimal>() + t5.SafeConvert<decimal>();
+            return pulse.SafeConvert<decimal>() + respiration.SafeConvert<decimal>() + activity.SafeConvert<decimal>() + irritability.SafeConvert<decimal>() + appearance.SafeConvert<decimal>();
         };
 
         protected override void CreateProperties()
@@ -195,7 +197,7 @@ namespace pelsaZo.Application.Controllers
 
             double diffTime = 0;
             var currentAge = Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE].SafeConvert<decimal>();
-            var convertShort = Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString();
+            var ageType = Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString();
             if (basicVitalViewModel != null)
             {
                 if (Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.DT_DISP] != null && Tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.DOB] != null)
@@ -210,7 +212,7 @@ namespace pelsaZo.Application.Controllers
                 // This normalises age to months for the GCS split: hours / 720 (30 days × 24),
                 // days / 30, years × 12. For example, 2 years gives 24 months, which still counts
                 // as the younger group.
-                switch (convertShort)
+                switch (ageType)
                 {
                     case "h":
                         patientAge = Convert.ToInt32(currentAge / 720);
@@ -223,7 +225,7 @@ namespace pelsaZo.Application.Controllers
                         break;
                 }
 
-                Func<string, string, bool> isDPGCSQUAL = (t, c) =>
+                Func<string, string, bool> isDataPointOn = (t, c) =>
                 {
                     return Convert.ToInt32(Tables[t][c]) == 1;
                 };
@@ -247,7 +249,7 @@ namespace pelsaZo.Application.Controllers
 
                 // This second pass starts again from the stored age, not the months value above,
                 // and converts it to hours. An age already in hours stays unchanged.
-                switch (convertShort)
+                switch (ageType)
                 {
                     case "d":
                         currentAge = Convert.ToInt32(currentAge * 24);
@@ -286,7 +288,7 @@ namespace pelsaZo.Application.Controllers
                     return Model.IsPRNEGATIVEApplied && Convert.ToBoolean(basicVitalViewModel.Properties[PropertyStringDeclarations.IsRTSVisible]);
                 };
 
-                Func<string> isTxtLabelVisible = () =>
+                Func<string> scoreLabelText = () =>
                 {
                     // PTS takes priority over RTS for the label. With neither visible the label is
                     // empty.
@@ -294,23 +296,23 @@ namespace pelsaZo.Application.Controllers
                        Convert.ToBoolean(basicVitalViewModel.Properties[PropertyStringDeclarations.IsRTSVisible]) ? "RTS:" : string.Empty;
                 };
 
-                Func<string> txtLabelText = () =>
+                Func<string> saturationLabelText = () =>
                 {
                     return Convert.ToString(Tables[TableStringDeclarations.TB_DATAPOINTS][ColumnStringDeclarations.DP_OXYGEN_SAT_LABEL]);
                 };
 
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsMethodVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_BP_METHOD);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_BP_METHOD);
                 });
 
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsMapVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_MAP);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_MAP);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsGCSControlsVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_GCS);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_GCS);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsGCSEAboveAgeControlsVisible, isDPGCSForAboveAge);
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsGCSEBelowAgeControlsVisible, isDPGCSForBelowAge);
@@ -326,29 +328,29 @@ namespace pelsaZo.Application.Controllers
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsPERTINENTRTSVisible, isPERTINENTRTSVisible);
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsPERTINENTGCSControlsVisible, () =>
                 {
-                    return Model.IsPRNEGATIVEApplied && isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_GCS);
+                    return Model.IsPRNEGATIVEApplied && isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_GCS);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsPTSLabelVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_TRAUMA_SCORE);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_TRAUMA_SCORE);
                 });
-                basicVitalViewModel.Properties.Property<string>(PropertyStringDeclarations.PTSLabelText, isTxtLabelVisible);
-                basicVitalViewModel.Properties.Property<string>(PropertyStringDeclarations.SATLabelText, txtLabelText);
+                basicVitalViewModel.Properties.Property<string>(PropertyStringDeclarations.PTSLabelText, scoreLabelText);
+                basicVitalViewModel.Properties.Property<string>(PropertyStringDeclarations.SATLabelText, saturationLabelText);
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsQualifierVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_GCS_QUAL);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_GCS_QUAL);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsPainVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_PAIN);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_PAIN);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsPainQualityVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_PAIN_QUALITY);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_PAIN_QUALITY);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsGlucoseVisible, () =>
                 {
-                    return isDPGCSQUAL(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_VS_GLU);
+                    return isDataPointOn(TableStringDeclarations.TB_DATAPOINTS, ColumnStringDeclarations.DP_VS_GLU);
                 });
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsKeyBoardVisible, isVisibleRTS);
                 basicVitalViewModel.Properties.Property<bool>(PropertyStringDeclarations.IsVisiblePainScale, GetPainScaleVisibility);

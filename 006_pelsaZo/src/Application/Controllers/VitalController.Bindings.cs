@@ -86,13 +86,13 @@ namespace pelsaZo.Application.Controllers
 
             #endregion PRNEGATiVE
 
-            var oViewModels = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            var basicVitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
 
             AddPropertyForComboBox(Model.Tables, TableStringDeclarations.PR_VITALS, "PAINVALUE", LookupStringDeclarations.PAIN, ColumnStringDeclarations.PAIN);
 
             // The room-air listener is attached before IsRoomAirAdded is set further down. That
             // way, the later assignment on load also reaches OnIsRoomAirAddedPropertyChanged.
-            AddWeakEventListener(oViewModels, new PropertyChangedEventHandler(OnIsRoomAirAddedPropertyChanged));
+            AddWeakEventListener(basicVitalsViewModel, new PropertyChangedEventHandler(OnIsRoomAirAddedPropertyChanged));
 
             // The systolic and diastolic columns share one handler, so a change to either pressure
             // runs the same logic.
@@ -239,17 +239,17 @@ namespace pelsaZo.Application.Controllers
             // The section that opens depends on whether a procedure is selected. A non-empty name
             // focuses and opens Procedures; an empty or null name falls back to Basic Vitals. The
             // name is passed as the command parameter either way.
-            string GetCommandName(VitalsViewModel o1, string t1)
+            string GetCommandName(VitalsViewModel vitalsModel, string procedureName)
             {
                 var commandName = "";
-                if (!string.IsNullOrEmpty(t1))
+                if (!string.IsNullOrEmpty(procedureName))
                 {
-                    o1.IsProceduresFocused = true;
+                    vitalsModel.IsProceduresFocused = true;
                     commandName = "ProceduresCommand";
                 }
                 else
                 {
-                    o1.IsBasicVitalFocused = true;
+                    vitalsModel.IsBasicVitalFocused = true;
                     commandName = "BasicVitalsCommand";
                 }
                 return commandName;

@@ -29,15 +29,15 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeGCSEPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var gcsenegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_GCSE).GetValue<LookupValue>("GCSEPRTINENTVALUE");
-            BasicVitalsViewModel visitalModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
-            visitalModel.IsGCSEEnable = string.IsNullOrEmpty(gcsenegative.ToSafeString());
+            BasicVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            vitalsViewModel.IsGCSEEnable = string.IsNullOrEmpty(gcsenegative.ToSafeString());
             if (!string.IsNullOrEmpty(gcsenegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("GCSEBELOWVALUE", null);
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("GCSEABOVEVALUE", null);
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, null);
 
-                if (visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsTOTGCSEnable)
                 {
                     // The pertinent is picked from the TOTGCSPERTINENT lookup by its fixed Value.
                     // If no entry matches, null is stored.
@@ -51,7 +51,7 @@ namespace pelsaZo.Application.Controllers
             {
                 // A score is only computed when no component and not the total is marked not
                 // applicable.
-                if (visitalModel.IsGCSEEnable && visitalModel.IsGCSMEnable && visitalModel.IsGCSVEnable && visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsGCSEEnable && vitalsViewModel.IsGCSMEnable && vitalsViewModel.IsGCSVEnable && vitalsViewModel.IsTOTGCSEnable)
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, calculateGCSScore(Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_E], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_V], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_M]));
             }
         }
@@ -62,8 +62,8 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeGCSVPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var gcsvnegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_GCSV).GetValue<LookupValue>("GCSVPRTINENTVALUE");
-            BasicVitalsViewModel visitalModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
-            visitalModel.IsGCSVEnable = string.IsNullOrEmpty(gcsvnegative.ToSafeString());
+            BasicVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            vitalsViewModel.IsGCSVEnable = string.IsNullOrEmpty(gcsvnegative.ToSafeString());
             if (!string.IsNullOrEmpty(gcsvnegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("GCSVBELOWVALUE", null);
@@ -71,7 +71,7 @@ namespace pelsaZo.Application.Controllers
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, null);
 
 
-                if (visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsTOTGCSEnable)
                 {
                     var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value.GetDecimal() == 8867) as LookupValue;
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_TOTALGCSSCORE).SetValue<LookupValue>("TOTGCSPRTINENTVALUE", totgcs);
@@ -80,7 +80,7 @@ namespace pelsaZo.Application.Controllers
             }
             else
             {
-                if (visitalModel.IsGCSEEnable && visitalModel.IsGCSMEnable && visitalModel.IsGCSVEnable && visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsGCSEEnable && vitalsViewModel.IsGCSMEnable && vitalsViewModel.IsGCSVEnable && vitalsViewModel.IsTOTGCSEnable)
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, calculateGCSScore(Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_E], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_V], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_M]));
             }
         }
@@ -91,8 +91,8 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeGCSMPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var gcsmnegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_GCSM).GetValue<LookupValue>("GCSMPRTINENTVALUE");
-            BasicVitalsViewModel visitalModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
-            visitalModel.IsGCSMEnable = string.IsNullOrEmpty(gcsmnegative.ToSafeString());
+            BasicVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            vitalsViewModel.IsGCSMEnable = string.IsNullOrEmpty(gcsmnegative.ToSafeString());
             if (!string.IsNullOrEmpty(gcsmnegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("GCSMBELOWVALUE", null);
@@ -100,7 +100,7 @@ namespace pelsaZo.Application.Controllers
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, null);
 
 
-                if (visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsTOTGCSEnable)
                 {
                     var totgcs = Lookups["TOTGCSPERTINENT"].FirstOrDefault(l => (l as LookupValue).Value.GetDecimal() == 8867) as LookupValue;
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_TOTALGCSSCORE).SetValue<LookupValue>("TOTGCSPRTINENTVALUE", totgcs);
@@ -109,7 +109,7 @@ namespace pelsaZo.Application.Controllers
             }
             else
             {
-                if (visitalModel.IsGCSEEnable && visitalModel.IsGCSMEnable && visitalModel.IsGCSVEnable && visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsGCSEEnable && vitalsViewModel.IsGCSMEnable && vitalsViewModel.IsGCSVEnable && vitalsViewModel.IsTOTGCSEnable)
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, calculateGCSScore(Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_E], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_V], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_M]));
             }
         }
@@ -121,16 +121,16 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeTOTGCSSCORPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var gcstotscornegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_TOTALGCSSCORE).GetValue<LookupValue>("TOTGCSPRTINENTVALUE");
-            BasicVitalsViewModel visitalModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            BasicVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
 
-            visitalModel.IsTOTGCSEnable = string.IsNullOrEmpty(gcstotscornegative.ToSafeString());
+            vitalsViewModel.IsTOTGCSEnable = string.IsNullOrEmpty(gcstotscornegative.ToSafeString());
             if (!string.IsNullOrEmpty(gcstotscornegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, null);
             }
             else
             {
-                if (visitalModel.IsGCSEEnable && visitalModel.IsGCSMEnable && visitalModel.IsGCSVEnable && visitalModel.IsTOTGCSEnable)
+                if (vitalsViewModel.IsGCSEEnable && vitalsViewModel.IsGCSMEnable && vitalsViewModel.IsGCSVEnable && vitalsViewModel.IsTOTGCSEnable)
                     Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>(ColumnStringDeclarations.GCS_SCORE, calculateGCSScore(Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_E], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_V], Tables[TableStringDeclarations.PR_VITALS][ColumnStringDeclarations.GCS_M]));
             }
 
@@ -144,8 +144,8 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeAPGARPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var apgarnegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_APGAR).GetValue<LookupValue>("APGARPRTINENTVALUE");
-            AdvancedVitalsViewModel visitalModel = ViewModels[ViewModelsResource.AdvancedVitals] as AdvancedVitalsViewModel;
-            visitalModel.IsAPGAREnable = string.IsNullOrEmpty(apgarnegative.ToSafeString());
+            AdvancedVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.AdvancedVitals] as AdvancedVitalsViewModel;
+            vitalsViewModel.IsAPGAREnable = string.IsNullOrEmpty(apgarnegative.ToSafeString());
             if (!string.IsNullOrEmpty(apgarnegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<LookupValue>("APPEARANCEVALUE", null);
@@ -164,8 +164,8 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeBPSPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var bpsnegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_BPS).GetValue<LookupValue>("BPSPERTINENTVALUE");
-            BasicVitalsViewModel visitalModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
-            visitalModel.IsBPSEnable = string.IsNullOrEmpty(bpsnegative.ToSafeString());
+            BasicVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            vitalsViewModel.IsBPSEnable = string.IsNullOrEmpty(bpsnegative.ToSafeString());
             if (!string.IsNullOrEmpty(bpsnegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<string>("VS_BPS", null);
@@ -179,8 +179,8 @@ namespace pelsaZo.Application.Controllers
         private void OnNegativeBPDPropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             var bpdnegative = Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_NEGATIVE_BPD).GetValue<LookupValue>("BPDPERTINENTVALUE");
-            BasicVitalsViewModel visitalModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
-            visitalModel.IsBPDEnable = string.IsNullOrEmpty(bpdnegative.ToSafeString());
+            BasicVitalsViewModel vitalsViewModel = ViewModels[ViewModelsResource.BasicVitals] as BasicVitalsViewModel;
+            vitalsViewModel.IsBPDEnable = string.IsNullOrEmpty(bpdnegative.ToSafeString());
             if (!string.IsNullOrEmpty(bpdnegative.ToSafeString()))
             {
                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<string>("VS_BPD", null);
@@ -252,8 +252,8 @@ namespace pelsaZo.Application.Controllers
         private void OnTablePropertyChanged(Object source, PropertyChangedEventArgs args)
         {
             // source may not be a TableRow. In that case only the highlight update below runs.
-            TableRow row1 = (source as TableRow);
-            if (row1?.TableName == "PR_VITALS")
+            TableRow row = (source as TableRow);
+            if (row?.TableName == "PR_VITALS")
             {
                 UpdateVitalsFirstLast(source, args);
             }
@@ -291,9 +291,9 @@ namespace pelsaZo.Application.Controllers
                     // An EVENTID that is missing or can't be parsed leaves eventId at 0, so that
                     // row goes through the branch that has no date comparison.
                     Int32.TryParse(VitalsNonNull?.Rows[0]["EVENTID"].ToString(), out int eventId);
-                    // A stored value that isn't an integer leaves attemptvalue at 0. The fallback
+                    // A stored value that isn't an integer leaves storedValue at 0. The fallback
                     // at the end of this branch then writes 0 rather than null.
-                    Int32.TryParse(VitalsNonNull?.Rows[0][colnameIterate.ToLower()].ToString(), out int attemptvalue);
+                    Int32.TryParse(VitalsNonNull?.Rows[0][colnameIterate.ToLower()].ToString(), out int storedValue);
                     // When the stored record has no event, the source row's value wins whenever it
                     // is non-empty. A non-numeric value becomes null. An empty value leaves the
                     // column out of updatedIntValues, so the saved value stays as it is.
@@ -303,7 +303,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             if (!string.IsNullOrEmpty(sourceTableRow[colnameIterate.ToUpper()].ToString()))
                             {
-                                updatedIntValues[colnameIterate.ToUpper()] = int.TryParse(sourceTableRow[colnameIterate.ToUpper()].ToString(), out int cc) ? cc : (int?)null;
+                                updatedIntValues[colnameIterate.ToUpper()] = int.TryParse(sourceTableRow[colnameIterate.ToUpper()].ToString(), out int sourceValue) ? sourceValue : (int?)null;
                             }
                         }
                     }
@@ -315,7 +315,7 @@ namespace pelsaZo.Application.Controllers
                             if (sourceTableRow.HasColumn(colnameIterate.ToUpper()))
                             {
                                 DateTime dtSource = DateTime.Parse(sourceTableRow["DT"].ToString());
-                                if (int.TryParse(sourceTableRow[colnameIterate.ToUpper()].ToSafeString(), out int aa))
+                                if (int.TryParse(sourceTableRow[colnameIterate.ToUpper()].ToSafeString(), out int sourceValue))
                                 {
                                     // The source value wins on ties. Example with stored DT 10:05:
                                     // a source at 10:00 or 10:05 replaces the first record, and a
@@ -323,7 +323,7 @@ namespace pelsaZo.Application.Controllers
                                     if ((firstlast == 1 && dtSource <= dtVitalsNonNull) ||
                                         (firstlast == 2 && dtSource >= dtVitalsNonNull))
                                     {
-                                        updatedIntValues[colnameIterate.ToUpper()] = aa;
+                                        updatedIntValues[colnameIterate.ToUpper()] = sourceValue;
                                         continue;
                                     }
                                 }
@@ -343,7 +343,7 @@ namespace pelsaZo.Application.Controllers
                                 }
 
                                 // In every other case the stored first/last value is kept.
-                                updatedIntValues[colnameIterate.ToUpper()] = attemptvalue;
+                                updatedIntValues[colnameIterate.ToUpper()] = storedValue;
                             }
                         }
                     }
@@ -352,7 +352,7 @@ namespace pelsaZo.Application.Controllers
                 {
                     if (sourceTableRow.HasColumn(colnameIterate.ToUpper()))
                     {
-                        updatedIntValues[colnameIterate.ToUpper()] = int.TryParse(sourceTableRow[colnameIterate.ToUpper()].ToSafeString(), out int totaltime) ? totaltime : (int?)null;
+                        updatedIntValues[colnameIterate.ToUpper()] = int.TryParse(sourceTableRow[colnameIterate.ToUpper()].ToSafeString(), out int sourceValue) ? sourceValue : (int?)null;
                     }
                 }
                 else
@@ -388,30 +388,30 @@ namespace pelsaZo.Application.Controllers
                 }
             }
 
-            int medeventid = 0;
+            int sourceEventId = 0;
             if (sourceTableRow != null)
             {
-                // medeventid stays 0 when there is no source row or its EVENTID is not numeric.
-                int.TryParse(sourceTableRow["EVENTID"].ToSafeString(), out medeventid);
+                // sourceEventId stays 0 when there is no source row or its EVENTID is not numeric.
+                int.TryParse(sourceTableRow["EVENTID"].ToSafeString(), out sourceEventId);
             }
-            DataTable dtVitalsRhythm = _vitalService.GetVitalRhythm(_chartDetails.PRID, medeventid, firstlast);
+            DataTable dtVitalsRhythm = _vitalService.GetVitalRhythm(_chartDetails.PRID, sourceEventId, firstlast);
             // With no stored rhythm, each rhythm field is copied from the source only if it parses
             // as a decimal. If the call returns null, the else branch runs instead.
             if (dtVitalsRhythm != null && dtVitalsRhythm.Rows.Count == 0)
             {
                 if (sourceTableRow != null)
                 {
-                    if (decimal.TryParse(sourceTableRow["VS_RHY"].ToSafeString(), out decimal vitalrhythm))
+                    if (decimal.TryParse(sourceTableRow["VS_RHY"].ToSafeString(), out decimal sourceVsRhy))
                     {
-                        VitalsFirstLast["VS_RHY"] = vitalrhythm;
+                        VitalsFirstLast["VS_RHY"] = sourceVsRhy;
                     }
-                    if (decimal.TryParse(sourceTableRow["RHY_CODED"].ToSafeString(), out decimal rcvitalrhythm))
+                    if (decimal.TryParse(sourceTableRow["RHY_CODED"].ToSafeString(), out decimal sourceRhyCoded))
                     {
-                        VitalsFirstLast["RHY_CODED"] = rcvitalrhythm;
+                        VitalsFirstLast["RHY_CODED"] = sourceRhyCoded;
                     }
-                    if (decimal.TryParse(sourceTableRow["RHY_ID"].ToSafeString(), out decimal riidvitalrhythm))
+                    if (decimal.TryParse(sourceTableRow["RHY_ID"].ToSafeString(), out decimal sourceRhyId))
                     {
-                        VitalsFirstLast["RHY_ID"] = riidvitalrhythm;
+                        VitalsFirstLast["RHY_ID"] = sourceRhyId;
                     }
                 }
             }
@@ -419,15 +419,15 @@ namespace pelsaZo.Application.Controllers
             {
                 if (sourceTableRow != null)
                 {
-                    DateTime dtvr = DateTime.Parse(dtVitalsRhythm?.Rows[0]["DT"].ToString());
-                    DateTime dtvt = DateTime.Parse(sourceTableRow["DT"].ToString());
+                    DateTime rhythmTime = DateTime.Parse(dtVitalsRhythm?.Rows[0]["DT"].ToString());
+                    DateTime sourceTime = DateTime.Parse(sourceTableRow["DT"].ToString());
                     decimal.TryParse(sourceTableRow["VS_RHY"].ToSafeString(), out decimal currentvsrhy);
                     decimal.TryParse(sourceTableRow["RHY_CODED"].ToSafeString(), out decimal currentrhycoded);
                     decimal.TryParse(sourceTableRow["RHY_ID"].ToSafeString(), out decimal currentrhyid);
 
                     //check the first last value
-                    if (((firstlast == 1 && dtvt < dtvr) ||
-                        (firstlast == 2 && dtvt > dtvr)) &&
+                    if (((firstlast == 1 && sourceTime < rhythmTime) ||
+                        (firstlast == 2 && sourceTime > rhythmTime)) &&
                         ((currentrhycoded == 1 && currentrhyid != 0) ||
                             currentvsrhy > 0))
                     {
@@ -439,33 +439,33 @@ namespace pelsaZo.Application.Controllers
                     }
                     else
                     {
-                        if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["VS_RHY"].ToSafeString(), out decimal aa))
+                        if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["VS_RHY"].ToSafeString(), out decimal storedVsRhy))
                         {
-                            VitalsFirstLast["VS_RHY"] = aa;
+                            VitalsFirstLast["VS_RHY"] = storedVsRhy;
                         }
-                        if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_CODED"].ToSafeString(), out decimal ab))
+                        if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_CODED"].ToSafeString(), out decimal storedRhyCoded))
                         {
-                            VitalsFirstLast["RHY_CODED"] = ab;
+                            VitalsFirstLast["RHY_CODED"] = storedRhyCoded;
                         }
-                        if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_ID"].ToSafeString(), out decimal ac))
+                        if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_ID"].ToSafeString(), out decimal storedRhyId))
                         {
-                            VitalsFirstLast["RHY_ID"] = ac;
+                            VitalsFirstLast["RHY_ID"] = storedRhyId;
                         }
                     }
                 }
                 else
                 {
-                    if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["VS_RHY"].ToSafeString(), out decimal aa))
+                    if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["VS_RHY"].ToSafeString(), out decimal storedVsRhy))
                     {
-                        VitalsFirstLast["VS_RHY"] = aa;
+                        VitalsFirstLast["VS_RHY"] = storedVsRhy;
                     }
-                    if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_CODED"].ToSafeString(), out decimal ab))
+                    if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_CODED"].ToSafeString(), out decimal storedRhyCoded))
                     {
-                        VitalsFirstLast["RHY_CODED"] = ab;
+                        VitalsFirstLast["RHY_CODED"] = storedRhyCoded;
                     }
-                    if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_ID"].ToSafeString(), out decimal ac))
+                    if (decimal.TryParse(dtVitalsRhythm?.Rows[0]["RHY_ID"].ToSafeString(), out decimal storedRhyId))
                     {
-                        VitalsFirstLast["RHY_ID"] = ac;
+                        VitalsFirstLast["RHY_ID"] = storedRhyId;
                     }
                 }
             }

@@ -224,18 +224,18 @@ namespace pelsaZo.Application.Controllers
         }
 
         #region BLL
-        internal static DateTime? ToNullableDateTime(object d1)
+        internal static DateTime? ToNullableDateTime(object value)
         {
             // Null or empty input gives null; any other text must be convertible to a date or
             // Convert throws a FormatException.
-            return string.IsNullOrEmpty(d1.ToSafeString()) ? null : (DateTime?)Convert.ToDateTime(d1);
+            return string.IsNullOrEmpty(value.ToSafeString()) ? null : (DateTime?)Convert.ToDateTime(value);
         }
 
-        internal static decimal? ToNullableDecimal(object t1)
+        internal static decimal? ToNullableDecimal(object value)
         {
             // Null or empty input gives null; text such as "12.5" gives 12.5m, and non-numeric
             // text makes Convert throw a FormatException.
-            return string.IsNullOrEmpty(t1.ToSafeString()) ? null : (decimal?)Convert.ToDecimal(t1);
+            return string.IsNullOrEmpty(value.ToSafeString()) ? null : (decimal?)Convert.ToDecimal(value);
         }
         #endregion
     }

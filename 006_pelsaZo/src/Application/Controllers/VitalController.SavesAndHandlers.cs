@@ -40,9 +40,9 @@ namespace pelsaZo.Application.Controllers {
         /// and the LIKE search below runs only when it returns null.
         /// </summary>
         private decimal? GetNEMSIS3ProcedureCodeValue(string Procedure, string Field1, string Field2, string Field3, string Field4, string Field5, string Field6, string Field7, string Field8, string Field9, IVitalService vitalService) {
-            decimal? i3Code = vitalService.GetNEMSIS3ProcedureCode(Procedure, Field1, Field2, Field3, Field4, Field5, Field6, Field7, Field8, Field9);
-            if (i3Code != null)
-                return i3Code;
+            decimal? nemsis3Code = vitalService.GetNEMSIS3ProcedureCode(Procedure, Field1, Field2, Field3, Field4, Field5, Field6, Field7, Field8, Field9);
+            if (nemsis3Code != null)
+                return nemsis3Code;
             // Every filter is a substring match passed as a parameter. Only the clause text is
             // concatenated, so the values themselves never enter the SQL string.
             string searchQuery = @"Select distinct[nemsis3] from tb_nemsis3_procedures_lookup where [Procedure] like '%' + @Procedure + '%'";
@@ -72,10 +72,10 @@ namespace pelsaZo.Application.Controllers {
                 searchQuery += "or nemsis3 = 225358003";
             var procedureCodeDT = vitalService.GetNEMSIS3ProcedureCodeSearch(searchQuery, Procedure, Field1, Field2, Field3, Field4, Field5, Field6, Field7, Field8, Field9);
             // A code is taken only when exactly one distinct row comes back. Zero rows or several
-            // rows leave i3Code null, so an ambiguous search never picks one arbitrarily.
+            // rows leave nemsis3Code null, so an ambiguous search never picks one arbitrarily.
             if (procedureCodeDT.Rows.Count == 1)
-                i3Code = procedureCodeDT.Rows[0].ItemArray[0] == DBNull.Value ? null : procedureCodeDT.Rows[0].ItemArray[0].SafeConvert<decimal?>();
-            return i3Code;
+                nemsis3Code = procedureCodeDT.Rows[0].ItemArray[0] == DBNull.Value ? null : procedureCodeDT.Rows[0].ItemArray[0].SafeConvert<decimal?>();
+            return nemsis3Code;
         }
 
         /// <summary>
@@ -181,13 +181,13 @@ namespace pelsaZo.Application.Controllers {
         /// Replaces all sedation details for the event. Existing rows are deleted first, then every
         /// selected item is reinserted, so duplicates in the selection are inserted twice.
         /// </summary>
-        void SaveSedationCommand(decimal objEvenId) {
-            _sedationController.sedationService.DeleteSedationDetails(_chartDetails.PRID, objEvenId);
+        void SaveSedationCommand(decimal eventId) {
+            _sedationController.sedationService.DeleteSedationDetails(_chartDetails.PRID, eventId);
             foreach (LookupValue sedation in _sedationController.model.SelectedItems) {
                 // Null items and items with a null Value are skipped rather than saved as empty
                 // rows.
                 if(sedation?.Value!=null)
-                  _sedationController.sedationService.InsertSedationDetails(_chartDetails.PRID, sedation.Value, objEvenId);
+                  _sedationController.sedationService.InsertSedationDetails(_chartDetails.PRID, sedation.Value, eventId);
             }
         }
 
@@ -199,7 +199,7 @@ namespace pelsaZo.Application.Controllers {
             string removeProcedureName = _procedureViewModels[_selectedProcedureName];
             _audit.AddChartAuditLog("User removed procedure: " + removeProcedureName);
 
-            ((object)ViewModels[removeProcedureName] as ProcedureBaseViewModel).RemoveProcedure();
+            (ViewModels[removeProcedureName] as ProcedureBaseViewModel).RemoveProcedure();
             ((ProceduresViewModel)ViewModels[ViewModelsResource.Procedures]).SelectedProcedure = null;
         }
 
@@ -231,33 +231,33 @@ namespace pelsaZo.Application.Controllers {
         /// </summary>
         private void OnTempDegreePropertyChanged(object source, PropertyChangedEventArgs args) {
 
-            Func<string, string, decimal> getTempMaxValue = (t, t1) => {
+            Func<string, string, decimal> getTempMaxValue = (table, column) => {
                 // Convert.ToInt32 turns a null temperature into 0, so an empty reading never trips
                 // these resets. In Celsius, a reading above 50 (e.g. 98 left over from Fahrenheit)
                 // is reset to 0.
-                if (Tables[t][t1].ToSafeString() == "C" && Convert.ToInt32(Tables[TableStringDeclarations.PR_VITALS]["VS_TEMP"]) > 50) {
+                if (Tables[table][column].ToSafeString() == "C" && Convert.ToInt32(Tables[TableStringDeclarations.PR_VITALS]["VS_TEMP"]) > 50) {
                                                                 // Changes are accepted before the reset, so the
                                                                 // reset value is written on top of a committed row.
                                                                 Tables[TableStringDeclarations.PR_VITALS].AcceptChanges();
                                                                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>("VS_TEMP", default(decimal));
                                                                 }
-                return Tables[t][t1].ToSafeString() == "F" ? 122 : 50;
+                return Tables[table][column].ToSafeString() == "F" ? 122 : 50;
                                                 };
-            Func<string, string, decimal> getTempMinValue = (t, t1) => {
+            Func<string, string, decimal> getTempMinValue = (table, column) => {
                 // In Celsius, a reading below 0 (e.g. -10 left over from Fahrenheit) is likewise
                 // reset to 0.
-                if (Tables[t][t1].ToSafeString() == "C" && Convert.ToInt32(Tables[TableStringDeclarations.PR_VITALS]["VS_TEMP"]) < 0) {
+                if (Tables[table][column].ToSafeString() == "C" && Convert.ToInt32(Tables[TableStringDeclarations.PR_VITALS]["VS_TEMP"]) < 0) {
                                                                 Tables[TableStringDeclarations.PR_VITALS].AcceptChanges();
                                                                 Model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_VITALS).SetValue<decimal?>("VS_TEMP", default(decimal));
                                                                 }
-                return Tables[t][t1].ToSafeString() == "F" ? -25 : 0;
+                return Tables[table][column].ToSafeString() == "F" ? -25 : 0;
                                                 };
 
             // The min and max limits are evaluated in order, and either one may reset VS_TEMP as a
             // side effect.
-            AdvancedVitalsViewModel advVitalController = ViewModels[ViewModelsResource.AdvancedVitals] as AdvancedVitalsViewModel;
-            advVitalController.Properties.SetValue<decimal>("TEMPMAXVALUE", getTempMaxValue(TableStringDeclarations.PR_VITALS, ColumnStringDeclarations.VS_TEMP_DEGREES));
-            advVitalController.Properties.SetValue<decimal>("TEMPMINVALUE", getTempMinValue(TableStringDeclarations.PR_VITALS, ColumnStringDeclarations.VS_TEMP_DEGREES));
+            AdvancedVitalsViewModel advancedVitals = ViewModels[ViewModelsResource.AdvancedVitals] as AdvancedVitalsViewModel;
+            advancedVitals.Properties.SetValue<decimal>("TEMPMAXVALUE", getTempMaxValue(TableStringDeclarations.PR_VITALS, ColumnStringDeclarations.VS_TEMP_DEGREES));
+            advancedVitals.Properties.SetValue<decimal>("TEMPMINVALUE", getTempMinValue(TableStringDeclarations.PR_VITALS, ColumnStringDeclarations.VS_TEMP_DEGREES));
         }
 
         private void OnBasicVitalPropertyChanged(object source, PropertyChangedEventArgs args) {

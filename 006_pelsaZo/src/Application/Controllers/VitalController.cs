@@ -434,15 +434,15 @@ namespace pelsaZo.Application.Controllers
             // them.
             if (backup.Count > 0)
                 if (_sedationController != null)
-                    foreach (var loc in backup)
-                        if (!_sedationController.model.SelectedItems.Contains(loc))
-                            _sedationController.model.SelectedItems.Add(loc);
+                    foreach (var selected in backup)
+                        if (!_sedationController.model.SelectedItems.Contains(selected))
+                            _sedationController.model.SelectedItems.Add(selected);
 
 
             // The shown scale entries are narrowed to those whose Id matches the Value of a
             // carried-over selection; null entries in the backup are skipped.
             if (backup.Count > 0)
-                _sedationController.model.PrSedationScaleCollection = _sedationController.model.SedationScaleCollection.Where(or => backup.Any(item => item != null && item.Value.GetDecimal() == or.Id.GetDecimal()));
+                _sedationController.model.PrSedationScaleCollection = _sedationController.model.SedationScaleCollection.Where(scale => backup.Any(item => item != null && item.Value.GetDecimal() == scale.Id.GetDecimal()));
             _sedationController.ShowNewWindow(Model.View);
         }
         /// <summary>
@@ -451,13 +451,13 @@ namespace pelsaZo.Application.Controllers
         /// </summary>
         private void OpenPainQualityWindow(BasicVitalsViewModel o)
         {
-            TableRow[] afak = new TableRow[2];
+            TableRow[] painQualityRows = new TableRow[2];
             // Accepting before the window opens sets the baseline, so an Updated state afterwards
             // means the change happened in the window.
             Tables[TableStringDeclarations.PR_PAIN_QUALITY].AcceptChanges();
-            afak[0] = Tables[TableStringDeclarations.PR_PAIN_QUALITY];
-            afak[1] = Tables[TableStringDeclarations.CMDFAC_PAIN_QUALITY_LABELS];
-            _painQualityController = _lazyLoadPainQualityController(afak);
+            painQualityRows[0] = Tables[TableStringDeclarations.PR_PAIN_QUALITY];
+            painQualityRows[1] = Tables[TableStringDeclarations.CMDFAC_PAIN_QUALITY_LABELS];
+            _painQualityController = _lazyLoadPainQualityController(painQualityRows);
             _painQualityController.ShowAsMainWindow(Model.View);
             // When the row comes back marked Updated, its changes are rolled back to the values
             // accepted just before the window opened.

@@ -70,8 +70,6 @@ namespace pelsaZo.Application.Controllers
 		/// </summary>
 		private Func<Dictionary<string, TableRow>, bool> isVisibleComDuration = (alltables) =>
 		{
-			//CCRG-111
-
 			if (alltables[TableStringDeclarations.TB_DATAPOINTS][ColumnStringDeclarations.DP_COMPDURATION].ToSafeString() == "0") /*No Reason to be displayed*/
 			{
 				return false;
@@ -130,14 +128,13 @@ namespace pelsaZo.Application.Controllers
 
 		private void SetDurationOfComplaintVisibility()
 		{
-			_model.ISVISIBLEDURATIONOFCOMPLAINT = isVisibleComDuration(Tables); // Tracker 1965
+			_model.ISVISIBLEDURATIONOFCOMPLAINT = isVisibleComDuration(Tables);
 		}
 
 		void SetALSAssessmentAndRuleOutDiagnosis()
 		{
 			#region  lambda function
 
-			// CCRG-764 :  Review and repair ALS_ASSESSMENT visibility based on NEMSIS Date element setting.
 			Func<bool> isVisibleALSAssessment = () =>
 			{
 				bool isShow = true;
@@ -178,7 +175,7 @@ namespace pelsaZo.Application.Controllers
 				}
 				else
 				{
-					if (Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].GetDecimal() == 3) //CCRG-643 :  ALS Assessment, nemsis also has BLS transport. prob with calc
+					if (Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].GetDecimal() == 3)
 					{
 						isShowRuleOutDiagnosis = true;
 					}
@@ -218,7 +215,7 @@ namespace pelsaZo.Application.Controllers
 							// This default is applied only when ALS_ASSESSMENT is still empty,
 							// matching the assignment at the end, which only writes into an
 							// empty field.
-							isShowALSAssessment = als_assessmentValue;//CCRG-668:  When ALS is default, it does not default to Yes on new record
+							isShowALSAssessment = als_assessmentValue;
 						}
 						isShowRuleOutDiagnosis = false;
 					}
@@ -226,7 +223,7 @@ namespace pelsaZo.Application.Controllers
 					// chose is never overwritten. When no branch above set a value, null is
 					// written, leaving the field empty.
 					if (string.IsNullOrEmpty(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].ToSafeString()))
-						Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT] = isShowALSAssessment;//CCRG-1814: ALS_ASSESSMENT doesn't default to Yes
+						Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT] = isShowALSAssessment;
 
 				}
 
@@ -236,7 +233,7 @@ namespace pelsaZo.Application.Controllers
 			};
 			#endregion
 			
-			//show/hide ALS_ASSESSMENT CCRG-919:ALS Billing Ideas
+			//show/hide ALS_ASSESSMENT
 			_model.ISVISIBLEALSASSESSMENT = isVisibleALSAssessment();
 
 			//show/hide RuleOutDiagnosis
@@ -330,7 +327,6 @@ namespace pelsaZo.Application.Controllers
 			_model.MouseDoubleClickOtherComplaintCommand = new RelayCommand<PatientChartMedsIVViewModel>(OpenOtherComplaintCommand);
 			_model.DeleteOtherComplaintCommand = new RelayCommand<object>(DeleteOtherComplaintCommand, CanDeleteOtherComplaintCommand);
 
-			// CCRG-1942:  Other Complaint section > Validation Issue
 			_model.ComplaintLength = Tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.NEMSIS_FINAL].SafeConvert<int>() > 0 ? 50 : 255;
 
 			_model.ISVISIBLESECCOMPLAINT = Tables[TableStringDeclarations.TB_DATAPOINTS][ColumnStringDeclarations.DP_SECCOMPLAINT].SafeConvert<int>() != 0;
@@ -460,7 +456,6 @@ namespace pelsaZo.Application.Controllers
 
 		private void OnChangedPR_INJURY_LOCATION(object sender, PropertyChangedEventArgs args)
 		{
-			//CCRG-287:  Refresh Chart > Injury Location not reloading
 			SaveInjuryLocation(sender);
 			if (_model.ChartModel != null)
 			{
@@ -472,7 +467,7 @@ namespace pelsaZo.Application.Controllers
 		{
 			// A description edit saves only the instruction 3 row. Any other change resyncs the
 			// whole selection.
-			if (args.PropertyName == "DESCR") //CCRG-1143 - Instructions Only  Saving In Tedious Way
+			if (args.PropertyName == "DESCR")
 			{
 				SaveInstructionTableRowThread();
 			}
@@ -483,7 +478,7 @@ namespace pelsaZo.Application.Controllers
 			}
 		}
 
-		private void SaveInstructionTableRowThread()//CCRG-1143 - Instructions Only  Saving In Tedious Way
+		private void SaveInstructionTableRowThread()
 		{
 			// threadCount is static, so this guard is shared by every instance of the controller
 			// and by all four save paths. Only the call that raises the count from 0 to 1 does any
@@ -493,7 +488,6 @@ namespace pelsaZo.Application.Controllers
 			{
 			if (Interlocked.Increment(ref threadCount) == 1)
 			{
-				// Tracker #1897  Description saving prior to selecting new enumeration value
 				if ((Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS][ColumnStringDeclarations.ID].ToSafeString()).Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries).Contains("3"))
 				{
 					Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS].IsStopRaiseChange = true;
@@ -539,7 +533,7 @@ namespace pelsaZo.Application.Controllers
 				_model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_DISPO_INSTRUCTIONS).SetValue<string>(ColumnStringDeclarations.DESCR, null); //doesnt save prior
 			}
 
-			_model.ISVISIBLEINSTRUCTIONGIVEN = ISVISIBLEINSTRUCTIONGIVEN; //CCRG-1099
+			_model.ISVISIBLEINSTRUCTIONGIVEN = ISVISIBLEINSTRUCTIONGIVEN;
 
 
 		}
@@ -630,7 +624,6 @@ namespace pelsaZo.Application.Controllers
 			// ChartModel is used only when one is attached.
 			if (_model.ChartModel != null)
 			{
-				//CCRG-287:  Refresh Chart > Injury Location not reloading
 				_model.ChartModel.OnChangeHighlightProperty(sender, args, properties);
 			}
 		}
@@ -667,18 +660,14 @@ namespace pelsaZo.Application.Controllers
                 Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PRID] = _model.ChartModel.ChartDetails.PRID;
                   PatientDetails patient = chartService.GetPatientDetails(Convert.ToDecimal(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PRID]));
 
-				  //CCRG-1255 :  Level Of Service section not saving
 				  Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.PTID] = patient == null ? default(decimal) : patient.PTID;
-                //CCRG-342
                 Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.CCDURATION] = Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.CCDURATIONNULLABLE].GetNullableDecimal();
                 Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SECDURATION] = Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.SECDURATIONNULLABLE].GetNullableDecimal();
                 Tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;
 
-                //Rule-Out Diagnosis AND ALS ASSERSSMENT - 888:  Configurable ALS and rule out
                 ccschpiService.SaveMainDetails(Tables[TableStringDeclarations.PR_MAIN], ColumnStringDeclarations.SQL_PR_MAIN_ID, TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.SQL_PR_MAIN_ID);
 			}
 
-            // CCRG-764 :  Review and repair ALS_ASSESSMENT visibility based on NEMSIS Date element setting.
             SetALSAssessmentAndRuleOutDiagnosis();
 
             _model.ISVisibleAnatomicLocation = iSVisibleAnatomy(Tables);
@@ -730,7 +719,7 @@ namespace pelsaZo.Application.Controllers
 					{
 						Tables[tableName][lookupForProperty] = s == null ? null : (s as LookupValue).Value;
 
-						table.RaisePropertyChangedEvent(propertyName);//CCRG-1458
+						table.RaisePropertyChangedEvent(propertyName);
 						table.RaisePropertyChangedEvent(lookupForProperty);
 					}
 				);
@@ -848,7 +837,7 @@ namespace pelsaZo.Application.Controllers
 					var instructions = Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS][ColumnStringDeclarations.ID].ToSafeString()
 						.Split(new string[] { StringDeclarations.StringDelimiter }, StringSplitOptions.RemoveEmptyEntries);
 					Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS][ColumnStringDeclarations.PRID] = _model.ChartModel.ChartDetails.PRID;
-					var descr = Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS][ColumnStringDeclarations.DESCR]; //Tracker #1897  Description saving prior to selecting new enumeration value
+					var descr = Tables[TableStringDeclarations.PR_DISPO_INSTRUCTIONS][ColumnStringDeclarations.DESCR];
 
 					allInstructions.Rows.Cast<DataRow>().ForEach(r =>
 					{

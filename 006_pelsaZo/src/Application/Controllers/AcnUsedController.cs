@@ -15,8 +15,6 @@ using pelsaZo.Framework.Dynamic.Models;
 
 namespace pelsaZo.Application.Controllers
 {
-    // NU-9115 : Create ACN – Used Page for ACN Form Module.02 – ACN Data
-
     /// <summary>
     /// The ACN page (3.13) of a chart: the vehicle (PR_MVI) and the lists of call-back phones,
     /// delta-V forces and seat groups, each row edited in its own popup.

@@ -15,8 +15,6 @@ using pelsaZo.Framework.Dynamic.Models;
 
 namespace pelsaZo.Application.Controllers
 {
-    // NU-9109 : Create ACN - Automated Collisions Page for ACN Form - eModule Information.04 - Automated Collisions Data
-
     /// <summary>
     /// The automated collision page (3.12) of a chart: the vehicle's manufacturer, make and model,
     /// typed or picked from their lists, kept in the chart's PR_MVI row.

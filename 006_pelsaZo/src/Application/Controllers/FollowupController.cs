@@ -132,7 +132,6 @@ namespace pelsaZo.Application.Controllers
             _tables[TableStringDeclarations.PR_EXT_EMSIRS2_TRIAGE_PRID].AcceptChanges();
             _allOhioTriage = _followupService.GetOhioTriage(_patientRecordId);
             _tables[TableStringDeclarations.PR_EXT_EMSIRS2_TRIAGE_PRID][ColumnStringDeclarations.ID] = GetAllOhioTriage();
-            //Illinois-EMSIRS-3723: Logic change
 
             _tables[TableStringDeclarations.PR_EXT_IL2_RESOURCES_PRID] = _followupService.GetEditableILResourceDetails(_patientRecordId);
 
@@ -327,7 +326,6 @@ namespace pelsaZo.Application.Controllers
 
         private void SetEnableDisableControls()
         {
-            //EMSIRS-1722: PCR Follow-up/Review - Do not allow update
             decimal? serviceId = _followupService.GetServiceID(_patientRecordId);
             string priviledge = _followupService.GetPriviledges(OptiMobileContext.Current.CurrentUser.UserId, serviceId, "S", "PTHosp_UpdateH_S");
             // Editing is allowed only when the user holds the PTHOSP_UPDATEH_S privilege and the
@@ -538,7 +536,6 @@ namespace pelsaZo.Application.Controllers
         {
             if (_model.SelectedCommentData != null)
             {
-                //EMSIRS - 3696 : Comments Names RedStar
                 var row = _followupService.GetTableRow(TableStringDeclarations.PR_PT_FOLLOWUP, new Dictionary<string, object>() { { ColumnStringDeclarations.PRID, _patientRecordId }, { ColumnStringDeclarations.SEQ, _model.SelectedCommentData.Seq } });
                 row[ColumnStringDeclarations.PRID] = _patientRecordId;
                 _followupCommentController = _lazyFollowupCommentController.Invoke(row);
@@ -679,7 +676,6 @@ namespace pelsaZo.Application.Controllers
                 _model.Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_HOSP_UPDATE_ED_INJURY).RaisePropertyChangedEvent(PropertyStringDeclarations.EDINJURYVALUE);
                 _tables[TableStringDeclarations.PR_HOSP_UPDATE_ED_INJURY].IsStopRaiseChange = false;
             }
-            //Illinois- EMSIRS-3629 : ED Primary Cause of Injury -> Refresh on Patient Home Page
             string injuryCause = null;
             // The stored causes are reread whether or not the sync above ran, so the ICD
             // visibility flag and InjuryCause follow the database. InjuryCause is upper-cased for
@@ -796,7 +792,7 @@ namespace pelsaZo.Application.Controllers
 
         private void GetDignosisRecord()
         {
-            //Illinois-EMSIRS-3766: Need to fetch all the "primary" and "secondary" diagnosises from the database
+            //Need to fetch all the "primary" and "secondary" diagnosises from the database
             _model.PrimaryDignosis = _followupService.GetPrimaryDignosis(_patientRecordId);
             _model.SecondaryDignosis = _followupService.GetSecondaryDignosis(_patientRecordId);
             // AllDignosis is cleared in place when it exists, so a bound collection keeps its
@@ -1112,7 +1108,6 @@ namespace pelsaZo.Application.Controllers
             AddPropertyForComboBox(_model.Tables, TableStringDeclarations.PR_HOSP_UPDATE, PropertyStringDeclarations.HOSPDISPOVALUE, LookupStringDeclarations.HOSPDISPOSITION, ColumnStringDeclarations.HOSPDISPO);
             AddPropertyForComboBox(_model.Tables, TableStringDeclarations.PR_HOSP_UPDATE, PropertyStringDeclarations.HOSPOUTCOMEVALUE, LookupStringDeclarations.HOSPOUTCOME, ColumnStringDeclarations.HOSP_OUTCOME);
             AddPropertyForComboBox(_model.Tables, TableStringDeclarations.PR_HOSP_UPDATE, PropertyStringDeclarations.NEUROOUTCOMEVALUE, LookupStringDeclarations.NEUROOUTCOME, ColumnStringDeclarations.NEURO_OUTCOME);
-            // Illinois-EMSIRS-3723: Logic change
             AddPropertyForComboBox(_model.Tables, TableStringDeclarations.PR_EXT_IL2_RESOURCES_PRID, PropertyStringDeclarations.ILRESVALUE, LookupStringDeclarations.ILRESOURCE, ColumnStringDeclarations.ID);
             AddPropertyForComboBox(_model.Tables, TableStringDeclarations.PR_HOSP_UPDATE, PropertyStringDeclarations.TRAUMACODEVALUE, LookupStringDeclarations.TRAUMACODE, ColumnStringDeclarations.TRAUMACODE);
         }

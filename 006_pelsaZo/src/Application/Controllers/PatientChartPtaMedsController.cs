@@ -250,10 +250,8 @@ namespace pelsaZo.Application.Controllers
                 }
             }
             var medsTempTargetIV = new ObservableCollection<object>(patientChartPtaMedsViewModel.MedsIVDetails);
-            //fix bug#0011377 start
             object[] temp = new object[medsTempTargetIV.Count];
             medsTempTargetIV.CopyTo(temp, 0);
-            //fix bug#0011377 end
             if (this.lazyPmhxMedsAllergySearchController(medsTempSourceIV, medsTempTargetIV).ShowWindow(parentView, "Medication - Search", false, false, null, true, false).GetValueOrDefault())
             {
                 SaveMedsIV(medsTempTargetIV);

@@ -7,8 +7,6 @@ namespace pelsaZo.Application.Controllers
 	/// </summary>
 	public enum RuleOperations
 	{
-		// NU-2260: Rule Editor - Validation Rules are not being executed as expected
-
 		// Existing Operations
 		NotNull, IsNull, In, NotIn, Equals, NotEquals, LessThen, LessThenEqual,
 		/// <summary>

@@ -117,7 +117,6 @@ namespace pelsaZo.Application.Controllers
                     };
                     // Submit to back service "SubmitSupportTicket"
                     int ticketNumber = communication.SubmitSupportTicket(submitSupportTicketRequest, attachFileToSupportTicketRequest);
-                    // CASE 862: Follow-up: Show Support Ticket Successful Submission with Unique Case ID                                            
                     model.ConfirmationMessage = MessageDeclarations.SubmitTicket + " " + Convert.ToString(ticketNumber).PadLeft(8, '0');
                 }
                 else
@@ -144,7 +143,6 @@ namespace pelsaZo.Application.Controllers
 
         /// <summary>
         /// This method is for converting file to byte array
-        /// This is for: REDMINE, Issue #58 - Possibility to send error and data traces in support ticket
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>
@@ -168,7 +166,6 @@ namespace pelsaZo.Application.Controllers
 
         /// <summary>
         /// This method is to get OS name and version
-        /// This is for: REDMINE, Issue #58 - Possibility to send error and data traces in support ticket
         /// </summary>
         /// <returns></returns>
         private static string GetSystemName()

@@ -1,6 +1,5 @@
 namespace pelsaZo.Application.Services
 {
-	// NU-8452: NEMSIS 3.4 & 3.5 : Auto populate eProcedure.09 - provider primary impression actions taken if using preset actions taken codes
 	public enum PresetActionsTakenCodesId
 	{
 		/// <summary>

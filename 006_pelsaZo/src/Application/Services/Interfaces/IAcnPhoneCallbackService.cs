@@ -7,7 +7,6 @@ using System.Data;
 
 namespace pelsaZo.Application.Services.Interfaces
 {
-    // NU-9116 : Create ACN - Phone & Callback Page for ACN Form - eModule Information.03 - ACN Phone & Callback Data
     public interface IAcnPhoneCallbackService
     {
         /// <summary>

@@ -5,8 +5,6 @@ using System.Collections.ObjectModel;
 
 namespace pelsaZo.Application.Services.Interfaces
 {
-    // NU-9115 : Create ACN – Used Page for ACN Form Module.02 – ACN Data
-
     /// <summary>
     /// This service handles the database interactions and business logic behind the used pages in ACN.
     /// </summary>

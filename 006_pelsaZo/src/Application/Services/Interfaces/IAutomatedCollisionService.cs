@@ -2,8 +2,6 @@ using pelsaZo.Data.Repositories;
 
 namespace pelsaZo.Application.Services.Interfaces
 {
-    // NU-9109 : Create ACN - Automated Collisions Page for ACN Form - eModule Information.04 - Automated Collisions Data
-
     /// <summary>
     /// This service handles the database interactions and business logic behind the automated collisions pages.
     /// </summary>

@@ -81,8 +81,6 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <param name="criteria">Criteria for Select</param>
 		TableRow GetTableRow(string tableName, Dictionary<string, object> criteria);
 
-		// NU-4771: Enhanced SIRs and Negative Exam Perspective
-
 		/// <summary>
 		/// To get the other complaints count
 		/// </summary>

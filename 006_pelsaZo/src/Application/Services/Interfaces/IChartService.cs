@@ -297,7 +297,7 @@ namespace pelsaZo.Application.Services.Interfaces
 		/// <param name="prid">of the chart</param>
 		/// <param name="lookupName">lookup name</param>
 		/// <returns>records from table</returns>
-		IEnumerable<MultiSelectionTable> GetNeuroMentalPertinentTableRecordV2(string tableName, decimal? prid, string lookupName, string criteria);	// NU-3212 : Neurological Exam Changes
+		IEnumerable<MultiSelectionTable> GetNeuroMentalPertinentTableRecordV2(string tableName, decimal? prid, string lookupName, string criteria);
         
         /// <summary>
         /// Method to get multiple records from the pertinent servie table

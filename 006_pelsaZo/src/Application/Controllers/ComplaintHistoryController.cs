@@ -1819,7 +1819,7 @@ namespace pelsaZo.Application.Controllers
             {
                 int alsOBLSType = 2;
                 bool isVisible = false;
-                decimal? res = null;
+                decimal? defaultAlsAssessment = null;
                 Tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
                 // ALS_ASSESS of 0 hides rule-out only when it is really set. Empty text is not
                 // treated as 0 here.
@@ -1841,7 +1841,7 @@ namespace pelsaZo.Application.Controllers
                         {
                             isVisible = true;
                         }
-                        res = ptCategoriesRecord[ColumnStringDeclarations.ALS_ASSESS].GetDecimal();
+                        defaultAlsAssessment = ptCategoriesRecord[ColumnStringDeclarations.ALS_ASSESS].GetDecimal();
                     }
                     else if (Tables[TableStringDeclarations.SERVICES_BILLING][ColumnStringDeclarations.ALS_ASSESS].GetDecimal() == 2)
                     {
@@ -1851,17 +1851,17 @@ namespace pelsaZo.Application.Controllers
                             isVisible = true;
                         }
                         // A 0 from GetAlsAssess is treated as no value.
-                        res = customEntryCodeValue.HasValue && customEntryCodeValue.Value == 0 ? null : customEntryCodeValue;
+                        defaultAlsAssessment = customEntryCodeValue.HasValue && customEntryCodeValue.Value == 0 ? null : customEntryCodeValue;
                     }
                     else if (Tables[TableStringDeclarations.SERVICES_BILLING][ColumnStringDeclarations.ALS_ASSESS].GetDecimal() == 3)
                     {
                         // Setting 3 defaults the assessment to 2 and hides rule-out.
-                        res = alsOBLSType;
+                        defaultAlsAssessment = alsOBLSType;
                         isVisible = false;
                     }
                     if (string.IsNullOrWhiteSpace(Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT].ToSafeString()))
                     {
-                        Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT] = res;
+                        Tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.ALS_ASSESSMENT] = defaultAlsAssessment;
                     }
                 }
                 Tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;

@@ -1173,7 +1173,7 @@ namespace pelsaZo.Application.Controllers
             {
                 DataTable dataTable = dataTables.FirstOrDefault(t => t.TableName.Equals(tableName, StringComparison.InvariantCultureIgnoreCase));
                 DataRow row = null;
-                object value1 = null;
+                object columnValue = null;
                 if (dataTable != null && dataTable.Columns.Contains(ColumnStringDeclarations.PRID))
                 {
                     row = dataTable.Select(ColumnStringDeclarations.PRID + " = " + chart.ChartId).FirstOrDefault();
@@ -1183,9 +1183,9 @@ namespace pelsaZo.Application.Controllers
                     row = dataTable.Select(ColumnStringDeclarations.PTID + " = " + chart.PTID).FirstOrDefault();
                 }
                 if (row != null)
-                { value1 = row[columnName]; }
+                { columnValue = row[columnName]; }
 
-                return value1;
+                return columnValue;
             });
 
             var getWhere = new Func<string, string, string>((tableName, columnName) =>

@@ -456,8 +456,8 @@ namespace pelsaZo.Application.Services
             // also gives null here or throws in Skip.
             if (parts == null || parts.Length < (startPos + numberOfParts))
                 return null;
-            string[] array = parts.Skip(startPos).Take(numberOfParts).ToArray();
-            return string.Join(" ", array) ?? "";
+            string[] rangeParts = parts.Skip(startPos).Take(numberOfParts).ToArray();
+            return string.Join(" ", rangeParts) ?? "";
         }
 
         public bool TryUpdatePrNfirsAddress(PR_NFIRSTableSchema prNfirs)

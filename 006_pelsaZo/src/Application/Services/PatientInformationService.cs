@@ -653,11 +653,11 @@ namespace pelsaZo.Application.Services
             // Returns null when the stored value did not have exactly five parts or when this part
             // is empty. Otherwise it converts the part with Convert.ToDecimal, which throws on
             // text that is not a number.
-            Func<bool, int, string[], decimal?> getApgarValue = (b1, i1, t1) =>
+            Func<bool, int, string[], decimal?> getApgarValue = (partsCorrect, index, parts) =>
             {
                 decimal? returnValue = null;
-                if (b1 && !string.IsNullOrEmpty(Convert.ToString(t1[i1])))
-                    returnValue = Convert.ToDecimal(t1[i1]);
+                if (partsCorrect && !string.IsNullOrEmpty(Convert.ToString(parts[index])))
+                    returnValue = Convert.ToDecimal(parts[index]);
 
                 return returnValue;
             };

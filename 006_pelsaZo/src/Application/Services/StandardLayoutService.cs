@@ -119,21 +119,21 @@ namespace pelsaZo.Application.Services
         {
             if (row.Value(ColumnStringDeclarations.SQL_PR_LABS_ID) == null)
             {
-                var num = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Insert(row);
-                int res = num.AsNonQuery();
-                return res > 0;
+                var insertQuery = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Insert(row);
+                int rowsInserted = insertQuery.AsNonQuery();
+                return rowsInserted > 0;
             }
 
-            var num1 = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Update(row);
-            int res1 = num1.AsNonQuery();
-            return res1 > 0;
+            var updateQuery = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Update(row);
+            int rowsUpdated = updateQuery.AsNonQuery();
+            return rowsUpdated > 0;
         }
 
         public bool DeleteTableRow(TableRow row)
         {
-            var num = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Delete(row);
-            int res = num.AsNonQuery();
-            return res > 0;
+            var query = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Delete(row);
+            int rowsAffected = query.AsNonQuery();
+            return rowsAffected > 0;
         }
 
         /// <summary>
@@ -142,14 +142,14 @@ namespace pelsaZo.Application.Services
         /// </summary>
         public bool DeleteTableRowBySeq(decimal prid, decimal seq)
         {
-            var num = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Delete(null).
+            var query = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Delete(null).
                                             Where(new Dictionary<string, object>
                                             {                
                                                  { ColumnStringDeclarations.SEQ, seq},
                                                  { ColumnStringDeclarations.PRID, prid}
                                             });
-            int res = num.AsNonQuery();
-            return res > 0;
+            int rowsAffected = query.AsNonQuery();
+            return rowsAffected > 0;
         }
 
         /// <summary>
@@ -158,14 +158,14 @@ namespace pelsaZo.Application.Services
         /// </summary>
         public bool DeleteTableRowBySqlLabId(decimal prid, decimal sqlLabId)
         {
-            var num = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Delete(null).
+            var query = DataContext.Current.Query(TableStringDeclarations.PR_LABS).Delete(null).
                                             Where(new Dictionary<string, object>
                                             {
                                                  { "SQL_PR_LABS_ID", sqlLabId},
                                                  { ColumnStringDeclarations.PRID, prid}
                                             });
-            int res = num.AsNonQuery();
-            return res > 0;
+            int rowsAffected = query.AsNonQuery();
+            return rowsAffected > 0;
         }
 
         public decimal GetNextSeq(decimal prid)

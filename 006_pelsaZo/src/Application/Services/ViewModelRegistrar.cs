@@ -54,8 +54,8 @@ namespace pelsaZo.Application.Services
                // Besides its view and the adorner passed in by the caller, this view-model also
                // needs ILookupService, so that service must be registered in the same container
                // before this is resolved.
-               var backgroundController = new BodyPartSelectionViewModel(c.Resolve<IBodyPartSelectionView>(), bodyPart, c.Resolve<ILookupService>());
-               return backgroundController;
+               var bodyPartSelectionViewModel = new BodyPartSelectionViewModel(c.Resolve<IBodyPartSelectionView>(), bodyPart, c.Resolve<ILookupService>());
+               return bodyPartSelectionViewModel;
             });
 
          container.Register<ImmunizationViewModel>(c =>
@@ -287,8 +287,8 @@ namespace pelsaZo.Application.Services
 
          container.Register<ChartUploadStatusViewModel>(c =>
          {
-            var progressBarViewModel = new ChartUploadStatusViewModel(c.Resolve<IChartUploadStatusView>());
-            return progressBarViewModel;
+            var chartUploadStatusViewModel = new ChartUploadStatusViewModel(c.Resolve<IChartUploadStatusView>());
+            return chartUploadStatusViewModel;
          });
 
          container.Register<AlternateLoginViewModel>(c =>

@@ -259,8 +259,7 @@ namespace pelsaZo.Application
                 { TableStringDeclarations.HOSPITALREFERRING, hospital}
             };
 
-            var prNfirs = _nfirsUpdateService.CreateOrUpdateNFIRS(rows);
-            return prNfirs;
+            return _nfirsUpdateService.CreateOrUpdateNFIRS(rows);
         }
 
         /// <summary>

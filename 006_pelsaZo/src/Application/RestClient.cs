@@ -187,8 +187,7 @@ namespace pelsaZo.Application
             request.HeaderType = "Authorization";
             request.HeaderValue = EncodedBasicKey;
 
-            var response = request.MakeRequest();
-            return response;
+            return request.MakeRequest();
         }
 
         public string SummarySearchByPRIDLIST(string PRIDs, string RestAPIURL, string EncodedBasicKey)
@@ -204,8 +203,7 @@ namespace pelsaZo.Application
             request.HeaderType = "Authorization";
             request.HeaderValue = EncodedBasicKey;
 
-            var response = request.MakeRequest();
-            return response;
+            return request.MakeRequest();
         }
 
         public string PostMobileMessage(string PRID, string EnterMobileMsgtoER, string RecId, string RestAPIURL, string EncodedBasicKey)
@@ -218,8 +216,7 @@ namespace pelsaZo.Application
                 request.ContentType = "application/json";
                 request.HeaderType = "Authorization";
                 request.HeaderValue = EncodedBasicKey;
-                var response = request.MakeRequest();
-                return response;
+                return request.MakeRequest();
             
         }
         public string GetMobileMessage(string PRID, string RestAPIURL, string EncodedBasicKey)
@@ -231,8 +228,7 @@ namespace pelsaZo.Application
             request.HeaderType = "Authorization";
             request.HeaderValue = EncodedBasicKey;
 
-            var response = request.MakeRequest();
-            return response;
+            return request.MakeRequest();
         }
         public string Received(long PRID, string RestAPIURL, string EncodedBasicKey)
         {
@@ -245,8 +241,7 @@ namespace pelsaZo.Application
             request.HeaderType = "Authorization";
             request.HeaderValue = EncodedBasicKey;
 
-            var response = request.MakeRequest();
-            return response;
+            return request.MakeRequest();
         }
 
         public string Acknowledge(long PRID, string RestAPIURL, string EncodedBasicKey)
@@ -259,8 +254,7 @@ namespace pelsaZo.Application
             request.HeaderType = "Authorization";
             request.HeaderValue = EncodedBasicKey;
 
-            var response = request.MakeRequest();
-            return response;
+            return request.MakeRequest();
         }
     }
 }

@@ -322,8 +322,7 @@ namespace pelsaZo.Application.Controllers
                                                            handlerRepository),
                                     });
 
-            var result = uploadChartEngine.Upload(configuration);
-            return result;
+            return uploadChartEngine.Upload(configuration);
         }
         #endregion
 

@@ -357,8 +357,7 @@ namespace pelsaZo.Application.Controllers
                 resultValue.Append(row[ColumnStringDeclarations.ID].ToSafeString());
                 resultValue.Append(StringDeclarations.StringDelimiter);
             }
-            string result = resultValue.ToString();
-            return result;
+            return resultValue.ToString();
         }
         private string GetAllHospitalProcedures()
         {
@@ -368,8 +367,7 @@ namespace pelsaZo.Application.Controllers
                 resultValue.Append(row[ColumnStringDeclarations.ID].ToSafeString());
                 resultValue.Append(StringDeclarations.StringDelimiter);
             }
-            string result = resultValue.ToString();
-            return result;
+            return resultValue.ToString();
         }
 
         private string GetAllEDCauseofInjury()
@@ -383,8 +381,7 @@ namespace pelsaZo.Application.Controllers
             // Unlike the other builders, this one trims a trailing ';'. It removes only
             // semicolons, so the result matches the other builders only when StringDelimiter is
             // ";".
-            string result = resultValue.ToString().TrimEnd(';');
-            return result;
+            return resultValue.ToString().TrimEnd(';');
         }
 
         private string GetAllNotApplicable()
@@ -395,8 +392,7 @@ namespace pelsaZo.Application.Controllers
                 resultValue.Append(row[ColumnStringDeclarations.SQL_PR_NEGATIVE_ID].ToSafeString());
                 resultValue.Append(StringDeclarations.StringDelimiter);
             }
-            string result = resultValue.ToString();
-            return result;
+            return resultValue.ToString();
         }
 
         private string GetAllOhioTriage()
@@ -407,8 +403,7 @@ namespace pelsaZo.Application.Controllers
                 resultValue.Append(row[ColumnStringDeclarations.ID].ToSafeString());
                 resultValue.Append(StringDeclarations.StringDelimiter);
             }
-            string result = resultValue.ToString();
-            return result;
+            return resultValue.ToString();
         }
 
         private string GetAllDignosis()
@@ -419,8 +414,7 @@ namespace pelsaZo.Application.Controllers
                 resultValue.Append(row[ColumnStringDeclarations.ID].ToSafeString());
                 resultValue.Append(StringDeclarations.StringDelimiter);
             }
-            string result = resultValue.ToString();
-            return result;
+            return resultValue.ToString();
         }
 
         /// <summary>
@@ -435,8 +429,7 @@ namespace pelsaZo.Application.Controllers
                 resultValue.Append(row[ColumnStringDeclarations.ID].ToSafeString());
                 resultValue.Append(StringDeclarations.StringDelimiter);
             }
-            string result = resultValue.ToString();
-            return result;
+            return resultValue.ToString();
         }
 
         private void NewExtRptCommand(object model)

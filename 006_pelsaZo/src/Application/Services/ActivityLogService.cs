@@ -166,7 +166,7 @@ namespace pelsaZo.Application.Services
             TableRow[] rows = null;
             try
             {
-                rows = (TableRow[])(object)DataContext.Current.Query(TableStringDeclarations.TB_PRFORMS_CUSTOM_FIELDS).SelectAllColumns().AsRows();
+                rows = (TableRow[])DataContext.Current.Query(TableStringDeclarations.TB_PRFORMS_CUSTOM_FIELDS).SelectAllColumns().AsRows();
             }
             catch
             {

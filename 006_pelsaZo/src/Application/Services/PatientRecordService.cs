@@ -390,8 +390,7 @@ namespace pelsaZo.Application.Services
 
         public DataTable GetCADDetails(string dispatchRecordID)
         {
-            var tbl = this.chartGateway.GetCADDetails(dispatchRecordID);
-            return tbl;
+            return this.chartGateway.GetCADDetails(dispatchRecordID);
         }
 
         public DateTime? GetCADLastUpdate(string dispatchRecordID)
@@ -421,8 +420,7 @@ namespace pelsaZo.Application.Services
 
         public decimal GetLightsValueOnUnitID(int unitId)
         {
-            // This cast throws if the gateway returns null.
-            return (decimal)this.chartGateway.GetLightsValueOnUnitID(unitId);
+            return this.chartGateway.GetLightsValueOnUnitID(unitId);
         }
 
         public DataTable GetSystemAndImpressionForCategory(decimal categoryID)
@@ -451,8 +449,7 @@ namespace pelsaZo.Application.Services
         }
         public decimal GetUnitType(decimal? prid)
         {
-            // This cast throws if the gateway returns null.
-            return (decimal)this.chartGateway.GetUnitType(prid);
+            return this.chartGateway.GetUnitType(prid);
         }
         public void UpdateAssignRoom(string RESPACTION, string RESPACTIONDESC, string REQUESTEDBY)
         {

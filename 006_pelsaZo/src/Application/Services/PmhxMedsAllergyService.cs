@@ -185,8 +185,7 @@ namespace pelsaZo.Application.Services
         /// <returns>returns Meds Details</returns>
         public ObservableCollection<Meds> GetMedsDetailsForSimpleLayout(decimal prid)
         {
-            var meds = new ObservableCollection<Meds>(this._pmhxMedsAllergyGateway.GetMedsDetailsForSimpleLayout(prid));
-            return meds;
+            return new ObservableCollection<Meds>(this._pmhxMedsAllergyGateway.GetMedsDetailsForSimpleLayout(prid));
         }
 
         /// <summary>
@@ -209,8 +208,7 @@ namespace pelsaZo.Application.Services
         /// <returns>returns Allergy Details</returns>
         public ObservableCollection<Allergy> GetAllergyDetails(decimal prid)
         {
-            var allergy = new ObservableCollection<Allergy>(this._pmhxMedsAllergyGateway.GetAllergyDetails(prid));
-            return allergy;
+            return new ObservableCollection<Allergy>(this._pmhxMedsAllergyGateway.GetAllergyDetails(prid));
         }
 
         /// <summary>

@@ -97,18 +97,18 @@ namespace pelsaZo.Application.Helpers
         {
             // Both sides go through GetDecimal, so input it cannot read is compared as whatever
             // GetDecimal returns for it.
-            var converteoValue = validationAction.Value.GetDecimal();
-            var convertedString = validatingObject.GetDecimal();
+            var ruleValue = validationAction.Value.GetDecimal();
+            var enteredValue = validatingObject.GetDecimal();
             switch (validationAction.Operation)
             {
                 case RuleOperations.LessThen:
-                    return convertedString < converteoValue;
+                    return enteredValue < ruleValue;
                 case RuleOperations.LessThenEqual:
-                    return convertedString <= converteoValue;
+                    return enteredValue <= ruleValue;
                 case RuleOperations.GreaterThen:
-                    return convertedString > converteoValue;
+                    return enteredValue > ruleValue;
                 case RuleOperations.GreaterThenEqual:
-                    return convertedString >= converteoValue;
+                    return enteredValue >= ruleValue;
                 // Operations other than the four ordering ones never pass here, including Minus.
                 default:
                     return false;
@@ -124,9 +124,9 @@ namespace pelsaZo.Application.Helpers
         private static bool DateComparisonOperatorValidators(object validatingObject, ValidationAction validationAction, Dictionary<string, TableRow> tables)
         {
             // A literal date in the rule value takes precedence over a field reference.
-            if (DateTime.TryParse(validatingObject.ToSafeString(), out var dateTime) && DateTime.TryParse(validationAction.Value, out var convertedString))
+            if (DateTime.TryParse(validatingObject.ToSafeString(), out var dateTime) && DateTime.TryParse(validationAction.Value, out var comparisonDate))
             {
-                return CompareDateValidation(validationAction.Operation, dateTime, convertedString);
+                return CompareDateValidation(validationAction.Operation, dateTime, comparisonDate);
             }
             // Otherwise the rule value is taken as a key into ComparisonFields, and the other
             // field's current value is read from the tables passed in.
@@ -135,9 +135,9 @@ namespace pelsaZo.Application.Helpers
                 // The indexer throws KeyNotFoundException if the value is neither a date nor a
                 // registered key, or if the table is absent.
                 var comparisonField = ComparisonFields[validationAction.Value];
-                if (DateTime.TryParse(tables[comparisonField.TableName][comparisonField.ColumnName].ToSafeString(), out convertedString))
+                if (DateTime.TryParse(tables[comparisonField.TableName][comparisonField.ColumnName].ToSafeString(), out comparisonDate))
                 {
-                    return CompareDateValidation(validationAction.Operation, dateTime, convertedString);
+                    return CompareDateValidation(validationAction.Operation, dateTime, comparisonDate);
                 }
             }
             // Fails when the entered value is not a date or the referenced field has no parsable

@@ -451,51 +451,47 @@ namespace pelsaZo.Application.Services
 
       
 
-      // The lambda parameter named TableRow hides the type name inside the lambda. It is the row
-      // value passed to the controller.
-      container.Register<AcnPhoneCallbackController, TableRow>((c, TableRow) => new AcnPhoneCallbackController(c.Resolve<AcnPhoneCallbackViewModel>(),
+      container.Register<AcnPhoneCallbackController, TableRow>((c, row) => new AcnPhoneCallbackController(c.Resolve<AcnPhoneCallbackViewModel>(),
                                                              c.Resolve<ILookupService>(), c.Resolve<IAcnUsedService>(),
-                                                             c.Resolve<IMessageBoxService>(), TableRow));
+                                                             c.Resolve<IMessageBoxService>(), row));
 
-      container.Register<EmailInformationController, TableRow>((c, TableRow) => new EmailInformationController(c.Resolve<EmailInformationViewModel>(),
+      container.Register<EmailInformationController, TableRow>((c, row) => new EmailInformationController(c.Resolve<EmailInformationViewModel>(),
                                                             c.Resolve<ILookupService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
+                                                            c.Resolve<IMessageBoxService>(), row));
 
-      container.Register<PhoneInformationController, TableRow>((c, TableRow) => new PhoneInformationController(c.Resolve<PhoneInformationViewModel>(),
+      container.Register<PhoneInformationController, TableRow>((c, row) => new PhoneInformationController(c.Resolve<PhoneInformationViewModel>(),
                                                             c.Resolve<ILookupService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
+                                                            c.Resolve<IMessageBoxService>(), row));
 
-      container.Register<AcnDeltaForceController, TableRow>((c, TableRow) => new AcnDeltaForceController(c.Resolve<AcnDeltaForceViewModel>(),
+      container.Register<AcnDeltaForceController, TableRow>((c, row) => new AcnDeltaForceController(c.Resolve<AcnDeltaForceViewModel>(),
                                                             c.Resolve<ILookupService>(), c.Resolve<IAcnUsedService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
-      container.Register<OtherEmsController, TableRow>((c, TableRow) => new OtherEmsController(c.Resolve<OtherEmsViewModel>(),
+                                                            c.Resolve<IMessageBoxService>(), row));
+      container.Register<OtherEmsController, TableRow>((c, row) => new OtherEmsController(c.Resolve<OtherEmsViewModel>(),
                                                      c.Resolve<ILookupService>(),
                                                      c.Resolve<IMessageBoxService>(), c.Resolve<ISceneService>(), c.LazyResolve
-                                                     <PMHXMedsAllergySearchController, ObservableCollection<object>, ObservableCollection<object>>(), TableRow));
+                                                     <PMHXMedsAllergySearchController, ObservableCollection<object>, ObservableCollection<object>>(), row));
 
-      container.Register<ExternalReportController, TableRow>((c, TableRow) => new ExternalReportController(c.Resolve<ExternalReportViewModel>(),
+      container.Register<ExternalReportController, TableRow>((c, row) => new ExternalReportController(c.Resolve<ExternalReportViewModel>(),
                                                             c.Resolve<ILookupService>(), c.Resolve<IFollowupService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
-      container.Register<FollowupCommentController, TableRow>((c, TableRow) => new FollowupCommentController(c.Resolve<FollowupCommentViewModel>(),
+                                                            c.Resolve<IMessageBoxService>(), row));
+      container.Register<FollowupCommentController, TableRow>((c, row) => new FollowupCommentController(c.Resolve<FollowupCommentViewModel>(),
                                                             c.Resolve<ILookupService>(), c.Resolve<IFollowupService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
+                                                            c.Resolve<IMessageBoxService>(), row));
 
       container.Register<SceneController, IView>((c, x) => new SceneController(c.Resolve<IChartService>(),
       c.Resolve<ISceneService>(), c.Resolve<ILookupService>(),
                                                        x, c.Resolve<IMessageBoxService>(), 
                                                        c.LazyResolve
                                                         <OtherEmsController, TableRow>()));
-      container.Register<AcnSeatLocationController, TableRow>((c, TableRow) => new AcnSeatLocationController(c.Resolve<AcnSeatLocationViewModel>(),
+      container.Register<AcnSeatLocationController, TableRow>((c, row) => new AcnSeatLocationController(c.Resolve<AcnSeatLocationViewModel>(),
                                                             c.Resolve<ILookupService>(), c.Resolve<IAcnUsedService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
+                                                            c.Resolve<IMessageBoxService>(), row));
 
-      // The lambda parameter named DataTable is the runtime table value passed to the controller,
-      // not the type.
-      container.Register<NPPHistoryController, DataTable>((c, DataTable) => new NPPHistoryController(c.Resolve<NPPHistoryViewModel>(), DataTable));
+      container.Register<NPPHistoryController, DataTable>((c, table) => new NPPHistoryController(c.Resolve<NPPHistoryViewModel>(), table));
 
-      container.Register<OtherComplaintController, TableRow>((c, TableRow) => new OtherComplaintController(c.Resolve<OtherComplientViewModel>(),
+      container.Register<OtherComplaintController, TableRow>((c, row) => new OtherComplaintController(c.Resolve<OtherComplientViewModel>(),
                                                             c.Resolve<ILookupService>(), c.Resolve<ICCSCHPIService>(),
-                                                            c.Resolve<IMessageBoxService>(), TableRow));
+                                                            c.Resolve<IMessageBoxService>(), row));
 
     }
 
@@ -517,10 +513,10 @@ namespace pelsaZo.Application.Services
                                                                         c.Resolve<IPatientChartMedsIVService>(),
                                                                         c.Resolve<IMessageBoxService>(), x, y)); 
 
-      container.Register<BloodProductAdminController, TableRow>((c, TableRow) => new BloodProductAdminController(c.Resolve<BloodProductAdminViewModel>(),
+      container.Register<BloodProductAdminController, TableRow>((c, row) => new BloodProductAdminController(c.Resolve<BloodProductAdminViewModel>(),
                                                                         c.Resolve<ILookupService>(),
                                                                         c.Resolve<IPatientChartMedsIVService>(),
-                                                                        c.Resolve<IMessageBoxService>(), TableRow));
+                                                                        c.Resolve<IMessageBoxService>(), row));
 
 
       // The runtime argument order is IView, ChartDetails, TableRow, dictionary. In the

@@ -108,28 +108,28 @@ namespace pelsaZo.Application.Controllers
         {
             // Saving needs an authorization with a display text. Save reads its Value without a
             // null check, so this guard must hold.
-            bool b = _model.SelectedSignatureAuthorization != null && !string.IsNullOrEmpty(_model.SelectedSignatureAuthorization.Display);
+            bool canSave = _model.SelectedSignatureAuthorization != null && !string.IsNullOrEmpty(_model.SelectedSignatureAuthorization.Display);
             // A non-"yes" authorization can be saved only once the reason shown for it is filled
             // in.
             if (_model.IsReasonVisible && string.IsNullOrEmpty(_model.ReasonPT))
             {
-                b = false;
+                canSave = false;
             }
             // A "yes" authorization overrides the earlier result: saving then requires a visible,
             // non-empty source, and a non-empty reason when the reason is shown.
             if (_model.SelectedSignatureAuthorization != null && _model.SelectedSignatureAuthorization.Display.Equals("yes", System.StringComparison.InvariantCultureIgnoreCase))
             {
-                b = false;
+                canSave = false;
                 if (_model.IsSourceVisible && _model.SelectedSignatureSource != null && !string.IsNullOrEmpty(_model.SelectedSignatureSource.Display))
                 {
-                    b = true;
+                    canSave = true;
                 }
                 if (_model.IsReasonVisible && string.IsNullOrEmpty(_model.ReasonPT))
                 {
-                    b = false;
+                    canSave = false;
                 }
             }
-            return b;
+            return canSave;
         }
 
         /// <summary>

@@ -873,9 +873,9 @@ namespace pelsaZo.Application.Controllers
 
 
 
-        public void SetAskUserExit(bool b)
+        public void SetAskUserExit(bool askUserExit)
         {
-            this._model.AskUserExit = b;
+            this._model.AskUserExit = askUserExit;
         }
 
         /// <summary>

@@ -91,10 +91,10 @@ namespace pelsaZo.Application.Controllers
             if (model.IsPRNEGATIVEApplied)
             {
                 AddPropertyForComboBox(model.Tables, TableStringDeclarations.PR_NEGATIVE_NARRATIVE, PropertyStringDeclarations.NARRATIVENGVALUE, LookupStringDeclarations.NARRATIVENEGATIVE, ColumnStringDeclarations.CODE, null,null);
-                string nv = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_NARRATIVE][ColumnStringDeclarations.CODE]);
+                string negativeCode = Convert.ToString(this.model.Tables[TableStringDeclarations.PR_NEGATIVE_NARRATIVE][ColumnStringDeclarations.CODE]);
                 // The narrative is editable only when no negative code is chosen and the name text
                 // box is enabled.
-                model.IsNarrativeEnabled = !string.IsNullOrEmpty(nv) || !model.IsEnabledNameTextBox ? false : true;
+                model.IsNarrativeEnabled = !string.IsNullOrEmpty(negativeCode) || !model.IsEnabledNameTextBox ? false : true;
             }
             else
             {

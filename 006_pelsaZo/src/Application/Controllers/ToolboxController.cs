@@ -1018,9 +1018,9 @@ namespace pelsaZo.Application.Controllers
                 // The chart XML is read with no resolver either, so only its own content is
                 // transformed.
                 xslCompiledTransform.Transform(new XmlTextReader(new StringReader(xmlValue)) { XmlResolver = null }, textWriter);
-                string d = sb.ToString();
+                string reportHtml = sb.ToString();
 
-                toolboxViewModel.MedicalReport.MedicalReportData = d;
+                toolboxViewModel.MedicalReport.MedicalReportData = reportHtml;
                 toolboxViewModel.View.LoadHtmlValue(toolboxViewModel.MedicalReport.MedicalReportData);
             }
             catch (XsltException ex)

@@ -269,10 +269,10 @@ namespace pelsaZo.Application.ViewModels
 			UpdateAvailable = false;
 			IsNEMSISValidationEnabled = OptiMobileContext.Current.ValidateNEMSIS;
 			ButtonEKGVisible = OptiMobileContext.Current.IsEKGMonitorReadyToUse;
-			((Window)(object)View).Activated += ChartViewModel_Activated;
-			((Window)(object)View).Deactivated += ChartViewModel_Deactivated;
-			((Window)(object)View).StateChanged += ChartViewModel_StateChanged;
-			((Window)(object)View).ContentRendered += ChartViewModel_ContentRendered;
+			((Window)View).Activated += ChartViewModel_Activated;
+			((Window)View).Deactivated += ChartViewModel_Deactivated;
+			((Window)View).StateChanged += ChartViewModel_StateChanged;
+			((Window)View).ContentRendered += ChartViewModel_ContentRendered;
 			StateGateManager = new StateGateManager(LogManager.GetLogger(LogType.FileLogger));
 			if (OptiMobileContext.Current.IsEKGMonitorReadyToUse)
 			{
@@ -381,7 +381,7 @@ namespace pelsaZo.Application.ViewModels
 			// after a two second pause on the calling thread.
 			Thread.Sleep(2000);
 			EkgCases = new List<EkgCaseModel>();
-			(((object)View as Window)?.Dispatcher).Invoke(DispatcherPriority.Render, (Delegate)(Action)delegate
+			((View as Window)?.Dispatcher).Invoke(DispatcherPriority.Render, (Action)delegate
 			{
 				InvokeEkgCommand();
 			});
@@ -399,9 +399,9 @@ namespace pelsaZo.Application.ViewModels
 					IsShowEkgProgressBar = false;
 				}
 			}
-			catch (InvalidOperationException e2)
+			catch (InvalidOperationException ex)
 			{
-				LogManager.GetLogger(LogType.FileLogger).Error("ChartViewModel_Deactivated", e2);
+				LogManager.GetLogger(LogType.FileLogger).Error("ChartViewModel_Deactivated", ex);
 				EKGMonitorImport.Current?.StopListeningForImport();
 			}
 		}
@@ -1709,8 +1709,8 @@ namespace pelsaZo.Application.ViewModels
 		/// </summary>
 		private bool IsHeartAssessment(object sender)
 		{
-			string text = "6";
-			if (sender != null && ((TableRow)sender).ToDataRow().Table.Columns.Contains("LOCATION_ID") && (sender as TableRow)?["LOCATION_ID"]?.ToString() == text)
+			string heartLocationId = "6";
+			if (sender != null && ((TableRow)sender).ToDataRow().Table.Columns.Contains("LOCATION_ID") && (sender as TableRow)?["LOCATION_ID"]?.ToString() == heartLocationId)
 			{
 				return true;
 			}
@@ -1764,7 +1764,7 @@ namespace pelsaZo.Application.ViewModels
 		{
 			if (IsInvokeRequired)
 			{
-				((object)View as Window)?.Dispatcher.Invoke(DispatcherPriority.Render, (Delegate)(Action)delegate
+				(View as Window)?.Dispatcher.Invoke(DispatcherPriority.Render, (Action)delegate
 				{
 					if (isShow)
 					{
@@ -1835,26 +1835,26 @@ namespace pelsaZo.Application.ViewModels
 						if (!string.IsNullOrEmpty(c.SpecialCondition) && c.SpecialCondition.Equals("AGE", StringComparison.InvariantCultureIgnoreCase) && c.SpecialParameter.Equals("YEAR", StringComparison.InvariantCultureIgnoreCase))
 						{
 							c.Output = false;
-							decimal ageInMonth;
-							if ((ageInMonth = GetAgeInYear(tables)) > 0m)
+							decimal ageInYears;
+							if ((ageInYears = GetAgeInYear(tables)) > 0m)
 							{
 								if (c.ComparisonOperator.Equals(">"))
 								{
-									c.Output = ageInMonth > (int)c.CriteriaValue.GetDecimal();
+									c.Output = ageInYears > (int)c.CriteriaValue.GetDecimal();
 								}
 								else if (c.ComparisonOperator.Equals("<"))
 								{
-									c.Output = ageInMonth < (int)c.CriteriaValue.GetDecimal();
+									c.Output = ageInYears < (int)c.CriteriaValue.GetDecimal();
 								}
 							}
 						}
 						else if (!string.IsNullOrEmpty(c.SpecialCondition) && c.SpecialCondition.Equals("AGE", StringComparison.InvariantCultureIgnoreCase) && c.SpecialParameter.Equals("HOURS", StringComparison.InvariantCultureIgnoreCase))
 						{
 							c.Output = false;
-							decimal ageInMonth2 = GetAgeInYear(tables);
-							if (ageInMonth2 >= 0m && c.ComparisonOperator.Equals(">=") && tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString() == "h")
+							decimal ageInYears = GetAgeInYear(tables);
+							if (ageInYears >= 0m && c.ComparisonOperator.Equals(">=") && tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString() == "h")
 							{
-								c.Output = ageInMonth2 >= (int)c.CriteriaValue.GetDecimal();
+								c.Output = ageInYears >= (int)c.CriteriaValue.GetDecimal();
 							}
 						}
 						if (i == 0)
@@ -1909,23 +1909,23 @@ namespace pelsaZo.Application.ViewModels
 			decimal result = default(decimal);
 			if (tables.ContainsKey(TableStringDeclarations.PT_MAIN))
 			{
-				decimal num = tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE].SafeConvert<decimal>();
-				string text = tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString();
-				if (text == "h")
+				decimal age = tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE].SafeConvert<decimal>();
+				string ageType = tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString();
+				if (ageType == "h")
 				{
-					result = num / 8760m;
+					result = age / 8760m;
 				}
-				else if (text == "d")
+				else if (ageType == "d")
 				{
-					result = num / 365m;
+					result = age / 365m;
 				}
-				else if (text == "m")
+				else if (ageType == "m")
 				{
-					result = num / 12m;
+					result = age / 12m;
 				}
-				else if (text == "y")
+				else if (ageType == "y")
 				{
-					result = num * 1m;
+					result = age * 1m;
 				}
 			}
 			return result;
@@ -2020,24 +2020,24 @@ namespace pelsaZo.Application.ViewModels
 				{
 					if (!defaultValueColumn.IsDependTableColumn)
 					{
-						string text = tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString();
-						char c = ' ';
+						string currentValue = tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString();
+						char separator = ' ';
 						// Appended or prepended defaults are joined with ";" when the current
 						// value already holds a list, otherwise with a space. Example: "A;B" with
 						// Append "C" gives "A;B;C".
-						if (text.Contains(';'))
+						if (currentValue.Contains(';'))
 						{
-							c = ';';
+							separator = ';';
 						}
 						if (defaultValueColumn.DefaultValueStyle == StringDeclarations.Append.ToUpper())
 						{
 							// The joined text is written back into DefaultValue itself, so a
 							// second run appends onto the already combined value.
-							defaultValueColumn.DefaultValue = $"{text}{c}{defaultValueColumn.DefaultValue}";
+							defaultValueColumn.DefaultValue = $"{currentValue}{separator}{defaultValueColumn.DefaultValue}";
 						}
 						if (defaultValueColumn.DefaultValueStyle == StringDeclarations.Prepend.ToUpper())
 						{
-							defaultValueColumn.DefaultValue = $"{defaultValueColumn.DefaultValue}{c}{text}";
+							defaultValueColumn.DefaultValue = $"{defaultValueColumn.DefaultValue}{separator}{currentValue}";
 						}
 						// SPEC_EQUIP stores its list comma separated, so semicolons from the join
 						// are converted.
@@ -2074,10 +2074,10 @@ namespace pelsaZo.Application.ViewModels
 		/// </summary>
 		internal static void FillSelectedText(DynamicTableDefinition table, Dictionary<string, TableRow> tables, Dictionary<string, ObservableCollection<object>> lookups)
 		{
-			string text = string.Empty;
+			string displayText = string.Empty;
 			if (tables.ContainsKey(table.AliasName))
 			{
-				text = (from d in (from v in tables[table.AliasName][table.ValueProperty].ToSafeString().Split(new string[1] { ";" }, StringSplitOptions.RemoveEmptyEntries)
+				displayText = (from d in (from v in tables[table.AliasName][table.ValueProperty].ToSafeString().Split(new string[1] { ";" }, StringSplitOptions.RemoveEmptyEntries)
 						select v.Trim()).Select(delegate(string v)
 					{
 						if (lookups[table.Lookup].Cast<LookupValue>().FirstOrDefault((LookupValue l) => l.Value.Compare(v)) is LookupValue lookupValue)
@@ -2089,7 +2089,7 @@ namespace pelsaZo.Application.ViewModels
 					where !string.IsNullOrEmpty(d)
 					select d).Join(";");
 			}
-			tables[table.AliasName][table.TextProperty] = text;
+			tables[table.AliasName][table.TextProperty] = displayText;
 		}
 
 		internal void FillSelectedTextForMultiSelected(Dictionary<string, ObservableCollection<DynamicTableDefinition>> tableDictionary, Dictionary<string, TableRow> tables, Dictionary<string, ObservableCollection<object>> lookups, Dictionary<string, DataTable> multiSelectedValues)
@@ -2257,15 +2257,14 @@ namespace pelsaZo.Application.ViewModels
 					// null value leaves the previous visibility.
 					if (tables[TableStringDeclarations.SERVICES].PropertyNames.Contains(ColumnStringDeclarations.PR_PG_NARRATIVE))
 					{
-						object obj = tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_PG_NARRATIVE];
-						if (obj != null && obj.SafeConvert<int>() == 0)
+						object narrativeFlag = tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_PG_NARRATIVE];
+						if (narrativeFlag != null && narrativeFlag.SafeConvert<int>() == 0)
 						{
 							g.IsVisible = false;
 						}
 						else
 						{
-							object obj2 = tables[TableStringDeclarations.SERVICES][ColumnStringDeclarations.PR_PG_NARRATIVE];
-							if (obj2 != null && obj2.SafeConvert<int>() == 1)
+							if (narrativeFlag != null && narrativeFlag.SafeConvert<int>() == 1)
 							{
 								g.IsVisible = true;
 							}
@@ -2482,10 +2481,10 @@ namespace pelsaZo.Application.ViewModels
 				{
 					// Other pages use their configured visibility property; when that property is
 					// not defined the page stays visible.
-					string text = p.VisibleCollapsedPropertyPath.ToUpper().Replace("PROPERTIES.", "");
-					if (!string.IsNullOrEmpty(text))
+					string visibilityProperty = p.VisibleCollapsedPropertyPath.ToUpper().Replace("PROPERTIES.", "");
+					if (!string.IsNullOrEmpty(visibilityProperty))
 					{
-						p.IsVisibleByConfiguration = isVisible(text);
+						p.IsVisibleByConfiguration = isVisible(visibilityProperty);
 					}
 				}
 				// Patient-only pages are hidden while no patient is attached, whatever the earlier
@@ -2544,20 +2543,20 @@ namespace pelsaZo.Application.ViewModels
 				// The connection is closed for the print dialog and reopened afterwards, also on
 				// error.
 				iChartService.CloseConnection();
-				string text = ((DynamicModelBase)(object)Tables["PT_MAIN"])["FNAME"].ToSafeString();
-				string text2 = ((DynamicModelBase)(object)Tables["PT_MAIN"])["LNAME"].ToSafeString();
-				printPreviewController.ShowDialog(iChartService, (int)ChartDetails.PRID, viewModel.View, ex, messageBoxService, null, text + " " + text2, "");
+				string firstName = ((DynamicModelBase)Tables["PT_MAIN"])["FNAME"].ToSafeString();
+				string lastName = ((DynamicModelBase)Tables["PT_MAIN"])["LNAME"].ToSafeString();
+				printPreviewController.ShowDialog(iChartService, (int)ChartDetails.PRID, viewModel.View, ex, messageBoxService, null, firstName + " " + lastName, "");
 				if (ex != null)
 				{
 					throw ex;
 				}
 				iChartService.OpenConnection();
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
 				iChartService.OpenConnection();
 				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
-				messageBoxService.ShowOk(StringDeclarations.Information, ex2.Message, CustomDialogIcon.Information);
+				messageBoxService.ShowOk(StringDeclarations.Information, ex.Message, CustomDialogIcon.Information);
 			}
 			finally
 			{

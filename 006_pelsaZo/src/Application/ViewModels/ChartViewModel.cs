@@ -432,9 +432,9 @@ namespace pelsaZo.Application.ViewModels
 		/// <summary>
 		/// Scale factors relative to the 1024x768 design size, e.g. 1536 wide gives 1.5.
 		/// </summary>
-		public double ScaleHeight => ActualHeight / 768.0;
+		public double ScaleHeight => ActualHeight / _requiredHeight;
 
-		public double ScaleWidth => ActualWidth / 1024.0;
+		public double ScaleWidth => ActualWidth / _requiredWidth;
 
 		public string CurrentPageGroup { get; set; }
 

@@ -160,11 +160,11 @@ namespace pelsaZo.Application.ViewModels
 
 		protected override void RegisterTables()
 		{
-			decimal pRID = _chartDetails.PRID;
+			decimal prid = _chartDetails.PRID;
 			decimal selectedEventId = _chartDetails.SelectedEventId;
 			TablesRequired[TableStringDeclarations.SERVICES] = _vitalService.GetTableRow(TableStringDeclarations.SERVICES, new Dictionary<string, object>());
 			TablesRequired[TableStringDeclarations.PR_PROCEDURES] = _vitalService.GetEditableProcedures(selectedEventId, _chartDetails.SelectedProcedure.ToSafeString());
-			TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.PRID] = pRID;
+			TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.PRID] = prid;
 			// A zero event id gets the current time as its DT.
 			if (selectedEventId == 0m)
 			{
@@ -175,8 +175,8 @@ namespace pelsaZo.Application.ViewModels
 			TablesRequired[TableStringDeclarations.PR_PROCEDURES].AcceptChanges();
 			TablesRequired[TableStringDeclarations.SERVICES] = _vitalService.Services;
 			TablesRequired[TableStringDeclarations.SERVICES].AcceptChanges();
-			TablesRequired[TableStringDeclarations.PR_PROC_COMPLICATIONS] = _vitalService.GetEditableComplications(selectedEventId, pRID);
-			TablesRequired[TableStringDeclarations.PR_PROC_COMPLICATIONS][ColumnStringDeclarations.PRID] = pRID;
+			TablesRequired[TableStringDeclarations.PR_PROC_COMPLICATIONS] = _vitalService.GetEditableComplications(selectedEventId, prid);
+			TablesRequired[TableStringDeclarations.PR_PROC_COMPLICATIONS][ColumnStringDeclarations.PRID] = prid;
 			TablesRequired[TableStringDeclarations.PR_PROC_COMPLICATIONS].AcceptChanges();
 			_allComplicationsTable = _vitalService.GetComplications(_chartDetails.SelectedEventId, _chartDetails.PRID);
 			string tableColumnConcatenatedString = _allComplicationsTable.GetTableColumnConcatenatedString(ColumnStringDeclarations.COMPLICATION);
@@ -312,13 +312,13 @@ namespace pelsaZo.Application.ViewModels
 		/// </summary>
 		private string GetComplicationDefaultValue()
 		{
-			string text = string.Empty;
-			object obj = TablesRequired[TableStringDeclarations.SERVICES]["PR_COMPLICATION_DEFAULT"];
-			if (!string.IsNullOrEmpty(obj.ToSafeString()) && Convert.ToInt32(obj) == 1)
+			string complicationDefault = string.Empty;
+			object complicationDefaultFlag = TablesRequired[TableStringDeclarations.SERVICES]["PR_COMPLICATION_DEFAULT"];
+			if (!string.IsNullOrEmpty(complicationDefaultFlag.ToSafeString()) && Convert.ToInt32(complicationDefaultFlag) == 1)
 			{
-				text = 4500.ToSafeString();
+				complicationDefault = _compValue.ToSafeString();
 			}
-			return text;
+			return complicationDefault;
 		}
 
 		private void ShowHideControls()

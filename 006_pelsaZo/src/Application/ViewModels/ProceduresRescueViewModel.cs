@@ -136,7 +136,7 @@ namespace pelsaZo.Application.ViewModels {
             TablesRequired[TableStringDeclarations.SERVICES] = _vitalService.GetTableRow(TableStringDeclarations.SERVICES, new Dictionary<string, object>());
             // The SERVICES row set above is replaced by _vitalService.Services further down; the
             // later value is the one the rest of the screen uses.
-            TablesRequired[TableStringDeclarations.PR_PROCEDURES] = _vitalService.GetEditableProcedures(selectedEventId, ((object)_chartDetails.SelectedProcedure).ToSafeString());
+            TablesRequired[TableStringDeclarations.PR_PROCEDURES] = _vitalService.GetEditableProcedures(selectedEventId, _chartDetails.SelectedProcedure.ToSafeString());
             TablesRequired[TableStringDeclarations.PR_PROCEDURES][ColumnStringDeclarations.PRID] = prId;
 
             // An event id of zero means a new procedure with no stored time, so it gets the
@@ -239,7 +239,7 @@ namespace pelsaZo.Application.ViewModels {
             if (!string.IsNullOrEmpty(pr_complication_default.ToSafeString()) && Convert.ToInt32(pr_complication_default) == 1) {
                 // _compValue is written as text, e.g. "4500", to match the string form of the
                 // complication column.
-                complicationValue = ((object)_compValue).ToSafeString();
+                complicationValue = _compValue.ToSafeString();
             }
 
             return complicationValue;

@@ -298,15 +298,15 @@ namespace pelsaZo.Application.ViewModels
         protected override void RegisterProperties()
         {
             // A box counts as checked when its column holds any non-empty text.
-            Func<string, bool> isControlChecked = c1 => !string.IsNullOrEmpty(TablesRequired[TableStringDeclarations.PR_PROCEDURES][c1].ToSafeString());
+            Func<string, bool> isControlChecked = columnName => !string.IsNullOrEmpty(TablesRequired[TableStringDeclarations.PR_PROCEDURES][columnName].ToSafeString());
             // Checking stores the column's own name as its value, so "Collar" holds "Collar".
             // Unchecking stores null.
-            Func<bool, string, bool> setActionValue = (s1, s2) =>
+            Func<bool, string, bool> setActionValue = (isChecked, columnName) =>
                 {
-                    if (s1)
-                        Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_PROCEDURES).SetValue<string>(s2, s2);
+                    if (isChecked)
+                        Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_PROCEDURES).SetValue<string>(columnName, columnName);
                     else
-                        Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_PROCEDURES).SetValue<string>(s2, null);
+                        Tables.GetValue<DynamicModel>(TableStringDeclarations.PR_PROCEDURES).SetValue<string>(columnName, null);
 
                     return true;
                 };

@@ -80,11 +80,11 @@ namespace pelsaZo.Data.Gateways
                 // Sorting the default view and then taking a distinct copy gives the dataset names
                 // in ascending order with duplicates dropped.
                 dt.DefaultView.Sort = "DATASET Asc";
-                var dt2 = dt.DefaultView.ToTable(true, "DATASET");
+                var datasets = dt.DefaultView.ToTable(true, "DATASET");
 
                 IList<string> list = new List<string>();
 
-                foreach (DataRow row in dt2.Rows)
+                foreach (DataRow row in datasets.Rows)
                 {
                    list.Add( row["DATASET"].ToSafeString());
                 }

@@ -73,14 +73,14 @@ namespace pelsaZo.Data.Gateways
         /// </summary>
         public bool DeletePatientDetails(OtherPatientInfoImmunization otherPatientInfoDetails)
         {
-            bool flag = false;
+            bool deleted = false;
             using (new Tracer("OtherPatientInfoGateway-DeletePatientDetails"))
             {             
-               flag =  database.CreateCommand(GatewayQueriesResource.DeleteImmuneDetails)
+               deleted =  database.CreateCommand(GatewayQueriesResource.DeleteImmuneDetails)
                         .AddParameter("@SQL_PT_IMMUNE_ID", DbType.Int32, otherPatientInfoDetails.SqlPTImmuneId)
                         .AsNonQuery() >= 1;
             }
-            return flag;
+            return deleted;
         }
 
         /// <summary>
@@ -88,14 +88,14 @@ namespace pelsaZo.Data.Gateways
         /// </summary>
         public bool DeletePatientDetailsPhysician(OtherPatientInfoPhysician otherPatientInfoDetails)
         {
-            bool flag = false;
+            bool deleted = false;
             using (new Tracer("OtherPatientInfoGateway-DeletePatientDetailsPhysician"))
             {
-              flag =  database.CreateCommand(GatewayQueriesResource.DeletePhysicianDetails)
+              deleted =  database.CreateCommand(GatewayQueriesResource.DeletePhysicianDetails)
                         .AddParameter("@SQL_PT_MEDDETAILS_ID", DbType.Int32, otherPatientInfoDetails.SqlPTMedDetailsId)
                         .AsNonQuery() >= 1;
             }
-            return flag;
+            return deleted;
         }
 
         /// <summary>

@@ -224,8 +224,7 @@ namespace pelsaZo.Application.ViewModels
         /// <returns>Valid or not a <see cref="string" />.</returns>
         public static string ValidatePassword()
         {
-            var valid = string.Empty;
-            return valid;
+            return string.Empty;
         }
     }
 }

@@ -119,11 +119,10 @@ namespace pelsaZo.Data.Gateways
         //This method will return the datatable with procedures
         public DataTable GetPertinentProcedure(decimal? patientId, decimal eventId)
         {
-            var result = this.database.CreateCommand(GatewayQueriesResource.GetPertinentNegativeProcedure)
+            return this.database.CreateCommand(GatewayQueriesResource.GetPertinentNegativeProcedure)
                 .AddParameter("@PRID", DbType.Int32, patientId)
                 .AddParameter("@EVENTID", DbType.Int32, eventId)
                 .AsDataTable();
-            return result;
         }
 
         /// <summary>

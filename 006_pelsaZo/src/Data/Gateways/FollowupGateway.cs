@@ -161,13 +161,10 @@ namespace pelsaZo.Data.Gateways
         public DataTable GetFollowupCommentsEmailSubscribers( decimal? prid )
         {
 
-            DataTable dataTable = _database
+            return _database
                 .CreateCommand( GatewayQueriesResource.GETEMAILSUBUSERS )
                 .AddParameter( "@PRID", DbType.Int32, prid )
                 .AsDataTable();
-
-
-            return dataTable;
         }
 
 

@@ -117,7 +117,7 @@ namespace pelsaZo.Data.Gateways
         {
             using (new Framework.Tracer("SceneGateway-InsertOtherEmsDetails"))
             {
-                var result = (database.CreateCommand(GatewayQueriesResource.InsertOtherEmsDetails)
+                return (database.CreateCommand(GatewayQueriesResource.InsertOtherEmsDetails)
                               .AddParameter("@PRID", DbType.Int32, prid)
                               .AddParameter("@CODED", DbType.Int32, coded.HasValue? coded : (object)DBNull.Value)
                               .AddParameter("@EMS_NAME", DbType.String, name ?? (object)DBNull.Value)
@@ -126,7 +126,6 @@ namespace pelsaZo.Data.Gateways
                               .AddParameter("@TYPE_OF_SERVICE", DbType.Int32, TypeofService.HasValue ? TypeofService : (object)DBNull.Value) 
                               .AddParameter("@FIRST_AGENCY_ON_SCENE", DbType.Int32, firstAgencyOnScene.HasValue ? firstAgencyOnScene : (object)DBNull.Value))
                              .AsNonQuery() > 0;
-                return result;
             }
         }
 
@@ -138,7 +137,7 @@ namespace pelsaZo.Data.Gateways
         {
             using (new Framework.Tracer("SceneGateway-UpdateOtherEmsDetails"))
             {
-                var result = database.CreateCommand(GatewayQueriesResource.UpdateOtherEmsDetails)
+                return database.CreateCommand(GatewayQueriesResource.UpdateOtherEmsDetails)
                                                  .AddParameter("@SQL_PR_OTHER_EMS_ID", DbType.Int32, sqlId)
                                                  .AddParameter("@PRID", DbType.Int32, prid)
                                                  .AddParameter("@CODED", DbType.Int32, coded.HasValue ? coded : (object)DBNull.Value)
@@ -148,8 +147,6 @@ namespace pelsaZo.Data.Gateways
                                                  .AddParameter("@TYPE_OF_SERVICE", DbType.Int32, TypeofService.HasValue ? TypeofService : (object)DBNull.Value)
                                                  .AddParameter("@FIRST_AGENCY_ON_SCENE", DbType.Int32, firstAgencyOnScene.HasValue ? firstAgencyOnScene : (object)DBNull.Value)
                                                  .AsNonQuery() > 0;
-
-                return result;
             }
         }
 
@@ -160,11 +157,10 @@ namespace pelsaZo.Data.Gateways
         {
             using (new Framework.Tracer("SceneGateway-DeleteOtherEmsDetails"))
             { 
-                var result = database.CreateCommand(GatewayQueriesResource.DeleteOtherEmsDetails)
+                return database.CreateCommand(GatewayQueriesResource.DeleteOtherEmsDetails)
                                 .AddParameter("@PRID", DbType.Int32, prid)
                                 .AddParameter("@EVENT_ID", DbType.Int32, eventId)
                                 .AsNonQuery() > 0;
-                return result;
             }
         }
 

@@ -94,7 +94,7 @@ namespace pelsaZo.Framework.Messaging {
 				recipients.Add(messageType, new List<object>());
 			}
 
-			var l = recipients[messageType];
+			var entries = recipients[messageType];
 			// Each entry stores the filter and a weak reference to the recipient. Registering the
 			// same recipient and action twice adds two entries, so the action runs twice per
 			// message.
@@ -105,7 +105,7 @@ namespace pelsaZo.Framework.Messaging {
 				Token = null
 			};
 
-			l.Add(item);
+			entries.Add(item);
 
 			// Every registration also removes entries whose recipient has been collected, so the
 			// tables do not grow with dead handlers.
@@ -124,9 +124,9 @@ namespace pelsaZo.Framework.Messaging {
 
 			// The keys are copied first because keys may be removed from the dictionary inside the
 			// loop.
-			var buff = lists.Keys.ToArray();
-			for (int i = 0; i < buff.Length; i++) {
-				var key = buff[i];
+			var keys = lists.Keys.ToArray();
+			for (int i = 0; i < keys.Length; i++) {
+				var key = keys[i];
 				(from o in lists[key].Cast<IWeakActionAndToken>() where o != null select o).ToList()
 					.Where(r => !r.IsAlive).ToList().ForEach
 					(r => lists[key].Remove(r));

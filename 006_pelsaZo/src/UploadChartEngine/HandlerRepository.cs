@@ -324,7 +324,7 @@ namespace pelsaZo.UploadChartEngine
             catch (Exception ex)
             {
                 Log.Error("Close Chart has failed with an exception.", ex);
-                return new CloseChartResults { StatusCode = -1, ParseError = true };
+                return new CloseChartResults { StatusCode = CloseChartExecutionFailed, ParseError = true };
             }
             finally
             {

@@ -442,20 +442,20 @@ namespace pelsaZo.Application.ViewModels
 
         protected override void RegisterAttachedLookup()
         {
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_PROCEDURES, "CREWIDVALUE", LookupStringDeclarations.CREWID, ColumnStringDeclarations.ID);
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_PROCEDURES, "RESPONSEVALUE", LookupStringDeclarations.RESPONSE, ColumnStringDeclarations.RESPONSE);
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_PROCEDURES, "AUTHORIZATIONVALUE", LookupStringDeclarations.AUTHORIZATION, ColumnStringDeclarations.CONSULT_EVENTID);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_PROCEDURES, "CREWIDVALUE", LookupStringDeclarations.CREWID, ColumnStringDeclarations.ID);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_PROCEDURES, "RESPONSEVALUE", LookupStringDeclarations.RESPONSE, ColumnStringDeclarations.RESPONSE);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_PROCEDURES, "AUTHORIZATIONVALUE", LookupStringDeclarations.AUTHORIZATION, ColumnStringDeclarations.CONSULT_EVENTID);
             // The ventilator code is stored in the NEMSIS3 column of the procedure row.
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_PROCEDURES, "VENTCODEVALUE", LookupStringDeclarations.VENTPROCODE, ColumnStringDeclarations.NEMSIS3);
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_PROCEDURES, "ROLEPERFORMEDVALUE", LookupStringDeclarations.ROLEPERFORMED, ColumnStringDeclarations.ROLE_PERFORMED);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_PROCEDURES, "VENTCODEVALUE", LookupStringDeclarations.VENTPROCODE, ColumnStringDeclarations.NEMSIS3);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_PROCEDURES, "ROLEPERFORMEDVALUE", LookupStringDeclarations.ROLEPERFORMED, ColumnStringDeclarations.ROLE_PERFORMED);
 
-            AddPropertyForMultipleSelection((DynamicModelBase)Tables, TableStringDeclarations.PR_PROC_COMPLICATIONS, "COMPLICATIONSVALUE", LookupStringDeclarations.COMPLICATIONS, ColumnStringDeclarations.COMPLICATION);
-            AddPropertyForMultipleSelection((DynamicModelBase)Tables, TableStringDeclarations.PR_VENT_CHANGE_RATIONALE, "RATIONALEVALUE", LookupStringDeclarations.RATIONALE, ColumnStringDeclarations.ID);
+            AddPropertyForMultipleSelection(Tables, TableStringDeclarations.PR_PROC_COMPLICATIONS, "COMPLICATIONSVALUE", LookupStringDeclarations.COMPLICATIONS, ColumnStringDeclarations.COMPLICATION);
+            AddPropertyForMultipleSelection(Tables, TableStringDeclarations.PR_VENT_CHANGE_RATIONALE, "RATIONALEVALUE", LookupStringDeclarations.RATIONALE, ColumnStringDeclarations.ID);
 
             // ACTION is driven by this combo. Changing it fires OnActionChanged.
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_VENT, "VENTACTIONVALUE", "VENTACTION", ColumnStringDeclarations.ACTION);
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_VENT, "VENTMODEVALUE", LookupStringDeclarations.VENTMODE, ColumnStringDeclarations.VENT_MODE);
-            AddPropertyForComboBox((DynamicModelBase)Tables, TableStringDeclarations.PR_VENT, "BREATHTYPEVALUE", LookupStringDeclarations.BREATHTYPE, ColumnStringDeclarations.BREATH_TYPE);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_VENT, "VENTACTIONVALUE", "VENTACTION", ColumnStringDeclarations.ACTION);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_VENT, "VENTMODEVALUE", LookupStringDeclarations.VENTMODE, ColumnStringDeclarations.VENT_MODE);
+            AddPropertyForComboBox(Tables, TableStringDeclarations.PR_VENT, "BREATHTYPEVALUE", LookupStringDeclarations.BREATHTYPE, ColumnStringDeclarations.BREATH_TYPE);
         }
 
         private string GetComplicationDefaultValue()

@@ -13,7 +13,7 @@ namespace pelsaZo.Application.ViewModels
         string statusMessage;
         ICommand cancelCommand;
         int progressValue;
-        private bool isHideImage;
+        private bool isShowImage;
 
         public ChartUploadStatusViewModel(IChartUploadStatusView view)
             : base(view)
@@ -59,8 +59,8 @@ namespace pelsaZo.Application.ViewModels
         /// </summary>
         public bool IsShowImage
         {
-            get { return isHideImage; }
-            set { isHideImage = value; RaisePropertyChanged("IsShowImage"); }
+            get { return isShowImage; }
+            set { isShowImage = value; RaisePropertyChanged("IsShowImage"); }
         }
     }
 }

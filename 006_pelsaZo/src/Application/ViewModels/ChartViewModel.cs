@@ -201,7 +201,7 @@ namespace pelsaZo.Application.ViewModels
 
 		private bool _isShowEkgProgressBar;
 
-		private bool _isUploadEnabled;
+		private bool _isChartUploading;
 
 		public StateGateManager StateGateManager { get; set; }
 
@@ -1721,11 +1721,11 @@ namespace pelsaZo.Application.ViewModels
 		{
 			get
 			{
-				return _isUploadEnabled;
+				return _isChartUploading;
 			}
 			set
 			{
-				_isUploadEnabled = value;
+				_isChartUploading = value;
 				RaisePropertyChanged("IsChartUploading");
 			}
 		}

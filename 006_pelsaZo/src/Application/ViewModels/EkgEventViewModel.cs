@@ -17,7 +17,7 @@ namespace pelsaZo.Application.ViewModels
         /// <summary>
         /// An <see cref="ObservableCollection{EkgEventModel}"/>.
         /// </summary>
-        private ObservableCollection<EkgEventModel> _selectedEvent;
+        private ObservableCollection<EkgEventModel> _selectedEvents;
 
         /// <summary>
         /// An <see cref="string"/>.
@@ -61,20 +61,20 @@ namespace pelsaZo.Application.ViewModels
         }
 
         /// <summary>
-        /// Gets or sets the selectedEvent.
+        /// Gets or sets the selectedEvents.
         /// </summary>
         public ObservableCollection<EkgEventModel> SelectedEvents
         {
             get
             {
-                return this._selectedEvent;
+                return this._selectedEvents;
             }
 
             // Replaces the whole selection collection at once. Items added to the existing one
             // notify through the ObservableCollection.
             set
             {
-                this._selectedEvent = value;
+                this._selectedEvents = value;
                 this.RaisePropertyChanged("SelectedEvents");
             }
         }

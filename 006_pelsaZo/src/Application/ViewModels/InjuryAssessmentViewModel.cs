@@ -78,16 +78,16 @@ namespace pelsaZo.Application.ViewModels
         }
 
 
-        bool selectAll;
+        bool isSelected;
         public bool IsSelected
         {
             get
             {
-                return this.selectAll;
+                return this.isSelected;
             }
             set
             {
-                this.selectAll = value;
+                this.isSelected = value;
                 // The name comes from StringDeclarations.IsSelected. Bindings refresh only if that
                 // constant equals this property's name.
                 RaisePropertyChanged(StringDeclarations.IsSelected);

@@ -13,7 +13,7 @@ namespace pelsaZo.Application.ViewModels
         private ICommand importPatientInformationCommand;
         private FrequencyLookupViewModel frequencyLookup;
         private MedicalInfusionCalculatorViewModel medicalInfusionCalculator;
-        private  BroselowToolViewModel BroselowToob;
+        private  BroselowToolViewModel broselowTool;
         private string openCommandText;
         private MedicalReportViewModel medicalReport;
 
@@ -96,18 +96,17 @@ namespace pelsaZo.Application.ViewModels
             }
         }
         /// <summary>
-        /// The backing field name differs from the property name. The notification string uses the
-        /// property name "BroselowTool", which is what bindings see.
+        /// The notification string uses the property name "BroselowTool", which is what bindings see.
         /// </summary>
         public BroselowToolViewModel BroselowTool
         {
             get
             {
-                return BroselowToob;
+                return broselowTool;
             }
             set
             {
-                BroselowToob = value;
+                broselowTool = value;
                 RaisePropertyChanged("BroselowTool");
 
             }

@@ -293,8 +293,8 @@ namespace pelsaZo.Application.ViewModels
 			if (((Window)sender).WindowState == WindowState.Minimized && OptiMobileContext.Current.IsEKGMonitorReadyToUse)
 			{
 				decimal? currentPrid = EKGMonitorImport.Current?.CurrentPrid;
-				decimal pRID = ChartDetails.PRID;
-				if (currentPrid.GetValueOrDefault() == pRID && currentPrid.HasValue)
+				decimal chartPrid = ChartDetails.PRID;
+				if (currentPrid.GetValueOrDefault() == chartPrid && currentPrid.HasValue)
 				{
 					EKGMonitorImport.Current.StopListeningForImport();
 				}
@@ -415,9 +415,9 @@ namespace pelsaZo.Application.ViewModels
 					return;
 				}
 				decimal? currentPrid = EKGMonitorImport.Current?.CurrentPrid;
-				decimal pRID = ChartDetails.PRID;
+				decimal chartPrid = ChartDetails.PRID;
 				// Listening starts for this chart only when the monitor is not already on it.
-				if (!(currentPrid.GetValueOrDefault() == pRID && currentPrid.HasValue))
+				if (!(currentPrid.GetValueOrDefault() == chartPrid && currentPrid.HasValue))
 				{
 					EKGMonitorImport.Current.ListenForImport((int)ChartDetails.PRID);
 				}
@@ -1675,8 +1675,8 @@ namespace pelsaZo.Application.ViewModels
 			if (OptiMobileContext.Current.IsEKGMonitorReadyToUse)
 			{
 				decimal? currentPrid = EKGMonitorImport.Current?.CurrentPrid;
-				decimal pRID = ChartDetails.PRID;
-				if (currentPrid.GetValueOrDefault() == pRID && currentPrid.HasValue)
+				decimal chartPrid = ChartDetails.PRID;
+				if (currentPrid.GetValueOrDefault() == chartPrid && currentPrid.HasValue)
 				{
 					EKGMonitorImport.Current.StopListeningForImport();
 				}
@@ -1775,8 +1775,8 @@ namespace pelsaZo.Application.ViewModels
 					if (OptiMobileContext.Current.IsEKGMonitorReadyToUse)
 					{
 						decimal? currentPrid = EKGMonitorImport.Current?.CurrentPrid;
-						decimal pRID = ChartDetails.PRID;
-						if (currentPrid.GetValueOrDefault() == pRID && currentPrid.HasValue)
+						decimal chartPrid = ChartDetails.PRID;
+						if (currentPrid.GetValueOrDefault() == chartPrid && currentPrid.HasValue)
 						{
 							EKGMonitorImport.Current.StopListeningForImport();
 						}

@@ -20,7 +20,7 @@ using System.Timers;
 
 namespace pelsaZo.Presentation.UserControls
 {
-#if OLD_HUMANBODYPARTHELPER // older copy of HumanBodyPartHelper (HumanBodyPartHelper.cs + .2-.10 is built)
+#if OLD_HUMANBODYPARTHELPER // older copy of HumanBodyPartHelper (HumanBodyPartHelper.cs and its HumanBodyPartHelper.*.cs pieces are built)
     /// <summary>
     /// Lookup tables built once, on first use of the class. Both dictionaries are shared by all
     /// callers. The properties have no setter, but the dictionary contents can still be changed.

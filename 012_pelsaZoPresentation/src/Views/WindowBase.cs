@@ -194,7 +194,7 @@ namespace pelsaZo.Presentation.Views
             }
             else if ((sender as Window).Title.Equals("Toolbox") && Visibility == Visibility.Visible)
             {
-                //AW-4615-filter option in breeze mode must display toolbox with keyboard
+                //filter option in breeze mode must display toolbox with keyboard
                 if (OptiMobileContext.Current.KeyboardBehavior == ENMobileKeyboardBehavior.Behavior1)
                 {
                     //if focus behaviour is 1.0
@@ -558,7 +558,7 @@ namespace pelsaZo.Presentation.Views
                 }
                 else if (!isLostFocusRegistered)
                 {
-                    //AW-4546 to hide the keyboard when a textbox loses focus.
+                    //to hide the keyboard when a textbox loses focus.
                     //attaching LostFocus event to each textbox once for the application.
                     EventManager.RegisterClassHandler(typeof(TextBox), UIElement.LostFocusEvent, new RoutedEventHandler(TextBox_LostFocusAnyWindow));
                     isLostFocusRegistered = true;
@@ -752,7 +752,7 @@ namespace pelsaZo.Presentation.Views
         /// </summary>
         /// <param name="sender">Represents the object on which event is triggered</param>
         /// <param name="e">Contains the information about the event</param>
-        //AW-4546 to hide the keyboard when the textbox inside a window loses focus.
+        //to hide the keyboard when the textbox inside a window loses focus.
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)
         {
             // The hide runs through the dispatcher at Render priority and waits for it to finish.

@@ -20,7 +20,7 @@ namespace pelsaZo.Presentation.UserControls
         {
             // Only used as the value DP_INTRATHORACIC must hold for the extra back regions to
             // appear.
-            var pointerId = 1;
+            var expectedIntrathoracic = 1;
 
             #region Head & Neck
 
@@ -184,7 +184,7 @@ namespace pelsaZo.Presentation.UserControls
 
                 // The stored value is a decimal? compared with 1. A null value never equals 1, so
                 // these back regions appear only when the field is set to exactly 1.
-                if (Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC) == pointerId)
+                if (Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC) == expectedIntrathoracic)
                 {
                     // These three sit side by side on the back: 158 to 199.5, 198 to 218 and 214.5
                     // to 256, all running 150 to 195 down.

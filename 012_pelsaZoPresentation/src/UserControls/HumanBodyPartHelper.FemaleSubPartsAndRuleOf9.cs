@@ -20,7 +20,7 @@ namespace pelsaZo.Presentation.UserControls {
 		static void CreateSubBodyPartsForFemale(Image humanBody, List<Adorner> subBodyPartAdorners, bool isNemsis35) {
 			// Used only in the comparison with the intrathoracic datapoint below, so the value 1
 			// is what adds the posterior rib regions.
-			var count = 1;
+			var expectedIntrathoracic = 1;
 			Adorner adorner = CreateSubBodyPart(humanBody, HumanBodyPart.RUQ, new List<HumanBodyView>() { HumanBodyView.Anterior },
 				new Point(208, 214), new Size(45, 35));
 			subBodyPartAdorners.Add(adorner);
@@ -165,11 +165,11 @@ namespace pelsaZo.Presentation.UserControls {
 				// The datapoint table is read only on this branch, so a call with isNemsis35 false
 				// never touches it.
 				DynamicModel datapoints = Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS);
-				var darater = datapoints.GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC);
+				var intrathoracic = datapoints.GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC);
 
-				// A null datapoint never equals count, so these three posterior regions are added
-				// only when the stored value is exactly 1.
-				if (darater == count) {
+				// A null datapoint never equals expectedIntrathoracic, so these three posterior
+				// regions are added only when the stored value is exactly 1.
+				if (intrathoracic == expectedIntrathoracic) {
 					adorner = CreateSubBodyPart(humanBody, HumanBodyPart.RIB_POSTERIOR_LEFT, new List<HumanBodyView>() { HumanBodyView.Posterior },
 					new Point(198, 149), new Size(20, 45));
 					subBodyPartAdorners.Add(adorner);
@@ -209,10 +209,10 @@ namespace pelsaZo.Presentation.UserControls {
 			// arm slot, left-hand leg slot, right-hand leg slot. Each posterior branch swaps left
 			// and right, so every limb lands in the opposite screen slot when the body is seen
 			// from behind.
-			var selectionMap = HumanBodyPart.LEFTARM;
-			var selectionMap2 = HumanBodyPart.RIGHTARM;
-			var selectionMap3 = HumanBodyPart.LEFTLEG;
-			var selectionMap4 = HumanBodyPart.RIGHTLEG;
+			var leftArmSlot = HumanBodyPart.LEFTARM;
+			var rightArmSlot = HumanBodyPart.RIGHTARM;
+			var leftLegSlot = HumanBodyPart.LEFTLEG;
+			var rightLegSlot = HumanBodyPart.RIGHTLEG;
 			switch (bodyType) {
 				case HumanBodyType.Adult:
 					IAdorner adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.HEAD, 4.5, new Point(180.2, 47.5), new Size(57, 97.5));
@@ -244,10 +244,10 @@ namespace pelsaZo.Presentation.UserControls {
 						burntArea.BurnPercentage = 9;
 						adorners.Add(adorner);
 					} else {
-						selectionMap = HumanBodyPart.RIGHTARM;
-						selectionMap2 = HumanBodyPart.LEFTARM;
-						selectionMap3 = HumanBodyPart.RIGHTLEG;
-						selectionMap4 = HumanBodyPart.LEFTLEG;
+						leftArmSlot = HumanBodyPart.RIGHTARM;
+						rightArmSlot = HumanBodyPart.LEFTARM;
+						leftLegSlot = HumanBodyPart.RIGHTLEG;
+						rightLegSlot = HumanBodyPart.LEFTLEG;
 
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.BURNUPPERBACK, 9, new Point(158.3, 148.75), new Size(102, 123.5));
 						adorners.Add(adorner);
@@ -257,16 +257,16 @@ namespace pelsaZo.Presentation.UserControls {
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.BURNLOWERABDOMEN, 9, new Point(158.8, 272), new Size(98.5, 64));
 						adorners.Add(adorner);
 					}
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap, 4.5, new Point(58.3, 148.75), new Size(100, 200.5));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftArmSlot, 4.5, new Point(58.3, 148.75), new Size(100, 200.5));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap2, 4.5, new Point(260.8, 148.75), new Size(100, 200.5));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightArmSlot, 4.5, new Point(260.8, 148.75), new Size(100, 200.5));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap3, 9, new Point(153.8, 336.165), new Size(45.5, 230));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftLegSlot, 9, new Point(153.8, 336.165), new Size(45.5, 230));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap4, 9, new Point(213.8, 335.165), new Size(45.5, 230));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightLegSlot, 9, new Point(213.8, 335.165), new Size(45.5, 230));
 					adorners.Add(adorner);
 					break;
 				case HumanBodyType.Adolescent:
@@ -297,10 +297,10 @@ namespace pelsaZo.Presentation.UserControls {
 						burntArea.BurnPercentage = 9;
 						adorners.Add(adorner);
 					} else {
-						selectionMap = HumanBodyPart.RIGHTARM;
-						selectionMap2 = HumanBodyPart.LEFTARM;
-						selectionMap3 = HumanBodyPart.RIGHTLEG;
-						selectionMap4 = HumanBodyPart.LEFTLEG;
+						leftArmSlot = HumanBodyPart.RIGHTARM;
+						rightArmSlot = HumanBodyPart.LEFTARM;
+						leftLegSlot = HumanBodyPart.RIGHTLEG;
+						rightLegSlot = HumanBodyPart.LEFTLEG;
 
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.BURNUPPERBACK, 9, new Point(162.2, 159), new Size(94, 125));
 						adorners.Add(adorner);
@@ -308,16 +308,16 @@ namespace pelsaZo.Presentation.UserControls {
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.BURNLOWERABDOMEN, 9, new Point(156.2, 284), new Size(100, 52));
 						adorners.Add(adorner);
 					}
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap, 4.5, new Point(80.2, 159.5), new Size(80, 187));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftArmSlot, 4.5, new Point(80.2, 159.5), new Size(80, 187));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap2, 4.5, new Point(256.2, 159.5), new Size(80, 187));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightArmSlot, 4.5, new Point(256.2, 159.5), new Size(80, 187));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap3, 9, new Point(156.2, 336.11), new Size(45, 230));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftLegSlot, 9, new Point(156.2, 336.11), new Size(45, 230));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap4, 9, new Point(212.2, 336.11), new Size(45, 230));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightLegSlot, 9, new Point(212.2, 336.11), new Size(45, 230));
 					adorners.Add(adorner);
 					break;
 				case HumanBodyType.Child:
@@ -348,10 +348,10 @@ namespace pelsaZo.Presentation.UserControls {
 						burntArea.BurnPercentage = 9;
 						adorners.Add(adorner);
 					} else {
-						selectionMap = HumanBodyPart.RIGHTARM;
-						selectionMap2 = HumanBodyPart.LEFTARM;
-						selectionMap3 = HumanBodyPart.RIGHTLEG;
-						selectionMap4 = HumanBodyPart.LEFTLEG;
+						leftArmSlot = HumanBodyPart.RIGHTARM;
+						rightArmSlot = HumanBodyPart.LEFTARM;
+						leftLegSlot = HumanBodyPart.RIGHTLEG;
+						rightLegSlot = HumanBodyPart.LEFTLEG;
 
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.BURNUPPERBACK, 9, new Point(162.2, 160.5), new Size(93, 119));
 						adorners.Add(adorner);
@@ -359,16 +359,16 @@ namespace pelsaZo.Presentation.UserControls {
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.BURNLOWERABDOMEN, 9, new Point(158.2, 282), new Size(94, 50));
 						adorners.Add(adorner);
 					}
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap, 4.5, new Point(46.2, 160.5), new Size(115, 175));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftArmSlot, 4.5, new Point(46.2, 160.5), new Size(115, 175));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap2, 4.5, new Point(256.2, 160.5), new Size(115, 175));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightArmSlot, 4.5, new Point(256.2, 160.5), new Size(115, 175));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap3, 9, new Point(157.2, 332.11), new Size(42, 230));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftLegSlot, 9, new Point(157.2, 332.11), new Size(42, 230));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap4, 9, new Point(213.2, 332.11), new Size(42, 230));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightLegSlot, 9, new Point(213.2, 332.11), new Size(42, 230));
 					adorners.Add(adorner);
 					break;
 				case HumanBodyType.Infant:
@@ -401,26 +401,26 @@ namespace pelsaZo.Presentation.UserControls {
 						burntArea.BurnPercentage = 18;
 						adorners.Add(adorner);
 					} else {
-						selectionMap = HumanBodyPart.RIGHTARM;
-						selectionMap2 = HumanBodyPart.LEFTARM;
-						selectionMap3 = HumanBodyPart.RIGHTLEG;
-						selectionMap4 = HumanBodyPart.LEFTLEG;
+						leftArmSlot = HumanBodyPart.RIGHTARM;
+						rightArmSlot = HumanBodyPart.LEFTARM;
+						leftLegSlot = HumanBodyPart.RIGHTLEG;
+						rightLegSlot = HumanBodyPart.LEFTLEG;
 
 						// The posterior trunk carries 18 as one rectangle with the same bounds as
 						// the anterior polygon's box, 87 by 150 at (166.2, 235.5).
 						adorner = CreateBodyPartForRuleOf9(humanBody, anterior, HumanBodyPart.CHEST, 18, new Point(166.2, 235.5), new Size(87, 150));
 						adorners.Add(adorner);
 					}
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap, 4.5, new Point(62.2, 235.5), new Size(95, 110));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftArmSlot, 4.5, new Point(62.2, 235.5), new Size(95, 110));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap2, 4.5, new Point(258.2, 235.5), new Size(95, 110));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightArmSlot, 4.5, new Point(258.2, 235.5), new Size(95, 110));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap3, 6.75, new Point(152.2, 385), new Size(45, 152));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, leftLegSlot, 6.75, new Point(152.2, 385), new Size(45, 152));
 					adorners.Add(adorner);
 
-					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, selectionMap4, 6.75, new Point(215.2, 385), new Size(45, 152));
+					adorner = CreateBodyPartForRuleOf9(humanBody, anterior, rightLegSlot, 6.75, new Point(215.2, 385), new Size(45, 152));
 					adorners.Add(adorner);
 					break;
 			}

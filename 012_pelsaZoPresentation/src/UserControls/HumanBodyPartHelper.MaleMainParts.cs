@@ -23,38 +23,38 @@ namespace pelsaZo.Presentation.UserControls
             // x 110.2 and 262.2.
             if (isNemsis35)
             {
-                Adorner slide = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalLeftLowerArm,
+                Adorner mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalLeftLowerArm,
                     new List<HumanBodyView> { HumanBodyView.Front }, new Point(110.2, 180.11), new Size(40.0, 120.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalRightLowerArm,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalRightLowerArm,
                     new List<HumanBodyView> { HumanBodyView.Front }, new Point(262.2, 180.11), new Size(40.0, 120.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.InternalLeftLowerArm,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.InternalLeftLowerArm,
                     new List<HumanBodyView> { HumanBodyView.Back }, new Point(55, 303), new Size(55.0, 55.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.InternalRightLowerArm,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.InternalRightLowerArm,
                     new List<HumanBodyView> { HumanBodyView.Back }, new Point(307, 303), new Size(55.0, 55.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalLeftLowerLeg,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalLeftLowerLeg,
                     new List<HumanBodyView> { HumanBodyView.Front }, new Point(155.2, 330.11), new Size(48.0, 200.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalRightLowerLeg,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.ExternalRightLowerLeg,
                     new List<HumanBodyView> { HumanBodyView.Front }, new Point(210.2, 330.11), new Size(48.0, 200.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.InternalLeftLowerLeg,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.InternalLeftLowerLeg,
                     new List<HumanBodyView> { HumanBodyView.Back }, new Point(216, 524.11), new Size(40.0, 45.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
-                slide = CreateMainBodyPart(humanBody, HumanBodyPart.InternalRightLowerLeg,
+                mainBodyPartAdorners.Add(mainBodyPart);
+                mainBodyPart = CreateMainBodyPart(humanBody, HumanBodyPart.InternalRightLowerLeg,
                     new List<HumanBodyView> { HumanBodyView.Back }, new Point(162, 524.11), new Size(40.0, 45.0),
                     false);
-                mainBodyPartAdorners.Add(slide);
+                mainBodyPartAdorners.Add(mainBodyPart);
             }
 
             // The next five parts get position (0, 0) and size 0 by 0, so they are in the list but

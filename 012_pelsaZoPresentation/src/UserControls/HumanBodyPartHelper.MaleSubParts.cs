@@ -15,7 +15,7 @@ namespace pelsaZo.Presentation.UserControls
         /// </summary>
         private static void CreateSubBodyPartsForMale(Image humanBody, List<System.Windows.Documents.Adorner> subBodyPartAdorners, bool isNemsis35)
         {
-            int xpos = 1;
+            int expectedIntrathoracic = 1;
             // Front arms form a 2x2 grid. Columns are 160 to 208 and 208 to 256, and rows are 201
             // to 236 and 236 to 271.
             System.Windows.Documents.Adorner rectAdorner = CreateSubBodyPart(humanBody, HumanBodyPart.MaleRightArm, new List<HumanBodyView> { HumanBodyView.Frontal }, new Point(208, 201), new Size(48,35));
@@ -116,7 +116,7 @@ namespace pelsaZo.Presentation.UserControls
                 // The decimal? column is compared with int 1 via lifted equality. A null data
                 // point compares false, so the three back quadrants are only added when the stored
                 // value is exactly 1.
-                if (Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC) == xpos)
+                if (Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC) == expectedIntrathoracic)
                 {
                     // Sits at x 198 to 218, across the narrow back column at 199.5 to 214.5.
                     rectAdorner = CreateSubBodyPart(humanBody, HumanBodyPart.MaleBackAbdomen, new List<HumanBodyView> { HumanBodyView.Back }, new Point(198, 141), new Size(20, 45));

@@ -227,19 +227,19 @@ namespace pelsaZo.Presentation.UserControls
 
                 // This reads a chart value outside the method's parameters, so the result depends
                 // on the current data point row as well as isNemsis35.
-                var intraThoracicString = Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC);
+                var intraThoracic = Tables.GetValue<DynamicModel>(TableStringDeclarations.TB_DATAPOINTS).GetValue<decimal?>(ColumnStringDeclarations.DP_INTRATHORACIC);
                 // Boxed decimal equality ignores trailing zeros, so 1, 1.0 and 1.00 all match. A
                 // null column value, or any other number, leaves out the three regions below.
-                if (new decimal(1.0).Equals(intraThoracicString))
+                if (new decimal(1.0).Equals(intraThoracic))
                 {
                     //Adding left flank for Infant NEMSIS 3.5
-                    var leftFlank1 = CreateSubBodyPart(humanBody, HumanBodyPart.LeftInfantFlank, new List<HumanBodyView> { HumanBodyView.Posterior },
+                    var leftInfantFlank = CreateSubBodyPart(humanBody, HumanBodyPart.LeftInfantFlank, new List<HumanBodyView> { HumanBodyView.Posterior },
                                                        new Point(198.0, 235.5), new Size(20, 45));
-                    subBodyPartAdorners.Add(leftFlank1);
+                    subBodyPartAdorners.Add(leftInfantFlank);
                     //Adding right upper ileac region for Infant NEMSIS 3.5
-                    var rightFlank1 = CreateSubBodyPart(humanBody, HumanBodyPart.RightInfantUpperIliacRegion, new List<HumanBodyView> { HumanBodyView.Posterior },
+                    var rightUpperIliacRegion = CreateSubBodyPart(humanBody, HumanBodyPart.RightInfantUpperIliacRegion, new List<HumanBodyView> { HumanBodyView.Posterior },
                                                        new Point(158.0, 235.5), new Size(41.5, 45));
-                    subBodyPartAdorners.Add(rightFlank1);
+                    subBodyPartAdorners.Add(rightUpperIliacRegion);
 
                     //Adding left hand for Infant NEMSIS 3.5
                     var leftHand = CreateSubBodyPart(humanBody, HumanBodyPart.LeftHand, new List<HumanBodyView> { HumanBodyView.Posterior },

@@ -180,27 +180,27 @@ namespace pelsaZo.Presentation
             var processes = Process.GetProcessesByName(current.ProcessName);
             if (processes.Length > 1)
             {
-                var p = 0;
+                var otherIndex = 0;
                 // The order of GetProcessesByName is not fixed, so the code picks whichever of the
                 // first two entries is not this process. With three or more instances only that
                 // one is brought forward.
                 if (processes.FirstOrDefault().Id == current.Id)
                 {
-                    p = 1;
+                    otherIndex = 1;
                 }
                 else
                 {
-                    p = 0;
+                    otherIndex = 0;
                 }
                 // MainWindowHandle is IntPtr.Zero while the other process has no main window yet;
                 // the three user32 calls then have no window to act on, and this instance still
                 // exits.
-                bool isIconic = IsIconic(processes[p].MainWindowHandle);
+                bool isIconic = IsIconic(processes[otherIndex].MainWindowHandle);
                 if (isIconic)
                 {
-                    ShowWindowAsync(processes[p].MainWindowHandle, SW_RESTORE);
+                    ShowWindowAsync(processes[otherIndex].MainWindowHandle, SW_RESTORE);
                 }
-                SetForegroundWindow(processes[p].MainWindowHandle);
+                SetForegroundWindow(processes[otherIndex].MainWindowHandle);
                 // Returning here skips base.OnStartup, the handlers and the bootstrapper, so this
                 // instance never opens or changes the database.
                 System.Windows.Application.Current.Shutdown();

@@ -75,26 +75,26 @@ namespace pelsaZo.Presentation.Views
                     {
                         LogManager.GetLogger(LogType.FileLogger).Error(nameof(ERChatWindow_Closed), ex);
                     }
-                    // If the request failed, the response stays empty and nothing reaches lst, so
-                    // the local update is skipped but both refresh messages still go out.
-                    PatientRsp PR = JsonConvert.DeserializeObject<PatientRsp>(respRestAPISummarySearch);
-                    List<Patient> lst = new List<Patient>();
+                    // If the request failed, the response stays empty and nothing reaches patients,
+                    // so the local update is skipped but both refresh messages still go out.
+                    PatientRsp patientResponse = JsonConvert.DeserializeObject<PatientRsp>(respRestAPISummarySearch);
+                    List<Patient> patients = new List<Patient>();
 
-                    if (PR != null && PR.value != null)
+                    if (patientResponse != null && patientResponse.value != null)
                     {
-                        PR.value.ForEach(p =>
+                        patientResponse.value.ForEach(p =>
                         {
                             p.MessageCount = p.MessageCount;
                             p.UnreadMobileMessageCount = p.UnreadMobileMessageCount;
-                            lst.Add(p);
+                            patients.Add(p);
 
                         });
                     }
 
-                    if (lst.Count > 0)
+                    if (patients.Count > 0)
                     {
-                        int? unReadMsg = lst[0].UnreadMobileMessageCount;
-                        int? msgCount = lst[0].MessageCount;
+                        int? unReadMsg = patients[0].UnreadMobileMessageCount;
+                        int? msgCount = patients[0].MessageCount;
                         // The description has the form PRID|unread|total|, e.g. "123|2|5|". A null
                         // count becomes an empty field, as in "123||5|".
                         UpdateERChat("ERChat", PRID.ToSafeString() + "|" + unReadMsg + "|" + msgCount + "|", PRID.ToSafeString());
@@ -140,11 +140,11 @@ namespace pelsaZo.Presentation.Views
             {
                 long id = ((ERMobileChatModel)dataGrid.SelectedValue).ID;
                 txtViewMsg.Text = ((ERMobileChatModel)dataGrid.SelectedValue).Message;
-                var Ackdt = ((ERMobileChatModel)dataGrid.SelectedValue).AckDate;
+                var ackDate = ((ERMobileChatModel)dataGrid.SelectedValue).AckDate;
                 PRID = ((ERMobileChatModel)dataGrid.SelectedValue).PRID;
                 var MessageType = ((ERMobileChatModel)dataGrid.SelectedValue).MessageType;
 
-                if (model != null && string.IsNullOrEmpty(Ackdt))
+                if (model != null && string.IsNullOrEmpty(ackDate))
                 {
                     if (MessageType.Trim().ToUpper() == "FromHospToMobile".ToUpper() || MessageType.Trim().ToUpper() == "RoomAssignment".ToUpper())
                     {

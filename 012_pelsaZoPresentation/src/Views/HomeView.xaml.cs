@@ -35,9 +35,9 @@ namespace pelsaZo.Presentation.Views
             // Tag 0 means the close goes ahead and 1 means it was cancelled. It is set first so
             // every path leaves a value.
             this.Tag = 0;
-            var objT = this.DataContext as HomeViewModel;
+            var homeViewModel = this.DataContext as HomeViewModel;
             // Logging out closes without asking, and skips capture cleanup and sign-out here.
-            if (objT != null && objT.IsClickLogout)
+            if (homeViewModel != null && homeViewModel.IsClickLogout)
             {
                 e.Cancel = false;
                 return;
@@ -45,7 +45,7 @@ namespace pelsaZo.Presentation.Views
 
             Framework.Services.Interfaces.CustomDialogResult _customDialogResult;
             // From here on, DataContext must be a HomeViewModel.
-            if (objT.AskUserExit)
+            if (homeViewModel.AskUserExit)
             {
                 var confirmWin = new UserControls.MessageBoxWindow("Information", pelsaZo.Framework.Services.Interfaces.CustomDialogButton.YesNo, "Yes", "No", "Are you sure you want to close the application?", false, "", "", "", "");
             _customDialogResult = confirmWin.ShowMessageWindow();                          
@@ -77,9 +77,9 @@ namespace pelsaZo.Presentation.Views
                             System.IO.Directory.Delete(path);
                         }
 
-                    _userService.UpdateLoggedOutUser(objT.CurrentUser.UserId);
+                    _userService.UpdateLoggedOutUser(homeViewModel.CurrentUser.UserId);
                         // The null-conditional call makes a missing callback harmless.
-                        objT.UpdateDeviceStatus?.Invoke();
+                        homeViewModel.UpdateDeviceStatus?.Invoke();
                     }
                     catch (IOException)
                     {

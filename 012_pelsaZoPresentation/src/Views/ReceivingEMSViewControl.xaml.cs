@@ -35,10 +35,10 @@ namespace pelsaZo.Presentation.Views
             {
                 // Only the part before any dash is searched, so "12345-6789" looks up 12345.
                 var zipSplitdash = this.txtZip.Text.Trim().Split(new char[] { '-' });
-                var itms = FillLookupZip(zipSplitdash[0]);
+                var cityLookups = FillLookupZip(zipSplitdash[0]);
                 // The same list is also kept in the view model's lookups under
                 // ALLMULTICITYFROMTB_FIPS.
-                reviewModel.Lookups.SetValue<ObservableCollection<object>>("ALLMULTICITYFROMTB_FIPS", itms);
+                reviewModel.Lookups.SetValue<ObservableCollection<object>>("ALLMULTICITYFROMTB_FIPS", cityLookups);
                 RegularPopupWindow regularPopupWindow = new RegularPopupWindow();
                 var activeWindow = OptiMobileContext.Current.ActiveWindow;
                 // The popup is owned by the active window only while that window is active.
@@ -46,7 +46,7 @@ namespace pelsaZo.Presentation.Views
                 regularPopupWindow.Owner = activeWindow != null && activeWindow.IsActive ? activeWindow : null;
                 regularPopupWindow.DataContext = new PopupDataContext
                 {
-                    List = itms,
+                    List = cityLookups,
                     DisplayMember = "Display",
                     ValueMember = "Value",
                     Value = null,
@@ -75,12 +75,12 @@ namespace pelsaZo.Presentation.Views
             {
                 var result = OptiMobileContext.Current.TbfipsDataTable.Select().Where(r =>
                 {
-                    string z1 = r["ZIP_CODE"].ToSafeString().Replace("-", "");
+                    string lowZip = r["ZIP_CODE"].ToSafeString().Replace("-", "");
                     // ZIP_CODE_RANGE replaces the trailing digits of ZIP_CODE to form the upper
                     // bound. For example, ZIP_CODE 12300 with range 99 gives 12300 through 12399.
-                    string z2 = z1.Substring(0, z1.Length - r["ZIP_CODE_RANGE"].ToSafeString().Length) + r["ZIP_CODE_RANGE"].ToSafeString();
+                    string highZip = lowZip.Substring(0, lowZip.Length - r["ZIP_CODE_RANGE"].ToSafeString().Length) + r["ZIP_CODE_RANGE"].ToSafeString();
                     // A row without a positive ZIP_CODE_RANGE matches only its exact ZIP_CODE.
-                    return zipCode >= z1.GetDecimal() && zipCode <= (r["ZIP_CODE_RANGE"].GetDecimal() > decimal.Zero && r["ZIP_CODE_RANGE"].ToSafeString().Length > 0 ? z2.GetDecimal() : z1.GetDecimal());
+                    return zipCode >= lowZip.GetDecimal() && zipCode <= (r["ZIP_CODE_RANGE"].GetDecimal() > decimal.Zero && r["ZIP_CODE_RANGE"].ToSafeString().Length > 0 ? highZip.GetDecimal() : lowZip.GetDecimal());
                 }).ToArray();
                 if (result != null && result.Length > 0)
                 {

@@ -33,17 +33,17 @@ namespace pelsaZo.Presentation.Views
            ReferringReceivingViewModel reviewModel = this.DataContext as ReferringReceivingViewModel;
            if (reviewModel != null)
            {               
-                var itms = FillLookupZip(this.txtZip.Text.Trim());
+                var cityLookups = FillLookupZip(this.txtZip.Text.Trim());
                 // The same list is also kept in the lookups under ALLMULTICITYFROMTB_FIPSREC, a
                 // key separate from the EMS screen's.
-                reviewModel.Lookups.SetValue<ObservableCollection<object>>("ALLMULTICITYFROMTB_FIPSREC", itms);
+                reviewModel.Lookups.SetValue<ObservableCollection<object>>("ALLMULTICITYFROMTB_FIPSREC", cityLookups);
                 RegularPopupWindow regularPopupWindow = new RegularPopupWindow();
                 var activeWindow = OptiMobileContext.Current.ActiveWindow;
                 // The popup gets the active window as owner only if that window is active.
                 regularPopupWindow.Owner = activeWindow != null && activeWindow.IsActive ? activeWindow : null;
                 regularPopupWindow.DataContext = new PopupDataContext
                 {
-                    List = itms,
+                    List = cityLookups,
                     DisplayMember = "Display",
                     ValueMember = "Value",
                     Value = null,
@@ -74,14 +74,14 @@ namespace pelsaZo.Presentation.Views
             {
                 var result = OptiMobileContext.Current.TbfipsDataTable.Select().Where(r =>
                 {
-                    string z1 = r["ZIP_CODE"].ToSafeString().Replace("-", "");
+                    string lowZip = r["ZIP_CODE"].ToSafeString().Replace("-", "");
                     // The upper bound is ZIP_CODE with its last digits overwritten by
                     // ZIP_CODE_RANGE. For example, 45000 with range 250 covers 45000 through
                     // 45250.
-                    string z2 = z1.Substring(0, z1.Length - r["ZIP_CODE_RANGE"].ToSafeString().Length) + r["ZIP_CODE_RANGE"].ToSafeString();
+                    string highZip = lowZip.Substring(0, lowZip.Length - r["ZIP_CODE_RANGE"].ToSafeString().Length) + r["ZIP_CODE_RANGE"].ToSafeString();
                     // When ZIP_CODE_RANGE is empty or not positive, only the exact ZIP_CODE
                     // matches.
-                    return zipCode >= z1.GetDecimal() && zipCode <= (r["ZIP_CODE_RANGE"].GetDecimal() > decimal.Zero && r["ZIP_CODE_RANGE"].ToSafeString().Length > 0 ? z2.GetDecimal() : z1.GetDecimal());
+                    return zipCode >= lowZip.GetDecimal() && zipCode <= (r["ZIP_CODE_RANGE"].GetDecimal() > decimal.Zero && r["ZIP_CODE_RANGE"].ToSafeString().Length > 0 ? highZip.GetDecimal() : lowZip.GetDecimal());
                 }).ToArray();
                 if (result != null && result.Length > 0)
                 {

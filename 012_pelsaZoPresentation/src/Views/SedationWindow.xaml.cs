@@ -242,7 +242,7 @@ namespace pelsaZo.Presentation.Views
             // combo box that has one. The search then moves on to the next saved entry.
             foreach (var t in model.PrSedationScaleCollection)
             {
-                bool flag = false;
+                bool found = false;
                 foreach (var c in allCombobox)
                 {
                     for (int i = 0; i <= c.Items.Count - 1; i++)
@@ -254,11 +254,11 @@ namespace pelsaZo.Presentation.Views
                             c.SelectionChanged -= new SelectionChangedEventHandler(combobox_SelectionChanged);
                             c.SelectedIndex = i;
                             c.SelectionChanged += new SelectionChangedEventHandler(combobox_SelectionChanged);
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (flag) break;
+                    if (found) break;
                 }
 
 

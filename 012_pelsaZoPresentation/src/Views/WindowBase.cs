@@ -673,8 +673,8 @@ namespace pelsaZo.Presentation.Views
             // on 1920. A position not above 1 is clamped to 1.
             if(AssignedVirtualKeyboard.Width + xyPoint.X > SystemParameters.VirtualScreenWidth)
             {
-                double placementem = AssignedVirtualKeyboard.Width + xyPoint.X - SystemParameters.VirtualScreenWidth;
-                AssignedVirtualKeyboard.Left = xyPoint.X - placementem;
+                double overflow = AssignedVirtualKeyboard.Width + xyPoint.X - SystemParameters.VirtualScreenWidth;
+                AssignedVirtualKeyboard.Left = xyPoint.X - overflow;
             }
             else
             {
@@ -694,8 +694,8 @@ namespace pelsaZo.Presentation.Views
             // 900 gives Top 780.
             if (AssignedVirtualKeyboard.Height + xyPoint.Y > SystemParameters.VirtualScreenHeight)
             {
-                double placementem = AssignedVirtualKeyboard.Height + xyPoint.Y - SystemParameters.VirtualScreenHeight;
-                AssignedVirtualKeyboard.Top = xyPoint.Y - placementem;
+                double overflow = AssignedVirtualKeyboard.Height + xyPoint.Y - SystemParameters.VirtualScreenHeight;
+                AssignedVirtualKeyboard.Top = xyPoint.Y - overflow;
             }
             else
             {

@@ -2217,7 +2217,7 @@ namespace pelsaZo.Presentation.UserControls
                         // view. For example, first 4.5, second 9 and third 1 give a TBSA of 14.5.
                         burnVm.Assessment.TBSA = burnVm.Assessment.FirstDegree + burnVm.Assessment.SecondDegree + burnVm.Assessment.ThirdDegree;
                         BurntArea bodyArea = null;
-                        switch (((IAdorner)adorner).BodyPartId)
+                        switch (adorner.BodyPartId)
                         {
                             case HumanBodyPart.Head:
                                 bodyArea = GetBodyArea(BurntBodyArea.Torso);

@@ -189,12 +189,11 @@ namespace pelsaZo.Presentation.UserControls {
 		/// name is looked up by bodyPart.ToString(). Regions start hidden and flagged as sub-parts.
 		/// </summary>
 		static Adorner CreateSubBodyPart(Image humanBody, HumanBodyPart bodyPart, List<HumanBodyView> belongsTo, Point startLocation, Size size) {
-			var adorner = new RectangleAdorner(humanBody, bodyPart, belongsTo, startLocation, size) {
+			return new RectangleAdorner(humanBody, bodyPart, belongsTo, startLocation, size) {
 				BodyPartName = BodyPartNames[bodyPart.ToString()],
 				IsSubBodyPart = true,
 				Visibility = Visibility.Hidden
 			};
-			return adorner; // Return the created adorner
 		}
 		/// <summary>
 		/// Builds one view's burn regions for the given body type. A body type not listed falls

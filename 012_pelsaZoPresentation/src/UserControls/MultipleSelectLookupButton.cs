@@ -166,7 +166,7 @@ namespace pelsaZo.Presentation.UserControls
 
             var pMHXMedsAllergySearchViewObj = new PMHXMedsAllergySearchViewWindow();
             var messageBoxServiceObj = (IMessageBoxService)new MessageBoxService(new MessageBoxServiceView());
-            var pMHXMedsAllergySearchViewModelObj = new PMHXMedsAllergySearchViewModel((IPMHXMedsAllergySearchView)pMHXMedsAllergySearchViewObj);
+            var pMHXMedsAllergySearchViewModelObj = new PMHXMedsAllergySearchViewModel(pMHXMedsAllergySearchViewObj);
             var pMHXSearchControllerObj = new PMHXMedsAllergySearchController(
                 pMHXMedsAllergySearchViewModelObj,
                  lookupForSearch,

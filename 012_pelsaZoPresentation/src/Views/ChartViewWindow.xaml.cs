@@ -209,7 +209,7 @@ namespace pelsaZo.Presentation.Views
          var rootPanel = (DataContext as ChartViewModel).IsFullChart ? leftPanel.itmControlMain : leftPanel.itmControlSecond;
          // Descends through first children only. Each level must already have a child, because
          // GetChild throws on an empty level instead of returning null.
-         var child = VisualTreeHelper.GetChild((DependencyObject)rootPanel, 0);
+         var child = VisualTreeHelper.GetChild(rootPanel, 0);
          while (child != null && child.GetType() != typeof(Expander))
          {
             child = VisualTreeHelper.GetChild(child, 0);

@@ -33,8 +33,8 @@ namespace lorvaNix
         private string _f7;
         private string _f8;
         private string _procedure;
-        private string _s;
-        private string _u;
+        private string _success;
+        private string _attempts;
         private string _bpSource;
         private bool _selected;
         private string _eventID;
@@ -322,7 +322,7 @@ namespace lorvaNix
             {
                 success = success.Substring(0, 1);
             }
-            _s = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(success), (object)"0", (object)success));
+            _success = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(success), (object)"0", (object)success));
         }
 
         public void setAttempts(string attempts)
@@ -333,7 +333,7 @@ namespace lorvaNix
             {
                 attempts = "9";
             }
-            _u = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(attempts), (object)null, (object)attempts));
+            _attempts = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(attempts), (object)null, (object)attempts));
         }
 
         public void setSelected(bool selectF)
@@ -390,8 +390,8 @@ namespace lorvaNix
         /// <summary>
         /// Returns an empty string instead of null.
         /// </summary>
-        public string success { get { return _s ?? string.Empty; } }
-        public string attempts { get { return _u ?? string.Empty; } }
+        public string success { get { return _success ?? string.Empty; } }
+        public string attempts { get { return _attempts ?? string.Empty; } }
         public string vs_bp_source { get { return _bpSource; } }
 
         public bool selected { get { return _selected; } }

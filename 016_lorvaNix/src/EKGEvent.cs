@@ -202,7 +202,7 @@ namespace lorvaNix
         /// </summary>
         public void setEventID(string eid)
         {
-            _eventID = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(eid), (object)null, (object)eid));
+            _eventID = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(eid), null, eid));
         }
 
         public void setBP(string bps, string bpd, string bpm, string bpSource)
@@ -216,91 +216,91 @@ namespace lorvaNix
 
         public void setComment(string comment)
         {
-            _comment = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(comment), (object)null, (object)comment));
+            _comment = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(comment), null, comment));
         }
 
         public void setETCO2(string etco2)
         {
-            _etco2 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(etco2), (object)null, (object)etco2));
+            _etco2 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(etco2), null, etco2));
         }
 
         public void setField1(string field1)
         {
-            _f1 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field1), (object)null, (object)field1));
+            _f1 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field1), null, field1));
         }
 
         public void setField2(string field2)
         {
-            _f2 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field2), (object)null, (object)field2));
+            _f2 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field2), null, field2));
         }
 
         public void setField3(string field3)
         {
-            _f3 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field3), (object)null, (object)field3));
+            _f3 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field3), null, field3));
         }
 
         public void setField4(string field4)
         {
-            _f4 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field4), (object)null, (object)field4));
+            _f4 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field4), null, field4));
         }
 
         public void setField5(string field5)
         {
-            _f5 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field5), (object)null, (object)field5));
+            _f5 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field5), null, field5));
         }
 
         public void setField6(string field6)
         {
-            _f6 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field6), (object)null, (object)field6));
+            _f6 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field6), null, field6));
         }
 
         public void setField7(string field7)
         {
-            _f7 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field7), (object)null, (object)field7));
+            _f7 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field7), null, field7));
         }
 
         public void setField8(string field8)
         {
-            _f8 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field8), (object)null, (object)field8));
+            _f8 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(field8), null, field8));
         }
 
         public void setEKGImport(string importType)
         {
             // A blank import type turns into 0. A value that is not numeric throws from the
             // conversion.
-            _isEKGImport = Conversions.ToInteger(Interaction.IIf(string.IsNullOrWhiteSpace(importType), (object)null, (object)importType));
+            _isEKGImport = Conversions.ToInteger(Interaction.IIf(string.IsNullOrWhiteSpace(importType), null, importType));
         }
 
         public void setHR(string hr)
         {
-            _hr = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(hr), (object)null, (object)hr));
+            _hr = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(hr), null, hr));
         }
 
         public void setResp(string resp)
         {
-            _resp = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(resp), (object)null, (object)resp));
+            _resp = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(resp), null, resp));
         }
 
         public void setSAO2(string sao2)
         {
-            _sao2 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(sao2), (object)null, (object)sao2));
+            _sao2 = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(sao2), null, sao2));
         }
 
         public void setSPCO(string spco)
         {
-            _spco = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(spco), (object)null, (object)spco));
+            _spco = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(spco), null, spco));
         }
 
         public void setSPMET(string spmet)
         {
-            _spmet = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(spmet), (object)null, (object)spmet));
+            _spmet = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(spmet), null, spmet));
         }
 
         public void setTemp(string temp, string tempUnit, string tempMethod)
         {
-            _temp = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(temp), (object)null, (object)temp));
-            _tempDegree = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(tempUnit), (object)null, (object)tempUnit));
-            _tempMethod = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(tempMethod), (object)null, (object)tempMethod));
+            _temp = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(temp), null, temp));
+            _tempDegree = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(tempUnit), null, tempUnit));
+            _tempMethod = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(tempMethod), null, tempMethod));
         }
 
         public void setDT(DateTime dt)
@@ -310,7 +310,7 @@ namespace lorvaNix
 
         public void setProcedure(string procedure)
         {
-            _procedure = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(procedure), (object)null, (object)procedure));
+            _procedure = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(procedure), null, procedure));
         }
 
         /// <summary>
@@ -322,7 +322,7 @@ namespace lorvaNix
             {
                 success = success.Substring(0, 1);
             }
-            _success = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(success), (object)"0", (object)success));
+            _success = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(success), "0", success));
         }
 
         public void setAttempts(string attempts)
@@ -333,7 +333,7 @@ namespace lorvaNix
             {
                 attempts = "9";
             }
-            _attempts = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(attempts), (object)null, (object)attempts));
+            _attempts = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(attempts), null, attempts));
         }
 
         public void setSelected(bool selectF)
@@ -343,22 +343,22 @@ namespace lorvaNix
 
         public void setBPS(string bps)
         {
-            _bps = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bps), (object)null, (object)bps));
+            _bps = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bps), null, bps));
         }
 
         public void setBPD(string bpd)
         {
-            _bpd = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bpd), (object)null, (object)bpd));
+            _bpd = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bpd), null, bpd));
         }
 
         public void setBPM(string bpm)
         {
-            _bpm = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bpm), (object)null, (object)bpm));
+            _bpm = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bpm), null, bpm));
         }
 
         public void setBPMethod(string bpMethod)
         {
-            _bpSource = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bpMethod), (object)null, (object)bpMethod));
+            _bpSource = Conversions.ToString(Interaction.IIf(string.IsNullOrWhiteSpace(bpMethod), null, bpMethod));
         }
         #endregion
 

@@ -195,7 +195,7 @@ namespace meldaRel
         string GetLogoutTime(int userId);
 
         /// <summary>
-        /// Runs the conversion that some tables need to result in a proper XML document that might not match the XSD. See QA-325
+        /// Runs the conversion that some tables need to result in a proper XML document that might not match the XSD.
         /// </summary>
         /// <param name="localTables"></param>
         void SpecialCaseCorrectTable(DataSet localTables);

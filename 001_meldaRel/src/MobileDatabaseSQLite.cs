@@ -636,18 +636,18 @@ namespace meldaRel
         {
             DataTable syncInfo = new DataTable("MOBILEDB_EXPORT_INFO");
             
-            //[CMMSDEV-462] Filter results to only include successful updates (STATUS == 1)
+            //Filter results to only include successful updates (STATUS == 1)
             string sql = "select LAST_UPDATED, STATUS from MOBILEDB_EXPORT_INFO where STATUS = '1'";
             
             if (version != null)
             {
-                //[CMMSDEV-462] Filter results to only include updates with this version and successful updates (STATUS == 1)
+                //Filter results to only include updates with this version and successful updates (STATUS == 1)
                 sql = $"select LAST_UPDATED, STATUS from MOBILEDB_EXPORT_INFO where STATUS = '1' and VERSION = '{version}'";
             }
             
             DataAccessHelper.Fill(_connectionManager, sql, syncInfo);
             
-            //[CMMSDEV-462] filter this datatable only for "successful" updates (STATUS == 1)
+            //filter this datatable only for "successful" updates (STATUS == 1)
             var successfulRows = syncInfo.AsEnumerable().Where(r => r["STATUS"].ToString().Equals("1"));
 
             DateTime? lastUpdated = null;

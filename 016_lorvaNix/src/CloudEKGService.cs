@@ -55,8 +55,7 @@ namespace lorvaNix
                 // does not yield while the request runs.
                 if (response.Result.IsSuccessStatusCode)
                 {
-                    var result = JsonConvert.DeserializeObject<PageResult<EkgResponseRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
-                   return result;
+                    return JsonConvert.DeserializeObject<PageResult<EkgResponseRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
                 }
                 else
                     DisposeEkgWebClient();
@@ -90,8 +89,7 @@ namespace lorvaNix
                 var response = _ekgClient.GetAsync(uri);
                 if (response.Result.IsSuccessStatusCode)
                 {
-                    var result = JsonConvert.DeserializeObject<PageResult<EventRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
-                    return result;
+                    return JsonConvert.DeserializeObject<PageResult<EventRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
                 }
                 else
                     DisposeEkgWebClient();
@@ -115,8 +113,7 @@ namespace lorvaNix
                 var response = _ekgClient.GetAsync(eventuri);
                 if (response.Result.IsSuccessStatusCode)
                 {
-                    var result = JsonConvert.DeserializeObject<PageResult<EventRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
-                    return result;
+                    return JsonConvert.DeserializeObject<PageResult<EventRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
                 }
                 else
                     DisposeEkgWebClient();
@@ -144,8 +141,7 @@ namespace lorvaNix
                 var response = _ekgClient.GetAsync(uri);
                 if (response.Result.IsSuccessStatusCode)
                 {
-                    var result = JsonConvert.DeserializeObject<PageResult<ReportRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
-                    return result;
+                    return JsonConvert.DeserializeObject<PageResult<ReportRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
                 }
                 else
                     DisposeEkgWebClient();
@@ -177,8 +173,7 @@ namespace lorvaNix
                 var response = _ekgClient.GetAsync(uri);
                 if (response.Result.IsSuccessStatusCode)
                 {
-                    var result = JsonConvert.DeserializeObject<PageResult<ReportRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
-                    return result;
+                    return JsonConvert.DeserializeObject<PageResult<ReportRow>>(response.Result.Content.ReadAsStringAsync().ConfigureAwait(false).GetAwaiter().GetResult());
                 }
                 else
                     DisposeEkgWebClient();

@@ -451,7 +451,6 @@ namespace lorvaNix
         /// </summary>
         public object SetCurrentMonitor(Type monitorType)
         {
-            object setCurrentMonitorRet = default(object);
             foreach (Iekg monitorInterface in _monitorInterfaces)
             {
                 if (monitorInterface.GetType() == monitorType)
@@ -460,7 +459,7 @@ namespace lorvaNix
                     break;
                 }
             }
-            return setCurrentMonitorRet;
+            return null;
         }
 
         /// <summary>Set the given import instance to added similar tools in case they need Physio capabilities</summary>
@@ -473,7 +472,6 @@ namespace lorvaNix
             // The delay gives the installer time to write its uninstall entry when this runs on a
             // background thread right after an install. Without it, the registry lookups below can
             // miss the entry.
-            object addPhysioMonitorSupportRet = default(object);
             try
             {
                 // check to see if the monitor application is installed on this computer - first check the 32-bit
@@ -548,14 +546,13 @@ namespace lorvaNix
                 Exception ex = physioException;
                 throw new MonitorMissingSoftwareException("LIFENET Software Missing, please download and install.", @"http://downloads.example/windows/PCO_Viewer_Installer.exe");
             }
-            return addPhysioMonitorSupportRet;
+            return null;
 
         }
 
         /// <summary>Set the given import instance to added similar tools in case they need Zoll capabilities</summary>
         public object AddZollSupport()
         {
-            object RetVal = default(object);
             bool location32 = false;
             string registryKeyString32bit = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
             // The key is opened outside the try block, so failures here propagate to the caller. A
@@ -641,7 +638,7 @@ namespace lorvaNix
                 _monitorInterfaces.Add(new CloudEKG(this._configFile, this._ekgImportHour, "ZOLL"));
                 SetCurrentMonitor(typeof(ZollEKG));
             }
-            return RetVal;
+            return null;
         }
 
         /// <summary>Set the given import instance to added similar tools in case they need Philips capabilities</summary>
@@ -658,8 +655,7 @@ namespace lorvaNix
             _monitorInterfaces.Add(new PhilipsEKG(_configFile, "PhilipsEKGInterface.log", _importOptions));
             SetCurrentMonitor(typeof(PhilipsEKG));
 
-            object AddPhillipsSupportRet = default(object);
-            return AddPhillipsSupportRet;
+            return null;
         }
 
         /// <summary>Return the list of EKGCases for the EKG import.</summary>

@@ -33,9 +33,7 @@ namespace lorvaNix
         /// </summary>
         public EKGBinary getBinary(EKGCase c)
         {
-            EKGBinary EKGBinary = new EKGBinary();
-
-            return EKGBinary;
+            return new EKGBinary();
         }
 
         public List<EKGCase> getCases()
@@ -161,9 +159,7 @@ namespace lorvaNix
         /// </summary>
         public List<EKGEvent> getEvents(EKGCase c)
         {
-            List<EKGEvent> evts = new List<EKGEvent>();
-
-            return evts;
+            return new List<EKGEvent>();
         }
 
         /// <summary>
@@ -171,8 +167,7 @@ namespace lorvaNix
         /// </summary>
         public List<EKGReport> getReports(EKGCase c)
         {
-            List<EKGReport> Reports = new List<EKGReport>();
-            return Reports;
+            return new List<EKGReport>();
         }
 
         public List<EKGReport> getReportFiles(EKGCase c)

@@ -1177,7 +1177,6 @@ namespace lorvaNix
 
         private MonitorType determineMonitor()
         {
-            MonitorType monitorType;
             // The first three characters, for example "E:\", are taken as the drive root. A path
             // shorter than three characters throws here.
             string letter = ImportPath.Substring(0, 3);
@@ -1187,12 +1186,10 @@ namespace lorvaNix
                 // used; otherwise the code waits for that drive to be inserted.
                 if (Operators.CompareString(letter, drive.Name, false) == 0)
                 {
-                    monitorType = MonitorType.FileMon;
-                    return monitorType;
+                    return MonitorType.FileMon;
                 }
             }
-            monitorType = MonitorType.DriveMon;
-            return monitorType;
+            return MonitorType.DriveMon;
         }
 
         private void _driveDetector_DeviceArrived(object sender, DriveDetectorEventArgs e)

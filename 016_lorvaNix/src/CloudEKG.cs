@@ -137,14 +137,14 @@ namespace lorvaNix
                 while (totalCount > totalItems)
                 {
                     pageIndex++;
-                    var o = _cloudEKGService.GetEkg(Conversions.ToInteger(_serviceId), _serialNumber, pageIndex,
+                    var nextPage = _cloudEKGService.GetEkg(Conversions.ToInteger(_serviceId), _serialNumber, pageIndex,
                         PageSize, _vendor, _startDate, _endDate);
-                    if (Information.IsNothing(o.Result.RowCount) || o.Result.RowCount.Value == 0)
+                    if (Information.IsNothing(nextPage.Result.RowCount) || nextPage.Result.RowCount.Value == 0)
                     {
                         break;
                     }
-                    totalItems += o.Result.RowCount.Value;
-                    _ekgPotentialList.AddRange(o.Result.Rows);
+                    totalItems += nextPage.Result.RowCount.Value;
+                    _ekgPotentialList.AddRange(nextPage.Result.Rows);
                 }
             }
 

@@ -1232,11 +1232,11 @@ namespace lorvaNix
         /// </summary>
         private void lifeNetCom_StatusChanged(int h)
         {
-            int c = lifeNetCom.Count;
+            int linkCount = lifeNetCom.Count;
 
             try
             {
-                for (int i = 1; i <= c; i++)
+                for (int i = 1; i <= linkCount; i++)
                 {
                     string cc = "", info1 = "", info2 = "", info3 = "";
                     int status = 0;
@@ -1319,8 +1319,8 @@ namespace lorvaNix
                 {
                     Thread.Sleep(2000);
 
-                    int t = 1;
-                    for (t = 1; t <= 7; t++)
+                    int attempt = 1;
+                    for (attempt = 1; attempt <= 7; attempt++)
                     {
                         if (this.getCases().Count > 0)
                         {
@@ -1393,8 +1393,8 @@ namespace lorvaNix
             {
                 if (!String.IsNullOrWhiteSpace(_dest))
                 {
-                    var t = new DirectoryInfo(_dest);
-                    if (t.Exists) t.Delete(true);
+                    var destFolder = new DirectoryInfo(_dest);
+                    if (destFolder.Exists) destFolder.Delete(true);
                 }
             }
             catch (Exception e)

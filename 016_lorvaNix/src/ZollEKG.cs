@@ -423,18 +423,18 @@ namespace lorvaNix
                     {
                         // BluetoothTransfer is handled through SerialTransfer for the port, baud
                         // and Read settings.
-                        var tmp1 = TransferBT as SerialTransfer;
+                        var serialTransfer = TransferBT as SerialTransfer;
                         // int.Parse throws FormatException when the configured baud rate is not
                         // numeric.
-                        tmp1.Baud = int.Parse(Util.GetAppSetting(_configFile, "ZollBaudRate", "Baud Rate", "38400", false));
+                        serialTransfer.Baud = int.Parse(Util.GetAppSetting(_configFile, "ZollBaudRate", "Baud Rate", "38400", false));
                         // Remove(0,3) strips the first three characters, so "COM11" gives port 11.
                         // A setting that is not in "COMn" form throws.
-                        tmp1.Port = int.Parse(Util.GetAppSetting(_configFile, "ZollComPort", "Comm Port", "COM11", false).Remove(0,3));
+                        serialTransfer.Port = int.Parse(Util.GetAppSetting(_configFile, "ZollComPort", "Comm Port", "COM11", false).Remove(0,3));
                         MessageBox.Show("Place the monitor in upload mode, make the connection, then click OK", "Prepare Monitor", MessageBoxButtons.OK);
                         // All serial-style transfers write one image file, import.crd, which
                         // getIncidentFiles then splits into case files inside _dest2.
                         _destination = System.IO.Path.Combine(_destination, "import.crd");
-                        tmp1.Read(_destination);
+                        serialTransfer.Read(_destination);
 
                         var caseDownloadCompleteInvoke = caseDownloadCompleteEvent;
                         caseDownloadCompleteInvoke?.Invoke();
@@ -2058,8 +2058,8 @@ namespace lorvaNix
                     DataRow[] eventOptions = this.EventConfigOptions.Select("Event_Id = " + ((int)lanroRia.PreselectBPVitalsforImport).ToString());
                     if (eventOptions.Length > 0)
                     {
-                        int tmp = ((DataRow)eventOptions[0]).intValue("Event_Value", int.MinValue);
-                        _preselectBP = (bool?)(tmp == 0 ? false : true);
+                        int eventValue = eventOptions[0].intValue("Event_Value", int.MinValue);
+                        _preselectBP = (bool?)(eventValue == 0 ? false : true);
                     }
                 }
                 return _preselectBP.Value;

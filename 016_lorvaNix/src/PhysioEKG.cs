@@ -1324,8 +1324,7 @@ namespace lorvaNix
                     {
                         if (this.getCases().Count > 0)
                         {
-                            var read = true;
-                            if (read) break;
+                            break;
                         }
                         Thread.Sleep(2000);
                     }

@@ -1742,7 +1742,7 @@ namespace lorvaNix
         {
             // Read from the config file on each access. The value is compared exactly and with
             // case, so "WIFI", "Serial" and so on must match the setting's text.
-            get { return Util.GetAppSetting(_configFile, "ZollTransmitMethod", (string)null, false); }
+            get { return Util.GetAppSetting(_configFile, "ZollTransmitMethod", null, false); }
         }
 
         /// <summary>
@@ -1903,10 +1903,10 @@ namespace lorvaNix
             set
             {
                 if (__transferIRDA != null)
-                    ((IrdaTransferAed) __transferIRDA).Progress -= TransferProgress;
+                    __transferIRDA.Progress -= TransferProgress;
                 __transferIRDA = value;
                 if (__transferIRDA != null)
-                    ((IrdaTransferAed) __transferIRDA).Progress += TransferProgress;
+                    __transferIRDA.Progress += TransferProgress;
             }
         }
 
@@ -2542,7 +2542,7 @@ namespace lorvaNix
                 DataRow[] rows = EventConfigOptions.Select("Not EVENT_VALUE is Null And EVENT_VALUE = " + importType);
                 for (int i = 0; i <= rows.Length - 1; i++)
                 {
-                    switch (((DataRow)rows[i]).intValue("EVENT_ID", int.MinValue))
+                    switch (rows[i].intValue("EVENT_ID", int.MinValue))
                     {
                         case (int)lanroRia.PowerOn:
                             types.Add(EventType.PowerOn);
@@ -3322,7 +3322,7 @@ namespace lorvaNix
                 {
                     // A DBNull or non-numeric EVENT_ID throws here, and the whole method then
                     // returns null.
-                    switch ((int)Conversions.ToInteger(rows[i]["EVENT_ID"]))
+                    switch (Conversions.ToInteger(rows[i]["EVENT_ID"]))
                     {
                         case (int)lanroRia.PowerOn:
                             retTypes.Add(EventType.PowerOn);

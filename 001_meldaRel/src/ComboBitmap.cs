@@ -223,12 +223,12 @@ namespace meldaRel
 
         private Bitmap Crop(Bitmap bmp, int leftCorner, int topCorner, int width, int height)
         {
-            Bitmap bmp2;
+            Bitmap cropped;
             try
             {
                 
-                bmp2 = new Bitmap(width, height);
-                using (var g = Graphics.FromImage(bmp2))
+                cropped = new Bitmap(width, height);
+                using (var g = Graphics.FromImage(cropped))
                 {
                     g.Clear(Color.Transparent);
 
@@ -241,7 +241,7 @@ namespace meldaRel
                 // from the message.
                 throw new ComConfigurationException($@"OffSetX: {leftCorner}, OffsetY: {topCorner}, DesiredWidth: {width}, DesiredHeight: {height}, BMPWidth: {bmp.Width}, BMPHeight: {bmp.Height}" + " " + ex);
             }
-            return bmp2;
+            return cropped;
         }
 
         /// <summary>

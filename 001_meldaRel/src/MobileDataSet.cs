@@ -612,13 +612,13 @@ namespace meldaRel
                 if (!string.IsNullOrEmpty(secUnitValue))
                 {
 
-                    string[] Param = { "TB_NHTSA_CCDURUNITS", "ID", "NAME" };
-                    var ccValue = DoCTLookupQuery(secUnitValue, Param);
+                    string[] ccLookup = { "TB_NHTSA_CCDURUNITS", "ID", "NAME" };
+                    var ccValue = DoCTLookupQuery(secUnitValue, ccLookup);
                     if (!string.IsNullOrWhiteSpace(ccValue))
                     {
-                        string[] Param1 = { "TB_NHTSA_SECDURUNITS", "NAME", "ID" };
+                        string[] secLookup = { "TB_NHTSA_SECDURUNITS", "NAME", "ID" };
                         // Off the CTLookup Change
-                        var secValue = DoCTLookupQuery(ccValue, Param1);
+                        var secValue = DoCTLookupQuery(ccValue, secLookup);
 
                         if (!string.IsNullOrWhiteSpace(secValue))
                         {
@@ -953,10 +953,10 @@ namespace meldaRel
                 {
                     // Lookup is for multiple rows, must create quoted string of comma delimited search values
                     // Example  searchID = '345,102'
-                    string[] arrTemp = searchID.Split(',');
+                    string[] searchValues = searchID.Split(',');
                     // Each value is quoted for an IN list, so "345,102" becomes '345','102'. Only
                     // the first matching name is returned, from ExecuteScalar.
-                    string sqlValue = "'" + String.Join("','", arrTemp.Select(value => value.Replace("'", "''"))) + "'";
+                    string sqlValue = "'" + String.Join("','", searchValues.Select(value => value.Replace("'", "''"))) + "'";
                     sqlString = String.Format("select {0} FROM {1} WHERE {2} in ({3})", nameField, createTable, pkField, sqlValue);
                 }
                 else
@@ -967,11 +967,11 @@ namespace meldaRel
 
                 // Special case handling (Some code belongs outside the DAL level and are consider at the very least a hack on an exposed method)
                 sqlString = sqlString.Replace(nameField, nameField.Replace("+", "||"));
-                object obj = DataAccessHelper.ExecuteScalar(_connectionManager, sqlString);
+                object name = DataAccessHelper.ExecuteScalar(_connectionManager, sqlString);
 
-                if (obj != null)
+                if (name != null)
                 {
-                    result = obj.ToString();
+                    result = name.ToString();
                 }
             }
             catch (Exception ex)

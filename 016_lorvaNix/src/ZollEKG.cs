@@ -570,8 +570,8 @@ namespace lorvaNix
                                 {
                                     // A file that fails to split is logged and skipped, so one bad
                                     // file does not stop the others.
-                                    string[] tmp = getIncidentFiles(file, _dest2);
-                                    potentialCases.AddRange(tmp.ToList());
+                                    string[] caseFiles = getIncidentFiles(file, _dest2);
+                                    potentialCases.AddRange(caseFiles.ToList());
                                 }
                                 catch (Exception ex)
                                 {
@@ -801,10 +801,10 @@ namespace lorvaNix
             DirectoryInfo dInfo = new DirectoryInfo(srcFolder);
             if (dInfo.Exists)
             {
-                FileInfo[] fInfo = dInfo.GetFiles("*.json", System.IO.SearchOption.TopDirectoryOnly);
-                for (int i = 0; i < fInfo.Length; i++)
+                FileInfo[] jsonFiles = dInfo.GetFiles("*.json", System.IO.SearchOption.TopDirectoryOnly);
+                for (int i = 0; i < jsonFiles.Length; i++)
                 {
-                    FileInfo cFile = fInfo[i];
+                    FileInfo cFile = jsonFiles[i];
 
                     bool isZOLLFile = false;
                     using (System.IO.TextReader sr = new System.IO.StreamReader(cFile.FullName))
@@ -842,10 +842,10 @@ namespace lorvaNix
                     }
                 }
                 {
-                    FileInfo[] fInfo2 = dInfo.GetFiles("*.zol", System.IO.SearchOption.TopDirectoryOnly);
-                    for (int i = 0; i < fInfo2.Length; i++)
+                    FileInfo[] zolFiles = dInfo.GetFiles("*.zol", System.IO.SearchOption.TopDirectoryOnly);
+                    for (int i = 0; i < zolFiles.Length; i++)
                     {
-                        FileInfo cFile = fInfo2[i];
+                        FileInfo cFile = zolFiles[i];
 
                         try
                         {
@@ -862,10 +862,10 @@ namespace lorvaNix
                     }
 
                     {
-                        FileInfo[] fInfo3 = dInfo.GetFiles("*.tdp", System.IO.SearchOption.TopDirectoryOnly);
-                        for (int i = 0; i < fInfo3.Length; i++)
+                        FileInfo[] tdpFiles = dInfo.GetFiles("*.tdp", System.IO.SearchOption.TopDirectoryOnly);
+                        for (int i = 0; i < tdpFiles.Length; i++)
                         {
-                            FileInfo cFile = fInfo3[i];
+                            FileInfo cFile = tdpFiles[i];
 
                             try
                             {

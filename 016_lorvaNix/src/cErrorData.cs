@@ -155,7 +155,6 @@ namespace lorvaNix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -172,7 +171,6 @@ namespace lorvaNix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -186,7 +184,6 @@ namespace lorvaNix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e2 = ex;
                 ProjectData.ClearProjectError();
             }
         }
@@ -205,7 +202,6 @@ namespace lorvaNix
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception e2 = ex;
                 ProjectData.ClearProjectError();
             }
         }

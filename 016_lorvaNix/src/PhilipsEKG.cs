@@ -1404,7 +1404,7 @@ namespace lorvaNix
 
 
                 vt.setBP(EncodeValue(trendValue.Nbps, trendValue.NbpsStatus),
-                    EncodeValue(trendValue.Nbpd, trendValue.NbpdStatus), EncodeValue(trendValue.Nbpm, trendValue.NbpmStatus), "3155");
+                    EncodeValue(trendValue.Nbpd, trendValue.NbpdStatus), EncodeValue(trendValue.Nbpm, trendValue.NbpmStatus), ((int)SystemCodes.BP_Method.AutoCuff).ToString());
 
                 // When the ECG heart rate is not available it falls back to the pulse value;
                 // setHR keeps an empty reading as null.
@@ -1681,7 +1681,7 @@ namespace lorvaNix
                             // The source code stored with each BP reading depends on the BP source
                             // reported by the device, and -10 is used when the source is not
                             // listed.
-                            dr[5] = 3150;
+                            dr[5] = (int)SystemCodes.BP_Method.ArtLine;
                             break;
                         }
 
@@ -1691,7 +1691,7 @@ namespace lorvaNix
                             dr[2] = bpEvent.Systolic.DecimalValue;
                             dr[3] = bpEvent.Diastolic.DecimalValue;
                             dr[4] = bpEvent.Mean.DecimalValue;
-                            dr[5] = 3155;
+                            dr[5] = (int)SystemCodes.BP_Method.AutoCuff;
                             break;
                         }
 

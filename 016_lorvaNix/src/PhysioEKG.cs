@@ -536,17 +536,17 @@ namespace lorvaNix
                             // in the event marks the BP method as NIBP.
                             case VitalsType.Value_Vitals_NIBP_Systolic:
                                 evt.setBPS(StringType.FromObject(v.Value));
-                                evt.setBPMethod("3155"); //NIBP
+                                evt.setBPMethod(((int)SystemCodes.BP_Method.AutoCuff).ToString()); //NIBP
                                 break;
 
                             case VitalsType.Value_Vitals_NIBP_Mean:
                                 evt.setBPM(StringType.FromObject(v.Value));
-                                evt.setBPMethod("3155"); //NIBP
+                                evt.setBPMethod(((int)SystemCodes.BP_Method.AutoCuff).ToString()); //NIBP
                                 break;
 
                             case VitalsType.Value_Vitals_NIBP_Diastolic:
                                 evt.setBPD(StringType.FromObject(v.Value));
-                                evt.setBPMethod("3155"); //NIBP
+                                evt.setBPMethod(((int)SystemCodes.BP_Method.AutoCuff).ToString()); //NIBP
                                 break;
 
                             case VitalsType.Value_Vitals_NIBP_PulseRate:
@@ -563,7 +563,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPM(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP1 && string.IsNullOrWhiteSpace(evt.bpm))
                                 {
@@ -576,7 +576,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPD(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP1 && string.IsNullOrWhiteSpace(evt.bpd))
                                 {
@@ -589,7 +589,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPS(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP1 && string.IsNullOrWhiteSpace(evt.bps))
                                 {
@@ -609,7 +609,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPM(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP2 && string.IsNullOrWhiteSpace(evt.bpm))
                                 {
@@ -622,7 +622,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPD(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP2 && string.IsNullOrWhiteSpace(evt.bpd))
                                 {
@@ -635,7 +635,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPS(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP2 && string.IsNullOrWhiteSpace(evt.bps))
                                 {

@@ -214,7 +214,7 @@ namespace meldaRel
                 var result = client.FillLocalSqliteSchemaByVersion(deviceID, sourceVersion);
 
                 //sometimes token gets expired we need to generate new one.
-                if (result.StatusCode == 401)
+                if (result.StatusCode == (int)System.Net.HttpStatusCode.Unauthorized)
                 {
                     // The new token is cached and sent by a new client, whose header carries it.
                     TokenData = GenerateNewToken();

@@ -1201,11 +1201,11 @@ namespace lorvaNix
                         //load file
                         byte[] contents = File.ReadAllBytes(filePath);
 
-                        EKGBinary b = new EKGBinary();
-                        b.setContents(contents);
-                        b.setDisplayName("Physio Control CaseView File");
-                        b.setFileName(Path.GetFileName(filePath));
-                        return b;
+                        EKGBinary binary = new EKGBinary();
+                        binary.setContents(contents);
+                        binary.setDisplayName("Physio Control CaseView File");
+                        binary.setFileName(Path.GetFileName(filePath));
+                        return binary;
                     }
                         return null;
 
@@ -1219,8 +1219,8 @@ namespace lorvaNix
             {
                 // The whole case temp folder is deleted on every exit path, including PNGs kept by
                 // getReportFiles for the same _dest.
-                var dl = new DirectoryInfo(_dest);
-                if(dl.Exists) dl.Delete(true);
+                var destFolder = new DirectoryInfo(_dest);
+                if(destFolder.Exists) destFolder.Delete(true);
             }
             
         }

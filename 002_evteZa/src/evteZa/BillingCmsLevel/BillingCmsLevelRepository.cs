@@ -30,7 +30,7 @@ namespace evteZa.BillingCmsLevel
                 // value and come back empty.
                 var serviceId = GetChartServiceId(prid);
 
-                var chart = new CmsServiceChart
+                return new CmsServiceChart
                 {
                     AlsCrews = GetAlsCrew(serviceId, prid),
                     AlsResponse = GetAlsResponseCode(GetChartResponseCodeId(prid)),
@@ -46,7 +46,6 @@ namespace evteZa.BillingCmsLevel
                     Units = GetUnitTypeRecord(prid),
                     Als2Meds = GetAls2Meds(prid),
                 };
-                return chart;
             }
             catch (Exception e)
             {
@@ -102,9 +101,7 @@ namespace evteZa.BillingCmsLevel
 
             try
             {
-                var data = GetDataTable(query);
-
-                return data;
+                return GetDataTable(query);
             }
             catch (Exception e)
             {
@@ -122,8 +119,8 @@ namespace evteZa.BillingCmsLevel
             var ds = new DataSet();
             try
             {
-                var dbCommand = _connectionManager.CreateDataAdapter(sql, _connectionManager);
-                dbCommand.Fill(ds);
+                var dataAdapter = _connectionManager.CreateDataAdapter(sql, _connectionManager);
+                dataAdapter.Fill(ds);
             }
             finally
             {

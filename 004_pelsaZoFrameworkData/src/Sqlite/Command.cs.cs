@@ -33,8 +33,8 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <returns>The command</returns>
         public ICommand AddParameter(string parameterName, DbType dbType)
         {
-            var prop = DataAccessHelper.BuildSqliteParameter(parameterName, dbType);
-            Parameters.Add(prop);
+            var parameter = DataAccessHelper.BuildSqliteParameter(parameterName, dbType);
+            Parameters.Add(parameter);
 
             return this;
         }
@@ -47,8 +47,8 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <returns>The command</returns>
         public ICommand AddParameter(string parameterName, DbType dbType, int size, bool isNullable)
         {
-            var prop = DataAccessHelper.BuildSqliteParameter(parameterName, dbType, size, isNullable);
-            Parameters.Add(prop);
+            var parameter = DataAccessHelper.BuildSqliteParameter(parameterName, dbType, size, isNullable);
+            Parameters.Add(parameter);
 
             return this;
         }
@@ -62,8 +62,8 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <returns>The command</returns>
         public ICommand AddParameter(string parameterName, DbType dbType, object value)
         {
-            var prop = DataAccessHelper.BuildSqliteParameter(parameterName, dbType, value);
-            Parameters.Add(prop);
+            var parameter = DataAccessHelper.BuildSqliteParameter(parameterName, dbType, value);
+            Parameters.Add(parameter);
 
             return this;
         }
@@ -76,9 +76,9 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <returns>The command</returns>
         public ICommand AddParameter(string parameterName, object value)
         {
-            var prop =
+            var parameter =
                 DataAccessHelper.BuildSqliteParameter(parameterName, DbType.String, value);
-            Parameters.Add(prop);
+            Parameters.Add(parameter);
 
             return this;
         }
@@ -93,8 +93,8 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <returns>The command</returns>
         public ICommand AddParameter(string parameterName, DbType dbType, bool isNullable, object value)
         {
-            var prop = DataAccessHelper.BuildSqliteParameter(parameterName, dbType, isNullable, value);
-            Parameters.Add(prop);
+            var parameter = DataAccessHelper.BuildSqliteParameter(parameterName, dbType, isNullable, value);
+            Parameters.Add(parameter);
 
             return this;
         }
@@ -110,9 +110,9 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <returns>The command</returns>
         public ICommand AddParameter(string parameterName, DbType dbType, int size, bool isNullable, object value)
         {
-            var prop =
+            var parameter =
                 DataAccessHelper.BuildSqliteParameter(parameterName, dbType, size, isNullable, value);
-            Parameters.Add(prop);
+            Parameters.Add(parameter);
 
             return this;
         }
@@ -144,10 +144,7 @@ namespace pelsaZo.Framework.Data.Sqlite
         {
             // Returns null both when no parameter has that name and when the parameter's value is
             // null.
-            var param =  Parameters.Where(p => p.ParameterName == parameterName).Select(p => p.Value).FirstOrDefault();
-
-            return param;
-            
+            return Parameters.Where(p => p.ParameterName == parameterName).Select(p => p.Value).FirstOrDefault();
         }
 
         public T AsScalar<T>()
@@ -282,11 +279,11 @@ namespace pelsaZo.Framework.Data.Sqlite
         /// <summary>
         /// This adds '' to the query for extra table columns
         /// </summary>
-        private string ConvertToQuery(IEnumerable<GetColumns> dt, string query)
+        private string ConvertToQuery(IEnumerable<GetColumns> extraColumns, string query)
         {
             // Each extra column puts ,'' before the last ')'. With two extra columns, "VALUES
             // (@a)" becomes "VALUES (@a,'','')".
-            foreach (var column in dt)
+            foreach (var column in extraColumns)
             {
                 // use lastIndexOf to get the index of ')'. This indicates the end of the columns declaration
                 var columnEndIndex = query.LastIndexOf(")");

@@ -186,27 +186,27 @@ namespace pelsaZo.Framework.Data.Sqlite
 
         private static string GetTableName(string commandText)
         {
-            var values = string.Empty;
+            var tableName = string.Empty;
 
             // Checked in this order, so any text that contains "INSERT" anywhere, even inside a
             // value or column name, is treated as an insert.
             if (commandText.ToUpper().Contains("INSERT"))
             {
                 // For "INSERT INTO T ...", word 2 is T. Words are separated by any whitespace.
-                values = GetWord(commandText, 2);
+                tableName = GetWord(commandText, 2);
             }
             else if (commandText.ToUpper().Contains("UPDATE"))
             {
-                values = GetWord(commandText, 1);
+                tableName = GetWord(commandText, 1);
             }
             else
             {
                 // Covers DELETE FROM T and SELECT x FROM T. A SELECT with more than one column
                 // word gives a different word here.
-                values = GetWord(commandText, 2);
+                tableName = GetWord(commandText, 2);
             }
 
-            return values;
+            return tableName;
 
         }
 

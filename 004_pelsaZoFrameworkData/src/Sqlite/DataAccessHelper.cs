@@ -260,7 +260,6 @@ namespace pelsaZo.Framework.Data.Sqlite
             {
                 try
                 {
-                    DataSet tableResult = new DataSet();
                     // Without a table name the adapter fills the default-named table of the
                     // DataSet, which it creates when absent.
                     count = adapter.Fill(dataSet);
@@ -307,7 +306,6 @@ namespace pelsaZo.Framework.Data.Sqlite
             {
                 try
                 {
-                    DataSet tableResult = new DataSet();
                     // Fills or creates the table with this name, which lets several queries fill
                     // separately named tables in one DataSet.
                     return adapter.Fill(dataSet, tableName);

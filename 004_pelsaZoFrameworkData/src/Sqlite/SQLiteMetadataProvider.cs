@@ -98,7 +98,7 @@ namespace pelsaZo.Framework.Data.Sqlite
         {
             // This is only a required out target for TryParse; the value is parsed a second time
             // below.
-            var   temp = 0;
+            var   parsedSize = 0;
             database.CreateCommand(ColumnSql).AsResult(d =>
             {
                 string tableName = d.GetString(0);
@@ -106,7 +106,7 @@ namespace pelsaZo.Framework.Data.Sqlite
                 {
                     ColumnName = d.GetString(1),
                     DataType = d.GetString(2),
-                    Size = d.IsDBNull(3) == true ? null : !int.TryParse(d.GetString(3), out temp) == true ? null : (int?) int.Parse(d.GetString(3)),
+                    Size = d.IsDBNull(3) == true ? null : !int.TryParse(d.GetString(3), out parsedSize) == true ? null : (int?) int.Parse(d.GetString(3)),
                     OrdinalPosition = d.GetInt32(4),
                     IsNullable = d.GetInt32(5) == 0,
                     IsIdentity = d.GetInt32(6) == 1

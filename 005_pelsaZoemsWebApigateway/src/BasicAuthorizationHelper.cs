@@ -16,8 +16,7 @@ namespace pelsaZo.emsWebApi.gateway
             {
                 data = Encoding.UTF8.GetBytes(string.Format("{0}:user password", userCredentials.UserId));
             }
-            string returnValue = Convert.ToBase64String(data);
-            return returnValue;
+            return Convert.ToBase64String(data);
         }
     }
 }

@@ -22,13 +22,13 @@ namespace pelsaZo.emsWebApi.gateway
         {
             // With no check handler, the result is null, which counts as allowed. Only an explicit
             // false throws.
-            bool? authorizationAllowed = (bool?)OnBasicAuthorizationRequired?.Invoke(this._userCredentials);
+            bool? authorizationAllowed = OnBasicAuthorizationRequired?.Invoke(this._userCredentials);
             if (authorizationAllowed.HasValue && !authorizationAllowed.Value)
             {
                 throw new Exception("User cancelled authentication.");
             }
             // With no create handler, this returns a null header.
-            return (string)OnCreateAuthorization?.Invoke(this._userCredentials);
+            return OnCreateAuthorization?.Invoke(this._userCredentials);
         }
 
         /// <summary>

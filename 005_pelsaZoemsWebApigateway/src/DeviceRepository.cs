@@ -50,16 +50,16 @@ namespace pelsaZo.emsWebApi.gateway
             _uriBuilder.Path = string.Format("api/V1/Device/{0}/Status", request.ServiceId);
             // Parsing an empty string gives an empty collection whose ToString emits URL-encoded
             // name=value pairs joined by '&'.
-            NameValueCollection _queryParameters = HttpUtility.ParseQueryString(string.Empty);
-            _queryParameters.Add("deviceId", request.DeviceId);
-            _queryParameters.Add("serviceId", request.ServiceId.ToString());
-            _queryParameters.Add("version", request.Version);
-            _queryParameters.Add("userId", request.UserID.ToString());
-            _queryParameters.Add("numCharts", request.NumCharts.ToString());
-            _queryParameters.Add("OS", request.OS);
-            _queryParameters.Add("lastLoginTime", request.LastLoginTime);
-            _queryParameters.Add("lastLogoutTime", request.LastLogoutTime);
-            _uriBuilder.Query = _queryParameters.ToString();
+            NameValueCollection queryParameters = HttpUtility.ParseQueryString(string.Empty);
+            queryParameters.Add("deviceId", request.DeviceId);
+            queryParameters.Add("serviceId", request.ServiceId.ToString());
+            queryParameters.Add("version", request.Version);
+            queryParameters.Add("userId", request.UserID.ToString());
+            queryParameters.Add("numCharts", request.NumCharts.ToString());
+            queryParameters.Add("OS", request.OS);
+            queryParameters.Add("lastLoginTime", request.LastLoginTime);
+            queryParameters.Add("lastLogoutTime", request.LastLogoutTime);
+            _uriBuilder.Query = queryParameters.ToString();
             // Uses a 60-second timeout, and the returned body is discarded.
             _sendHttpRequest.SendGet<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization, 60);
         }

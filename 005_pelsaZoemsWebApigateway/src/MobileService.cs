@@ -10,12 +10,9 @@ namespace pelsaZo.emsWebApi.gateway
     public class MobileService : IMobileService, IDisposable
     {
         #region constructors
-        /// <summary>
-        /// The parameter name is kept as is; it receives the mobile repository.
-        /// </summary>
-        public MobileService(IMobileRepository deviceRepository, IBasicAuthorizationService basicAuthorizationService)
+        public MobileService(IMobileRepository mobileRepository, IBasicAuthorizationService basicAuthorizationService)
         {
-            this._mobileRepository = deviceRepository ?? throw new System.ArgumentNullException(nameof(deviceRepository));
+            this._mobileRepository = mobileRepository ?? throw new System.ArgumentNullException(nameof(mobileRepository));
             this._basicAuthorizationService = basicAuthorizationService ?? throw new System.ArgumentNullException(nameof(basicAuthorizationService));
         }
         #endregion

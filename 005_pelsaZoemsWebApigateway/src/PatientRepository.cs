@@ -49,49 +49,49 @@ namespace pelsaZo.emsWebApi.gateway
         public GenericReturnType GetPatientDetails2(GetPatientDetails2Request request)
         {
             _uriBuilder.Path = string.Format("api/V1/Patient/{0}", request.ServiceId);
-            NameValueCollection _queryParameters = HttpUtility.ParseQueryString(string.Empty);
-            _queryParameters.Add("deviceId", request.DeviceId);
+            NameValueCollection queryParameters = HttpUtility.ParseQueryString(string.Empty);
+            queryParameters.Add("deviceId", request.DeviceId);
 
             if (!string.IsNullOrWhiteSpace(request.LastName))
             {
-                _queryParameters.Add("lastName", request.LastName);
+                queryParameters.Add("lastName", request.LastName);
             }
             if (!string.IsNullOrWhiteSpace(request.FirstName))
             {
-                _queryParameters.Add("firstName", request.FirstName);
+                queryParameters.Add("firstName", request.FirstName);
             }
             // DOB is sent in whatever form its own ToString produces.
             if (request.DOB != null)
             {
-                _queryParameters.Add("dob", request.DOB.ToString());
+                queryParameters.Add("dob", request.DOB.ToString());
             }
             if (!string.IsNullOrWhiteSpace(request.SSN))
             {
                 // The SSN is sent in the query string under the name socialSecurityNumber.
-                _queryParameters.Add("socialSecurityNumber", request.SSN);
+                queryParameters.Add("socialSecurityNumber", request.SSN);
             }
 
-            _uriBuilder.Query = _queryParameters.ToString();
+            _uriBuilder.Query = queryParameters.ToString();
             return _sendHttpRequest.SendGet<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization, 60);
         }
 
         public GenericReturnType GetPatientInfo2(GetPatientInfo2Request request)
         {
             _uriBuilder.Path = string.Format("api/V1/Patient/{0}/Info/{1}", request.ServiceId, request.PatientId);
-            NameValueCollection _queryParameters = HttpUtility.ParseQueryString(string.Empty);
-            _queryParameters.Add("deviceId", request.DeviceId);
-            _uriBuilder.Query = _queryParameters.ToString();
+            NameValueCollection queryParameters = HttpUtility.ParseQueryString(string.Empty);
+            queryParameters.Add("deviceId", request.DeviceId);
+            _uriBuilder.Query = queryParameters.ToString();
             return _sendHttpRequest.SendGet<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization, 60);
         }
 
         public GenericReturnType GetPatientDataSet2(GetPatientDataSet2Request request)
         {
             _uriBuilder.Path = string.Format("api/V1/Patient/{0}/Info/{1}/Data", request.ServiceId, request.PatientId);
-            NameValueCollection _queryParameters = HttpUtility.ParseQueryString(string.Empty);
-            _queryParameters.Add("userId", request.UserId.ToString());
-            _queryParameters.Add("deviceId", request.DeviceId);
-            _queryParameters.Add("DLLVersion", request.DLLVersion);
-            _uriBuilder.Query = _queryParameters.ToString();
+            NameValueCollection queryParameters = HttpUtility.ParseQueryString(string.Empty);
+            queryParameters.Add("userId", request.UserId.ToString());
+            queryParameters.Add("deviceId", request.DeviceId);
+            queryParameters.Add("DLLVersion", request.DLLVersion);
+            _uriBuilder.Query = queryParameters.ToString();
             // The timeout comes from the request, which PatientService may have overridden from
             // app settings.
             return _sendHttpRequest.SendGet<GenericReturnType>(_uriBuilder.Uri, request.BasicAuthorization, request.RequestTimeoutInSeconds);
@@ -100,9 +100,9 @@ namespace pelsaZo.emsWebApi.gateway
         public int IsSubscriber(IsSubscriberRequest request)
         {
             _uriBuilder.Path = string.Format("api/V1/Patient/{0}/Info/{1}/Subscribed", request.ServiceId, request.PatientId);
-            NameValueCollection _queryParameters = HttpUtility.ParseQueryString(string.Empty);
-            _queryParameters.Add("dispatchDateTime", request.DispatchDateTime);
-            _uriBuilder.Query = _queryParameters.ToString();
+            NameValueCollection queryParameters = HttpUtility.ParseQueryString(string.Empty);
+            queryParameters.Add("dispatchDateTime", request.DispatchDateTime);
+            _uriBuilder.Query = queryParameters.ToString();
             // A fresh query replaces whatever an earlier call left on the builder.
             JObject json = _sendHttpRequest.SendGet<JObject>(_uriBuilder.Uri, request.BasicAuthorization, 60);
 

@@ -25,8 +25,7 @@ namespace pelsaZo.emsWebApi.gateway
         public DataTable GetUserServiceList(int userId)
         {
             var uri = new Uri(_gatewayConfiguration.GetSynchronizationUrl(), string.Format("api/v1/User/{0}/servicelist", userId));
-            var dataTable = _sendHttpRequest.SendGetRequest<DataTable>(uri);
-            return dataTable;
+            return _sendHttpRequest.SendGetRequest<DataTable>(uri);
         }
     }
 }

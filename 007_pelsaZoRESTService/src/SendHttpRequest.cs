@@ -125,10 +125,10 @@ namespace pelsaZo.RESTService
             requestMessage.Headers.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
             try
             {
-                var response = _httpClient.SendAsync(requestMessage);
-                response.Wait();
-                response.Dispose();
-                return response.Result;
+                var responseTask = _httpClient.SendAsync(requestMessage);
+                responseTask.Wait();
+                responseTask.Dispose();
+                return responseTask.Result;
             }
             catch (AggregateException aggregateException)
             {
@@ -156,15 +156,15 @@ namespace pelsaZo.RESTService
 
             // A JObject is sent as its own JSON text. Any other object is serialized by Json.NET,
             // so a null body is sent as the literal null.
-            var brfContentObj = httpContent as JObject;
-            var stringContent = new StringContent(brfContentObj != null ? httpContent.ToString() : JsonConvert.SerializeObject(httpContent), Encoding.UTF8, "application/json");
+            var jsonContent = httpContent as JObject;
+            var stringContent = new StringContent(jsonContent != null ? httpContent.ToString() : JsonConvert.SerializeObject(httpContent), Encoding.UTF8, "application/json");
             requestMessage.Content = stringContent;
             try
             {
-                var response = _httpClient.SendAsync(requestMessage);
-                response.Wait();
-                response.Dispose();
-                return response.Result;
+                var responseTask = _httpClient.SendAsync(requestMessage);
+                responseTask.Wait();
+                responseTask.Dispose();
+                return responseTask.Result;
             }
             catch (Exception ex)
             {
@@ -186,15 +186,15 @@ namespace pelsaZo.RESTService
 
             // A JObject is sent as its own JSON text. Any other object is serialized by Json.NET,
             // so a null body is sent as the literal null.
-            var brfContentObj = httpContent as JObject;
-            var stringContent = new StringContent(brfContentObj != null ? httpContent.ToString() : JsonConvert.SerializeObject(httpContent), Encoding.UTF8, "application/json");
+            var jsonContent = httpContent as JObject;
+            var stringContent = new StringContent(jsonContent != null ? httpContent.ToString() : JsonConvert.SerializeObject(httpContent), Encoding.UTF8, "application/json");
             requestMessage.Content = stringContent;
             try
             {
-                var response = _httpClient.SendAsync(requestMessage);
-                response.Wait();
-                response.Dispose();
-                return response.Result;
+                var responseTask = _httpClient.SendAsync(requestMessage);
+                responseTask.Wait();
+                responseTask.Dispose();
+                return responseTask.Result;
             }
             catch (Exception ex)
             {
@@ -336,8 +336,8 @@ namespace pelsaZo.RESTService
             // A null body sends no content at all, unlike SendPostRequest and SendPutRequest.
             if (request.RequestBody != null)
             {
-                var brfContentObj = request.RequestBody as JObject;
-                var requestBodyString = brfContentObj != null ? request.RequestBody.ToString() : JsonConvert.SerializeObject(request.RequestBody);
+                var jsonContent = request.RequestBody as JObject;
+                var requestBodyString = jsonContent != null ? request.RequestBody.ToString() : JsonConvert.SerializeObject(request.RequestBody);
                 httpRequestMessage.Content = new StringContent(requestBodyString, Encoding.UTF8, "application/json");
             }
 
@@ -356,13 +356,13 @@ namespace pelsaZo.RESTService
                     Log.Info($"{request.Method} method will be timed out after {_httpClient.Timeout.TotalSeconds} seconds");
                 }
 
-                var response = _httpClient.SendAsync(httpRequestMessage, ctsCallWebApi.Token);
+                var responseTask = _httpClient.SendAsync(httpRequestMessage, ctsCallWebApi.Token);
                 // Waiting on the same token makes the per-request timeout surface as an
                 // OperationCanceledException, which is then turned into a 408 response below.
-                response.Wait(ctsCallWebApi.Token);
-                response.Dispose();
+                responseTask.Wait(ctsCallWebApi.Token);
+                responseTask.Dispose();
                 ctsCallWebApi.Dispose();
-                return response.Result;
+                return responseTask.Result;
             }
             catch (AggregateException aggregateException)
             {

@@ -93,11 +93,11 @@ namespace pelsaZo.Synchronization
             {
                 attempt = ApiRepository.AddNewAttempt(null);
             }
-            foreach (var n in allTables)
+            foreach (var tableName in allTables)
             {
                 // Value is assumed set here, since AddNewAttempt is expected to return a stored
                 // attempt with an id.
-                AddNewManifestToAttempt(attempt.SynchronizationAttemptId.Value, n, manifests);
+                AddNewManifestToAttempt(attempt.SynchronizationAttemptId.Value, tableName, manifests);
             }
             // Reloads from the repository instead of using the built objects, so Manifests
             // reflects what was stored.
@@ -160,9 +160,9 @@ namespace pelsaZo.Synchronization
         /// </summary>
         public bool CheckMobileDbInfoValid()
         {
-            dynamic dynamic = ApiRepository.GetMobileDbInfo();
-            if (dynamic == null) return false;
-            var syncDetails = (IDictionary<string, object>)dynamic;
+            dynamic mobileDbInfo = ApiRepository.GetMobileDbInfo();
+            if (mobileDbInfo == null) return false;
+            var syncDetails = (IDictionary<string, object>)mobileDbInfo;
             var syncColumns = new[] { "DatabaseCreated", "LastUpdate", "NextScript", "NextTable", "PercentComplete", "DeviceID" };
 
             foreach (var column in syncColumns)

@@ -55,9 +55,7 @@ namespace pelsaZo.Synchronization
             {
                 // The returned value is the affected-row count reported by the provider, not an
                 // id.
-                var result = Connection.Execute(SynchronizationApiSql.CreateUpdateSynchronizationAttempt);
-
-                return result;
+                return Connection.Execute(SynchronizationApiSql.CreateUpdateSynchronizationAttempt);
             }
             catch (Exception ex)
             {
@@ -69,9 +67,7 @@ namespace pelsaZo.Synchronization
         {
             try
             {
-                var result = Connection.Execute(SynchronizationApiSql.CreateUpdateSynchronizationManifest);
-
-                return result;
+                return Connection.Execute(SynchronizationApiSql.CreateUpdateSynchronizationManifest);
             }
             catch (Exception ex)
             {
@@ -83,8 +79,7 @@ namespace pelsaZo.Synchronization
         {
             try
             {
-                var result = Connection.Execute(SynchronizationApiSql.CreateUpdateSynchronizationTable);
-                return result;
+                return Connection.Execute(SynchronizationApiSql.CreateUpdateSynchronizationTable);
             }
             catch (Exception ex)
             {
@@ -324,8 +319,8 @@ namespace pelsaZo.Synchronization
         /// </summary>
         public int GetLastIdEntered()
         {
-            string q = "SELECT last_insert_rowid()";
-            return Connection.ExecuteScalar<int>(q);
+            string sql = "SELECT last_insert_rowid()";
+            return Connection.ExecuteScalar<int>(sql);
         }
 
         /// <summary>

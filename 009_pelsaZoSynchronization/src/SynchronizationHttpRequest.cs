@@ -48,12 +48,12 @@ namespace pelsaZo.Synchronization
 
                 // The GET runs on a separate task and blocks here until it ends. Any failure,
                 // including a timeout, surfaces as SynchronizationHttpRequestException.
-                Task t = Task.Factory.StartNew(() =>
+                Task getTask = Task.Factory.StartNew(() =>
                 {
                     responseMessage = _client.GetAsync(uri.AbsoluteUri).Result;
                 });
-                t.Wait();
-                t.Dispose();
+                getTask.Wait();
+                getTask.Dispose();
                 return responseMessage;
             }
             catch (Exception ex)
@@ -76,10 +76,10 @@ namespace pelsaZo.Synchronization
                 );
             try
             {
-                var t = _client.PostAsync(url, content);
-                t.Wait();
-                var response = t.Result;
-                t.Dispose();
+                var postTask = _client.PostAsync(url, content);
+                postTask.Wait();
+                var response = postTask.Result;
+                postTask.Dispose();
                 return response;
             }
             catch (Exception ex)

@@ -25,17 +25,17 @@ namespace pelsaZo.Synchronization.Api
 
             public IEnumerable<dynamic> GetRowsFromCodeTableDeletes(string tableName)
             {
-                var _params = new { tableName };
+                var parameters = new { tableName };
                 var sql = "SELECT * FROM TB_TB_CODETABLE_DELETES WHERE TABLE_NAME = @tableName";
-                return _connection.Query(sql, _params);
+                return _connection.Query(sql, parameters);
                 
             }
 
             public int DeleteRowsFromCodeTableDeletes(string tableName)
             {
-                var _params = new { tableName };
+                var parameters = new { tableName };
                 var sql = "DELETE FROM TB_TB_CODETABLE_DELETES WHERE TABLE_NAME = @tableName";
-                return _connection.Execute(sql, _params);
+                return _connection.Execute(sql, parameters);
                 
             }
 
@@ -82,14 +82,14 @@ namespace pelsaZo.Synchronization.Api
 
             // RouteValueDictionary reads the dynamic row's fields by name. A missing field gives
             // null, not an exception.
-            var v = new RouteValueDictionary(row);
+            var rowValues = new RouteValueDictionary(row);
             foreach (var col in columns)
             {
-                string _colName = string.Empty;
+                string columnName = string.Empty;
                 switch (sqliteTable.TableName + "." + col.name)
                 {
                     case "TB_ZONES_MILEAGE.SERVICE_ID":
-                        _colName = "DEFINE_ID";
+                        columnName = "DEFINE_ID";
                         break;
 
                     case "SERVICE_MDT_EKGIMPORT_REPORTS.REPORT_TYPE":
@@ -99,14 +99,14 @@ namespace pelsaZo.Synchronization.Api
                     case "SEC_ROLE_PRIV.PRIV_ID":
                     case "TB_PRHOSPITALS.REFREC":
                     case "TB_PREMS.REFREC":
-                        _colName = "TABLE_ID2";
+                        columnName = "TABLE_ID2";
                         break;
 
                     default:
-                        _colName = "TABLE_ID";
+                        columnName = "TABLE_ID";
                         break;
                 }
-                (command.Parameters["@" + col.name] as IDbDataParameter).Value = v[_colName];
+                (command.Parameters["@" + col.name] as IDbDataParameter).Value = rowValues[columnName];
             }
 
         }

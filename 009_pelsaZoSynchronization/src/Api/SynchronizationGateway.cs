@@ -175,14 +175,14 @@ namespace pelsaZo.Synchronization.Api
             string jsonResponse = null;
 
             // Blocks the calling thread until the whole body has been read.
-            Task t = Task.Factory.StartNew(() => 
+            Task readTask = Task.Factory.StartNew(() => 
             {
                 jsonResponse = 
                     responseMessage.Content.ReadAsStringAsync().Result;
             });
 
-            t.Wait();
-            t.Dispose();
+            readTask.Wait();
+            readTask.Dispose();
 
             return jsonResponse; 
         }

@@ -51,47 +51,47 @@ namespace pelsaZo.Synchronization.Api.Handler
         public int PersistRows(List<JObject> allRows, string tableName)
         {
             int processCount = 0;
-            var rdr = _persistDataRepository as PersistDataRepository;
+            var repository = _persistDataRepository as PersistDataRepository;
 
-            if (rdr == null)
+            if (repository == null)
             {
                 _log.Error("PersistDataRepository is not correct for the SqliteDataRowPersistanceHandler, no records will be processed.");
                 return processCount;
             }
 
-            SqliteTable table = rdr.GetSqliteTable(tableName);
+            SqliteTable table = repository.GetSqliteTable(tableName);
             if (!table.HasPK)
             {
                 _log.Error(tableName + " does not have a primary key, no records will be processed.");
                 return processCount;
             }
 
-            SQLiteCommand insertCommand = rdr.CreateInsert(table);
-            SQLiteCommand updateCommand = rdr.CreateUpdate(table);
+            SQLiteCommand insertCommand = repository.CreateInsert(table);
+            SQLiteCommand updateCommand = repository.CreateUpdate(table);
 
-            using (SQLiteTransaction sqlite_trans = rdr.Connection.BeginTransaction())
+            using (SQLiteTransaction transaction = repository.Connection.BeginTransaction())
             {
                 try
                 {
                     foreach (var row in allRows)
                     {
                         // pre-save processing
-                        rdr.PreSaveProcessing(tableName, row);
+                        repository.PreSaveProcessing(tableName, row);
 
                         // make sure the JSON data corresponds with our DataColumn format
-                        rdr.CorrectRowFormat(tableName, row);
+                        repository.CorrectRowFormat(tableName, row);
 
                         int result = 0;
                         // Run an update if the update command exists
                         if (updateCommand != null)
                         {
-                            rdr.SetParameters(updateCommand, table, row);
+                            repository.SetParameters(updateCommand, table, row);
                             result = updateCommand.ExecuteNonQuery();
                         }
 
                         // Run an insert if the update returns 0 results
                         if (result == 0) {
-                            rdr.SetParameters(insertCommand, table, row);
+                            repository.SetParameters(insertCommand, table, row);
                             try
                             {
                                 insertCommand.ExecuteNonQuery();
@@ -112,17 +112,17 @@ namespace pelsaZo.Synchronization.Api.Handler
                         processCount++;
                     }
 
-                    sqlite_trans.Commit();
+                    transaction.Commit();
                 }
                 catch (PreSaveProcessingException ex)
                 {
-                    sqlite_trans.Rollback();
+                    transaction.Rollback();
                     _log.Error("PreSaveProcessing Method encountered an error with " + tableName + ",", ex);
                     throw;
                 }
                 catch (Exception ex)
                 {
-                    sqlite_trans.Rollback();
+                    transaction.Rollback();
                     _log.Error("Rows for table could not be inserted or updated for " + tableName + ",", ex);
                     throw;
                 }

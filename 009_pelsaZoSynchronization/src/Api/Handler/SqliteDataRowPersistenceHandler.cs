@@ -91,19 +91,19 @@ namespace pelsaZo.Synchronization.Api.Handler
                                 insertCommand.ExecuteNonQuery();
                             }
                         }
-                        catch (Exception ex2)
+                        catch (Exception ex)
                         {
                             // Duplicate-key and invalid-DateTime failures are logged and the row
                             // is skipped. Any other per-row error fails the batch.
-                            if (ex2.Message.StartsWith("constraint failed") && ex2.Message.Contains("UNIQUE constraint failed:"))
+                            if (ex.Message.StartsWith("constraint failed") && ex.Message.Contains("UNIQUE constraint failed:"))
                             {
                                 //do not rethrow
-                                _log.Warn(string.Format("Skipping row for {0} insert/update because it contains a possible duplicate key for {1}", tableName, row), ex2);
+                                _log.Warn(string.Format("Skipping row for {0} insert/update because it contains a possible duplicate key for {1}", tableName, row), ex);
                             }
-                            else if (ex2.Message.StartsWith("The supplied DateTime represents an invalid time."))
+                            else if (ex.Message.StartsWith("The supplied DateTime represents an invalid time."))
                             {
                                 //Temporary logging and dropping of row with invalid date time
-                                _log.Warn(string.Format("Skipping row for {0} insert/update because the supplied DateTime represents an invalid time for {1}", tableName, row), ex2);
+                                _log.Warn(string.Format("Skipping row for {0} insert/update because the supplied DateTime represents an invalid time for {1}", tableName, row), ex);
                             }
                             else
                             {

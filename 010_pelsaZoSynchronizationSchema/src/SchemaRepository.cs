@@ -25,7 +25,7 @@ namespace pelsaZo.Synchronization.Schema
     public class SchemaRepository : ISchemaRepository
     {
         private IConnectionManager _connection;
-        private static string _getCurrentFileVersion = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pelsaZo.exe");
+        private static string _executablePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "pelsaZo.exe");
         private static ISynchronizationGateway _synchronizationGateway;
         private string _baseSynchronizationUrl;
         public SchemaRepository(IConnectionManager connectionManager)
@@ -60,7 +60,7 @@ namespace pelsaZo.Synchronization.Schema
 
         public string GetCurrentVersionFromEXE()
         {
-            FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(_getCurrentFileVersion);
+            FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(_executablePath);
             if (fileVersionInfo != null)
             {
                 if (!string.IsNullOrWhiteSpace(fileVersionInfo.FileVersion))
@@ -74,8 +74,7 @@ namespace pelsaZo.Synchronization.Schema
         
         public string GetCurrentMobileDbVersion()
         {
-            string mobileDbVersion = Convert.ToString(DataAccessHelper.ExecuteScalar(_connection, SynchronizationSchemaSql.GetCurrentMobileDbVersion));            
-            return mobileDbVersion;
+            return Convert.ToString(DataAccessHelper.ExecuteScalar(_connection, SynchronizationSchemaSql.GetCurrentMobileDbVersion));
         }
 
         public void UpdateMobileDB(string dbVersion)
@@ -92,8 +91,7 @@ namespace pelsaZo.Synchronization.Schema
 
         public int NextScriptFromMobileDB()
         {
-            int nextScript = Convert.ToInt32(DataAccessHelper.ExecuteScalar(_connection, SynchronizationSchemaSql.GetNextScriptFromMobileDB));
-            return nextScript;
+            return Convert.ToInt32(DataAccessHelper.ExecuteScalar(_connection, SynchronizationSchemaSql.GetNextScriptFromMobileDB));
         }
         
         public void GetSchemaList(string version)

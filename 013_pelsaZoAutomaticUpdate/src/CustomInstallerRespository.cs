@@ -39,9 +39,9 @@ namespace pelsaZo.AutomaticUpdate
         private const string _assemblyFileName = "WindowsInstaller.CustomActions.dll";
 
         /// <summary>
-        /// The Updated Configuration Namespace
+        /// The full name of the type that transforms the configuration
         /// </summary>
-        private const string _assemblyNamespace = "WindowsInstaller.CustomActions.CustomInstallerWrapper";
+        private const string _transformerTypeName = "WindowsInstaller.CustomActions.CustomInstallerWrapper";
 
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace pelsaZo.AutomaticUpdate
             {
                 throw new Exception($"{DllPath}");
             }
-            _configurationTransformer = (IConfigurationTransformer)_appDomain.CreateInstanceFromAndUnwrap(DllPath, _assemblyNamespace);
+            _configurationTransformer = (IConfigurationTransformer)_appDomain.CreateInstanceFromAndUnwrap(DllPath, _transformerTypeName);
         }
 
         /// <summary>

@@ -277,8 +277,8 @@ namespace pelsaZo.AutomaticUpdate
             {
                 if ((CurrentFileUpdate / DownloadedFileCount) != 1)
                 {
-                    double upload_percent = (CurrentFileUpdate / DownloadedFileCount) * 50;
-                    progress += (int)upload_percent;
+                    double uploadPercent = (CurrentFileUpdate / DownloadedFileCount) * 50;
+                    progress += (int)uploadPercent;
                 }
                 else
                 {

@@ -176,22 +176,22 @@ namespace pelsaZo.AutomaticUpdate
                         // we need to do some manipulation on the destination folder to reflect the paths of the temp files.
                         // e.g. temp0\18.0.0.14346.14375 is sent to newversion\18.0.0.14346.14375\
                         string extractSubDirectory = string.Empty;
-                        var destinationFolader = new FileInfo(extractFileToPath);
+                        var destinationFolder = new FileInfo(extractFileToPath);
                         var everyoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
                         var directorySecurity = new DirectorySecurity();
                         directorySecurity.AddAccessRule(new FileSystemAccessRule(everyoneSid, FileSystemRights.Modify, InheritanceFlags.ObjectInherit, PropagationFlags.None, AccessControlType.Allow));
                         if (entry.Name == "")
                         {
                             var nameLastIndex = normalizedName.LastIndexOf('\\');
-                            var normalizedNameStartIndex = normalizedName;
+                            var normalizedFolderName = normalizedName;
 
                             // Remove the trailing separator from the folder name
                             if (nameLastIndex == normalizedName.Length - 1)
                             {
-                                normalizedNameStartIndex = normalizedName.Substring(0, nameLastIndex);
+                                normalizedFolderName = normalizedName.Substring(0, nameLastIndex);
                             }
 
-                            extractSubDirectory = GetPathInsideFolder(destinationFolader.FullName, normalizedNameStartIndex);
+                            extractSubDirectory = GetPathInsideFolder(destinationFolder.FullName, normalizedFolderName);
 
                             //we dynamically create, thus a directory cannot exist already.
                             if (Directory.Exists(extractSubDirectory))
@@ -204,7 +204,7 @@ namespace pelsaZo.AutomaticUpdate
                         }
                         else
                         {
-                            extractSubDirectory = GetPathInsideFolder(destinationFolader.FullName, entry.FullName);
+                            extractSubDirectory = GetPathInsideFolder(destinationFolder.FullName, entry.FullName);
                             Directory.CreateDirectory(Path.GetDirectoryName(extractSubDirectory), directorySecurity);
                             //always override file
                             entry.ExtractToFile(extractSubDirectory, true);
@@ -256,11 +256,11 @@ namespace pelsaZo.AutomaticUpdate
         /// <param name="fileName"></param>
         public void StartProcess(string fileName)
         {
-            Process prc = new Process
+            Process process = new Process
             {
                 StartInfo = { FileName = fileName }
             };
-            prc.Start();
+            process.Start();
         }
 
         /// <summary>

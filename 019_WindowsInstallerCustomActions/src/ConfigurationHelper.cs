@@ -20,14 +20,14 @@ namespace WindowsInstaller.CustomActions
         {
             var tokens = path.Split('/');
             var curNode = (XmlNode)node;
-            foreach (var t in tokens)
+            foreach (var elementName in tokens)
             {
                 XmlNode element = null;
 
                 // Only the first child with a matching name is followed; later duplicates are
                 // ignored.
                 foreach (XmlNode childNode in curNode.ChildNodes)
-                    if (childNode.Name.Equals(t))
+                    if (childNode.Name.Equals(elementName))
                     {
                         element = childNode;
                         break;
@@ -36,7 +36,7 @@ namespace WindowsInstaller.CustomActions
                 if (element != null)
                     curNode = element;
                 else
-                    curNode = AddElement(curNode, t);
+                    curNode = AddElement(curNode, elementName);
             }
             return curNode;
         }

@@ -60,7 +60,7 @@ namespace WindowsInstaller.CustomActions
 
         public bool TryAddAppSetting(string key, string value)
         {
-            var flag = false;
+            var added = false;
             try
             {
                 var node = _appConfig.DocumentElement.AddPath("appSettings");
@@ -70,24 +70,24 @@ namespace WindowsInstaller.CustomActions
                 {
                     // Every child is checked, so duplicate entries with the key all get the new
                     // value; a child without a key attribute throws and the result is false.
-                    foreach (XmlNode n in node.ChildNodes)
-                        if (n.Attributes.GetNamedItem("key").Value.Equals(key))
-                            n.Attributes.GetNamedItem("value").Value = value;
-                    flag = true;
+                    foreach (XmlNode child in node.ChildNodes)
+                        if (child.Attributes.GetNamedItem("key").Value.Equals(key))
+                            child.Attributes.GetNamedItem("value").Value = value;
+                    added = true;
                 }
                 else
-                    flag = node.AddAppSetting(key, value);
+                    added = node.AddAppSetting(key, value);
             }
             catch
             {
-                flag = false;
+                added = false;
             }
-            return flag;
+            return added;
         }
 
         public bool TryRemoveAppSetting(string key)
         {
-            var flag = false;
+            var removed = false;
             try
             {
                 var node = _appConfig.DocumentElement.AddPath("appSettings");
@@ -96,18 +96,18 @@ namespace WindowsInstaller.CustomActions
                 {
                     // The matches are copied to a list before removal so the loop does not walk
                     // nodes as they are detached.
-                    foreach (XmlNode n in matches.Cast<XmlNode>().ToList())
+                    foreach (XmlNode match in matches.Cast<XmlNode>().ToList())
                     {
-                        node.RemoveChild(n);
-                        flag = true;
+                        node.RemoveChild(match);
+                        removed = true;
                     }
                 }
             }
             catch
             {
-                flag = false;
+                removed = false;
             }
-            return flag;
+            return removed;
         }
 
         public bool TryRemoveElement(string elementPath, string elementName)
@@ -164,7 +164,7 @@ namespace WindowsInstaller.CustomActions
 
         public bool TryAddBinding(string bindingName, string binding)
         {
-            var flag = false;
+            var added = false;
             try
             {
                 var nsmgr = new XmlNamespaceManager(_appConfig.NameTable);
@@ -189,7 +189,7 @@ namespace WindowsInstaller.CustomActions
                     // moves to the end.
                     assemblyBindingNode.RemoveChild(oldBindingNode);
                     assemblyBindingNode.AppendChild(newBindingNode);
-                    flag = true;
+                    added = true;
                 }
                 else
                 {
@@ -202,14 +202,14 @@ namespace WindowsInstaller.CustomActions
 
                     var newBindingNode = _appConfig.ImportNode(resultElement, true);
                     assemblyBindingNode.AppendChild(newBindingNode);
-                    flag = true;
+                    added = true;
                 }
             }
             catch
             {
-                flag = false;
+                added = false;
             }
-            return flag;
+            return added;
         }
 
         /// <summary>

@@ -27,9 +27,9 @@ namespace pelsaZo.RemoveFiles
         private static void Main(string[] args)
         {
             // Works on the executable's own folder, not the current working directory.
-            var d = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
 
-            foreach (var file in d.GetFiles())
+            foreach (var file in folder.GetFiles())
             {
                 // Names are lowercased before matching, so the lists must stay all lowercase; a
                 // mixed-case entry would never match.
@@ -45,7 +45,7 @@ namespace pelsaZo.RemoveFiles
                 }
             }
 
-            foreach (var dir in d.GetDirectories())
+            foreach (var dir in folder.GetDirectories())
             {
                 // Directory.Exists guards against a folder removed after GetDirectories listed it;
                 // recursive Delete removes all contents, and any failure is swallowed so remaining

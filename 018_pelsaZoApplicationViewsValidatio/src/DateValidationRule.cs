@@ -149,8 +149,8 @@ namespace pelsaZo.Application.Views.ValidationRules
             string ddRegExp = "^(\\d{2})$";
             string mmRegExp = "^(\\d{2})\\/(\\d{2})$";
             // Only the first change in the event is looked at.
-            var chars = e.Changes.ElementAtOrDefault<TextChange>(0);
-            if (chars.AddedLength > 0)
+            var change = e.Changes.ElementAtOrDefault<TextChange>(0);
+            if (change.AddedLength > 0)
             {
                 string[] datVal = sender.Text.Split('/');
                 // Two digits typed complete the month. A month from 1 to 12 gets a slash appended;
@@ -207,7 +207,7 @@ namespace pelsaZo.Application.Views.ValidationRules
 
             }
 
-            if (chars.RemovedLength > 0)
+            if (change.RemovedLength > 0)
             {
                 // A deletion within the month clears the whole box. Deleting in the day or year
                 // cuts the text back to "MM/" or "MM/DD/".

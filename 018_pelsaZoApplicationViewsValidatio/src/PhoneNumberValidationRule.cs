@@ -22,7 +22,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         public static bool ValidateCallBackKey(TextBox sender, object value)
         {
 
-            // Only a single digit key is accepted. This follows the ten-digit layout of pattern5.
+            // Only a single digit key is accepted. This follows the ten-digit layout of callbackPattern.
             bool valid = false;
 
             if (Regex.IsMatch(value.ToString(), @"^[0-9]$"))
@@ -36,7 +36,7 @@ namespace pelsaZo.Application.Views.ValidationRules
 
                 int currentIdx = sender.CaretIndex;
                 // Caret 0 and caret 3 are where the first digit of each group of three goes. Both
-                // must be 2-9, as pattern5 requires.
+                // must be 2-9, as callbackPattern requires.
                 if (currentIdx == 0 || currentIdx == 3)
                 {
                     if (!Regex.IsMatch(value.ToString(), @"^[2-9]$"))
@@ -126,7 +126,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         public static bool ValidateCallbackText(TextBox sender, TextChangedEventArgs e)
         {
             // The callback form is ten bare digits with no punctuation.
-            return Regex.IsMatch(sender.Text, pattern5);
+            return Regex.IsMatch(sender.Text, callbackPattern);
         }
 
         /// <summary>
@@ -217,8 +217,8 @@ namespace pelsaZo.Application.Views.ValidationRules
 
             string data = sender.Text;
 
-            // The text passes if it matches any one of the four layouts of pattern1 to pattern4.
-            return (Regex.IsMatch(data, pattern1) || Regex.IsMatch(data, pattern2) || Regex.IsMatch(data, pattern3) || Regex.IsMatch(data, pattern4));
+            // The text passes if it matches any one of the four layouts: dashed or parenthesized, each with or without an extension.
+            return (Regex.IsMatch(data, dashedPattern) || Regex.IsMatch(data, parenthesizedPattern) || Regex.IsMatch(data, dashedWithExtensionPattern) || Regex.IsMatch(data, parenthesizedWithExtensionPattern));
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         public static bool Validate(string value)
         {
             // Empty or null counts as valid, so the field may be left blank.
-            return (string.IsNullOrEmpty(value) || Regex.IsMatch(value, pattern1) || Regex.IsMatch(value, pattern2) || Regex.IsMatch(value, pattern3) || Regex.IsMatch(value, pattern4));
+            return (string.IsNullOrEmpty(value) || Regex.IsMatch(value, dashedPattern) || Regex.IsMatch(value, parenthesizedPattern) || Regex.IsMatch(value, dashedWithExtensionPattern) || Regex.IsMatch(value, parenthesizedWithExtensionPattern));
         }
 
         /// <summary>
@@ -239,7 +239,7 @@ namespace pelsaZo.Application.Views.ValidationRules
         /// <returns>Returns true if the value of the control is valid, returns false if value is not valid.</returns>
         public static bool ValidateCallBackPhoneNumber(string value)
         {
-            return (string.IsNullOrEmpty(value) || Regex.IsMatch(value, pattern5));
+            return (string.IsNullOrEmpty(value) || Regex.IsMatch(value, callbackPattern));
         }
 
         /// <summary>
@@ -254,31 +254,31 @@ namespace pelsaZo.Application.Views.ValidationRules
             string phone = string.Empty;
 
             // Both lowercase x and uppercase X are stripped.
-            string temp = value.Replace("(", string.Empty).Replace(")", string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty).Replace("x", string.Empty).Replace("X", string.Empty);
+            string digits = value.Replace("(", string.Empty).Replace(")", string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty).Replace("x", string.Empty).Replace("X", string.Empty);
 
             // Example: "123-456-7890x55" strips to "123456789055" and comes out as "(123) 456-7890
             // x55".
-            if(temp.Length >= 10)
+            if(digits.Length >= 10)
             {
-                for (int i = 0; i < temp.Length; i++)
+                for (int i = 0; i < digits.Length; i++)
                 {
                     if (i == 2)
                     {
-                        phone = "(" + temp.Substring(0, 3) + ") ";
+                        phone = "(" + digits.Substring(0, 3) + ") ";
                     }
                     if(i == 5)
                     {
-                        phone = phone + temp.Substring(3, 3) + "-";
+                        phone = phone + digits.Substring(3, 3) + "-";
                     }
                     if(i == 9)
                     {
-                        phone = phone + temp.Substring(6, 4);
+                        phone = phone + digits.Substring(6, 4);
                     }
                     // Everything from the eleventh character on is added once, as the extension,
                     // on the last pass through the loop.
-                    if(i == (temp.Length - 1) && temp.Length > 10)
+                    if(i == (digits.Length - 1) && digits.Length > 10)
                     {
-                        phone = phone + " x" + temp.Substring(10);
+                        phone = phone + " x" + digits.Substring(10);
                     }
                 }
             }
@@ -289,23 +289,23 @@ namespace pelsaZo.Application.Views.ValidationRules
         /// <summary>
         /// Dashed form, for example "123-456-7890".
         /// </summary>
-        private static string pattern1 = @"^(\d{3})\-(\d{3})\-(\d{4})$";
+        private static string dashedPattern = @"^(\d{3})\-(\d{3})\-(\d{4})$";
         /// <summary>
         /// Area code in parentheses with an optional space, for example "(123) 456-7890".
         /// </summary>
-        private static string pattern2 = @"^\((\d{3})\)([ ]?)(\d{3})\-(\d{4})$";
+        private static string parenthesizedPattern = @"^\((\d{3})\)([ ]?)(\d{3})\-(\d{4})$";
         /// <summary>
         /// Dashed form with an extension of exactly four digits.
         /// </summary>
-        private static string pattern3 = @"^(\d{3})\-(\d{3})\-(\d{4})([ ]?)([x|X])(\d{4})$";
+        private static string dashedWithExtensionPattern = @"^(\d{3})\-(\d{3})\-(\d{4})([ ]?)([x|X])(\d{4})$";
         /// <summary>
         /// Parenthesized form with an extension of 1 to 9 digits.
         /// </summary>
-        private static string pattern4 = @"^\((\d{3})\)([ ]?)(\d{3})\-(\d{4})([ ]?)([x|X])(\d{1,9})$";
+        private static string parenthesizedWithExtensionPattern = @"^\((\d{3})\)([ ]?)(\d{3})\-(\d{4})([ ]?)([x|X])(\d{1,9})$";
         /// <summary>
         /// Ten digits. The first digit of the area code and the first digit of the exchange must be
         /// 2-9.
         /// </summary>
-        private static string pattern5 = @"^[2-9][0-9][0-9][2-9][0-9][0-9][0-9][0-9][0-9][0-9]$";
+        private static string callbackPattern = @"^[2-9][0-9][0-9][2-9][0-9][0-9][0-9][0-9][0-9][0-9]$";
     }
 }

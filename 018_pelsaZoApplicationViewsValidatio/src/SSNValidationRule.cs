@@ -77,9 +77,9 @@ namespace pelsaZo.Application.Views.ValidationRules
         /// <returns>Returns true if the value of the control is valid for the pasting/dropping text</returns>
         public static bool ValidateText(TextBox sender, TextChangedEventArgs e)
         {
-            string fn_str = sender.Text;
-            string extended_regExp_1 = @"^(\d{3})$";
-            string extended_regExp_2 = @"^(\d{3})\-(\d{2})$";
+            string text = sender.Text;
+            string areaNumberPattern = @"^(\d{3})$";
+            string areaAndGroupPattern = @"^(\d{3})\-(\d{2})$";
 
             TextChange change = e.Changes.ElementAtOrDefault(0);
 
@@ -87,7 +87,7 @@ namespace pelsaZo.Application.Views.ValidationRules
             {
                 // After "123" or "123-45", a dash is added automatically and the caret is put
                 // after it.
-                if (Regex.IsMatch(fn_str, extended_regExp_1) || Regex.IsMatch(fn_str, extended_regExp_2))
+                if (Regex.IsMatch(text, areaNumberPattern) || Regex.IsMatch(text, areaAndGroupPattern))
                 {
                     sender.Text = sender.Text + "-";
                     sender.CaretIndex = sender.Text.Length;
@@ -97,7 +97,7 @@ namespace pelsaZo.Application.Views.ValidationRules
 
             // The result is based on the text from before the automatic dash, so any partial entry
             // returns false.
-            return Regex.IsMatch(fn_str.ToString(), @"^(\d{3})\-(\d{2})\-(\d{4})$");
+            return Regex.IsMatch(text.ToString(), @"^(\d{3})\-(\d{2})\-(\d{4})$");
         }
 
         /// <summary>

@@ -24,7 +24,6 @@ namespace pelsaZo.Application.Views.ValidationRules
         {
             string newValue = sender.Text;
             string oldValue = sender.Text;
-            bool returnValue = false;
 
             // True when the text has no '<' or only one. A single '<' is read as the digit 1 for
             // the pattern check only, so "<0.01" is matched as "10.01".
@@ -36,11 +35,9 @@ namespace pelsaZo.Application.Views.ValidationRules
             // Up to maxLength integer digits, an optional point, then up to three decimals. The
             // range check uses the unreplaced text, and text with '<' does not parse, so it is
             // compared as 0.
-            returnValue = (Regex.IsMatch(newValue.ToString(), 
+            return (Regex.IsMatch(newValue.ToString(), 
                 @"^(\d{1," + maxLength + @"})(\.\d{0,3})?$")
                 && IsWithinRange(oldValue, minValue, maxValue));
-
-            return returnValue;
 
         }
 

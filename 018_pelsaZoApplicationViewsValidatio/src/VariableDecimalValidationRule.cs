@@ -64,11 +64,9 @@ namespace pelsaZo.Application.Views.ValidationRules
             // With maxLength 3, "98.6" passes there and "98.65" fails.
             if (sender.Name == "txtTemp")
             {
-                var result = (valueArr.Length == 1 ? data.Length <= maxLength : valueArr[0].Length <= maxLength - 1)
+                return (valueArr.Length == 1 ? data.Length <= maxLength : valueArr[0].Length <= maxLength - 1)
                                 && Regex.IsMatch(data, @"^(\d{1," + maxLength + @"})\.?(\d{0,1})$")
                                 && IsWithinRange(data, System.Math.Min(minValue, 0), maxValue);
-
-                return result;
             }
 
             // Without a point, the whole text may be up to maxLength long. With a point, the

@@ -150,25 +150,25 @@ namespace Philips.HeartStart.DataSDK.Data
 
         public class Row
         {
-            private readonly JObject _t;
+            private readonly JObject _trend;
             private readonly bool _withNbp;
 
-            internal Row(JObject t, bool withNbp)
+            internal Row(JObject trend, bool withNbp)
             {
-                _t = t;
+                _trend = trend;
                 _withNbp = withNbp;
             }
 
-            public double ElapsedTime => (double)_t["Second"];
-            public object Hr => _t["Hr"]?.ToObject<object>();
-            public object Pulse => _t["Pulse"]?.ToObject<object>();
-            public object EtCO2 => _t["EtCO2"]?.ToObject<object>();
-            public object AwRR => _t["AwRR"]?.ToObject<object>();
-            public object Temp => _t["Temp"]?.ToObject<object>();
-            public object SpO2 => _t["SpO2"]?.ToObject<object>();
-            public object Nbps => _t["Nbps"]?.ToObject<object>();
-            public object Nbpd => _t["Nbpd"]?.ToObject<object>();
-            public object Nbpm => _t["Nbpm"]?.ToObject<object>();
+            public double ElapsedTime => (double)_trend["Second"];
+            public object Hr => _trend["Hr"]?.ToObject<object>();
+            public object Pulse => _trend["Pulse"]?.ToObject<object>();
+            public object EtCO2 => _trend["EtCO2"]?.ToObject<object>();
+            public object AwRR => _trend["AwRR"]?.ToObject<object>();
+            public object Temp => _trend["Temp"]?.ToObject<object>();
+            public object SpO2 => _trend["SpO2"]?.ToObject<object>();
+            public object Nbps => _trend["Nbps"]?.ToObject<object>();
+            public object Nbpd => _trend["Nbpd"]?.ToObject<object>();
+            public object Nbpm => _trend["Nbpm"]?.ToObject<object>();
             public VitalSampleStatus HrStatus => Status("Hr");
             public VitalSampleStatus PulseStatus => Status("Pulse");
             public VitalSampleStatus EtCO2Status => Status("EtCO2");
@@ -181,8 +181,8 @@ namespace Philips.HeartStart.DataSDK.Data
 
             private VitalSampleStatus Status(string name)
             {
-                if (_t[name] == null || _t[name].Type == JTokenType.Null) return VitalSampleStatus.NotAvailable;
-                JToken s = _t["Status"]?[name];
+                if (_trend[name] == null || _trend[name].Type == JTokenType.Null) return VitalSampleStatus.NotAvailable;
+                JToken s = _trend["Status"]?[name];
                 return s == null ? VitalSampleStatus.Valid : MonitorEvent.Parse<VitalSampleStatus>(s);
             }
         }

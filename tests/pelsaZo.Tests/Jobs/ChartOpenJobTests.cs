@@ -14,7 +14,7 @@ namespace pelsaZo.Tests.Jobs
 {
     /// <summary>
     /// Opening a chart (a new one from the home screen, one from a dispatch, one from the chart
-    /// list) through the reads ChartController's constructor (ChartController.2.cs) and its first
+    /// list) through the reads ChartController's constructor (ChartController.Constructor.cs) and its first
     /// page (DispatchChartController.AttachEvent) make; and the custom elements page. The
     /// controllers themselves hold WPF types, so the services they call are called here in their order.
     /// </summary>

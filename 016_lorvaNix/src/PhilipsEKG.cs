@@ -1681,7 +1681,7 @@ namespace lorvaNix
                             // The source code stored with each BP reading depends on the BP source
                             // reported by the device, and -10 is used when the source is not
                             // listed.
-                            dr[5] = (int)SystemCodes.BP_Method.ArtLine;
+                            dr[5] = 3150;
                             break;
                         }
 
@@ -1691,7 +1691,7 @@ namespace lorvaNix
                             dr[2] = bpEvent.Systolic.DecimalValue;
                             dr[3] = bpEvent.Diastolic.DecimalValue;
                             dr[4] = bpEvent.Mean.DecimalValue;
-                            dr[5] = (int)SystemCodes.BP_Method.AutoCuff;
+                            dr[5] = 3155;
                             break;
                         }
 

@@ -536,17 +536,17 @@ namespace lorvaNix
                             // in the event marks the BP method as NIBP.
                             case VitalsType.Value_Vitals_NIBP_Systolic:
                                 evt.setBPS(StringType.FromObject(v.Value));
-                                evt.setBPMethod("3155"); //NIBP
+                                evt.setBPMethod(((int)SystemCodes.BP_Method.AutoCuff).ToString()); //NIBP
                                 break;
 
                             case VitalsType.Value_Vitals_NIBP_Mean:
                                 evt.setBPM(StringType.FromObject(v.Value));
-                                evt.setBPMethod("3155"); //NIBP
+                                evt.setBPMethod(((int)SystemCodes.BP_Method.AutoCuff).ToString()); //NIBP
                                 break;
 
                             case VitalsType.Value_Vitals_NIBP_Diastolic:
                                 evt.setBPD(StringType.FromObject(v.Value));
-                                evt.setBPMethod("3155"); //NIBP
+                                evt.setBPMethod(((int)SystemCodes.BP_Method.AutoCuff).ToString()); //NIBP
                                 break;
 
                             case VitalsType.Value_Vitals_NIBP_PulseRate:
@@ -563,7 +563,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPM(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP1 && string.IsNullOrWhiteSpace(evt.bpm))
                                 {
@@ -576,7 +576,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPD(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP1 && string.IsNullOrWhiteSpace(evt.bpd))
                                 {
@@ -589,7 +589,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPS(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP1 && string.IsNullOrWhiteSpace(evt.bps))
                                 {
@@ -609,7 +609,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPM(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP2 && string.IsNullOrWhiteSpace(evt.bpm))
                                 {
@@ -622,7 +622,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPD(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP2 && string.IsNullOrWhiteSpace(evt.bpd))
                                 {
@@ -635,7 +635,7 @@ namespace lorvaNix
                                 if (v.IP_Channel == IPChannelType.IPChannel_ART)
                                 {
                                     evt.setBPS(StringType.FromObject(v.Value));
-                                    evt.setBPMethod("3150");
+                                    evt.setBPMethod(((int)SystemCodes.BP_Method.ArtLine).ToString());
                                 }
                                 else if (v.IP_Channel == IPChannelType.IPChannel_IP2 && string.IsNullOrWhiteSpace(evt.bps))
                                 {
@@ -1201,11 +1201,11 @@ namespace lorvaNix
                         //load file
                         byte[] contents = File.ReadAllBytes(filePath);
 
-                        EKGBinary b = new EKGBinary();
-                        b.setContents(contents);
-                        b.setDisplayName("Physio Control CaseView File");
-                        b.setFileName(Path.GetFileName(filePath));
-                        return b;
+                        EKGBinary binary = new EKGBinary();
+                        binary.setContents(contents);
+                        binary.setDisplayName("Physio Control CaseView File");
+                        binary.setFileName(Path.GetFileName(filePath));
+                        return binary;
                     }
                         return null;
 
@@ -1219,8 +1219,8 @@ namespace lorvaNix
             {
                 // The whole case temp folder is deleted on every exit path, including PNGs kept by
                 // getReportFiles for the same _dest.
-                var dl = new DirectoryInfo(_dest);
-                if(dl.Exists) dl.Delete(true);
+                var destFolder = new DirectoryInfo(_dest);
+                if(destFolder.Exists) destFolder.Delete(true);
             }
             
         }
@@ -1232,11 +1232,11 @@ namespace lorvaNix
         /// </summary>
         private void lifeNetCom_StatusChanged(int h)
         {
-            int c = lifeNetCom.Count;
+            int linkCount = lifeNetCom.Count;
 
             try
             {
-                for (int i = 1; i <= c; i++)
+                for (int i = 1; i <= linkCount; i++)
                 {
                     string cc = "", info1 = "", info2 = "", info3 = "";
                     int status = 0;
@@ -1319,13 +1319,12 @@ namespace lorvaNix
                 {
                     Thread.Sleep(2000);
 
-                    int t = 1;
-                    for (t = 1; t <= 7; t++)
+                    int attempt = 1;
+                    for (attempt = 1; attempt <= 7; attempt++)
                     {
                         if (this.getCases().Count > 0)
                         {
-                            var read = true;
-                            if (read) break;
+                            break;
                         }
                         Thread.Sleep(2000);
                     }
@@ -1393,8 +1392,8 @@ namespace lorvaNix
             {
                 if (!String.IsNullOrWhiteSpace(_dest))
                 {
-                    var t = new DirectoryInfo(_dest);
-                    if (t.Exists) t.Delete(true);
+                    var destFolder = new DirectoryInfo(_dest);
+                    if (destFolder.Exists) destFolder.Delete(true);
                 }
             }
             catch (Exception e)

@@ -423,18 +423,18 @@ namespace lorvaNix
                     {
                         // BluetoothTransfer is handled through SerialTransfer for the port, baud
                         // and Read settings.
-                        var tmp1 = TransferBT as SerialTransfer;
+                        var serialTransfer = TransferBT as SerialTransfer;
                         // int.Parse throws FormatException when the configured baud rate is not
                         // numeric.
-                        tmp1.Baud = int.Parse(Util.GetAppSetting(_configFile, "ZollBaudRate", "Baud Rate", "38400", false));
+                        serialTransfer.Baud = int.Parse(Util.GetAppSetting(_configFile, "ZollBaudRate", "Baud Rate", "38400", false));
                         // Remove(0,3) strips the first three characters, so "COM11" gives port 11.
                         // A setting that is not in "COMn" form throws.
-                        tmp1.Port = int.Parse(Util.GetAppSetting(_configFile, "ZollComPort", "Comm Port", "COM11", false).Remove(0,3));
+                        serialTransfer.Port = int.Parse(Util.GetAppSetting(_configFile, "ZollComPort", "Comm Port", "COM11", false).Remove(0,3));
                         MessageBox.Show("Place the monitor in upload mode, make the connection, then click OK", "Prepare Monitor", MessageBoxButtons.OK);
                         // All serial-style transfers write one image file, import.crd, which
                         // getIncidentFiles then splits into case files inside _dest2.
                         _destination = System.IO.Path.Combine(_destination, "import.crd");
-                        tmp1.Read(_destination);
+                        serialTransfer.Read(_destination);
 
                         var caseDownloadCompleteInvoke = caseDownloadCompleteEvent;
                         caseDownloadCompleteInvoke?.Invoke();
@@ -570,8 +570,8 @@ namespace lorvaNix
                                 {
                                     // A file that fails to split is logged and skipped, so one bad
                                     // file does not stop the others.
-                                    string[] tmp = getIncidentFiles(file, _dest2);
-                                    potentialCases.AddRange(tmp.ToList());
+                                    string[] caseFiles = getIncidentFiles(file, _dest2);
+                                    potentialCases.AddRange(caseFiles.ToList());
                                 }
                                 catch (Exception ex)
                                 {
@@ -801,10 +801,10 @@ namespace lorvaNix
             DirectoryInfo dInfo = new DirectoryInfo(srcFolder);
             if (dInfo.Exists)
             {
-                FileInfo[] fInfo = dInfo.GetFiles("*.json", System.IO.SearchOption.TopDirectoryOnly);
-                for (int i = 0; i < fInfo.Length; i++)
+                FileInfo[] jsonFiles = dInfo.GetFiles("*.json", System.IO.SearchOption.TopDirectoryOnly);
+                for (int i = 0; i < jsonFiles.Length; i++)
                 {
-                    FileInfo cFile = fInfo[i];
+                    FileInfo cFile = jsonFiles[i];
 
                     bool isZOLLFile = false;
                     using (System.IO.TextReader sr = new System.IO.StreamReader(cFile.FullName))
@@ -842,10 +842,10 @@ namespace lorvaNix
                     }
                 }
                 {
-                    FileInfo[] fInfo2 = dInfo.GetFiles("*.zol", System.IO.SearchOption.TopDirectoryOnly);
-                    for (int i = 0; i < fInfo2.Length; i++)
+                    FileInfo[] zolFiles = dInfo.GetFiles("*.zol", System.IO.SearchOption.TopDirectoryOnly);
+                    for (int i = 0; i < zolFiles.Length; i++)
                     {
-                        FileInfo cFile = fInfo2[i];
+                        FileInfo cFile = zolFiles[i];
 
                         try
                         {
@@ -862,10 +862,10 @@ namespace lorvaNix
                     }
 
                     {
-                        FileInfo[] fInfo3 = dInfo.GetFiles("*.tdp", System.IO.SearchOption.TopDirectoryOnly);
-                        for (int i = 0; i < fInfo3.Length; i++)
+                        FileInfo[] tdpFiles = dInfo.GetFiles("*.tdp", System.IO.SearchOption.TopDirectoryOnly);
+                        for (int i = 0; i < tdpFiles.Length; i++)
                         {
-                            FileInfo cFile = fInfo3[i];
+                            FileInfo cFile = tdpFiles[i];
 
                             try
                             {
@@ -1742,7 +1742,7 @@ namespace lorvaNix
         {
             // Read from the config file on each access. The value is compared exactly and with
             // case, so "WIFI", "Serial" and so on must match the setting's text.
-            get { return Util.GetAppSetting(_configFile, "ZollTransmitMethod", (string)null, false); }
+            get { return Util.GetAppSetting(_configFile, "ZollTransmitMethod", null, false); }
         }
 
         /// <summary>
@@ -1903,10 +1903,10 @@ namespace lorvaNix
             set
             {
                 if (__transferIRDA != null)
-                    ((IrdaTransferAed) __transferIRDA).Progress -= TransferProgress;
+                    __transferIRDA.Progress -= TransferProgress;
                 __transferIRDA = value;
                 if (__transferIRDA != null)
-                    ((IrdaTransferAed) __transferIRDA).Progress += TransferProgress;
+                    __transferIRDA.Progress += TransferProgress;
             }
         }
 
@@ -2058,8 +2058,8 @@ namespace lorvaNix
                     DataRow[] eventOptions = this.EventConfigOptions.Select("Event_Id = " + ((int)lanroRia.PreselectBPVitalsforImport).ToString());
                     if (eventOptions.Length > 0)
                     {
-                        int tmp = ((DataRow)eventOptions[0]).intValue("Event_Value", int.MinValue);
-                        _preselectBP = (bool?)(tmp == 0 ? false : true);
+                        int eventValue = eventOptions[0].intValue("Event_Value", int.MinValue);
+                        _preselectBP = (bool?)(eventValue == 0 ? false : true);
                     }
                 }
                 return _preselectBP.Value;
@@ -2542,7 +2542,7 @@ namespace lorvaNix
                 DataRow[] rows = EventConfigOptions.Select("Not EVENT_VALUE is Null And EVENT_VALUE = " + importType);
                 for (int i = 0; i <= rows.Length - 1; i++)
                 {
-                    switch (((DataRow)rows[i]).intValue("EVENT_ID", int.MinValue))
+                    switch (rows[i].intValue("EVENT_ID", int.MinValue))
                     {
                         case (int)lanroRia.PowerOn:
                             types.Add(EventType.PowerOn);
@@ -3322,7 +3322,7 @@ namespace lorvaNix
                 {
                     // A DBNull or non-numeric EVENT_ID throws here, and the whole method then
                     // returns null.
-                    switch ((int)Conversions.ToInteger(rows[i]["EVENT_ID"]))
+                    switch (Conversions.ToInteger(rows[i]["EVENT_ID"]))
                     {
                         case (int)lanroRia.PowerOn:
                             retTypes.Add(EventType.PowerOn);

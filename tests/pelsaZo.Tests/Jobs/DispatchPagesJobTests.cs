@@ -434,5 +434,21 @@ namespace pelsaZo.Tests.Jobs
                 mainSaves.SetValue(null, 0);
             }
         }
+
+        /// <summary>
+        /// A valid Canadian postal code typed in lower case in the receiving ZIP box
+        /// (Tables.PR_ADDRESSREC.ZIP, with the receiving country 37) is saved on the receiving
+        /// address in upper case, as the referring side stores its own (PR_MAIN.REF_ZIP).
+        /// </summary>
+        [Fact]
+        public void ReceivingPostalCodeTyped_IsSavedInUpperCase()
+        {
+            var details = new ChartDetails { PRID = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "P-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7) };
+            var page = OpenReferringReceiving(details, out _, out var controller, out _);
+            var addressRec = Listen(controller, "PR_ADDRESSREC", "OnPR_ADDRESSRECChanged");
+            addressRec["COUNTRY"] = 37m;
+            page.Tables.GetValue<DynamicModel>("PR_ADDRESSREC").SetValue<string>("ZIP", "k1a 0b1");
+            Assert.Equal("K1A 0B1", charts.GetTableRow("PR_ADDRESS", new Dictionary<string, object> { { "PRID", details.PRID }, { "REFREC", 2 } })["ZIP"]);
+        }
     }
 }

@@ -419,10 +419,10 @@ namespace pelsaZo.Application.Controllers
                             break;
                         }
 
-                        _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = true;
-                        _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.REF_ZIP] = (zip).ToSafeString();                        _tables[TableStringDeclarations.PR_MAIN].IsStopRaiseChange = false;
+                        _tables[TableStringDeclarations.PR_ADDRESSREC].IsStopRaiseChange = true;
+                        _tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.ZIP] = zip.ToUpper().ToSafeString();                        _tables[TableStringDeclarations.PR_ADDRESSREC].IsStopRaiseChange = false;
                         // Reference-table filling runs only for country 1. Other countries keep
-                        // exactly what was typed.
+                        // the ZIP as typed, in upper case.
                         if (_tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.COUNTRY].ToSafeString() ==
                             "1")
                         {

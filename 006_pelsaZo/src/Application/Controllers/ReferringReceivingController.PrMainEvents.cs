@@ -203,13 +203,13 @@ namespace pelsaZo.Application.Controllers
                 }
                 else if (_model.IsEMSReferringVisible && e.PropertyName.Equals("ReferringEmsCityValue"))
                 {
-                    // The referring EMS path refills the MCD list from the receiving address state
-                    // and REC_COUNTY, not the referring ones.
+                    // The referring EMS path refills the MCD list from the referring address state
+                    // and REF_COUNTY the city has just set.
                     SetStateCountyZipBasedOnCityRefEMS("CITYWITHCOUNTY", _model.ReferringEmsCityValue, true);
                     if (isMcdVisible)
                     {
-                        FillMcdLookup(_tables[TableStringDeclarations.PR_ADDRESSREC][ColumnStringDeclarations.STATE].ToSafeString(),
-                                      _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REC_COUNTY].GetDecimal());
+                        FillMcdLookup(_tables[TableStringDeclarations.PR_ADDRESSREF][ColumnStringDeclarations.STATE].ToSafeString(),
+                                      _tables[TableStringDeclarations.PR_MAIN][ColumnStringDeclarations.REF_COUNTY].GetDecimal());
                     }
                 }
                 else if (_model.IsEMSReceivingVisible && e.PropertyName.Equals("ReceivingEmsCityValue"))

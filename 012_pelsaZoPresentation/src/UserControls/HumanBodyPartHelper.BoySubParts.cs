@@ -43,11 +43,11 @@ namespace pelsaZo.Presentation.UserControls
             subBodyPartAdorners.Add(adorner);
 
             adorner = CreateSubBodyPart(humanBody, HumanBodyPart.NOSE, new List<HumanBodyView> { HumanBodyView.FRONT },
-                    new Point(185, 245), new Size(45, 35));
+                    new Point(185, 210), new Size(45, 35));
             subBodyPartAdorners.Add(adorner);
 
             adorner = CreateSubBodyPart(humanBody, HumanBodyPart.MOUTH, new List<HumanBodyView> { HumanBodyView.FRONT },
-                    new Point(185, 210), new Size(45, 35));
+                    new Point(185, 245), new Size(45, 35));
             subBodyPartAdorners.Add(adorner);
 
             // This 90x70 box spans about the whole 2x2 grid: 163.2 + 90 = 253.2 across, 210.5 + 70

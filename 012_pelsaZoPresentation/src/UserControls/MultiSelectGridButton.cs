@@ -181,11 +181,12 @@ namespace pelsaZo.Presentation.UserControls
             // false.
             if (multiSelectWindow.ShowDialog().Value)
             {
-                // This is the source collection, so ModelProperty will refer to ItemsSource. If
-                // the reference changes, OnItemChanged raises and rebuilds Tag.
+                // This is the source collection, so ModelProperty gets a copy of its rows: a later
+                // popup that is cancelled leaves its marks on the source rows only, and the next
+                // click resets them from the model. OnItemChanged raises and rebuilds Tag.
                 var dataItems = (multiSelectWindow.DataContext as MultipleSelectPopupDataContext).Table;
                 item.Tag = GetValueDisplay(dataItems, GetDisplayType(item));
-                MultiSelectGridButton.SetModelProperty(item, dataItems);
+                MultiSelectGridButton.SetModelProperty(item, dataItems.Select(v => new MultiSelectionTable { Primary = v.Primary, Secondary = v.Secondary, Other = v.Other, Present = v.Present, NotPresent = v.NotPresent, AlternateValue = v.AlternateValue, Id = v.Id, Name = v.Name }).ToList());
                 MultiSelectGridButton.SetTextDisplayProperty(item, item.Tag);
 
                 item.Focusable = true;

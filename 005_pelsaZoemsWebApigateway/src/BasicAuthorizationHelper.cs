@@ -14,7 +14,7 @@ namespace pelsaZo.emsWebApi.gateway
             }
             else
             {
-                data = Encoding.UTF8.GetBytes(string.Format("{0}:user password", userCredentials.UserId));
+                data = Encoding.UTF8.GetBytes(string.Format("{0}:{1}", userCredentials.UserId, userCredentials.Password));
             }
             return Convert.ToBase64String(data);
         }

@@ -143,8 +143,7 @@ namespace EmsServer
 
         /// <summary>
         /// The user a Basic header names ("userId:secret", or "username:secret"), or null. The secret must be an unexpired
-        /// token the user got at a login, the stored (encrypted) password, or, for a user without Okta, the fixed text the
-        /// gateway client sends in place of a password.
+        /// token the user got at a login, or the stored (encrypted) password.
         /// </summary>
         private Dictionary<string, object> Authorize(Call call)
         {
@@ -174,12 +173,10 @@ namespace EmsServer
             {
                 return null;
             }
-            var okta = Convert.ToInt64(user["okta"]) == 1;
             var password = (string)user["password"];
             var tokenUser = Store.TokenUser(secret);
             var allowed = (tokenUser != null && Convert.ToInt64(tokenUser["user_id"]) == Convert.ToInt64(user["user_id"]))
-                || secret == password
-                || (!okta && secret == "user password");
+                || secret == password;
             return allowed ? user : null;
         }
 

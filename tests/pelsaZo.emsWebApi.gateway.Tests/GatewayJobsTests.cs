@@ -121,6 +121,23 @@ namespace pelsaZo.emsWebApi.gateway.Tests
         }
 
         [Fact]
+        public void UserWithoutOktaCallsCarryThePasswordOfTheLogin()
+        {
+            var wrong = new UserCredentials { UserId = _fixture.Medic.UserId, Password = _fixture.Server.EncryptPassword("medic2") };
+
+            Assert.False(_fixture.Medic.IsOktaEnabled);
+            using (var cad = _gateway.CreateCADService(_fixture.Medic, Online))
+            {
+                Assert.NotEmpty(Rows(cad.GetCADSummary(new GetCADSummaryRequest { ServiceId = 1 }), "CAD"));
+            }
+            using (var cad = _gateway.CreateCADService(wrong, Online))
+            {
+                var refused = Assert.Throws<HttpResponseException>(() => cad.GetCADSummary(new GetCADSummaryRequest { ServiceId = 1 }));
+                Assert.Equal(HttpStatusCode.Unauthorized, refused.Response.StatusCode);
+            }
+        }
+
+        [Fact]
         public void CadListsRowAndChangesComeBackAsDataSetRows()
         {
             using (var cad = _gateway.CreateCADService(_fixture.Medic, Online))

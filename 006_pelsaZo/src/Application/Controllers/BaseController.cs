@@ -313,13 +313,13 @@ namespace pelsaZo.Application.Controllers
         }
 
         /// <summary>
-        /// The view is hidden before Show, so the screen is initialized and live without appearing.
+        /// The view is hidden right after Show, so the screen is initialized and live without staying visible.
         /// </summary>
         public void OpenInHiddenMode()
         {
             Initialization();
-            this.model.View.Hide();
             this.model.Show();
+            this.model.View.Hide();
         }
 
         /// <summary>

@@ -157,6 +157,24 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// The chart's Update CAD (UpdateCADChart) with a call that has both places' coordinates: the
+        /// referring ones become the scene's GPS (SCENEGPS), the receiving ones the destination's (DESTGPS).
+        /// </summary>
+        [Fact]
+        public void CadUpdate_KeepsTheReceivingCoordinatesAsTheDestination()
+        {
+            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "G-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            var chart = FollowupJobTests.ChartWithoutConstructor(charts, new ChartDetails { PRID = prid }, out _, out var tables);
+            typeof(ChartController).GetField("_messageBoxService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(chart, fixture.Messages);
+            tables["PR_MAIN"] = charts.GetTableRow("PR_MAIN", ByPrid(prid));
+
+            chart.UpdateCADChart(new DispatchCallDetails { ReferringLatitudeLongitude = "40.1/-75.2", ReceivingLatitudeLongitude = "40.3/-75.4" });
+
+            Assert.Equal("40.1,-75.2", tables["PR_MAIN"]["SCENEGPS"]);
+            Assert.Equal("40.3,-75.4", tables["PR_MAIN"]["DESTGPS"]);
+        }
+
+        /// <summary>
         /// A new chart for another patient of a call (the associated patients' Add: ChartController
         /// made with the current chart as the related report, ConvertToChart), after its PR_MAIN is
         /// saved: DispatchInformationUpdate copies the related report's referring/receiving row,

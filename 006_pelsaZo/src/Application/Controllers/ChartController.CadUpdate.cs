@@ -194,7 +194,7 @@ namespace pelsaZo.Application.Controllers
                         ChartService.SaveHospital(dr);
                     }
                 }
-                UpdateTableColumn(TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.SCENEGPS, row.ReceivingLatitudeLongitude?.Replace("/", ","), false);
+                UpdateTableColumn(TableStringDeclarations.PR_MAIN, ColumnStringDeclarations.DESTGPS, row.ReceivingLatitudeLongitude?.Replace("/", ","), false);
 
                 // Patient fields are filled only when the chart already has a patient (PTID > 0);
                 // no patient record is created here.

@@ -100,5 +100,21 @@ namespace pelsaZo.Tests.Data
             Assert.True(gateway.DeleteMOLST(molst[0].Icd9Id));
             Assert.Single(gateway.GetMOLSTDetails(prid, ptid));
         }
+
+        /// <summary>
+        /// PatientInformationService's response-mode descriptors: the chart's PR_RESPONSEMODE_DESCR
+        /// rows, not the neonatal eye-care rows of a patient with the same number.
+        /// </summary>
+        [Fact]
+        public void RefModeDescriptors_AreTheChartsResponseModeRows()
+        {
+            var prid = db.NewPrid();
+            db.Seed("INSERT INTO PR_RESPONSEMODE_DESCR (PRID, ID) VALUES (@p0, 5)", prid);
+            db.Seed("INSERT INTO PT_NEO_EYECARE (PTID, ID) VALUES (@p0, 9)", prid);
+            var service = new PatientInformationService(new PatientInformationGateway(db.Database));
+
+            Assert.Equal(5m, Convert.ToDecimal(service.GetEditableRefModeDescriptors(prid)["ID"]));
+            Assert.Equal(new[] { 5m }, service.GetRefModeDescriptors(prid).Rows.Cast<System.Data.DataRow>().Select(r => Convert.ToDecimal(r["ID"])));
+        }
     }
 }

@@ -1075,36 +1075,36 @@ namespace pelsaZo.Application.Services
         {
             return this.patientInformationGateway.GetRelativeLookup();
         }
-        public TableRow GetEditableRefModeDescriptors(decimal? ptid)
+        public TableRow GetEditableRefModeDescriptors(decimal? prid)
         {
             TableRow result = default(TableRow);
 
-            if (ptid != null)
+            if (prid != null)
             {
                 result = DataContext.Current
-                    .Query(TableStringDeclarations.PT_NEO_EYECARE)
+                    .Query(TableStringDeclarations.PR_RESPONSEMODE_DESCR)
                     .SelectAllColumns()
-                    .Where(new { PTID = ptid.Value })
+                    .Where(new { PRID = prid.Value })
                     .AsRows()
                     .FirstOrDefault();
             }
 
-            // No patient found, so return a new table.
+            // No row for the chart, so return a new table.
             if (result == null)
             {
-                return DataContext.Current.Query(TableStringDeclarations.PT_NEO_EYECARE).SelectAllColumns().EmptyRow();
+                return DataContext.Current.Query(TableStringDeclarations.PR_RESPONSEMODE_DESCR).SelectAllColumns().EmptyRow();
             }
             else
             {
                 return result;
             }
         }
-        public DataTable GetRefModeDescriptors(decimal? ptid)
+        public DataTable GetRefModeDescriptors(decimal? prid)
         {
             return DataContext.Current
-              .Query(TableStringDeclarations.PT_NEO_EYECARE)
+              .Query(TableStringDeclarations.PR_RESPONSEMODE_DESCR)
                  .SelectAllColumns()
-                 .Where(new { PTID = ptid.Value })
+                 .Where(new { PRID = prid.Value })
                  .AsTable();
         }
 

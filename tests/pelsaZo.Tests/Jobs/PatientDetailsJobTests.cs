@@ -93,6 +93,19 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// The patient bar attached without the chart's tables (the one-argument AttachModel) gets as
+        /// far as with them: under Mono to its first weak listener, with its commands made.
+        /// </summary>
+        [Fact]
+        public void PatientBar_AttachedWithoutTheChartsTables_GetsItsCommands()
+        {
+            var page = new PatientInformationViewModel();
+            var information = fixture.Container.Resolve<PatientInformationController, ChartDetails, IView>(new ChartDetails(), null);
+            StopsAtItsFirstWeakListener(() => information.AttachModel(page));
+            Assert.NotNull(page.AddEditPatientCommand);
+        }
+
+        /// <summary>
         /// Page 2.2 as ChartController's OtherPatientInfoView opens it on a chart with a patient and
         /// no employer row: the registrar's OtherPatientInfoController attached to the chart's PT_MAIN
         /// and SERVICES rows. Under Mono AttachModel stops at its first weak listener; ColumnListener

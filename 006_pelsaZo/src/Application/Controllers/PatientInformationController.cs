@@ -113,7 +113,14 @@ namespace pelsaZo.Application.Controllers
         /// <param name="model">The model.</param>
         public void AttachModel(PatientInformationViewModel model)
         {
-            AttachModel(model, 0, null);
+            // With no chart tables given, the rows this controller reads are loaded here: the
+            // service's SERVICES and TB_DATAPOINTS rows and the chart's PR_MAIN row.
+            AttachModel(model, 0, new Dictionary<string, TableRow>
+            {
+                { TableStringDeclarations.SERVICES, patientInformationService.GetTableRow(TableStringDeclarations.SERVICES, new Dictionary<string, object>()) },
+                { TableStringDeclarations.TB_DATAPOINTS, patientInformationService.GetTableRow(TableStringDeclarations.TB_DATAPOINTS, new Dictionary<string, object>()) },
+                { TableStringDeclarations.PR_MAIN, patientInformationService.GetTableRow(TableStringDeclarations.PR_MAIN, new Dictionary<string, object> { { ColumnStringDeclarations.PRID, chartDetails.PRID } }) }
+            });
         }
 
         /// <summary>

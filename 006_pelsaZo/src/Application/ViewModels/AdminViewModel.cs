@@ -98,7 +98,7 @@ namespace pelsaZo.Application.ViewModels
         private IEnumerable<string> dataSetList;
         private IEnumerable<string> versionList;
 
-        private IEnumerable<string> DataSetList
+        public IEnumerable<string> DataSetList
         {
             get { return dataSetList; }
             set
@@ -108,7 +108,7 @@ namespace pelsaZo.Application.ViewModels
                 RaisePropertyChanged("DataSetList");
             }
         }
-        private IEnumerable<string> VersionList
+        public IEnumerable<string> VersionList
         {
             get { return versionList; }
             set

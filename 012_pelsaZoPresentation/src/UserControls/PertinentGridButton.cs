@@ -128,12 +128,12 @@ namespace pelsaZo.Presentation.UserControls
             // then.
             if (pertinentWindow.ShowDialog().Value)
             {
-                // Table is the ItemsSource collection, so ModelProperty ends up referring to it.
-                // If the reference differs from the old model, setting it raises OnItemChanged,
-                // which computes the same Tag again.
+                // Table is the ItemsSource collection, so ModelProperty gets a copy of its rows: a
+                // later popup that is cancelled leaves its marks on the source rows only, and the
+                // next click resets them from the model. OnItemChanged computes the same Tag again.
                 var dataItems = (pertinentWindow.DataContext as MultipleSelectPopupDataContext).Table;
                 item.Tag = GetValueDisplay(dataItems, GetDisplayType(item));
-                PertinentGridButton.SetModelProperty(item, dataItems);
+                PertinentGridButton.SetModelProperty(item, dataItems.Select(v => new MultiSelectionTable { Primary = v.Primary, Secondary = v.Secondary, Other = v.Other, Present = v.Present, NotPresent = v.NotPresent, AlternateValue = v.AlternateValue, Id = v.Id, Name = v.Name }).ToList());
                 PertinentGridButton.SetTextDisplayProperty(item, item.Tag);
 
                 item.Focusable = true;

@@ -636,7 +636,7 @@ namespace pelsaZo.Application.Controllers
 			if (annotations != null)
 			{
 				MemoryStream memStream = new MemoryStream(annotations);
-				BinaryFormatter binaryFormatter = new BinaryFormatter();
+				BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new AnnotationsBinder() };
 				anns = binaryFormatter.Deserialize(memStream) as Annotations;
 			}
 
@@ -650,11 +650,49 @@ namespace pelsaZo.Application.Controllers
 			if (annotations != null)
 			{
 				MemoryStream memStream = new MemoryStream(annotations);
-				BinaryFormatter binaryFormatter = new BinaryFormatter();
+				BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new AnnotationsBinder() };
 				anns = binaryFormatter.Deserialize(memStream) as Dictionary<HumanBodyView, Annotations>;
 			}
 
 			return anns;
+		}
+
+		/// <summary>
+		/// Lets a stored annotation blob build only the types the two serializers above write; any
+		/// other type stops the read with a SerializationException.
+		/// </summary>
+		private sealed class AnnotationsBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			private static readonly Type[] AllowedTypes = { typeof(Annotations), typeof(TextAnnotation), typeof(FreehandAnnotation), typeof(RuleOf9Annotation), typeof(TBSAAnnotation), typeof(Domain.Color), typeof(HumanBodyView), typeof(System.Windows.Point), typeof(System.Windows.Size), typeof(byte), typeof(string) };
+			private static readonly Type[] AllowedGenericTypes = { typeof(Dictionary<,>), typeof(KeyValuePair<,>), typeof(List<>), typeof(Collection<>) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || !IsAllowed(type))
+				{
+					throw new System.Runtime.Serialization.SerializationException("Stored annotations hold an unexpected type: " + typeName);
+				}
+				return type;
+			}
+
+			private static bool IsAllowed(Type type)
+			{
+				if (type.IsArray)
+				{
+					return IsAllowed(type.GetElementType());
+				}
+				// The dictionary's key comparer, whichever one the runtime that wrote it used.
+				if (typeof(EqualityComparer<HumanBodyView>).IsAssignableFrom(type))
+				{
+					return true;
+				}
+				if (type.IsGenericType)
+				{
+					return AllowedGenericTypes.Contains(type.GetGenericTypeDefinition()) && type.GetGenericArguments().All(IsAllowed);
+				}
+				return AllowedTypes.Contains(type);
+			}
 		}
 
 		private void SaveBodyAssessmentDetails(DateTime? assessmentDate)

@@ -1,0 +1,53 @@
+using pelsaZo.Application.Controllers;
+using pelsaZo.Application.ViewModels;
+using pelsaZo.Domain;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Xunit;
+
+namespace pelsaZo.Tests.Controllers
+{
+    /// <summary>
+    /// What the chart's controllers keep in the chart's rows: the body annotations of the secondary
+    /// survey.
+    /// </summary>
+    public class ChartControllersTests
+    {
+        [Fact]
+        public void StoredAnnotations_ReadBackAsSaved_AndABlobOfAnotherTypeIsRefused()
+        {
+            var front = new Annotations();
+            front.TextAnnotations.Add(new TextAnnotation { Text = "abrasion", Location = new System.Windows.Point(10, 20) });
+            front.RuleOf9Annotations.Add(new RuleOf9Annotation { BodyPart = 3, DegreeOfBurn = 2 });
+            var stroke = new FreehandAnnotation { BurnStrokes = new[] { new[] { new System.Windows.Point(1, 2) } } };
+            stroke.ThicknessCollection.Add(new System.Windows.Size(2, 2));
+            stroke.StrokeColorCollection.Add(new Color { Alpha = 255, Red = 200 });
+            stroke.FillColorCollection.Add(null);
+            front.FreehandAnnotations.Add(stroke);
+            front.TBSAAnnotations.Add(new TBSAAnnotation { BodyPart = 4, ACollection = new System.Collections.ObjectModel.Collection<byte> { 9 } });
+
+            var all = SecondarySurveyController.GetDeserializedAllAnnotations(
+                SecondarySurveyController.GetSerializedAllAnnotations(new Dictionary<HumanBodyView, Annotations> { { HumanBodyView.Front, front } }));
+            var burn = SecondarySurveyController.GetDeserializedAnnotations(SecondarySurveyController.GetSerializedAnnotations(front));
+
+            foreach (var read in new[] { all[HumanBodyView.Front], burn })
+            {
+                Assert.Equal("abrasion", read.TextAnnotations.Single().Text);
+                Assert.Equal(20, read.TextAnnotations.Single().Location.Y);
+                Assert.Equal(2, read.RuleOf9Annotations.Single().DegreeOfBurn);
+                Assert.Equal(2, read.FreehandAnnotations.Single().BurnStrokes[0][0].Y);
+                Assert.Equal(200, read.FreehandAnnotations.Single().StrokeColorCollection[0].Red);
+                Assert.Equal(9, read.TBSAAnnotations.Single().ACollection[0]);
+            }
+
+            var other = new MemoryStream();
+            new BinaryFormatter().Serialize(other, new Version(1, 2));
+            Assert.Throws<SerializationException>(() => SecondarySurveyController.GetDeserializedAnnotations(other.ToArray()));
+            Assert.Throws<SerializationException>(() => SecondarySurveyController.GetDeserializedAllAnnotations(other.ToArray()));
+        }
+    }
+}

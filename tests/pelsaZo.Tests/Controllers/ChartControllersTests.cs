@@ -1,19 +1,23 @@
 using pelsaZo.Application.Controllers;
+using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Application.ViewModels;
+using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
+using pelsaZo.Framework.Messaging;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using Xunit;
 
 namespace pelsaZo.Tests.Controllers
 {
     /// <summary>
     /// What the chart's controllers keep in the chart's rows: the body annotations of the secondary
-    /// survey.
+    /// survey, and the chart builder defaults' page row.
     /// </summary>
     public class ChartControllersTests
     {
@@ -48,6 +52,49 @@ namespace pelsaZo.Tests.Controllers
             new BinaryFormatter().Serialize(other, new Version(1, 2));
             Assert.Throws<SerializationException>(() => SecondarySurveyController.GetDeserializedAnnotations(other.ToArray()));
             Assert.Throws<SerializationException>(() => SecondarySurveyController.GetDeserializedAllAnnotations(other.ToArray()));
+        }
+
+        /// <summary>The defaults' service, whose first save takes its time.</summary>
+        private class SlowSaveService : ICBDefaultService
+        {
+            public readonly ManualResetEventSlim FirstSaveStarted = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim FirstSaveMayEnd = new ManualResetEventSlim();
+            public readonly List<object> SavedCategories = new List<object>();
+            private int saves;
+
+            public decimal GetSelectedPageId(string pageDisplayName) { return pageDisplayName == "Cardiac" ? 1 : 2; }
+            public TableRow GetTableRow(string tableName, Dictionary<string, object> criteria) { return new TableRow(tableName); }
+            public CBDefault[] GetValuesForSelectedId(int selectedPageId) { return new CBDefault[0]; }
+            public CBDefault[] GetCBDefaultRole() { return new CBDefault[0]; }
+            public string GetPreviousSelectedPageName(int selectedPageId) { return string.Empty; }
+
+            public bool SaveTableRow(TableRow tableRow, string tableName, string criteriaColumn, string columnToBeUpdatedWithIdentity)
+            {
+                if (Interlocked.Increment(ref saves) == 1)
+                {
+                    FirstSaveStarted.Set();
+                    FirstSaveMayEnd.Wait();
+                }
+                lock (SavedCategories) { SavedCategories.Add(tableRow["CBE_CATEGORY"]); }
+                return true;
+            }
+        }
+
+        [Fact]
+        public void DefaultsOpenedOnTwoPagesWhileTheFirstSaves_BothRowsAreSaved()
+        {
+            var service = new SlowSaveService();
+            var messenger = new Messenger();
+            var chart = new ChartDetails { PRID = 5 };
+
+            new CBDefaultController(new CBDefaultViewModel(), "5.3", service, chart, messenger);
+            Assert.True(service.FirstSaveStarted.Wait(5000));
+            new CBDefaultController(new CBDefaultViewModel(), "4.5", service, chart, messenger);
+            Thread.Sleep(500);
+            service.FirstSaveMayEnd.Set();
+
+            Assert.True(SpinWait.SpinUntil(() => { lock (service.SavedCategories) { return service.SavedCategories.Count == 2; } }, 5000));
+            Assert.Equal(new object[] { 1, 2 }, service.SavedCategories.OrderBy(c => c));
         }
     }
 }

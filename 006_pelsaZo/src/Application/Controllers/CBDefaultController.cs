@@ -26,7 +26,7 @@ namespace pelsaZo.Application.Controllers
         private ChartDetails chartDetails;
         private IMessenger messenger;
         public static int SelectedPageId;
-        private static int threadCount = 0;
+        private static readonly object saveLock = new object();
         #endregion  
 
         #region Constractor
@@ -156,15 +156,13 @@ namespace pelsaZo.Application.Controllers
             using (Tracer tracer = new Tracer("CBEDefaultController-SaveTableRowThread"))
             {
 
-                // Only the call that raises the shared counter from zero saves; a call that
-                // overlaps a save in progress skips its own save rather than waiting. The counter
-                // is static, so this holds across every instance of this controller.
-                if (Interlocked.Increment(ref threadCount) == 1)
+                // One save runs at a time; a call that overlaps a save in progress waits for it
+                // and then saves its own row. The lock is static, so this holds across every
+                // instance of this controller.
+                lock (saveLock)
                 {
                     defaultService.SaveTableRow(this.Tables["PR_CBE"], "PR_CBE", "SQL_PR_CBE_ID", "SQL_PR_CBE_ID");
                 }
-
-                Interlocked.Decrement(ref threadCount);
             }
         }
 

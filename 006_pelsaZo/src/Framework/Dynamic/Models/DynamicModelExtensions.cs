@@ -53,11 +53,12 @@ namespace pelsaZo.Framework.Dynamic.Models
         }
 
         /// <summary>
-        /// The definition is added to the model before Getter, Setter and Validate are assigned.
+        /// Validate is set before the definition is added to the model, because AddProperty
+        /// registers it as the property's rule; Getter and Setter are assigned afterwards.
         /// </summary>
-        private static IPropertyDefinition BuildProperty(IDynamicModel model, string propertyName, Type propertyType)
+        private static IPropertyDefinition BuildProperty(IDynamicModel model, string propertyName, Type propertyType, Func<string> validatePropertyCallback)
         {
-            var property = new DelegatePropertyDescriptor(propertyName, model, propertyType);
+            var property = new DelegatePropertyDescriptor(propertyName, model, propertyType) { Validate = validatePropertyCallback };
             model.AddProperty(property);
             return property;
         }
@@ -72,10 +73,9 @@ namespace pelsaZo.Framework.Dynamic.Models
         /// </summary>
         public static IPropertyDefinition Property(this IDynamicModel model, string propertyName, Type propertyType, Func<object> getPropertyCallback, Action<object> setPropertyCallback, Func<string> validatePropertyCallback)
         {
-            var property = BuildProperty(model, propertyName, propertyType);
+            var property = BuildProperty(model, propertyName, propertyType, validatePropertyCallback);
             property.Getter = x => getPropertyCallback();
             property.Setter = (setPropertyCallback != null) ? (x, y) => setPropertyCallback(y) : (Action<object, object>)null;
-            property.Validate = validatePropertyCallback;
             return property;
         }
 
@@ -97,10 +97,9 @@ namespace pelsaZo.Framework.Dynamic.Models
         /// </summary>
         public static IPropertyDefinition Property<TProperty>(this IDynamicModel model, string propertyName, Func<TProperty> getPropertyCallback, Action<TProperty> setPropertyCallback, Func<string> validatePropertyCallback)
         {
-            var property = BuildProperty(model, propertyName, typeof(TProperty));
+            var property = BuildProperty(model, propertyName, typeof(TProperty), validatePropertyCallback);
             property.Getter = (x) => getPropertyCallback();
             property.Setter = (setPropertyCallback != null) ? (x, y) => setPropertyCallback((TProperty)y) : (Action<object, object>)null;
-            property.Validate = validatePropertyCallback;
             return property;
         }
     }

@@ -24,12 +24,13 @@ namespace pelsaZo.Framework.Services {
 		}
 
 		public void StartConnectionMonitor(string netConnUrl, int netCheckInterval) {
-			// A background thread, so it does not keep the process alive at exit. Each call starts
-			// another loop that never ends.
+			// Background threads, so they do not keep the process alive at exit. Each call starts
+			// another pair of loops (internet and evteZa) that never end.
 			Thread netConnectionThread = new Thread(() => InternetConnectionMonitor(netConnUrl, netCheckInterval)) {
 				IsBackground = true
 			};
 			netConnectionThread.Start();
+			new Thread(() => EvteZaConnectionMonitor(netConnUrl, netCheckInterval)) { IsBackground = true }.Start();
 		}
 
 		private void NetworkChange_NetworkAvailabilityChanged(object sender, NetworkAvailabilityEventArgs e) {

@@ -197,14 +197,16 @@ namespace pelsaZo.Application.Controllers
                 _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.VALUENEUROLOGICAL] = neurological;
                 _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.OLDVALUENEUROLOGICAL] = neurological;
             }
-            else
+            else if (_tables.ContainsKey(TableStringDeclarations.PR_ASSESS_SELECT))
             {
-                // Reached on every later AttachEvent. It clears the selections on
-                // PR_ASSESS_SELECT, and it assumes that table is present.
-                _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.VALUEMENTAL] = string.Empty;
-                _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.OLDVALUEMENTAL] = string.Empty;
-                _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.VALUENEUROLOGICAL] = string.Empty;
-                _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.OLDVALUENEUROLOGICAL] = string.Empty;
+                // Reached on every later AttachEvent. The lists read on the first one, or picked
+                // since, stay on the chart's PR_ASSESS_SELECT row; the OLD values are set to them,
+                // with change notification off so nothing is saved, so the form starts again with
+                // no pending difference.
+                _tables[TableStringDeclarations.PR_ASSESS_SELECT].IsStopRaiseChange = true;
+                _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.OLDVALUEMENTAL] = _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.VALUEMENTAL];
+                _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.OLDVALUENEUROLOGICAL] = _tables[TableStringDeclarations.PR_ASSESS_SELECT][ColumnStringDeclarations.VALUENEUROLOGICAL];
+                _tables[TableStringDeclarations.PR_ASSESS_SELECT].IsStopRaiseChange = false;
             }
 
             if (pageId.Equals("4.1") && _tables.ContainsKey(TableStringDeclarations.PR_NABC))

@@ -1,6 +1,8 @@
 using pelsaZo.Application;
+using pelsaZo.Application.Controllers;
 using pelsaZo.Application.Services.Interfaces;
 using pelsaZo.Common.Logger;
+using pelsaZo.Data.Gateways.Interfaces;
 using pelsaZo.Data.Repositories;
 using pelsaZo.Domain;
 using pelsaZo.emsWebApi.gateway;
@@ -9,7 +11,10 @@ using pelsaZo.Framework.Services.Interfaces;
 using pelsaZo.UploadChartEngine;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Data;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace pelsaZo.Tests.Jobs
@@ -121,6 +126,49 @@ namespace pelsaZo.Tests.Jobs
             {
                 fixture.Messages.Answer = CustomDialogResult.Yes;
                 status.Remove((int)open);
+            }
+        }
+    
+
+        /// <summary>
+        /// The chart list marks each chart before print and upload from the service's validation
+        /// rules (PatientRecordController over the tables LoadApplicationData reads): a required
+        /// HPI makes only the chart without one incomplete.
+        /// </summary>
+        [Fact]
+        public void RequiredFieldRule_MarksOnlyTheChartWithoutIt_Incomplete()
+        {
+            var dispatch = fixture.Resolve<IDispatchService>();
+            var filled = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "U-5" }, 7);
+            var empty = ChartListJobTests.StartChart(dispatch, new DispatchCallDetails { DispatchId = "U-6" }, 7);
+            fixture.Seed("UPDATE PR_MAIN SET HPI = 'Chest pain' WHERE PRID = @p0", filled);
+            fixture.Seed("INSERT INTO TB_VALIDATION_FIELDS (ID, TABLE_NAME, COLUMN_NAME, NAME, DATA_TYPE, PAGE_ID) VALUES (9001, 'PR_MAIN', 'HPI', 'HPIREQUIRED', 'v', '3.1')");
+            fixture.Seed("INSERT INTO TB_VALIDATION_RULES (ACTIVE, ID, FIELD_ID, ON_FAIL, DEFINE_ID, COMP_OP) VALUES (1, 9001, 9001, 'r', 0, 'IS NOT NULL')");
+            var context = OptiMobileContext.Current;
+            var previous = context.ValidationController;
+            var status = context.ChartsPrintUploadStatus;
+            var marked = status.Keys.ToList();
+            try
+            {
+                context.ValidationController = fixture.Resolve<ValidationController>();
+                context.ValidationController.LoadDataValidationRules();
+                var readTable = typeof(ApplicationController).GetMethod("ReadTable", BindingFlags.NonPublic | BindingFlags.Static);
+                context.PrintUploadValidationDataTables = new Collection<DataTable>(context.ValidationController.RequiredTables.Distinct()
+                    .Select(t => (DataTable)readTable.Invoke(null, new object[] { fixture.Resolve<ILookupGateway>(), t })).ToList());
+
+                typeof(PatientRecordController).GetMethod("ValidationChartForPrintUpload", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(fixture.Resolve<PatientRecordController>(), null);
+
+                Assert.Equal(0, status[(int)filled]);
+                Assert.Equal(2, status[(int)empty]);
+            }
+            finally
+            {
+                fixture.Seed("DELETE FROM TB_VALIDATION_RULES WHERE ID = 9001");
+                fixture.Seed("DELETE FROM TB_VALIDATION_FIELDS WHERE ID = 9001");
+                context.ValidationController.LoadDataValidationRules();
+                context.ValidationController = previous;
+                status.Keys.Except(marked).ToList().ForEach(k => status.Remove(k));
             }
         }
     }

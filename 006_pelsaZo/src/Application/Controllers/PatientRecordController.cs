@@ -1136,12 +1136,24 @@ namespace pelsaZo.Application.Controllers
 
         private int DataHighlighValidationStatusForChart(List<DataTable> dataTables, Chart chart)
         {
+            // The chart's stored rows of the tables the rules read (its PRID row, else its
+            // patient's PTID row); a table without such a row gives an empty one.
+            var tables = dataTables.ToDictionary(t => t.TableName, t =>
+            {
+                var row = new TableRow(t.TableName);
+                var where = t.Columns.Contains(ColumnStringDeclarations.PRID) ? ColumnStringDeclarations.PRID + " = " + chart.ChartId
+                    : t.Columns.Contains(ColumnStringDeclarations.PTID) ? ColumnStringDeclarations.PTID + " = " + chart.PTID : null;
+                var dataRow = where == null ? null : t.Select(where).FirstOrDefault();
+                t.Columns.Cast<DataColumn>().ForEach(c => row[c.ColumnName] = dataRow?[c]);
+                return row;
+            }, StringComparer.OrdinalIgnoreCase);
             var isHighlight =
                 new Func<ValidationField, int>((ruleModel =>
                 {
-                    bool isMatch = true;
                     foreach (ValidationAction validationAction in ruleModel.validationActions)
                     {
+                        bool isMatch = !ValidationController.ValidateActionForField(ruleModel.DataType, validationAction, tables,
+                            ruleModel.TableName, ruleModel.ColumnName);
                         if (isMatch && validationAction.OnFail == "r")
                         {
                             return 2; //Red

@@ -465,7 +465,7 @@ namespace pelsaZo.Application.Controllers
             return severity;
         }
 
-        private static bool ValidateActionForField(DataType dataType, ValidationAction validationAction, Dictionary<string, TableRow> tables,
+        internal static bool ValidateActionForField(DataType dataType, ValidationAction validationAction, Dictionary<string, TableRow> tables,
             string tableName, string columnName)
         {
             // Lookups use the upper-cased table and column names. A missing table counts as a

@@ -100,6 +100,34 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// A template's defaults imported into a stored chart in template mode, as the template's
+        /// OnChangeTemplate imports them (ChartController.SetDefaultValuesInThread after LoadTable),
+        /// the template naming a table the chart has not loaded (PR_DNR) before PR_MAIN's HPI: the
+        /// HPI default is set and saved, and the rows raise their changes again.
+        /// </summary>
+        [Fact]
+        public void TemplateDefaults_WithATableNotLoaded_TheChartsDefaultsAreStillSavedAndItsRowsRaiseChanges()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "T-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            var chart = ChartWithoutConstructor(charts, new ChartDetails { PRID = prid }, out _, out var tables);
+            var dynamic = typeof(ChartController).BaseType;
+            dynamic.GetMethod("LoadTable", flags).Invoke(chart, new object[] { null });
+            var model = JobsFixture.WithoutWindow<ChartViewModel>();
+            model.IsFullChart = false;
+            var template = XElement.Parse("<DefaultValueColumns><DefaultValueColumn TableName=\"PR_DNR\" ColumnName=\"DNR\" DefaultValue=\"1\" />"
+                + "<DefaultValueColumn TableName=\"PR_MAIN\" ColumnName=\"HPI\" DefaultValue=\"Found at home\" /></DefaultValueColumns>");
+            model.DefaultValueColumns = (IEnumerable<DefaultValueColumn>)dynamic.GetMethod("GetDefaultValueColumns", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { template });
+            dynamic.GetProperty("ViewModel", flags).SetValue(chart, model);
+
+            var error = Record.Exception(() => typeof(ChartController).GetMethod("SetDefaultValuesInThread", flags).Invoke(chart, null));
+
+            Assert.Null(error?.GetBaseException());
+            Assert.Equal("Found at home", charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } })["HPI"]);
+            Assert.False(tables["PR_MAIN"].IsStopRaiseChange);
+        }
+
+        /// <summary>
         /// ChartController made without its constructor (which stamps the entry assembly's version:
         /// there is none under the test host), with the chart service and details it is given and
         /// the pages' tables filed by page group as GetPageGroup files them through GetTables (the

@@ -2014,9 +2014,10 @@ namespace pelsaZo.Application.ViewModels
 			});
 			foreach (DefaultValueColumn defaultValueColumn in DefaultValueColumns)
 			{
-				// A default applies when its column is still empty; for anything other than a full
-				// chart every default applies even over existing values.
-				if ((!string.IsNullOrEmpty(defaultValueColumn.TableName) && !string.IsNullOrEmpty(defaultValueColumn.ColumnName) && tables.ContainsKey(defaultValueColumn.TableName) && string.IsNullOrEmpty(tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString())) || !IsFullChart)
+				// A default applies when its table is loaded and its column is still empty; for
+				// anything other than a full chart every default of a loaded table applies even over
+				// existing values.
+				if (!string.IsNullOrEmpty(defaultValueColumn.TableName) && !string.IsNullOrEmpty(defaultValueColumn.ColumnName) && tables.ContainsKey(defaultValueColumn.TableName) && (string.IsNullOrEmpty(tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString()) || !IsFullChart))
 				{
 					if (!defaultValueColumn.IsDependTableColumn)
 					{

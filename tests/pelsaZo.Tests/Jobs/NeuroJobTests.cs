@@ -239,6 +239,43 @@ namespace pelsaZo.Tests.Jobs
         }
 
         /// <summary>
+        /// A computed property of the chart's metadata whose criterion is the patient's age in hours
+        /// (SpecialCondition AGE, SpecialParameter HOURS, "&gt;= 24"), read as LoadPagesFromXml reads
+        /// it (GetExtraColumns) and registered by AddExtraPropertyForValidation as the chart opens:
+        /// it holds for a patient recorded as 30 hours old.
+        /// </summary>
+        [Fact]
+        public void AgeInHoursCriterion_HoldsForAPatientRecordedAs30HoursOld()
+        {
+            var charts = fixture.Resolve<IChartService>();
+            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "NH-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
+            var patients = fixture.Resolve<IPatientInformationService>();
+            var patient = patients.GetEditablePatientDetails(charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } })["PTID"].GetDecimal());
+            patient["AGE"] = 30;
+            patient["AGE_TYPE"] = "h";
+            Assert.True(patients.SavePatientDetails(patient, "SQL_PT_MAIN_ID", "PT_MAIN", "PTID"));
+            var tables = new Dictionary<string, TableRow> { { "PT_MAIN", charts.GetEditablePatientDetails(patient["PTID"].GetDecimal()) } };
+            var model = NewChartModel();
+            model.PageGroups = new ObservableCollection<PageGroup>();
+            var metadata = XElement.Parse("<ExtraProperties><ExtraProperty Name=\"ISOLDERTHANADAY\"><CriteriaColumns><CriteriaColumn TableName=\"PT_MAIN\" ColumnName=\"AGE\" "
+                + "ComparisonOperator=\"&gt;=\" CriteriaValue=\"24\" SpecialCondition=\"AGE\" SpecialParameter=\"HOURS\" /></CriteriaColumns></ExtraProperty></ExtraProperties>");
+            model.ExtraProperties = ((IEnumerable<ExtraProperty>)typeof(ChartController).BaseType.GetMethod("GetExtraColumns", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { metadata })).ToList();
+            var previousValidation = OptiMobileContext.Current.ValidationController;
+            try
+            {
+                OptiMobileContext.Current.ValidationController = fixture.Resolve<ValidationController>();
+                OptiMobileContext.Current.ValidationController.LoadDataValidationRules();
+                model.AddExtraPropertyForValidation(tables, new Collection<Page>());
+
+                Assert.True(model.Properties.GetValue<bool>("ISOLDERTHANADAY"));
+            }
+            finally
+            {
+                OptiMobileContext.Current.ValidationController = previousValidation;
+            }
+        }
+
+        /// <summary>
         /// The chart's view model as the chart window gives it to its pages, without the window.
         /// </summary>
         private static ChartViewModel NewChartModel()

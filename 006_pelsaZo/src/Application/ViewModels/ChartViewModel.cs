@@ -1854,7 +1854,7 @@ namespace pelsaZo.Application.ViewModels
 							decimal ageInYears = GetAgeInYear(tables);
 							if (ageInYears >= 0m && c.ComparisonOperator.Equals(">=") && tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString() == "h")
 							{
-								c.Output = ageInYears >= (int)c.CriteriaValue.GetDecimal();
+								c.Output = tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE].SafeConvert<decimal>() >= (int)c.CriteriaValue.GetDecimal();
 							}
 						}
 						if (i == 0)

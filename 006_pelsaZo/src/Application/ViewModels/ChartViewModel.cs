@@ -2022,6 +2022,7 @@ namespace pelsaZo.Application.ViewModels
 					if (!defaultValueColumn.IsDependTableColumn)
 					{
 						string currentValue = tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString();
+						object defaultValue = defaultValueColumn.DefaultValue;
 						char separator = ' ';
 						// Appended or prepended defaults are joined with ";" when the current
 						// value already holds a list, otherwise with a space. Example: "A;B" with
@@ -2032,21 +2033,21 @@ namespace pelsaZo.Application.ViewModels
 						}
 						if (defaultValueColumn.DefaultValueStyle == StringDeclarations.Append.ToUpper())
 						{
-							// The joined text is written back into DefaultValue itself, so a
-							// second run appends onto the already combined value.
-							defaultValueColumn.DefaultValue = $"{currentValue}{separator}{defaultValueColumn.DefaultValue}";
+							// The joined text goes into a local, so DefaultValue keeps the
+							// configured default for a later run.
+							defaultValue = $"{currentValue}{separator}{defaultValueColumn.DefaultValue}";
 						}
 						if (defaultValueColumn.DefaultValueStyle == StringDeclarations.Prepend.ToUpper())
 						{
-							defaultValueColumn.DefaultValue = $"{defaultValueColumn.DefaultValue}{separator}{currentValue}";
+							defaultValue = $"{defaultValueColumn.DefaultValue}{separator}{currentValue}";
 						}
 						// SPEC_EQUIP stores its list comma separated, so semicolons from the join
 						// are converted.
 						if (defaultValueColumn.ColumnName == "SPEC_EQUIP")
 						{
-							defaultValueColumn.DefaultValue = defaultValueColumn.DefaultValue.ToSafeString().Replace(";", ",");
+							defaultValue = defaultValue.ToSafeString().Replace(";", ",");
 						}
-						tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName] = defaultValueColumn.DefaultValue;
+						tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName] = defaultValue;
 						tables[defaultValueColumn.TableName].HasDefaultValue = true;
 					}
 					else if (tables.ContainsKey(defaultValueColumn.DependTableName))

@@ -84,21 +84,21 @@ namespace pelsaZo.Application.ViewModels
                 return this.isSignatureMark;
             }
 
-            // Setting true, or setting false when no tab with id 2 exists, falls through to
-            // AddMarkTab.
+            // Only setting true falls through to AddMarkTab.
             set
             {
                 this.isSignatureMark = value;
                 this.RaisePropertyChanged("IsSignatureMark");
                 if (value.Equals(false))
                 {
-                    // When cleared and a tab with id 2 exists, the tab at position 1 is removed
-                    // and the method returns without adding anything.
+                    // When cleared and a tab with id 2 exists, the tab at position 1 is removed;
+                    // either way the method returns without adding anything.
                     if (this.SignatureTab.Where(s => s.SignatureId == 2).Count() > 0)
                     {
                         this.SignatureTab.Remove(this.SignatureTab[1]);
-                        return;
                     }
+
+                    return;
                 }
 
                 // AddMarkTab adds nothing when a tab with id 2 already exists, so setting true

@@ -424,15 +424,12 @@ namespace pelsaZo.Application.ViewModels
         /// </summary>
         private void NewMedicationCommand()
         {
-            // With five or more entries the pending form is not checked for changes, and is
-            // cleared without prompting.
-            if (Medications.Count < 5)
+            // The pending form is checked for changes, however many entries the chart has, and
+            // the user is asked to save them before it is cleared.
+            OnMedicationChanged(SelectedMedication);
+            if (_dirtyRow)
             {
-                OnMedicationChanged(SelectedMedication);
-                if (_dirtyRow)
-                {
-                    PromptAndSaveMedication(SelectedMedication);
-                }
+                PromptAndSaveMedication(SelectedMedication);
             }
 
             // The selection is reset after clearing. When SelectedMedication goes null,

@@ -96,5 +96,18 @@ namespace pelsaZo.Tests.Controllers
             Assert.True(SpinWait.SpinUntil(() => { lock (service.SavedCategories) { return service.SavedCategories.Count == 2; } }, 5000));
             Assert.Equal(new object[] { 1, 2 }, service.SavedCategories.OrderBy(c => c));
         }
+
+        [Fact]
+        public void UnregisteringFromRowMessages_KeepsTheRecipientsRegistrationForAllMessages()
+        {
+            var messenger = new Messenger();
+            var received = new List<object>();
+            messenger.Register<object>(this, received.Add, true);
+            messenger.Register<Dictionary<string, TableRow>>(this, rows => { });
+
+            messenger.Unregister<Dictionary<string, TableRow>>(this);
+            messenger.Send<object>("title");
+            Assert.Equal(new object[] { "title" }, received);
+        }
     }
 }

@@ -277,7 +277,7 @@ namespace pelsaZo.Framework.Messaging {
 			// A null messageType means every message type is included.
 			var recipientsToStop = new List<IWeakActionAndToken>(
 				_recipientsStrictAction.Where(k => messageType == null || k.Key == messageType).SelectMany(k => k.Value.Cast<IWeakActionAndToken>()));
-			recipientsToStop.AddRange(_recipientsOfSubclassesAction.Where(k => messageType == null || k.Key == messageType || messageType.IsSubclassOf(k.Key) || Implements(messageType, k.Key)).SelectMany(k => k.Value.Cast<IWeakActionAndToken>()));
+			recipientsToStop.AddRange(_recipientsOfSubclassesAction.Where(k => messageType == null || k.Key == messageType).SelectMany(k => k.Value.Cast<IWeakActionAndToken>()));
 
 			var recipients =
 				from r in recipientsToStop

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 namespace pelsaZo.Tests
@@ -74,6 +75,30 @@ namespace pelsaZo.Tests
             copy["ADDR1"] = "4 Pine Ct";
             Assert.Equal("3 Elm Rd", row["ADDR1"]);
             Assert.Equal("3 Elm Rd", copy.GetOriginalValue("ADDR1"));
+        }
+
+        [Fact]
+        public void LambdaSubscribedToARow_StillHearsItsEditsAfterACollection()
+        {
+            database.CreateCommand("INSERT INTO PR_ADDRESS (PRID, REFREC, ADDR1) VALUES (6, 1, '1 Main St')").AsNonQuery();
+            var row = Address(6, 1);
+            var changed = new List<string>();
+            Subscribe(row, changed);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+
+            row["ADDR1"] = "2 Oak Ave";
+            Assert.Contains("ADDR1", changed);
+        }
+
+        /// <summary>
+        /// Subscribes as a screen does on its data context change: a lambda over the method's
+        /// arguments, left behind when the method returns.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void Subscribe(TableRow row, List<string> changed)
+        {
+            row.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using pelsaZo.Common.Logger;
 
 namespace pelsaZo.Framework
@@ -16,7 +17,7 @@ namespace pelsaZo.Framework
 
     /// <summary>
     /// Each subscriber is stored as a weak reference to its target plus its method, so subscribing
-    /// does not keep the subscriber alive.
+    /// does not keep the subscriber alive; only a lambda's closure object is held strongly.
     /// </summary>
     public class WeakEvent<TEventHandler, TEventArgs> where TEventArgs : EventArgs
     {
@@ -85,10 +86,15 @@ namespace pelsaZo.Framework
         /// </summary>
         public WeakReference Reference { get; private set; }
 
+        private readonly object closure;
+
         public EventEntry(object sender, MethodInfo method)
         {
             this.Reference = new WeakReference(sender);
             this.Method = method;
+            // A lambda's closure object is reachable only through its delegate, so it is held
+            // strongly; held weakly, it would be collected while its subscription is still wanted.
+            this.closure = sender != null && sender.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false) ? sender : null;
         }
     }
 }

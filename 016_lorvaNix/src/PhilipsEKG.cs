@@ -1603,9 +1603,17 @@ namespace lorvaNix
 
                     default:
                         {
-                            // This is a multiVital
+                            // This is a multiVital: each measurement gets its own row at the event's time,
+                            // so a filled row is added before the next measurement is written.
                             foreach (var vitalDetail in ((IMultiVitalEvent)eventType).Measurements)
                             {
+                                if (!Information.IsDBNull(dr[1]))
+                                {
+                                    tbl.Rows.Add(dr);
+                                    dr = tbl.NewRow();
+                                    dr[0] = eventType.Timestamp;
+                                }
+
                                 switch (vitalDetail.TypeOfMeasurement)
                                 {
                                     case Philips.HeartStart.DataSDK.MeasurementType.Hr:

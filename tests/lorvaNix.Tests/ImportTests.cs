@@ -300,6 +300,22 @@ namespace lorvaNix.Tests
         }
 
         [Fact]
+        public void Philips_multi_vital_reading_keeps_each_of_its_measurements()
+        {
+            string card = Folder("philipsMultiVital");
+            Write(Path.Combine(card, "c.json"), PhilipsCase("MRX-0003", new JArray(
+                new JObject { ["Kind"] = "MultiVital", ["Second"] = 10, ["Measurements"] = new JArray(
+                    new JObject { ["Type"] = "Hr", ["Value"] = 84 }, new JObject { ["Type"] = "Rr", ["Value"] = 16 }, new JObject { ["Type"] = "Spo2", ["Value"] = 97 }) }),
+                new JArray()));
+            Iekg philips = new PhilipsEKG(ConfigFile, Options(), card);
+            philips.init();
+
+            EKGCase c = philips.getCases().Single();
+            Assert.Equal(new[] { "11:00:10 84 16 97" }, philips.getEvents(c).Select(e => e.dt.ToString("HH:mm:ss") + " " + e.hr + " " + e.resp + " " + e.sao2));
+            philips.importComplete(c);
+        }
+
+        [Fact]
         public void Cloud_cases_of_the_monitor_serial_come_from_the_server()
         {
             using (var server = new EmsServer.EmsServerHost())

@@ -1056,10 +1056,9 @@ namespace lorvaNix
                 page += 1;
                 try
                 {
-                    // success holds only the result of the last page rendered, so a failed final
-                    // page skips loading all pages, and a failed earlier page is still attempted
-                    // below.
-                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead);
+                    // success is true once any page has rendered; a page that failed has no file,
+                    // so loading it below fails and only that page is skipped.
+                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead) || success;
                 }
                 catch (Exception ex)
                 {
@@ -1132,7 +1131,7 @@ namespace lorvaNix
                 page += 1;
                 try
                 {
-                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead);
+                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead) || success;
                 }
                 catch (Exception ex)
                 {

@@ -316,6 +316,24 @@ namespace lorvaNix.Tests
         }
 
         [Fact]
+        public void Philips_12_leads_that_rendered_are_reported_when_the_last_one_does_not()
+        {
+            string card = Folder("philipsTwelveLeads");
+            JObject file = PhilipsCase("MRX-0004", new JArray(), new JArray());
+            // The second 12-lead holds no lead, so it cannot be drawn.
+            file["HeartStart"]["TwelveLeads"] = new JArray(new JObject { ["Second"] = 45, ["Leads"] = Leads() }, new JObject { ["Second"] = 90 });
+            Write(Path.Combine(card, "d.json"), file);
+            Iekg philips = new PhilipsEKG(ConfigFile, Options(), card);
+            philips.init();
+
+            EKGCase c = philips.getCases().Single();
+            List<EKGReport> reports = philips.getReports(c);
+            Assert.Equal(new[] { "12 Lead EKG 1" }, reports.Select(r => r.DisplayName));
+            Assert.True(reports[0].Image.Width > 0);
+            philips.importComplete(c);
+        }
+
+        [Fact]
         public void Cloud_cases_of_the_monitor_serial_come_from_the_server()
         {
             using (var server = new EmsServer.EmsServerHost())

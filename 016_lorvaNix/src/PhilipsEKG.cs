@@ -1670,7 +1670,11 @@ namespace lorvaNix
             foreach (var monitorEvent in outliers)
             {
                 var dr = tbl.NewRow();
-                var bpEvent = (IBP3Event)monitorEvent;
+                // An event that matched only as INBP3Event has no IBP3Event readings; it is
+                // skipped instead of failing the cast and with it the whole case.
+                var bpEvent = monitorEvent as IBP3Event;
+                if (bpEvent is null)
+                    continue;
                 dr[0] = bpEvent.Timestamp;
                 switch (bpEvent.Source)
                 {
@@ -1921,7 +1925,7 @@ namespace lorvaNix
 
         /// <summary>
         /// An event matches when it casts to either IBP3Event or INBP3Event. processNonTrendVitals
-        /// casts every match to IBP3Event, so an event that is only INBP3Event would throw there.
+        /// reads the matches as IBP3Event and skips an event that is only INBP3Event.
         /// </summary>
         private bool predicateBP(IMonitorEvent e)
         {

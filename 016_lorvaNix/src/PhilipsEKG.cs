@@ -713,7 +713,7 @@ namespace lorvaNix
                 else
                 {
                     // In folder mode the watcher starts raising events at once; errors during SDK
-                    // init or watcher setup are swallowed.
+                    // init or watcher setup are logged below.
                     _fileDetector = new FileSystemWatcher(ImportPath);
                     _fileDetector.EnableRaisingEvents = true;
                 }
@@ -721,6 +721,7 @@ namespace lorvaNix
             catch (Exception ex)
             {
                 Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+                Log.Error("ERROR PhilipsEKG.init()", ex);
                 Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
             }
         }

@@ -2219,13 +2219,31 @@ namespace pelsaZo.Presentation.UserControls
                         BurntArea bodyArea = null;
                         switch (adorner.BodyPartId)
                         {
+                            // Regions carry the ids their builders give them: FullHead, Chest... (TBSA)
+                            // and HEAD, CHEST... (rule of nines).
                             case HumanBodyPart.Head:
+                            case HumanBodyPart.FullHead:
+                            case HumanBodyPart.HEAD:
+                                bodyArea = GetBodyArea(BurntBodyArea.Face);
+                                break;
+                            case HumanBodyPart.Chest:
+                            case HumanBodyPart.Abdomen:
+                            case HumanBodyPart.BackTorso:
+                            case HumanBodyPart.CHEST:
+                            case HumanBodyPart.BURNLOWERABDOMEN:
+                            case HumanBodyPart.BURNUPPERBACK:
                                 bodyArea = GetBodyArea(BurntBodyArea.Torso);
                                 break;
                             case HumanBodyPart.Pelvis:
+                            case HumanBodyPart.MaleGenitalia:
+                            case HumanBodyPart.BURNPERINAEUM:
                                 bodyArea = GetBodyArea(BurntBodyArea.UpperLeg);
                                 break;
                             case HumanBodyPart.LeftUpperLeg:
+                            case HumanBodyPart.LeftLeg:
+                            case HumanBodyPart.RightLeg:
+                            case HumanBodyPart.LEFTLEG:
+                            case HumanBodyPart.RIGHTLEG:
                                 bodyArea = GetBodyArea(BurntBodyArea.UpperLeg);
                                 break;
                             case HumanBodyPart.LeftLowerLeg:
@@ -2238,16 +2256,20 @@ namespace pelsaZo.Presentation.UserControls
                                 bodyArea = GetBodyArea(BurntBodyArea.UpperLeg);
                                 break;
                             case HumanBodyPart.LeftUpperArm:
+                            case HumanBodyPart.LeftArm:
+                            case HumanBodyPart.RightArm:
+                            case HumanBodyPart.LEFTARM:
+                            case HumanBodyPart.RIGHTARM:
                                 bodyArea = GetBodyArea(BurntBodyArea.UpperExtremities);
                                 break;
                             case HumanBodyPart.LeftLowerArm:
                                 bodyArea = GetBodyArea(BurntBodyArea.UpperExtremities);
                                 break;
                             case HumanBodyPart.LeftHand:
-                                bodyArea = GetBodyArea(BurntBodyArea.Face);
+                                bodyArea = GetBodyArea(BurntBodyArea.UpperExtremities);
                                 break;
                             case HumanBodyPart.RightHand:
-                                bodyArea = GetBodyArea(BurntBodyArea.Face);
+                                bodyArea = GetBodyArea(BurntBodyArea.UpperExtremities);
                                 break;
                         }
                         if (bodyArea != null && adorner.IsAnterior)

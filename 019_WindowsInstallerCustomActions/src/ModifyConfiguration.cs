@@ -69,9 +69,9 @@ namespace WindowsInstaller.CustomActions
                 if (node.SelectNodes("./add[@key=\"" + key + "\"]").Count > 0)
                 {
                     // Every child is checked, so duplicate entries with the key all get the new
-                    // value; a child without a key attribute throws and the result is false.
+                    // value; comments and children without a key attribute are passed over.
                     foreach (XmlNode child in node.ChildNodes)
-                        if (child.Attributes.GetNamedItem("key").Value.Equals(key))
+                        if (child.Attributes?.GetNamedItem("key")?.Value == key)
                             child.Attributes.GetNamedItem("value").Value = value;
                     added = true;
                 }

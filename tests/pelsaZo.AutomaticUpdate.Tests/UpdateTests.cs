@@ -1,8 +1,10 @@
 using System;
+using System.Configuration.Install;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
 using System.Threading;
+using WindowsInstaller.CustomActions;
 using Xunit;
 
 namespace pelsaZo.AutomaticUpdate.Tests
@@ -107,6 +109,19 @@ namespace pelsaZo.AutomaticUpdate.Tests
 
             Assert.Contains("Usage: [ProcessId] [UpdateZipPath]", File.ReadAllText("logs/AutomaticUpdateErrorLog.log"));
             Assert.False(Directory.Exists("backup") || Directory.Exists("temp"));
+        }
+
+        [Fact]
+        public void InstallAfter_WithACommentInAppSettings_SetsTheInstallEnvironment()
+        {
+            File.WriteAllText("pelsaZo.exe.config", "<configuration><appSettings><!-- set by the installer -->" +
+                "<add key=\"InstallEnvironment\" value=\"test\" /></appSettings></configuration>");
+            // Mono keeps the installer's slash in the key, so the parameter is given without it.
+            var installer = new CustomActionInstaller { Context = new InstallContext("CustomInstall.log", new[] { "InstallEnvironment=prod" }) };
+
+            installer.InstallAfter();
+
+            Assert.Contains("<add key=\"InstallEnvironment\" value=\"prod\" />", File.ReadAllText("pelsaZo.exe.config"));
         }
 
         /// <summary>

@@ -58,5 +58,19 @@ namespace pelsaZo.Framework.Data.Tests
             Assert.True(_database.Drop());
             Assert.False(_database.Exists());
         }
+
+        [Fact]
+        public void AnIntegerColumnHasTheTypeOfTheValuesItHolds()
+        {
+            _database.Create();
+            _database.CreateCommand("CREATE TABLE PR_BLOB (PRID INTEGER NOT NULL, BLOB_ID INTEGER)").AsNonQuery();
+            _database.CreateCommand("INSERT INTO PR_BLOB (PRID, BLOB_ID) VALUES (3000000000, 7)").AsNonQuery();
+
+            var blob = new SQLiteMetadataProvider(_database).GetAllTables().Single(t => t.TableName == "PR_BLOB");
+            var row = _database.CreateCommand("SELECT PRID, BLOB_ID FROM PR_BLOB").AsDataTable().Rows[0];
+
+            Assert.IsType(blob.GetColumn("PRID").MetadataType, row["PRID"]);
+            Assert.IsType(Nullable.GetUnderlyingType(blob.GetColumn("BLOB_ID").MetadataType), row["BLOB_ID"]);
+        }
     }
 }

@@ -45,7 +45,7 @@ namespace pelsaZo.Framework.Data.Metadata
             { "real", typeof(double?) },
             { "varbinary", typeof(byte[]) },
             { "text", typeof(string) },
-            { "integer", typeof(int?) },
+            { "integer", typeof(long?) },
             { "blob", typeof(byte[]) },
             { "rowversion", typeof(byte[]) }
         };
@@ -62,7 +62,7 @@ namespace pelsaZo.Framework.Data.Metadata
             { "real", typeof(double) },
             { "varbinary", typeof(byte[]) },
             { "text", typeof(string) },
-            { "integer", typeof(int) },
+            { "integer", typeof(long) },
             { "blob", typeof(byte[]) },
             { "rowversion", typeof(byte[]) }
         };

@@ -713,7 +713,7 @@ namespace lorvaNix
                 else
                 {
                     // In folder mode the watcher starts raising events at once; errors during SDK
-                    // init or watcher setup are swallowed.
+                    // init or watcher setup are logged below.
                     _fileDetector = new FileSystemWatcher(ImportPath);
                     _fileDetector.EnableRaisingEvents = true;
                 }
@@ -721,6 +721,7 @@ namespace lorvaNix
             catch (Exception ex)
             {
                 Microsoft.VisualBasic.CompilerServices.ProjectData.SetProjectError(ex);
+                Log.Error("ERROR PhilipsEKG.init()", ex);
                 Microsoft.VisualBasic.CompilerServices.ProjectData.ClearProjectError();
             }
         }
@@ -1056,10 +1057,9 @@ namespace lorvaNix
                 page += 1;
                 try
                 {
-                    // success holds only the result of the last page rendered, so a failed final
-                    // page skips loading all pages, and a failed earlier page is still attempted
-                    // below.
-                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead);
+                    // success is true once any page has rendered; a page that failed has no file,
+                    // so loading it below fails and only that page is skipped.
+                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead) || success;
                 }
                 catch (Exception ex)
                 {
@@ -1132,7 +1132,7 @@ namespace lorvaNix
                 page += 1;
                 try
                 {
-                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead);
+                    success = TwelveLeadECGRenderer.CreateImage(outFileBase + @"\page_12lead" + Conversions.ToString(page) + ".jpg", twelveLead) || success;
                 }
                 catch (Exception ex)
                 {
@@ -1603,9 +1603,17 @@ namespace lorvaNix
 
                     default:
                         {
-                            // This is a multiVital
+                            // This is a multiVital: each measurement gets its own row at the event's time,
+                            // so a filled row is added before the next measurement is written.
                             foreach (var vitalDetail in ((IMultiVitalEvent)eventType).Measurements)
                             {
+                                if (!Information.IsDBNull(dr[1]))
+                                {
+                                    tbl.Rows.Add(dr);
+                                    dr = tbl.NewRow();
+                                    dr[0] = eventType.Timestamp;
+                                }
+
                                 switch (vitalDetail.TypeOfMeasurement)
                                 {
                                     case Philips.HeartStart.DataSDK.MeasurementType.Hr:
@@ -1663,7 +1671,11 @@ namespace lorvaNix
             foreach (var monitorEvent in outliers)
             {
                 var dr = tbl.NewRow();
-                var bpEvent = (IBP3Event)monitorEvent;
+                // An event that matched only as INBP3Event has no IBP3Event readings; it is
+                // skipped instead of failing the cast and with it the whole case.
+                var bpEvent = monitorEvent as IBP3Event;
+                if (bpEvent is null)
+                    continue;
                 dr[0] = bpEvent.Timestamp;
                 switch (bpEvent.Source)
                 {
@@ -1914,7 +1926,7 @@ namespace lorvaNix
 
         /// <summary>
         /// An event matches when it casts to either IBP3Event or INBP3Event. processNonTrendVitals
-        /// casts every match to IBP3Event, so an event that is only INBP3Event would throw there.
+        /// reads the matches as IBP3Event and skips an event that is only INBP3Event.
         /// </summary>
         private bool predicateBP(IMonitorEvent e)
         {

@@ -1854,7 +1854,7 @@ namespace pelsaZo.Application.ViewModels
 							decimal ageInYears = GetAgeInYear(tables);
 							if (ageInYears >= 0m && c.ComparisonOperator.Equals(">=") && tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE_TYPE].ToSafeString() == "h")
 							{
-								c.Output = ageInYears >= (int)c.CriteriaValue.GetDecimal();
+								c.Output = tables[TableStringDeclarations.PT_MAIN][ColumnStringDeclarations.AGE].SafeConvert<decimal>() >= (int)c.CriteriaValue.GetDecimal();
 							}
 						}
 						if (i == 0)
@@ -2014,13 +2014,15 @@ namespace pelsaZo.Application.ViewModels
 			});
 			foreach (DefaultValueColumn defaultValueColumn in DefaultValueColumns)
 			{
-				// A default applies when its column is still empty; for anything other than a full
-				// chart every default applies even over existing values.
-				if ((!string.IsNullOrEmpty(defaultValueColumn.TableName) && !string.IsNullOrEmpty(defaultValueColumn.ColumnName) && tables.ContainsKey(defaultValueColumn.TableName) && string.IsNullOrEmpty(tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString())) || !IsFullChart)
+				// A default applies when its table is loaded and its column is still empty; for
+				// anything other than a full chart every default of a loaded table applies even over
+				// existing values.
+				if (!string.IsNullOrEmpty(defaultValueColumn.TableName) && !string.IsNullOrEmpty(defaultValueColumn.ColumnName) && tables.ContainsKey(defaultValueColumn.TableName) && (string.IsNullOrEmpty(tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString()) || !IsFullChart))
 				{
 					if (!defaultValueColumn.IsDependTableColumn)
 					{
 						string currentValue = tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName].ToSafeString();
+						object defaultValue = defaultValueColumn.DefaultValue;
 						char separator = ' ';
 						// Appended or prepended defaults are joined with ";" when the current
 						// value already holds a list, otherwise with a space. Example: "A;B" with
@@ -2031,21 +2033,21 @@ namespace pelsaZo.Application.ViewModels
 						}
 						if (defaultValueColumn.DefaultValueStyle == StringDeclarations.Append.ToUpper())
 						{
-							// The joined text is written back into DefaultValue itself, so a
-							// second run appends onto the already combined value.
-							defaultValueColumn.DefaultValue = $"{currentValue}{separator}{defaultValueColumn.DefaultValue}";
+							// The joined text goes into a local, so DefaultValue keeps the
+							// configured default for a later run.
+							defaultValue = $"{currentValue}{separator}{defaultValueColumn.DefaultValue}";
 						}
 						if (defaultValueColumn.DefaultValueStyle == StringDeclarations.Prepend.ToUpper())
 						{
-							defaultValueColumn.DefaultValue = $"{defaultValueColumn.DefaultValue}{separator}{currentValue}";
+							defaultValue = $"{defaultValueColumn.DefaultValue}{separator}{currentValue}";
 						}
 						// SPEC_EQUIP stores its list comma separated, so semicolons from the join
 						// are converted.
 						if (defaultValueColumn.ColumnName == "SPEC_EQUIP")
 						{
-							defaultValueColumn.DefaultValue = defaultValueColumn.DefaultValue.ToSafeString().Replace(";", ",");
+							defaultValue = defaultValue.ToSafeString().Replace(";", ",");
 						}
-						tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName] = defaultValueColumn.DefaultValue;
+						tables[defaultValueColumn.TableName][defaultValueColumn.ColumnName] = defaultValue;
 						tables[defaultValueColumn.TableName].HasDefaultValue = true;
 					}
 					else if (tables.ContainsKey(defaultValueColumn.DependTableName))

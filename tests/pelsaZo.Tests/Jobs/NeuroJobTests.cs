@@ -141,10 +141,12 @@ namespace pelsaZo.Tests.Jobs
         /// Page 4.2 opened as in the test above on a chart whose exam rows hold a mental status pick
         /// (PR_EXAM, location 12): the page shows it (PR_ASSESS_SELECT.VALUEMENTAL), and a second
         /// pick is saved as OnChanged_SaveTableRow saves PR_ASSESS_SELECT (SaveTableRowThread), both
-        /// picks then stored as the chart's mental selections.
+        /// picks then stored as the chart's mental selections. The page opened again through the same
+        /// NeuroController, as NeuroAirwayView reuses the chart's one for every neuro page, still
+        /// shows both picks.
         /// </summary>
         [Fact]
-        public void MentalStatusPicked_OnAChartWithExamRows_IsStored()
+        public void MentalStatusPicked_OnAChartWithExamRows_IsStored_AndStillShownWhenThePageOpensAgain()
         {
             var charts = fixture.Resolve<IChartService>();
             var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "N2-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
@@ -178,58 +180,12 @@ namespace pelsaZo.Tests.Jobs
                 typeof(NeuroController).GetMethod("SaveTableRowThread", Flags).Invoke(controller, new object[] { tables["PR_ASSESS_SELECT"] });
                 var stored = charts.GetDataTable("PR_ASSESS_SELECT", new Dictionary<string, object> { { "PRID", prid }, { "TYPE", "mental" } });
                 Assert.Equal(new[] { "3301", "3302" }, stored.Rows.Cast<System.Data.DataRow>().Select(r => r["VALUE"].ToString()).OrderBy(v => v));
-            }
-            finally
-            {
-                OptiMobileContext.Current.PRCategory = previousCategories;
-            }
-        }
 
-        /// <summary>
-        /// Page 4.2 opened as in the test above, a second mental status pick saved, then the page
-        /// opened again through the same NeuroController, as NeuroAirwayView reuses the chart's one
-        /// for every neuro page: the page still shows both picks (PR_ASSESS_SELECT.VALUEMENTAL).
-        /// The controller's weak listener left from the first AttachEvent (it stops under Mono) is
-        /// dropped, so the second one's own removal of it passes.
-        /// </summary>
-        [Fact]
-        public void MentalStatusPage_OpenedAgain_StillShowsThePicks()
-        {
-            var charts = fixture.Resolve<IChartService>();
-            var prid = ChartListJobTests.StartChart(fixture.Resolve<IDispatchService>(), new DispatchCallDetails { DispatchId = "N3-" + Guid.NewGuid().ToString("N").Substring(0, 6) }, 7);
-            fixture.Seed("INSERT INTO PR_EXAM (PRID, LOCATION_ID, EXAM_VALUE_ID) VALUES (@p0, 12, 3301)", prid);
-            var details = new ChartDetails { PRID = prid };
-            var chart = FollowupJobTests.ChartWithoutConstructor(charts, details, out var pages, out var tables);
-            var dynamic = typeof(ChartController).BaseType;
-            tables["PR_MAIN"] = charts.GetTableRow("PR_MAIN", new Dictionary<string, object> { { "PRID", prid } });
-            tables["TB_DATAPOINTS"] = charts.GetTableRow("TB_DATAPOINTS", new Dictionary<string, object>());
-            var model = NewChartModel();
-            model.PageGroups = new ObservableCollection<PageGroup> { new PageGroup { PageGroupId = "4", Pages = { new Page { PageGroupId = "4", PageId = "4.2" } } } };
-            dynamic.GetProperty("ViewModel", Flags).SetValue(chart, model);
-            var lookups = (Dictionary<string, ObservableCollection<object>>)typeof(Controller).GetProperty("Lookups", Flags).GetValue(chart);
-            var previousCategories = OptiMobileContext.Current.PRCategory;
-            OptiMobileContext.Current.PRCategory = charts.GetDataTable("TB_PRCATEGORY", new Dictionary<string, object>());
-            try
-            {
-                fixture.LoadChartLookups(model, lookups, details);
-                dynamic.GetMethod("LoadPageGroup", Flags).Invoke(chart, new object[] { "4.2", model });
-                var addCombo = dynamic.GetMethod("AddPropertyForComboBox", Flags, null, new[] { typeof(DynamicModelBase), typeof(string), typeof(string), typeof(string), typeof(string) }, null);
-                foreach (var control in XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PageMetadata.xml")).Root.Elements("PageGroup").Single(g => (string)g.Attribute("PageGroupId") == "4").Descendants("Control").Where(c => (string)c.Attribute("Type") == "ComboBox"))
-                {
-                    addCombo.Invoke(chart, new object[] { model.Tables, (string)control.Attribute("Table"), (string)control.Attribute("Column") + "VALUE", (string)control.Attribute("Lookup"), (string)control.Attribute("Column") });
-                }
-                var controller = fixture.Container.Resolve<NeuroController, IView>(null);
-                Action open = () =>
-                {
-                    ((System.Collections.IList)typeof(Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
-                    var error = Record.Exception(() => controller.AttachEvent("4", "4.2", model, pages, tables, lookups, charts, details, "4.2"));
-                    Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
-                };
-                open();
-                tables["PR_ASSESS_SELECT"]["VALUEMENTAL"] = "3301;3302;";
-                typeof(NeuroController).GetMethod("SaveTableRowThread", Flags).Invoke(controller, new object[] { tables["PR_ASSESS_SELECT"] });
-
-                open();
+                // The controller's weak listener left from the first AttachEvent (it stops under
+                // Mono) is dropped, so the second one's own removal of it passes.
+                ((System.Collections.IList)typeof(Controller).GetField("propertyChangedListeners", Flags).GetValue(controller)).Clear();
+                error = Record.Exception(() => controller.AttachEvent("4", "4.2", model, pages, tables, lookups, charts, details, "4.2"));
+                Assert.True(error == null || error.GetBaseException() is NotImplementedException, error?.ToString());
                 Assert.Equal("3301;3302;", tables["PR_ASSESS_SELECT"]["VALUEMENTAL"]);
             }
             finally
